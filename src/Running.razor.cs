@@ -1,0 +1,16 @@
+using Microsoft.AspNetCore.Components;
+
+
+namespace PririTia
+{
+
+    [Route("/running")]
+    public class Running : ComponentBase
+    {
+        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        {
+            // Fixed markup with no parameters or state, so its output never changes.
+            __builder.AddMarkupContent(0, "<div class=\"main-container\"><div class=\"main-content\"><i>running...</i></div></div>");
+        }
+    }
+}

@@ -1,0 +1,976 @@
+using AeControlsMaui.aeControlsBlazor;
+using PririTia;
+using Microsoft.AspNetCore.Components;
+using Syncfusion.Blazor.DropDowns;
+namespace PririTia.belveVia 
+{
+    public partial class GA4Reports : ComponentBase 
+    {
+        /// <summary>
+        /// Does nothing if already cancelled. A value starting with '*' means the default account:
+        /// the label is fixed and the real id is fetched, otherwise the value is used as both label
+        /// and id.
+        /// </summary>
+        private async Task AeVXg(string value,CancellationTokenSource cts)
+        {
+            // Checked only once on entry; a cancel after this point does not stop the load below.
+            if (cts.IsCancellationRequested) return;                
+            try
+            {
+                if (!String.IsNullOrEmpty(value))
+                {
+                    // Cleared before the id is resolved, so a failed or empty lookup still leaves
+                    // no stale selection.
+                    AeXJX = null;
+                    if (value.StartsWith('*'))
+                    {
+                        this.AewjW = "* Default Account";
+                        this.AeQVZ9y = await Ae1qJ9xK.Aeqk8b();
+                    }
+                    else
+                    {
+                        this.AewjW = value;
+                        this.AeQVZ9y = value;
+                    }
+                    // The default-account lookup may return empty; in that case no account load is
+                    // attempted.
+                    if (!String.IsNullOrEmpty(this.AeQVZ9y))
+                    {
+                        await this.AeJ8zq(cts);
+                    }
+                }
+            } catch (Exception ex)
+            {
+                // The message is written only when Ae5y6kz already holds a value; a null Ae5y6kz
+                // stays null and the exception is dropped.
+                if (Ae5y6kz != null) Ae5y6kz = "!Exception " + ex?.Message;
+            }
+        }
+        /// <summary>
+        /// Reloads the account list for AeQVZ9y. Both lists are cleared first so profiles from a
+        /// previous account never remain beside a new account list, even when the load fails or
+        /// returns an error. The result is always null.
+        /// </summary>
+        private async Task<string> AeJ8zq(CancellationTokenSource cts)
+        {
+            if (cts.IsCancellationRequested) return null;
+
+            this.Aey9wk.Clear();
+            this.AeY2zv.Clear();
+            if (!String.IsNullOrEmpty(this.AeQVZ9y))
+            {
+                string? err = await Connector.Ae1qg7b6z.AejJV(this.AeQVZ9y, cts);
+                if (String.IsNullOrEmpty(err))
+                {
+                    foreach (Ae9qZ5qK account in Connector.Ae1qg7b6z.AeVXq)
+                    {
+
+                        // Display text is name then id, e.g. "Shop 123" for id "123" and name
+                        // "Shop".
+                        this.Aey9wk.Add(new(account.Ae0qbBW, account.AeqQv5y + " " + account.Ae0qbBW));
+                    }
+                }
+            }
+            return null;
+        }
+        public string Aexk8w
+        {
+            get
+            {
+                return Ae5jWx;
+            }
+            set
+            {
+                if (Ae5jWx != value)
+                {
+                    Ae5jWx = value;
+                    OnPropertyChanged("Aexk8w");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Rebuilds the profile list for the account whose id equals Aeqz8zX; stops at the first
+        /// match, so duplicate ids show only the first account's profiles. No match leaves the list
+        /// empty.
+        /// </summary>
+        private void Aej0yk()
+        {
+            this.AeY2zv.Clear();
+
+            foreach (Ae9qZ5qK reportAccount in Connector.Ae1qg7b6z.AeVXq)
+            {
+                if (reportAccount.Ae0qbBW == Aeqz8zX)
+                {
+                    foreach (AeGqY profile in reportAccount.AeBKJ)
+                    {
+                        this.AeY2zv.Add(new Item(profile.AeQ3b8q5v, profile.AeqQv5y + " " + profile.AeQ3b8q5v));
+                    }
+                    break;
+                }
+            }
+        }
+
+        public string Ae0jgG
+        {
+            get { return Ae9jXV; }
+            set
+            {
+                if (Ae9jXV != value)
+                {
+                    Ae9jXV = value;
+                    this.OnPropertyChanged("Ae0jgG");
+                }
+            }
+        }
+        public string AeYW1b
+        {
+            get { return AebB2b; }
+            set
+            {
+                if (AebB2b != value)
+                {
+                    AebB2b = value;
+                    this.OnPropertyChanged("AeYW1b");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Rebuilds Ae7jG8j from Connector.Aegzj as key, separator, value strings, in the
+        /// dictionary's key order.
+        /// </summary>
+        private void Ae7wv()
+        {
+            Connector.Ae1qg7b6z.AeB0kw();
+
+            this.Ae7jG8j.Clear();
+            foreach (string key in Connector.Aegzj.Keys)
+            {
+                this.Ae7jG8j.Add(key + aeCore.AeQ6kyj + Connector.Aegzj[key]);
+            }
+        }
+
+        public string[] AeyX
+        {
+            get { return Ae0kv; }
+            set
+            {
+                Ae0kv = value;
+                this.OnPropertyChanged("AeyX");
+            }
+        }
+        /// <summary>
+        /// Setting this true while AeJKB is also true clears AeQQ6q, so the three flags never end
+        /// up all true through these setters.
+        /// </summary>
+        public bool AeQW9b
+        {
+            get { return AeQvq; }
+            set
+            {
+                if (AeQvq != value)
+                {
+                    AeQvq = value;
+                    this.OnPropertyChanged("AeQW9b");
+                    if (value)
+                    {
+                        if (AeQQ6q && AeJKB) AeQQ6q = false;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Mirror of AeQW9b: turning this on while AeJKB is on clears AeQW9b.
+        /// </summary>
+        public bool AeQQ6q
+        {
+            get { return AewY; }
+            set
+            {
+                if (AewY != value)
+                {
+                    AewY = value;
+                    this.OnPropertyChanged("AeQQ6q");
+                    if (value)
+                    {
+                        if (AeQW9b && AeJKB) AeQW9b = false;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Turning this on while the other two are on clears AeQW9b, keeping at most two of the
+        /// three set.
+        /// </summary>
+        public bool AeJKB
+        {
+            get { return AejZb; }
+            set
+            {
+                if (AejZb != value)
+                {
+                    AejZb = value;
+                    this.OnPropertyChanged("AeJKB");
+                    if (value)
+                    {
+                        if (AeQW9b && AeQQ6q) AeQW9b = false;
+                    }
+                }
+            }
+        }
+
+        public string Aeg9b
+        {
+            get { return Ae6bG; }
+            set
+            {
+                if (Ae6bG != value)
+                {
+                    Ae6bG = value;
+                    this.OnPropertyChanged("Aeg9b");
+                }
+            }
+        }
+        /// <summary>
+        /// Any change outside IsBusy also switches AeQW9b on, which in turn may clear AeQQ6q.
+        /// </summary>
+        public string Ae9y2jY
+        {
+            get { return AeB8zz; }
+            set
+            {
+                if (AeB8zz != value)
+                {
+                    AeB8zz = value;
+                    this.OnPropertyChanged("Ae9y2jY");
+                    if (!IsBusy)
+                    {
+                        AeQW9b = true;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Picking a date records the matching choice in Ae9y2jY. IsBusy suppresses this so loading
+        /// saved values does not overwrite the stored choice.
+        /// </summary>
+        public DateTime? AeQ2gG
+        {
+            get { return Ae0q0vb; }
+            set
+            {
+                if (Ae0q0vb != value)
+                {
+                    Ae0q0vb = value;
+                    this.OnPropertyChanged("AeQ2gG");
+                    if (!IsBusy) Ae9y2jY = aeCore.g[99];
+                }
+            }
+        }
+
+        /// <summary>
+        /// No equality check: every assignment raises the notification, and a non-empty value
+        /// re-selects its choice even if unchanged.
+        /// </summary>
+        public string Aeyv
+        {
+            get { return Aek1y; }
+            set
+            {
+                Aek1y = value;
+                this.OnPropertyChanged("Aeyv");
+                if (!IsBusy && !String.IsNullOrEmpty(value)) Ae9y2jY = aeCore.g[100];
+            }
+        }
+
+        public string Aexwb
+        {
+            get { return AexJV; }
+            set
+            {
+                AexJV = value;
+                this.OnPropertyChanged("Aexwb");
+                if (!IsBusy && !String.IsNullOrEmpty(value)) Ae9y2jY = aeCore.g[101];
+            }
+        }
+
+        public string Ae7qKK
+        {
+            get { return Ae9qzY; }
+            set
+            {
+                Ae9qzY = value;
+                this.OnPropertyChanged("Ae7qKK");
+                // Editing this field turns AeQQ6q on, which may clear AeQW9b.
+                if (!IsBusy && !String.IsNullOrEmpty(value)) AeQQ6q = true;
+            }
+        }
+
+        public string AeVV
+        {
+            get { return Aexx; }
+            set
+            {
+                Aexx = value;
+                this.OnPropertyChanged("AeVV");
+                if (!IsBusy && !String.IsNullOrEmpty(value)) AeQQ6q = true;
+            }
+        }
+
+        public string AeWwK
+        {
+            get { return AeY2vV; }
+            set
+            {
+                AeY2vV = value;
+                this.OnPropertyChanged("AeWwK");
+                // Any assignment outside IsBusy, even null or unchanged, turns AeJKB on.
+                if (!IsBusy) AeJKB = true;
+            }
+        }
+
+        public DateTime? AejY2q
+        {
+            get { return Ae7jZG; }
+            set
+            {
+                Ae7jZG = value;
+                this.OnPropertyChanged("AejY2q");
+                if (!IsBusy) AeWwK = aeCore.g[117];
+            }
+        }
+        public string Ae8q6qx
+        {
+            get { return Aew4w; }
+            set
+            {
+                Aew4w = value;
+                this.OnPropertyChanged("Ae8q6qx");
+                if (!IsBusy && !String.IsNullOrEmpty(value)) AeWwK = aeCore.g[118];
+            }
+        }
+        public string Ae2k1w6j
+        {
+            get { return Aek4qb; }
+            set
+            {
+                Aek4qb = value;
+                this.OnPropertyChanged("Ae2k1w6j");
+                if (!IsBusy && !String.IsNullOrEmpty(value)) AeWwK = aeCore.g[119];
+            }
+        }
+
+        public bool Ae7xxJ
+        {
+            get { return AeJwQ; }
+            set
+            {
+                if (value != AeJwQ)
+                {
+                    AeJwQ = value;
+                    this.OnPropertyChanged("Ae7xxJ");
+                }
+            }
+        }
+        private string AeYJ
+        {
+            get { return Aek9x; }
+            set
+            {
+                if (value != Aek9x)
+                {
+                    Aek9x = value;
+                    this.OnPropertyChanged("AeYJ");
+                }
+            }
+        }
+        private string Ae4y
+        {
+            get { return Ae3x; }
+            set
+            {
+                if (value != Ae3x)
+                {
+                    Ae3x = value;
+                    this.OnPropertyChanged("Ae4y");
+                }
+            }
+        }
+        private string AeB
+        {
+            get { return Aej; }
+            set
+            {
+                if (value != Aej)
+                {
+                    Aej = value;
+                    this.OnPropertyChanged("AeB");
+                }
+            }
+        }
+        private string Aebzv
+        {
+            get { return Ae4vXZ; }
+            set
+            {
+                if (value != Ae4vXZ)
+                {
+                    Ae4vXZ = value;
+                    this.OnPropertyChanged("Aebzv");
+                }
+            }
+        }
+        private bool AeVj
+        {
+            get { return AeX2z; }
+            set
+            {
+                if (value != AeX2z)
+                {
+                    AeX2z = value;
+                    this.OnPropertyChanged("AeVj");
+                }
+            }
+        }
+
+        private bool AevQ
+        {
+            get { return Ae2jg; }
+            set
+            {
+                if (value != Ae2jg)
+                {
+                    Ae2jg = value;
+                    this.OnPropertyChanged("AevQ");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Builds a one-entry result keyed by g[392]. Ae5jkZ is shared and cleared on every call,
+        /// so a caller holding an earlier result sees it change. Ae7xxJ is true only while the
+        /// sign-in call runs and is reset on every exit path after the settings check.
+        /// </summary>
+        private async Task<Dictionary<string, string>> AeXXx(string accountName, string loginHint, CancellationTokenSource cts)
+        {
+            Ae5jkZ.Clear();
+            if (cts == null || cts.IsCancellationRequested) return Ae5jkZ;
+            Dictionary<string, string> settings = Ae1qJ9xK.Aeq9k9q();
+            // Both settings are required; without them an error entry is returned before any
+            // sign-in is tried.
+            if (!settings.ContainsKey(aeCore.g[391]) || !settings.ContainsKey(aeCore.g[384]))
+            {
+                Ae5jkZ.Add(aeCore.g[392], aeCore.g[980]);
+                this.Ae7xxJ = false;
+                return Ae5jkZ;
+            }
+            // Strips the default-account marker so only the bare name is passed on.
+            if (accountName != null && accountName.StartsWith('*')) accountName = accountName.Substring(1);
+            if (!String.IsNullOrEmpty(loginHint))
+            {
+                // The hint is URL-encoded before being appended, so characters such as '@' or '&'
+                // cannot break the parameter string.
+                settings[aeCore.g[391]] = settings[aeCore.g[391]] + aeCore.g[981] + aeCore.UrlEncode(loginHint, Ae1qJ9xK.Ae2jbG);
+            }
+
+            try
+            {
+                Ae7xxJ = true;
+                await this.Ae4xy1y(settings, accountName, loginHint, cts);
+
+            }
+            catch (Exception e)
+            {
+                // Any partial result is discarded so the caller sees only the exception entry.
+                Ae5jkZ.Clear();
+                Ae5jkZ.Add(aeCore.g[392], "!Exception " + aeCore.g[982] + aeCore.AeQ6kyj + e?.Message);
+            }
+            // Guarantees the result is never empty when the sign-in call added nothing.
+            if (Ae5jkZ.Count == 0)
+            {
+                Ae5jkZ.Add(aeCore.g[392], aeCore.g[0]);
+            }
+            this.Ae7xxJ = false;
+            return Ae5jkZ;
+        }
+
+        public bool AeQxB
+        {
+            get { return AeqZV; }
+            set
+            {
+                AeqZV = value;
+                this.OnPropertyChanged("AeQxB");
+            }
+        }
+        public bool AeV6k
+        {
+            get { return Ae9xJ; }
+            set
+            {
+                Ae9xJ = value;
+                this.OnPropertyChanged("AeV6k");
+            }
+        }
+
+        public string Ae6x6qx
+        {
+            get { return Ae8jxY; }
+            set
+            {
+                Ae8jxY = value;
+                this.OnPropertyChanged("Ae6x6qx");
+            }
+        }
+
+        public string AeKz1y
+        {
+            get { return Ae4xjg; }
+            set
+            {
+                Ae4xjg = value;
+                this.OnPropertyChanged("AeKz1y");
+            }
+        }
+
+        /// <summary>
+        /// Like the other date setters, a change outside IsBusy records which kind of value was
+        /// chosen in Ae6x6qx.
+        /// </summary>
+        public DateTime Ae3k3q
+        {
+            get { return AeQ6w; }
+            set
+            {
+                AeQ6w = value;
+                this.OnPropertyChanged("Ae3k3q");
+                if (!IsBusy) Ae6x6qx = aeCore.g[272];
+            }
+        }
+
+        public string Ae2bW
+        {
+            get { return AeXG; }
+            set
+            {
+                AeXG = value;
+                this.OnPropertyChanged("Ae2bW");
+                if (!IsBusy) Ae6x6qx = aeCore.g[83];
+            }
+        }
+
+        public DateTime AeW6k
+        {
+            get { return Aev7z; }
+            set
+            {
+                Aev7z = value;
+                this.OnPropertyChanged("AeW6k");
+                if (!IsBusy) AeKz1y = aeCore.g[272];
+            }
+        }
+
+        public string Ae1qzJ
+        {
+            get { return AeYq; }
+            set
+            {
+                AeYq = value;
+                this.OnPropertyChanged("Ae1qzJ");
+                if (!IsBusy) AeKz1y = aeCore.g[83];
+            }
+        }
+
+        /// <summary>
+        /// The display text may carry the Ae4qzvW marker appended by AeQK3x, so it is removed
+        /// before looking up the field. The list offered next depends on the field's type; an
+        /// unknown id or null leaves the list untouched.
+        /// </summary>
+        public string Aey0y
+        {
+            get { return AekW; }
+            set
+            {
+                if (AekW != value)
+                {
+                    AekW = value;
+                    this.OnPropertyChanged("Aey0y");
+
+                    if (value != null)
+                    {
+                        string fieldId = value.Replace(Ae4qzvW, string.Empty);
+                        if (Connector.Ae7qz9zJ.ContainsKey(fieldId))
+                        {
+                            AeGQ4v selectedField = Connector.Ae7qz9zJ[fieldId];
+                            if (selectedField.Aej0j9xk == aeCore.g[580])
+                            {
+                                this.AeJQg.Clear();
+                                foreach (string key in this.Ae8b0qg.Keys) this.AeJQg.Add(key);
+                            }
+                            else
+                            {
+                                this.AeJQg.Clear();
+                                foreach (string key in this.AeWyy.Keys) this.AeJQg.Add(key);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        private string AevB { get; set; }
+
+        public string AeK6vG
+        {
+            get { return AeXyX; }
+            set
+            {
+                AeXyX = value;
+                this.OnPropertyChanged("AeK6vG");
+            }
+        }
+
+        private void Ae3w(SelectEventArgs<AeqxJZ> args)
+        {
+            if (args == null) return;
+            AeK = args.ItemData;
+        }
+
+        public string[] Ae4jv { get; set; }
+
+        private void AeQy(SelectEventArgs<AeqxJZ> args)
+        {
+            if (args == null) return;
+            AeQ2z = args.ItemData;
+        }
+
+        /// <summary>
+        /// Toggling rebuilds the field lists and forces a re-render so custom fields appear or
+        /// disappear at once.
+        /// </summary>
+        public bool AeVx
+        {
+            get { return Ae0x5q; }
+            set
+            {
+                if (Ae0x5q != value)
+                {
+                    Ae0x5q = value;
+                    this.OnPropertyChanged("AeVx");
+                    this.AeQK3x();
+                    this.StateHasChanged();
+                }
+            }
+        }
+
+        public string[] Ae4wz { get; set; }
+
+        /// <summary>
+        /// The combined list holds the first set then the second, in that order; both are fetched
+        /// before the old list is cleared.
+        /// </summary>
+        private async Task AexBq()
+        {
+            List<AeqxJZ> firstItems = await this.AeJ2x();
+            List<AeqxJZ> secondItems = await this.Aeyw();
+            this.AeQ5b2y.Clear();
+            foreach (AeqxJZ item in firstItems)
+            {
+                this.AeQ5b2y.Add(item);
+            }
+            foreach (AeqxJZ item in secondItems)
+            {
+                this.AeQ5b2y.Add(item);
+            }
+        }
+
+        /// <summary>
+        /// Splits the expression on arithmetic operators and returns the Ae4qzvW marker if any
+        /// operand is not listed in quotes in AeKby. Example: "a/b" is split into "a" and "b"; if
+        /// "\"b\"" is absent the marker is returned. Null means no warning, which appends nothing
+        /// when concatenated. When AeKby is null nothing is ever flagged.
+        /// </summary>
+        private string Ae5q5zb9x(string expression)
+        {
+            char[] operators = new char[] { '/', '-', '*', '+' };
+            string[] parts = expression.Split(operators);
+            foreach (string part in parts)
+            {
+                if (AeKby != null && !AeKby.Contains("\"" + part + "\"")) return Ae4qzvW;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Rebuilds the three field lists from Connector.Ae7qz9zJ. The SortedDictionary gives
+        /// alphabetical order by key; AeJvq receives every field, the other two lists split it by
+        /// type.
+        /// </summary>
+        private void AeQK3x()
+        {
+            this.AeG9y.Clear();
+            this.Aeqb0k.Clear();
+            this.AeJvq.Clear();
+            SortedDictionary<string, AeGQ4v> sortedFields = new SortedDictionary<string, AeGQ4v>();
+            foreach (AeGQ4v item in Connector.Ae7qz9zJ.Values)
+            {
+                // On a repeated name both fields are re-added under composite keys that include
+                // Aeq4bYK, so each stays distinct, and the plain key is removed.
+                if (sortedFields.ContainsKey(item.AeQg1kW))
+                {
+                    AeGQ4v existing = sortedFields[item.AeQg1kW];
+                    string existingKey = existing.AeQ1vJw + existing.AeQg1kW + aeCore.g[1138] + existing.Aeq4bYK;
+                    if (!sortedFields.ContainsKey(existingKey))
+                    {
+                        sortedFields.Add(existingKey, existing);
+                        sortedFields.Add(existing.AeQ1vJw + item.AeQg1kW + aeCore.g[1138] + item.Aeq4bYK, item);
+                        sortedFields.Remove(item.AeQg1kW);
+                    }
+                }
+                else
+                {
+                    sortedFields.Add(item.AeQ1vJw + item.AeQg1kW, item);
+                }
+            }
+            // Custom calculated fields are added only when AeVx is on, and a key already present
+            // is kept rather than replaced.
+            if (AeVx)
+            {
+                foreach (string key in Connector.Aegzj.Keys)
+                {
+                    if (!sortedFields.ContainsKey(key))
+                    {
+                        AeGQ4v customField = new AeGQ4v();
+                        customField.AeQg1kW = key;
+                        customField.Aeq4bYK = Connector.Aegzj[key];
+                        customField.description = aeCore.g[116];
+                        customField.Aej0j9xk = aeCore.g[1139];
+                        customField.AeQ1vJw = aeCore.g[1140];
+                        customField.Aevv6j = null;
+                        sortedFields.Add(key, customField);
+                    }
+                }
+            }
+            foreach (string key in sortedFields.Keys)
+            {
+                AeGQ4v item = sortedFields[key];
+                // The warning is appended to the display text only, never to the value Aeq4bYK.
+                string warning = this.Ae5q5zb9x(item.Aeq4bYK);
+                if (item.Aej0j9xk == aeCore.g[580])
+                {
+                    this.AeG9y.Add(new AeqxJZ(item.Aeq4bYK, item.AeQg1kW + warning, item.AeQ1vJw));
+                }
+                else
+                {
+                    this.Aeqb0k.Add(new AeqxJZ(item.Aeq4bYK, item.AeQg1kW + warning, item.AeQ1vJw));
+                }
+                this.AeJvq.Add(new AeqxJZ(item.Aeq4bYK, item.AeQg1kW + warning, item.AeQ1vJw));
+            }
+        }
+
+        public string AeQx7v
+        {
+            get { return Aeq1zK; }
+            set
+            {
+                if (Aeq1zK != value)
+                {
+                    Aeq1zK = value;
+                    this.OnPropertyChanged("AeQx7v");
+                }
+            }
+        }
+        /// <summary>
+        /// Every change is appended to AeQx7v, so setting "a" then "b" makes AeQx7v end with "ab";
+        /// reassigning the same value adds nothing.
+        /// </summary>
+        public string AeQq
+        {
+            get { return AeG; }
+            set
+            {
+                if (AeG != value)
+                {
+                    AeG = value;
+                    this.OnPropertyChanged("AeQq");
+                    AeQx7v += value;
+                }
+            }
+        }
+
+        public string Ae5j0qV
+        {
+            get { return AeQ2wq; }
+            set
+            {
+                if (AeQ2wq != value)
+                {
+                    AeQ2wq = value;
+                    this.OnPropertyChanged("Ae5j0qV");
+                }
+            }
+        }
+
+        public string[] Ae5b6x
+        {
+            get { return AeXy; }
+            set
+            {
+                AeXy = value;
+                this.OnPropertyChanged("Ae5b6x");
+            }
+        }
+
+        public string[] Ae2bJ
+        {
+            get { return Aexb; }
+            set
+            {
+                Aexb = value;
+                this.OnPropertyChanged("Ae2bJ");
+            }
+        }
+
+        public string Ae7xqw
+        {
+            get { return AeJX0g; }
+            set
+            {
+                AeJX0g = value;
+                this.OnPropertyChanged("Ae7xqw");
+            }
+        }
+
+        public string[] Ae8q3yv
+        {
+            get { return AeQxj; }
+            set
+            {
+                AeQxj = value;
+                this.OnPropertyChanged("Ae8q3yv");
+            }
+        }
+
+        public string AeKqx
+        {
+            get { return AexxQ; }
+            set
+            {
+                if (AexxQ != value)
+                {
+                    AexxQ = value;
+                    this.OnPropertyChanged("AeKqx");
+                }
+            }
+        }
+        public string AeJq
+        {
+            get { return AeqK; }
+            set
+            {
+                if (AeqK != value)
+                {
+                    AeqK = value;
+                    this.OnPropertyChanged("AeJq");
+                }
+            }
+        }
+        public string Ae7bky
+        {
+            get { return AevXy; }
+            set
+            {
+                if (AevXy != value)
+                {
+                    AevXy = value;
+                    this.OnPropertyChanged("Ae7bky");
+                }
+            }
+        }
+        public string Aeyjw
+        {
+            get { return Aeb5zq; }
+            set
+            {
+                if (Aeb5zq != value)
+                {
+                    Aeb5zq = value;
+                    this.OnPropertyChanged("Aeyjw");
+                }
+            }
+        }
+        public string AexQK
+        {
+            get { return AeJx1w; }
+            set
+            {
+                if (AeJx1w != value)
+                {
+                    AeJx1w = value;
+                    this.OnPropertyChanged("AexQK");
+                }
+            }
+        }
+        private string Aeg4gx
+        {
+            get { return Ae2w6x0j; }
+            set
+            {
+                if (value != Ae2w6x0j)
+                {
+                    Ae2w6x0j = value;
+                    this.OnPropertyChanged("Aeg4gx");
+                }
+            }
+        }
+        private string Ae3qQQK
+        {
+            get { return Ae4gqj; }
+            set
+            {
+                if (value != Ae4gqj)
+                {
+                    Ae4gqj = value;
+                    this.OnPropertyChanged("Ae3qQQK");
+                }
+            }
+        }
+
+        /// <summary>
+        /// True when any non-empty line starts with the prefix, the name and "=". Example: name "x"
+        /// matches a line beginning with prefix then "x=" but not "xy=".
+        /// </summary>
+        internal bool AebJg(string name)
+        {
+            foreach (string line in Ae8qXVG)
+            {
+                if (String.IsNullOrEmpty(line)) continue;
+                if (line.StartsWith(Ae9jJqV + name + "=")) return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Only the first matching line decides; later lines with the same name are ignored. False
+        /// when no line matches.
+        /// </summary>
+        internal bool AeyGX(string name)
+        {
+            foreach (string line in Ae8qXVG)
+            {
+                if (String.IsNullOrEmpty(line)) continue;
+                if (line.StartsWith(Ae9jJqV + name + "="))
+                {
+                    return line.EndsWith(aeCore.g[98]);
+                }
+            }
+            return false;
+        }
+ 
+    }
+
+}

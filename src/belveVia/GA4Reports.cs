@@ -1,0 +1,248 @@
+using PririTia.galneLor;
+using PririTia.belveVia;
+using Microsoft.AspNetCore.Components;
+using Syncfusion.Blazor.DropDowns;
+
+namespace PririTia.belveVia
+{
+    public partial class GA4Reports
+    {
+        async Task OnActionClick(object tag)
+        {
+            // Re-entry guard. This return happens before the try, so the finally block does not
+            // run and IsBusy stays set by the call already in progress.
+            if (IsBusy)
+                return;
+            // Error text is written only while Ae5y6kz is non-null, so a null description here
+            // means a caught exception leaves no message.
+            Ae5y6kz = description;
+            IsBusy = true;
+            await InvokeAsync(StateHasChanged);
+            // The short delay gives the busy state a chance to render before the work starts.
+            await Task.Delay(50);
+            // When aeCore.AeQZ6bK is false, wait for aeCore.AeqjXX before touching data. The same
+            // wait runs again in finally.
+            if (aeCore.AeQZ6bK == false)
+                await aeCore.AeqjXX;
+            try
+            {
+                try
+                {
+                    using (AeQxB8w aeConnection = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
+                    {
+                        if (tag.Equals(aeCore.g[1141]))
+                        {
+                            // Returns inside the try still pass through finally, so IsBusy is
+                            // reset on these early exits.
+                            if (Ae4jv == null)
+                                return;
+                            List<string> aeIds = Ae4jv.ToList();
+                            if (aeIds.Count == 0)
+                                return;
+                            var aeCurrentItems = Ae5qVK.GetDataList();
+                            var aeItemsList = new List<AeqxJZ>();
+                            if (aeCurrentItems != null)
+                                aeItemsList = aeCurrentItems.ToList();
+                            var aeItemsToRemove = new List<AeqxJZ>();
+                            foreach (var aeItem in aeItemsList)
+                            {
+                                // Matching is by Id. Ids in the selection that are no longer in
+                                // the list are ignored.
+                                if (aeIds.Contains(aeItem.Id))
+                                    aeItemsToRemove.Add(aeItem);
+                            }
+                            // The list is reloaded only when something was removed, but Ae3bbq and
+                            // AexBq run either way.
+                            if (aeItemsToRemove.Count > 0)
+                            {
+                                await Ae5qVK.RemoveItemAsync(aeItemsToRemove);
+                                IEnumerable<AeqxJZ>? aeItems = await AeJ2x();
+                                if (aeItems != null)
+                                {
+                                    // Clearing and refilling keeps the same collection instance,
+                                    // so anything bound to AeQGB sees the new contents.
+                                    AeQGB.Clear();
+                                    foreach (var aeItem in aeItems)
+                                        AeQGB.Add(aeItem);
+                                }
+                            }
+                            await Ae3bbq(aeConnection.Ae5j2z8g8j);
+                            await AexBq();
+                        }
+                        else if (tag.Equals(aeCore.g[1142]))
+                        {
+                            // Same flow as the branch above, applied to the Ae4wz selection,
+                            // Ae5jXb and AeX3zv.
+                            if (Ae4wz == null)
+                                return;
+                            List<string> aeIds = Ae4wz.ToList();
+                            if (aeIds.Count == 0)
+                                return;
+                            var aeCurrentItems = Ae5jXb.GetDataList();
+                            var aeItemsList = new List<AeqxJZ>();
+                            if (aeCurrentItems != null)
+                                aeItemsList = aeCurrentItems.ToList();
+                            var aeItemsToRemove = new List<AeqxJZ>();
+                            foreach (var aeItem in aeItemsList)
+                            {
+                                if (aeIds.Contains(aeItem.Id))
+                                    aeItemsToRemove.Add(aeItem);
+                            }
+                            if (aeItemsToRemove.Count > 0)
+                            {
+                                await Ae5jXb.RemoveItemAsync(aeItemsToRemove);
+                                IEnumerable<AeqxJZ>? aeItems = await Aeyw();
+                                if (aeItems != null)
+                                {
+                                    AeX3zv.Clear();
+                                    foreach (var aeItem in aeItems)
+                                        AeX3zv.Add(aeItem);
+                                }
+                            }
+                            await Ae3bbq(aeConnection.Ae5j2z8g8j);
+                            await AexBq();
+                        }
+                        else if (tag.Equals(aeCore.g[1143]))
+                        {
+                            // This branch only sets AeY9x7v and touches no list.
+                            AeY9x7v = new[] { 8 };
+                        }
+                    }
+                }
+                catch (Exception aeEx)
+                {
+                    if (Ae5y6kz != null)
+                        Ae5y6kz = "!Exception " + aeEx?.Message;
+                }
+            }
+            finally
+            {
+                if (aeCore.AeQZ6bK == false)
+                    await aeCore.AeqjXX;
+                IsBusy = false;
+                StateHasChanged();
+            }
+        }
+
+        async Task OnAccountPopupClosed(ClosedEventArgs args)
+        {
+            IsBusy = true;
+            await InvokeAsync(StateHasChanged);
+            await Task.Delay(50);
+            // This block sits before the try, so an exception here leaves the method without
+            // reaching the finally that clears IsBusy.
+            if (Aeqb0k.Count == 0)
+            {
+                using (AeQxB8w aeConnection = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
+                {
+                    Connector.Ae9xJ0y = aeCore.g[258];
+                    string aeIdStr = await Connector.Ae1qg7b6z.Ae9kgW(AeQVZ9y, AegZ1x, aeConnection.Ae5j2z8g8j);
+                    AeQK3x();
+                }
+            }
+            if (aeCore.AeQZ6bK == false)
+                await aeCore.AeqjXX;
+            try
+            {
+                try
+                {
+                    AeqxJZ aeSelected = AeQ2z;
+                    if (aeSelected != null)
+                    {
+                        using (AeQxB8w aeConnection = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
+                        {
+                            List<AeqxJZ> aeCurrentItems = await Aeyw();
+                            bool aeExists = false;
+                            // Compares by Id, so a selected account that is already listed is not
+                            // added twice.
+                            foreach (var aeItem in aeCurrentItems)
+                            {
+                                if (aeItem.Id == aeSelected.Id)
+                                {
+                                    aeExists = true;
+                                    break;
+                                }
+                            }
+                            if (!aeExists)
+                            {
+                                await Ae5jXb.AddItemsAsync(new[] { aeSelected });
+                                // Reloads from Aeyw after adding rather than appending locally, so
+                                // AeX3zv matches the stored list.
+                                IEnumerable<AeqxJZ>? aeItems = await Aeyw();
+                                if (aeItems != null)
+                                {
+                                    AeX3zv.Clear();
+                                    foreach (var aeItem in aeItems)
+                                        AeX3zv.Add(aeItem);
+                                }
+                            }
+                            await Ae3bbq(aeConnection.Ae5j2z8g8j);
+                            await AexBq();
+                            // Clears the picker after the account has been handled, so the next
+                            // pick starts empty.
+                            if (AeQX2q != null)
+                                await AeQX2q.ClearAsync();
+                        }
+                    }
+                }
+                catch (Exception aeEx)
+                {
+                    if (Ae5y6kz != null)
+                        Ae5y6kz = "!Exception " + aeEx?.Message;
+                }
+            }
+            finally
+            {
+                if (aeCore.AeQZ6bK == false)
+                    await aeCore.AeqjXX;
+                IsBusy = false;
+                StateHasChanged();
+            }
+        }
+
+        async Task OnPropertyValueChanged(string args)
+        {
+            try
+            {
+                try
+                {
+                    using (AeQxB8w aeConnection = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
+                    {
+                        string aeValue = args;
+                        AebB2b = aeValue;
+                        Ae9jXV = null;
+                        AegZ1x = aeValue;
+                        // For a null or empty value, only AebB2b, Ae9jXV and AegZ1x change. Ae5jWx
+                        // and Aeqz8zX keep their old values.
+                        if (!string.IsNullOrEmpty(AegZ1x))
+                        {
+                            Ae5jWx = null;
+                            // Splits at the first dot only. "123.456" gives Aeqz8zX "123" and
+                            // AegZ1x "456", while "a.b.c" gives "a" and "b.c". Without a dot,
+                            // AegZ1x keeps the whole value and Aeqz8zX is left unchanged.
+                            if (AegZ1x.Contains('.'))
+                            {
+                                Aeqz8zX = AegZ1x.Substring(0, AegZ1x.IndexOf('.'));
+                                AegZ1x = AegZ1x.Substring(AegZ1x.IndexOf('.') + 1);
+                            }
+                        }
+                    }
+                }
+                catch (Exception aeEx)
+                {
+                    if (Ae5y6kz != null)
+                        Ae5y6kz = "!Exception " + aeEx?.Message;
+                }
+            }
+            finally
+            {
+                // This handler never sets IsBusy, but it clears it. A value change during another
+                // busy operation therefore ends that busy state early.
+                if (aeCore.AeQZ6bK == false)
+                    await aeCore.AeqjXX;
+                IsBusy = false;
+                StateHasChanged();
+            }
+        }
+    }
+}
