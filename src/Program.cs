@@ -1,0 +1,28 @@
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace PririTia
+{
+    /// <summary>
+    /// The start: a Blazor server host whose pages open in the browser. Started with
+    /// --urls http://127.0.0.1:5000 it serves the routable components of this assembly.
+    /// </summary>
+    public class Program
+    {
+        public static void Main(string[] args)
+        {
+            var builder = WebApplication.CreateBuilder(args);
+            builder.WebHost.UseStaticWebAssets();
+            builder.Services.AddRazorComponents().AddInteractiveServerComponents();
+
+            var app = builder.Build();
+            app.UseAntiforgery();
+            app.MapStaticAssets();
+            app.MapGet("/", () => Results.Redirect("/running"));
+            app.MapRazorComponents<App>().AddInteractiveServerRenderMode();
+            app.Run();
+        }
+    }
+}
