@@ -82,7 +82,7 @@ namespace PririTia
             builder.OpenElement(27, "div");
             builder.AddAttribute(28, "style", "grid-row:3;grid-column:1/span 2;align-self:center; color:darkred;");
             builder.AddMarkupContent(29, "A browser window should open as part of the ");
-            AddButton(builder, 30, "btn btn-secondary", "Debug", "Self Test");
+            AddButton(builder, 30, "btn btn-secondary", aeCore.g[646], "Self Test");
             builder.CloseElement();
 
             builder.OpenElement(31, "div");

@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.Components.Web;
+using Syncfusion.Blazor.Popups;
 
 namespace PririTia
 {
@@ -17,7 +18,7 @@ namespace PririTia
             builder.OpenElement(1, "html");
             builder.AddAttribute(2, "lang", "en");
             builder.OpenElement(3, "head");
-            builder.AddMarkupContent(4, "<meta charset=\"utf-8\" /><meta name=\"viewport\" content=\"width=device-width, initial-scale=1.0\" /><base href=\"/\" /><link rel=\"stylesheet\" href=\"app.css\" />");
+            builder.AddMarkupContent(4, "<meta charset=\"utf-8\" /><meta name=\"viewport\" content=\"width=device-width, initial-scale=1.0\" /><base href=\"/\" /><link rel=\"stylesheet\" href=\"app.css\" /><script>function aeCloseWindow(w) { w.close(); }</script>");
             builder.OpenComponent<HeadOutlet>(5);
             builder.AddComponentRenderMode(RenderMode.InteractiveServer);
             builder.CloseComponent();
@@ -60,6 +61,8 @@ namespace PririTia
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.AddContent(0, Body);
+            builder.OpenComponent<SfDialogProvider>(1);
+            builder.CloseComponent();
         }
     }
 }

@@ -1,7 +1,9 @@
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Components.Server.Circuits;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
+using Syncfusion.Blazor;
 
 namespace PririTia
 {
@@ -16,6 +18,10 @@ namespace PririTia
             var builder = WebApplication.CreateBuilder(args);
             builder.WebHost.UseStaticWebAssets();
             builder.Services.AddRazorComponents().AddInteractiveServerComponents();
+            builder.Services.AddScoped<CircuitHandler, PageCircuit>();
+            builder.Services.AddSyncfusionBlazor();
+            aeCore.Ae5x1v0k = builder.Configuration["DataFolder"] ?? aeCore.Ae5x1v0k;
+            aeCore.Aexjj = builder.Configuration["OutputFolder"] ?? aeCore.Aexjj;
 
             var app = builder.Build();
             app.UseAntiforgery();

@@ -1,0 +1,29 @@
+namespace PririTia
+{
+    /// <summary>
+    /// A page opened as a popup window by AeQ4vQv.AeKjy: the values handed in, the cancellation
+    /// source of its work, the result it hands back, and its closing.
+    /// </summary>
+    public class PopupWindow
+    {
+        public List<string> Ae8qXVG { get; set; } = new List<string>();
+        public CancellationTokenSource Ae5j2z8g8j { get; set; } = new CancellationTokenSource();
+        public List<string> AevGw { get; set; }
+
+        private readonly TaskCompletionSource closed = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+        internal Task Closed => closed.Task;
+
+        /// <summary>Ends the popup: its opener goes on and its window is closed. A second call does nothing.</summary>
+        public Task Ae0vWJ()
+        {
+            if (closed.TrySetResult())
+            {
+                lock (aeCore.Aeq2b0bk)
+                {
+                    foreach (var entry in aeCore.Aeq2b0bk.Where(entry => entry.Value == this).ToList()) aeCore.Aeq2b0bk.Remove(entry.Key);
+                }
+            }
+            return Task.CompletedTask;
+        }
+    }
+}

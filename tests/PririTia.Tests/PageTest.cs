@@ -1,0 +1,42 @@
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using Syncfusion.Blazor;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace PririTia.Tests
+{
+    /// <summary>
+    /// Renders the program's pages with the stand-in controls, in folders of the test's own, with
+    /// the addresses the pages open recorded instead of started.
+    /// </summary>
+    public abstract class PageTest : BunitContext
+    {
+        protected readonly List<string> Opened = new List<string>();
+        protected readonly string Folder = Directory.CreateTempSubdirectory("pririTia").FullName;
+
+        protected PageTest()
+        {
+            JSInterop.Mode = JSRuntimeMode.Loose;
+            Services.AddSyncfusionBlazor();
+            aeCore.Ae5x1v0k = Path.Combine(Folder, "data");
+            aeCore.Aexjj = Path.Combine(Folder, "output");
+            aeCore.OpenInBrowser = url => Opened.Add(url);
+            aeCore.Aeq2b0bk.Clear();
+        }
+
+        /// <summary>Renders the page as the browser shows it at route.</summary>
+        protected IRenderedComponent<T> RenderAt<T>(string route) where T : IComponent
+        {
+            Services.GetRequiredService<NavigationManager>().NavigateTo(route);
+            return Render<T>();
+        }
+
+        protected static void Click<T>(IRenderedComponent<T> page, string text) where T : IComponent
+        {
+            page.FindAll("button").First(button => button.TextContent.Trim() == text).Click();
+        }
+    }
+}
