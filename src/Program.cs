@@ -22,6 +22,8 @@ namespace PririTia
             builder.Services.AddSyncfusionBlazor();
             aeCore.Ae5x1v0k = builder.Configuration["DataFolder"] ?? aeCore.Ae5x1v0k;
             aeCore.Aexjj = builder.Configuration["OutputFolder"] ?? aeCore.Aexjj;
+            aeCore.Ae0q6bv5g = new aeHost() { DatabaseService = new aeDatabaseService(aeCore.Ae5x1v0k) };
+            builder.Services.AddSingleton(aeCore.Ae0q6bv5g.DatabaseService);
 
             var app = builder.Build();
             app.UseAntiforgery();

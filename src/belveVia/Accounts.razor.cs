@@ -123,7 +123,7 @@ namespace PririTia.belveVia
                 builder.OpenElement(47, "button");
                 builder.AddAttribute(48, "class", "btn btn-secondary ae-green");
                 builder.AddAttribute(49, "style", "grid-column:3; grid-row:2;");
-                builder.AddAttribute(50, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnLoginAction("AccountLogin_LoginOK")));
+                builder.AddAttribute(50, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnLoginAction(aeCore.g[985])));
                 builder.AddMarkupContent(51, "OK");
                 builder.CloseElement();
                 builder.CloseElement();
@@ -132,7 +132,7 @@ namespace PririTia.belveVia
                 builder.OpenElement(53, "button");
                 builder.AddAttribute(54, "class", "btn btn-secondary ae-red");
                 builder.AddAttribute(55, "style", "grid-row:4;grid-column:1;justify-self:start;");
-                builder.AddAttribute(56, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnLoginAction("AccountLogin_LoginCancel")));
+                builder.AddAttribute(56, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnLoginAction(aeCore.g[984])));
                 builder.AddMarkupContent(57, "Cancel Login");
                 builder.CloseElement();
                 builder.CloseElement();
@@ -146,7 +146,7 @@ namespace PririTia.belveVia
                 builder.AddAttribute(62, "style", "grid-row:1;align-self: center;");
                 builder.AddAttribute(63, "class", "ae-button-googlelogin");
                 builder.AddAttribute(64, "title", "add");
-                builder.AddAttribute(65, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnAccountAction("AccountAdd")));
+                builder.AddAttribute(65, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnAccountAction(aeCore.g[987])));
                 builder.CloseElement();
 
                 builder.OpenElement(67, "div");
@@ -157,19 +157,19 @@ namespace PririTia.belveVia
                 builder.AddAttribute(72, "style", "grid-column:3;align-self: center;");
                 builder.AddAttribute(73, "class", "ae-button-heartempty");
                 builder.AddAttribute(74, "title", "favorite");
-                builder.AddAttribute(75, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnAccountAction("AccountDefault")));
+                builder.AddAttribute(75, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnAccountAction(aeCore.g[990])));
                 builder.CloseElement();
                 builder.OpenElement(77, "button");
                 builder.AddAttribute(78, "style", "grid-column:4;align-self: center;");
                 builder.AddAttribute(79, "class", "ae-button-refresh");
                 builder.AddAttribute(80, "title", "refresh");
-                builder.AddAttribute(81, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnAccountAction("AccountRefresh")));
+                builder.AddAttribute(81, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnAccountAction(aeCore.g[988])));
                 builder.CloseElement();
                 builder.OpenElement(83, "button");
                 builder.AddAttribute(84, "style", "grid-column:5;align-self: center;");
                 builder.AddAttribute(85, "class", "ae-button-delete");
                 builder.AddAttribute(86, "title", "delete");
-                builder.AddAttribute(87, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnAccountAction("AccountDelete")));
+                builder.AddAttribute(87, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnAccountAction(aeCore.g[989])));
                 builder.CloseElement();
                 builder.CloseElement();
 

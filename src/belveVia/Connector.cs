@@ -758,9 +758,9 @@ namespace PririTia.belveVia
 
         /// <summary>
         /// Returns false only when the expiry parses and lies in the future, or is now. A missing
-        /// or unreadable value is treated as not expired.
+        /// or unreadable value counts as expired.
         /// </summary>
-        internal static bool IsNotExpired(string expiry) {
+        internal static bool Ae9bXX(string expiry) {
             if (!string.IsNullOrEmpty(expiry)) {
                 try {
                     DateTime dt = DateTime.MinValue;

@@ -241,8 +241,8 @@ namespace PririTia.belveVia
         }
 
         /// <summary>
-        /// Looks up a raw stored value, trying the exact key first and then the '*'-marked form.
-        /// Nothing is decoded.
+        /// Looks up a raw stored value, trying the key without any leading '*' first and then the
+        /// '*'-marked form. Nothing is decoded.
         /// </summary>
         internal static async Task<string> GetValueAsync(string key)
         {
@@ -253,6 +253,7 @@ namespace PririTia.belveVia
                 StoredValues = await aeCore.Ae0q6bv5g.DatabaseService.AeY3zB();
             }
 
+            if (key.StartsWith('*')) key = key.Substring(1); // key might start with '*'
             if (StoredValues.ContainsKey(key)) return StoredValues[key];
             if (StoredValues.ContainsKey("*" + key)) return StoredValues["*" + key];
             return null;
@@ -319,18 +320,18 @@ namespace PririTia.belveVia
                 await aeCore.Ae0q6bv5g.DatabaseService.Ae4y8xX(acc + aeCore.g[360], aeCore.AeqZ3kw(response[aeCore.g[8]]));
             }
 
-            // This runs after the token is written, so the rename finds the account's key and
-            // clears the '*' from any other account.
-            if (account.StartsWith('*')) await SetDefaultAccountAsync(account); // rename account to be marked as default - account might already start with '*'
-
             StoredValues = await aeCore.Ae0q6bv5g.DatabaseService.AeY3zB();
+
+            // This runs after the token is written and the cache reloaded, so the rename finds the
+            // account's key with its new value and clears the '*' from any other account.
+            if (account.StartsWith('*')) await SetDefaultAccountAsync(account); // rename account to be marked as default - account might already start with '*'
 
             return token;
         }
 
         /// <summary>
-        /// Removes the suffix entries of the account. The result says whether the account key
-        /// itself was present, with or without '*'.
+        /// Removes the account key, with or without '*', and its suffix entries. The result says
+        /// whether the account key itself was present.
         /// </summary>
         internal static async Task<bool> DeleteAccountAsync (string account) // delete account
         {
@@ -358,12 +359,14 @@ namespace PririTia.belveVia
                 if (key == "*" + acc)
                 {
                     found = true;
+                    await aeCore.Ae0q6bv5g.DatabaseService.AeVV8q(key);
                     // don't return, clean up the related entries too
                 }
                 else if (key == acc)
                 {
                     // don't return, clean up the related entries too
                     found = true;
+                    await aeCore.Ae0q6bv5g.DatabaseService.AeVV8q(key);
                 }
                 else
                 {

@@ -103,7 +103,7 @@ public class GoogleAnalyticsLogin : ComponentBase
         builder.OpenElement(30, "button");
         builder.AddAttribute(31, "class", "btn btn-secondary ae-green");
         builder.AddAttribute(32, "style", "grid-column:2;grid-row:2;");
-        builder.AddAttribute(33, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnButtonClick("AccountLogin_CopyUrl")));
+        builder.AddAttribute(33, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnButtonClick(g[1203])));
         builder.AddContent(34, "Copy");
         builder.CloseElement();
         builder.CloseElement();
@@ -129,7 +129,7 @@ public class GoogleAnalyticsLogin : ComponentBase
         builder.OpenElement(52, "button");
         builder.AddAttribute(53, "class", "btn btn-secondary ae-green");
         builder.AddAttribute(54, "style", "grid-column:3; grid-row:2;");
-        builder.AddAttribute(55, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnButtonClick("AccountLogin_LoginOK")));
+        builder.AddAttribute(55, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnButtonClick(g[985])));
         builder.AddContent(56, "OK");
         builder.CloseElement();
         builder.CloseElement();
@@ -138,7 +138,7 @@ public class GoogleAnalyticsLogin : ComponentBase
         builder.OpenElement(58, "button");
         builder.AddAttribute(59, "class", "btn btn-secondary ae-red");
         builder.AddAttribute(60, "style", "grid-row:4;grid-column:1;justify-self:start;");
-        builder.AddAttribute(61, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnButtonClick("AccountLogin_LoginCancel")));
+        builder.AddAttribute(61, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnButtonClick(g[984])));
         builder.AddContent(62, "Cancel Login");
         builder.CloseElement();
         builder.CloseElement();
@@ -267,13 +267,13 @@ public class GoogleAnalyticsLogin : ComponentBase
     {
         Ae5y6kz = description;
         // Cancel records a g[392] entry first, then cancels the login token and the popup token,
-        // so both the waiting login and the popup unwind.
+        // so both the waiting login and the popup unwind: Initialize then closes the popup with
+        // the cancel result.
         if (tag.Equals(g[984]))
         {
             Ae5jkZ[g[392]] = g[0];
             if (loginCancellation != null && !loginCancellation.IsCancellationRequested) loginCancellation.Cancel();
             if (popup!.Ae5j2z8g8j != null && !popup.Ae5j2z8g8j.IsCancellationRequested) popup.Ae5j2z8g8j.Cancel();
-            await popup.Ae0vWJ();
             return;
         }
         else if (tag.Equals(g[1203]))

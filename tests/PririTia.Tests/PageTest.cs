@@ -25,6 +25,9 @@ namespace PririTia.Tests
             aeCore.Aexjj = Path.Combine(Folder, "output");
             aeCore.OpenInBrowser = url => Opened.Add(url);
             aeCore.Aeq2b0bk.Clear();
+            aeCore.Ae0q6bv5g = new aeHost() { DatabaseService = new aeDatabaseService(aeCore.Ae5x1v0k) };
+            Services.AddSingleton(aeCore.Ae0q6bv5g.DatabaseService);
+            belveVia.GoogleAccountStore.StoredValues.Clear();
         }
 
         /// <summary>Renders the page as the browser shows it at route.</summary>
