@@ -1,4 +1,6 @@
+using System.Globalization;
 using Microsoft.JSInterop;
+using PririTia.belveVia;
 
 namespace PririTia
 {
@@ -7,6 +9,132 @@ namespace PririTia
     /// </summary>
     public partial class AeQ4vQv
     {
+        /// <summary>The named tables; "ᴁ Current Table" is the working one.</summary>
+        public Dictionary<string, aeTable> AeQX5vV { get; } = new Dictionary<string, aeTable>();
+
+        /// <summary>The options of the command being run: a string, or a list for a repeated key.</summary>
+        public Dictionary<string, object> Aew3xg { get; } = new Dictionary<string, object>();
+
+        public string Ae5b3yX { get; set; }
+
+        public List<string> AexGb(string name) => Connector.GetOptions(Aew3xg, name);
+        public bool AeJ5bk(string name) => Connector.GetBoolValue(Aew3xg, name);
+        public string Aeq7q2bG(string name) => Connector.GetOption(Aew3xg, name);
+        public string Aeq7q2bG(string name, string format) => Connector.GetOption(Aew3xg, name, format);
+        public bool AebXj(string name) => Connector.OptionExists(Aew3xg, name);
+        public void AeWXw(ref string start, ref string end, string format) => Connector.MoveDateRange(Aew3xg, ref start, ref end, format);
+
+        /// <summary>The option's whole text; a list is joined with ','.</summary>
+        public string Ae9k2kw(string name) => string.Join(",", AexGb(name));
+
+        /// <summary>Copies the source table into the target.</summary>
+        public void AewQJ(aeTable source, aeTable target) => target.AeKyB(source);
+
+        /// <summary>Resets the engine after a command: no options, no tables.</summary>
+        public void AewKQ()
+        {
+            Aew3xg.Clear();
+            AeQX5vV.Clear();
+        }
+
+        public Task<string> AeXX1v(string text, CancellationTokenSource cts) => AeXX1v(text, null, cts);
+
+        /// <summary>
+        /// Evaluates a reference to a cell of a named table, "Table!A2" (row 1 holds the headers),
+        /// to the cell's text; a date is written with format. Null when it can't be evaluated.
+        /// </summary>
+        public Task<string> AeXX1v(string text, string format, CancellationTokenSource cts)
+        {
+            string value = null;
+            int at = text?.LastIndexOf('!') ?? -1;
+            if (at > 0 && !cts.IsCancellationRequested)
+            {
+                string name = text.Substring(0, at).Trim().TrimStart('=').Trim('\'');
+                string cell = text.Substring(at + 1).Trim().ToUpperInvariant();
+                int digits = cell.IndexOfAny("0123456789".ToCharArray());
+                if (AeQX5vV.TryGetValue(name, out aeTable table) && digits > 0 && int.TryParse(cell.Substring(digits), out int row))
+                {
+                    int column = aeCore.Aew7y5v(cell.Substring(0, digits));
+                    if (column >= 0 && column < table.AeY4kY.Count && row >= 1 && row <= table.Aeq4xB2j + 1)
+                    {
+                        if (row == 1) value = table.AeY4kY[column];
+                        else if (table.Aeqz5zq[column] == 1) value = table.Ae2q7qXq[column][row - 2];
+                        else if (table.Aeqz5zq[column] == 2) value = table.Ae6wx5q[column][row - 2]?.ToString(CultureInfo.CurrentCulture);
+                        else if (table.Aeqz5zq[column] == 3) value = table.AeQ2qJX[column][row - 2]?.ToString(format ?? "yyyy-MM-dd");
+                    }
+                }
+            }
+            return Task.FromResult(value);
+        }
+
+        /// <summary>
+        /// Runs blocks of function lines. A block starts with a "FUNCTION " line and ends at the next
+        /// one, at a closing line or at the end; its other lines are options "key=value" (a line
+        /// without '=' is a key with an empty value, a repeated key makes a list). Each block goes
+        /// to the connector when it handles the function, else to the table commands. Returns null,
+        /// aeCore.g[0] when cancelled, or the error text.
+        /// </summary>
+        public async Task<string> Ae7jVW(List<string> lines, bool execute, CancellationTokenSource cts)
+        {
+            int start = -1;
+            for (int i = 0; i <= lines.Count; i++)
+            {
+                if (cts.IsCancellationRequested) return aeCore.g[0];
+                bool function = i < lines.Count && lines[i].StartsWith("FUNCTION ", StringComparison.OrdinalIgnoreCase);
+                if (start >= 0 && (i == lines.Count || function || lines[i].StartsWith(aeCore.g[723], StringComparison.OrdinalIgnoreCase)))
+                {
+                    string err = await AeRunBlock(lines.GetRange(start, i - start), execute, cts);
+                    if (err != null) return err;
+                    start = -1;
+                }
+                if (function) start = i;
+            }
+            return null;
+        }
+
+        private async Task<string> AeRunBlock(List<string> block, bool execute, CancellationTokenSource cts)
+        {
+            Aew3xg.Clear();
+            foreach (string line in block.Skip(1))
+            {
+                int at = line.IndexOf('=');
+                string key = at < 0 ? line : line.Substring(0, at);
+                string value = at < 0 ? string.Empty : line.Substring(at + 1);
+                if (!Aew3xg.TryGetValue(key, out object seen)) Aew3xg[key] = value;
+                else if (seen is List<string> list) list.Add(value);
+                else Aew3xg[key] = new List<string>() { (string)seen, value };
+            }
+            string name = block[0].Substring("FUNCTION ".Length).Trim();
+            string action = name.Split(' ')[0];
+            object response = await new Connector(this).Aej0x0x(action, string.Join(Environment.NewLine, block), cts);
+            if (cts.IsCancellationRequested) return aeCore.g[0];
+            if (response is string message) return message;
+            if (response is object[] rows)
+            {
+                AeQX5vV["ᴁ Current Table"] = AeTableOf(rows);
+                return null;
+            }
+            return await Ae3wV5k(name, execute, cts);
+        }
+
+        /// <summary>The table whose objects() are given: row 0 the headers, then one row per record.</summary>
+        private aeTable AeTableOf(object[] rows)
+        {
+            var table = new aeTable(this);
+            var headers = (object[])rows[0];
+            for (int column = 0; column < headers.Length; column++)
+            {
+                var cells = rows.Skip(1).Select(row => ((object[])row)[column]).ToList();
+                object first = cells.FirstOrDefault(cell => cell != null);
+                string header = headers[column]?.ToString();
+                if (first is double) table.addColumn(cells.Select(cell => (double?)cell), header);
+                else if (first is DateTime) table.addColumn(cells.Select(cell => (DateTime?)cell), header);
+                else if (first != null) table.addColumn(cells.Select(cell => cell?.ToString()), header);
+                else table.Ae2g9qK(header);
+            }
+            return table;
+        }
+
         /// <summary>
         /// Opens the page at route as a popup window with the given values, waits until the page
         /// ends it (or its window is closed, or cts is cancelled) and returns what it handed back.

@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Components.Server.Circuits;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
+using PririTia.belveVia;
 using Syncfusion.Blazor;
 
 namespace PririTia
@@ -22,6 +23,9 @@ namespace PririTia
             builder.Services.AddSyncfusionBlazor();
             aeCore.Ae5x1v0k = builder.Configuration["DataFolder"] ?? aeCore.Ae5x1v0k;
             aeCore.Aexjj = builder.Configuration["OutputFolder"] ?? aeCore.Aexjj;
+            Connector.AdminApiAlpha = builder.Configuration["AdminApiAlpha"] ?? Connector.AdminApiAlpha;
+            Connector.AdminApiBeta = builder.Configuration["AdminApiBeta"] ?? Connector.AdminApiBeta;
+            Connector.DataApi = builder.Configuration["DataApi"] ?? Connector.DataApi;
             aeCore.Ae0q6bv5g = new aeHost() { DatabaseService = new aeDatabaseService(aeCore.Ae5x1v0k) };
             builder.Services.AddSingleton(aeCore.Ae0q6bv5g.DatabaseService);
 

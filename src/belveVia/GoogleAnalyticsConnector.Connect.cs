@@ -6,6 +6,8 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
+using Aeq1qXK = PririTia.aeTable;
+
 namespace PririTia.belveVia
 {
     internal partial class Connector {

@@ -1,3 +1,4 @@
+using PririTia.belveVia;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
@@ -24,6 +25,7 @@ namespace PririTia.Tests
             aeCore.Ae5x1v0k = Path.Combine(Folder, "data");
             aeCore.Aexjj = Path.Combine(Folder, "output");
             aeCore.OpenInBrowser = url => Opened.Add(url);
+            Connector.AdminApiAlpha = Connector.AdminApiBeta = Connector.DataApi = "http://127.0.0.1:9/";
             aeCore.Aeq2b0bk.Clear();
             aeCore.Ae0q6bv5g = new aeHost() { DatabaseService = new aeDatabaseService(aeCore.Ae5x1v0k) };
             Services.AddSingleton(aeCore.Ae0q6bv5g.DatabaseService);
