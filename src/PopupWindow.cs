@@ -4,7 +4,7 @@ namespace PririTia
     /// A page opened as a popup window by AeQ4vQv.AeKjy: the values handed in, the cancellation
     /// source of its work, the result it hands back, and its closing.
     /// </summary>
-    public class PopupWindow
+    public partial class PopupWindow
     {
         public List<string> Ae8qXVG { get; set; } = new List<string>();
         public CancellationTokenSource Ae5j2z8g8j { get; set; } = new CancellationTokenSource();
