@@ -70,8 +70,9 @@ namespace PririTia
         /// <summary>
         /// Runs blocks of function lines. A block starts with a "FUNCTION " line and ends at the next
         /// one, at a closing line or at the end; its other lines are options "key=value" (a line
-        /// without '=' is a key with an empty value, a repeated key makes a list). Each block goes
-        /// to the connector when it handles the function, else to the table commands. Returns null,
+        /// without '=' is a key with an empty value, a repeated key makes a list). A write block
+        /// writes the working table to its text file; any other block goes to the connector when
+        /// it handles the function, else to the table commands. Returns null,
         /// aeCore.g[0] when cancelled, or the error text.
         /// </summary>
         public async Task<string> Ae7jVW(List<string> lines, bool execute, CancellationTokenSource cts)
@@ -105,6 +106,7 @@ namespace PririTia
                 else Aew3xg[key] = new List<string>() { (string)seen, value };
             }
             string name = block[0].Substring("FUNCTION ".Length).Trim();
+            if (name.StartsWith(aeCore.g[825])) return AeWriteTextFile(block);
             string action = name.Split(' ')[0];
             object response = await new Connector(this).Aej0x0x(action, string.Join(Environment.NewLine, block), cts);
             if (cts.IsCancellationRequested) return aeCore.g[0];
@@ -141,7 +143,7 @@ namespace PririTia
         /// </summary>
         public async Task<List<string>> AeKjy(string route, List<string> values, int width, int height, CancellationTokenSource cts)
         {
-            var popup = new PopupWindow() { Ae8qXVG = values ?? new List<string>(), Ae5j2z8g8j = CancellationTokenSource.CreateLinkedTokenSource(cts.Token) };
+            var popup = new PopupWindow() { Ae8qXVG = values ?? new List<string>(), Ae5j2z8g8j = CancellationTokenSource.CreateLinkedTokenSource(cts.Token), Aeq4z1z7b = this };
             lock (aeCore.Aeq2b0bk) aeCore.Aeq2b0bk[route] = popup;
             IJSObjectReference window = null;
             try

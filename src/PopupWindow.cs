@@ -9,6 +9,15 @@ namespace PririTia
         public List<string> Ae8qXVG { get; set; } = new List<string>();
         public CancellationTokenSource Ae5j2z8g8j { get; set; } = new CancellationTokenSource();
         public List<string> AevGw { get; set; }
+        /// <summary>The engine that opened the popup.</summary>
+        public AeQ4vQv Aeq4z1z7b { get; set; }
+
+        /// <summary>Asks for a folder through the program's path popup; null when none is chosen.</summary>
+        public async Task<string> AeY8jZ(CancellationTokenSource cts)
+        {
+            List<string> chosen = await Aeq4z1z7b.AeKjy("/choosepath", new List<string>(), 500, 300, cts);
+            return chosen?.FirstOrDefault();
+        }
 
         private readonly TaskCompletionSource closed = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
         internal Task Closed => closed.Task;

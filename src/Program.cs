@@ -28,11 +28,12 @@ namespace PririTia
             Connector.DataApi = builder.Configuration["DataApi"] ?? Connector.DataApi;
             aeCore.Ae0q6bv5g = new aeHost() { DatabaseService = new aeDatabaseService(aeCore.Ae5x1v0k) };
             builder.Services.AddSingleton(aeCore.Ae0q6bv5g.DatabaseService);
+            aeCore.AeQxBQ["/query"] = new PopupWindow();
 
             var app = builder.Build();
             app.UseAntiforgery();
             app.MapStaticAssets();
-            app.MapGet("/", () => Results.Redirect("/running"));
+            app.MapGet("/", () => Results.Redirect("/query"));
             app.MapRazorComponents<App>().AddInteractiveServerRenderMode();
             app.Run();
         }

@@ -16,6 +16,7 @@ using Microsoft.JSInterop;
 using System.Collections.ObjectModel;
 using System.Collections.Concurrent;
 using System.Web;
+using AeqKVY = PririTia.PopupWindow;
 
 namespace PririTia
 {
@@ -103,21 +104,21 @@ namespace PririTia
             builder.OpenElement(9, "button");
             builder.AddAttribute(10, "type", "button");
             builder.AddAttribute(11, "class", "btn btn-light no-outline");
-            builder.AddAttribute(12, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Aew8v3b("License")));
+            builder.AddAttribute(12, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Aew8v3b(aeCore.g[699])));
             builder.AddContent(13, "License");
             builder.CloseElement();
             builder.AddMarkupContent(14, "\r\n            ");
             builder.OpenElement(15, "button");
             builder.AddAttribute(16, "type", "button");
             builder.AddAttribute(17, "class", "btn btn-light no-outline");
-            builder.AddAttribute(18, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Aew8v3b("Help")));
+            builder.AddAttribute(18, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Aew8v3b(aeCore.g[701])));
             builder.AddContent(19, "Help");
             builder.CloseElement();
             builder.AddMarkupContent(20, "\r\n            ");
             builder.OpenElement(21, "button");
             builder.AddAttribute(22, "type", "button");
             builder.AddAttribute(23, "class", "btn btn-light no-outline");
-            builder.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Aew8v3b("About")));
+            builder.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Aew8v3b(aeCore.g[702])));
             builder.AddContent(25, "About");
             builder.CloseElement();
             // The Update button appears only after Initialize has set Aeqjw.
@@ -126,7 +127,7 @@ namespace PririTia
                 builder.OpenElement(26, "button");
                 builder.AddAttribute(27, "type", "button");
                 builder.AddAttribute(28, "class", "btn btn-info");
-                builder.AddAttribute(29, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Aew8v3b("Update")));
+                builder.AddAttribute(29, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Aew8v3b(aeCore.g[704])));
                 builder.AddContent(30, "Update");
                 builder.CloseElement();
             }
@@ -181,7 +182,7 @@ namespace PririTia
                     builder.AddAttribute(57, "style", "grid-column:1;align-self:start;");
                     builder.OpenElement(58, "button");
                     builder.AddAttribute(59, "class", "btn btn-success");
-                    builder.AddAttribute(60, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand("Refresh")));
+                    builder.AddAttribute(60, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand(aeCore.g[709])));
                     builder.AddContent(61, "Refresh");
                     builder.CloseElement();
                     builder.CloseElement();
@@ -190,7 +191,7 @@ namespace PririTia
                     builder.AddAttribute(64, "style", "grid-column:2;align-self:start;");
                     builder.OpenElement(65, "button");
                     builder.AddAttribute(66, "class", "btn btn-success");
-                    builder.AddAttribute(67, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand("Edit")));
+                    builder.AddAttribute(67, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand(aeCore.g[711])));
                     builder.AddContent(68, "Edit");
                     builder.CloseElement();
                     builder.CloseElement();
@@ -199,7 +200,7 @@ namespace PririTia
                     builder.AddAttribute(71, "style", "grid-column:3;align-self:start;");
                     builder.OpenElement(72, "button");
                     builder.AddAttribute(73, "class", "btn btn-info");
-                    builder.AddAttribute(74, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand("Schedule")));
+                    builder.AddAttribute(74, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand(aeCore.g[715])));
                     builder.AddContent(75, "Schedule");
                     builder.CloseElement();
                     builder.CloseElement();
@@ -208,7 +209,7 @@ namespace PririTia
                     builder.AddAttribute(78, "style", "grid-column:4;align-self:start;");
                     builder.OpenElement(79, "button");
                     builder.AddAttribute(80, "class", "btn btn-danger");
-                    builder.AddAttribute(81, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand("Remove")));
+                    builder.AddAttribute(81, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand(aeCore.g[713])));
                     builder.AddContent(82, "Remove");
                     builder.CloseElement();
                     builder.CloseElement();
@@ -220,7 +221,7 @@ namespace PririTia
                     builder.OpenElement(85, "button");
                     builder.AddAttribute(86, "class", "btn btn-secondary disabled");
                     builder.AddAttribute(87, "aria-disabled", "true");
-                    builder.AddAttribute(88, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand("Refresh")));
+                    builder.AddAttribute(88, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand(aeCore.g[709])));
                     builder.AddContent(89, "Refresh");
                     builder.CloseElement();
                     builder.CloseElement();
@@ -230,7 +231,7 @@ namespace PririTia
                     builder.OpenElement(93, "button");
                     builder.AddAttribute(94, "class", "btn btn-secondary disabled");
                     builder.AddAttribute(95, "aria-disabled", "true");
-                    builder.AddAttribute(96, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand("Edit")));
+                    builder.AddAttribute(96, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand(aeCore.g[711])));
                     builder.AddContent(97, "Edit");
                     builder.CloseElement();
                     builder.CloseElement();
@@ -240,7 +241,7 @@ namespace PririTia
                     builder.OpenElement(101, "button");
                     builder.AddAttribute(102, "class", "btn btn-secondary disabled");
                     builder.AddAttribute(103, "aria-disabled", "true");
-                    builder.AddAttribute(104, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand("Schedule")));
+                    builder.AddAttribute(104, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand(aeCore.g[715])));
                     builder.AddContent(105, "Schedule");
                     builder.CloseElement();
                     builder.CloseElement();
@@ -250,7 +251,7 @@ namespace PririTia
                     builder.OpenElement(109, "button");
                     builder.AddAttribute(110, "class", "btn btn-secondary disabled");
                     builder.AddAttribute(111, "aria-disabled", "true");
-                    builder.AddAttribute(112, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand("Remove")));
+                    builder.AddAttribute(112, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand(aeCore.g[713])));
                     builder.AddContent(113, "Remove");
                     builder.CloseElement();
                     builder.CloseElement();
@@ -276,7 +277,7 @@ namespace PririTia
                     builder.AddAttribute(127, "style", "grid-column:8;align-self:start;");
                     builder.OpenElement(128, "button");
                     builder.AddAttribute(129, "class", "btn btn-link");
-                    builder.AddAttribute(130, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand("Save")));
+                    builder.AddAttribute(130, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand(aeCore.g[717])));
                     builder.AddContent(131, "Save Query");
                     builder.CloseElement();
                     builder.CloseElement();
@@ -287,7 +288,7 @@ namespace PririTia
                     builder.AddAttribute(133, "style", "grid-column:8;align-self:start;");
                     builder.OpenElement(134, "button");
                     builder.AddAttribute(135, "class", "btn btn-link disabled");
-                    builder.AddAttribute(136, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand("Save")));
+                    builder.AddAttribute(136, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand(aeCore.g[717])));
                     builder.AddContent(137, "Save Query");
                     builder.CloseElement();
                     builder.CloseElement();
@@ -296,7 +297,7 @@ namespace PririTia
                 builder.AddAttribute(139, "style", "grid-column:9;align-self:start;");
                 builder.OpenElement(140, "button");
                 builder.AddAttribute(141, "class", "btn btn-link");
-                builder.AddAttribute(142, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand("Load")));
+                builder.AddAttribute(142, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnQueryCommand(aeCore.g[721])));
                 builder.AddContent(143, "Load Query");
                 builder.CloseElement();
                 builder.CloseElement();
@@ -362,7 +363,7 @@ namespace PririTia
                         columnBuilder.OpenComponent<GridColumn>(189);
                         columnBuilder.AddAttribute(190, "Field", "LastRun");
                         columnBuilder.AddAttribute(191, "HeaderText", "LastRun");
-                        columnBuilder.AddAttribute(192, "Format", "yyyy-MM-dd hh:mm");
+                        columnBuilder.AddAttribute(192, "Format", "yyyy-MM-dd HH:mm");
                         columnBuilder.AddAttribute(193, "Width", "100");
                         columnBuilder.AddAttribute(194, "ClipMode", ClipMode.EllipsisWithTooltip);
                         columnBuilder.CloseComponent();

@@ -30,6 +30,14 @@ namespace PririTia.Tests
             aeCore.Ae0q6bv5g = new aeHost() { DatabaseService = new aeDatabaseService(aeCore.Ae5x1v0k) };
             Services.AddSingleton(aeCore.Ae0q6bv5g.DatabaseService);
             belveVia.GoogleAccountStore.StoredValues.Clear();
+            aeCore.AeQxBQ["/query"] = new PopupWindow();
+        }
+
+        /// <summary>The popup the engine opened at route, once it is open.</summary>
+        protected static PopupWindow Popup(string route)
+        {
+            Assert.True(SpinWait.SpinUntil(() => aeCore.Aeq2b0bk.ContainsKey(route), 5000), "no popup at " + route);
+            return aeCore.Aeq2b0bk[route];
         }
 
         /// <summary>Renders the page as the browser shows it at route.</summary>
