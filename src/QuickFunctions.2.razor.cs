@@ -17,8 +17,8 @@ namespace PririTia
         //// Internal variables and properties //////////////////////////////////////////////////
 
         // General
-        private PopupWindow? popup;
-        private aeTable? sourceTable;
+        private PopupWindow? popup { get => AeqWZ6y; set => AeqWZ6y = value; }
+        private aeTable? sourceTable => AeQ4zZ3y;
 
         internal bool IsBusy
         {
@@ -689,7 +689,7 @@ namespace PririTia
                         string value = s.Substring(s.IndexOf('=') + 1);
 
                         bool found = false;
-                        var items = await Ae8jJb();
+                        var items = await FilterAvailableFunctionsAsync();
                         foreach (string item in items)
                         {
                             string val = item;
@@ -739,7 +739,7 @@ namespace PririTia
                 AeqBYY.Add("FUNCTION " + aeCore.g[804]);
                 AeqBYY.Add(aeCore.g[778]);
 
-                var items = await Ae8jJb();
+                var items = await FilterAvailableFunctionsAsync();
                 foreach (string item in items)
                 {
                     if (!string.IsNullOrEmpty(item)) AeqBYY.Add(aeCore.g[791] + item);
@@ -752,7 +752,7 @@ namespace PririTia
                 AeqBYY.Add("FUNCTION " + aeCore.g[805]);
                 AeqBYY.Add(aeCore.g[776]);
 
-                var items = await Ae8jJb();
+                var items = await FilterAvailableFunctionsAsync();
 
                 var sb = new StringBuilder();
                 foreach (string item in items)
@@ -785,7 +785,7 @@ namespace PririTia
 
                 if (AeJjY != null)
                 {
-                    var items = await Ae8jJb();
+                    var items = await FilterAvailableFunctionsAsync();
                     foreach (string item in items)
                     {
                         if (AeJjY.Contains(item))

@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Components;
 using Syncfusion.Blazor.DropDowns;
 using static PririTia.aeCore;
+using aeQueryBuilder = PririTia.AeQxB8w;
 
 namespace PririTia
 {
@@ -93,7 +94,7 @@ namespace PririTia
                 if (!AeQZ6bK)
                 {
                     // Give UI a moment to update and show the message
-                    await AsyncHelpers.GetAwaiter(AeqjXX); // Thread u/i sync
+                    await AeqjXX; // Thread u/i sync
                 }
 
                 // Close new busy message and restore regular description
@@ -105,7 +106,7 @@ namespace PririTia
 		private async Task<List<string>> FilterAvailableFunctionsAsync()
         {
             if (!AeQZ6bK)
-                await AsyncHelpers.GetAwaiter(AeqjXX); // Thread u/i sync
+                await AeqjXX; // Thread u/i sync
 
 			var result = AebXb.ToList();
 
@@ -143,8 +144,8 @@ namespace PririTia
                 {
                     // Awaited in order; a failure skips the later calls and goes to the catch
                     // after qb is disposed.
-                    await AejQ6x();
-                    await Ae9jJW(qb.Ae5j2z8g8j);
+                    await BuildLayoutFunctionAsync();
+                    await ApplyAllFunctionsAsync(qb.Ae5j2z8g8j);
                     await AeqWZ6y.Aeq4z1z7b.AeJWW(qb.Ae5j2z8g8j);
                 }
             }
@@ -157,7 +158,7 @@ namespace PririTia
             finally
             {
                 if (!AeQZ6bK)
-                    await AsyncHelpers.GetAwaiter(AeqjXX); // Thread u/i sync
+                    await AeqjXX; // Thread u/i sync
 
                 // Close busy message
                 IsBusy = false;

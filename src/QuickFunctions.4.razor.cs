@@ -44,10 +44,10 @@ public partial class QuickFunctions : ComponentBase
         }
         else if (command.Equals("OK"))
         {
-          await AeVKx();
+          await BuildAllFunctionsAsync();
           // Returning here still runs the finally block, so the busy state is always cleared.
           if (this.AeWjY.Count == 0 || string.IsNullOrWhiteSpace(AeBvg)) return;
-          await Ae9jJW(session.Ae5j2z8g8j);
+          await ApplyAllFunctionsAsync(session.Ae5j2z8g8j);
 
           var File = Path.Combine(Ae0vJ3b, AeBvg);
           // The overwrite check is skipped when the target equals AeqK4j4k. Otherwise a matching
@@ -90,8 +90,8 @@ public partial class QuickFunctions : ComponentBase
         }
         else if (command.Equals(aeCore.g[762]))
         {
-          await AeVKx();
-          await Ae9jJW(session.Ae5j2z8g8j);
+          await BuildAllFunctionsAsync();
+          await ApplyAllFunctionsAsync(session.Ae5j2z8g8j);
           await AeqWZ6y.Aeq4z1z7b.AeJWW(session.Ae5j2z8g8j);
         }
         else if (command.Equals(aeCore.g[763]))

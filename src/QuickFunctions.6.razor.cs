@@ -33,7 +33,7 @@ public partial class QuickFunctions : ComponentBase
             if (Aeqzgz == aeCore.g[793]) col1info.Add("ZZZ (LastColumn)");
 
             await AeVX9v.AddItemsAsync(col1info);
-            var dir_demoHTML = await Ae8jJb();
+            var dir_demoHTML = await FilterAvailableFunctionsAsync();
 
             if (dir_demoHTML != null)
             {
@@ -49,8 +49,8 @@ public partial class QuickFunctions : ComponentBase
 
         using (var aeSQL = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
         {
-            await AejQ6x();
-            await Ae9jJW(aeSQL.Ae5j2z8g8j);
+            await BuildLayoutFunctionAsync();
+            await ApplyAllFunctionsAsync(aeSQL.Ae5j2z8g8j);
             await AeqWZ6y.Aeq4z1z7b.AeJWW(aeSQL.Ae5j2z8g8j);
         }
     }
@@ -204,13 +204,13 @@ public partial class QuickFunctions : ComponentBase
                     // mode it was picked in, so both are tried.
                     if (Ae9qq8v == aeColumnNames[aeIndex] || Ae9qq8v == aeStringRef)
                     {
-                        AeqJK(aeIndex);
+                        FillModeOptions(aeIndex);
                         break;
                     }
                 }
 
-                await Ae9jGz();
-                await Ae9jJW(aeSQL.Ae5j2z8g8j);
+                await BuildColumnFunctionAsync();
+                await ApplyAllFunctionsAsync(aeSQL.Ae5j2z8g8j);
                 await AeqWZ6y.Aeq4z1z7b.AeJWW(aeSQL.Ae5j2z8g8j);
             }
         }

@@ -82,8 +82,8 @@ namespace PririTia
                 using aeDuckDB db = new aeDuckDB(AeqWZ6y.Ae5j2z8g8j);
 
                 // Runs in this order; db is disposed only after all three calls finish.
-                await Ae9jGz();
-                await Ae9jJW(db.Ae5j2z8g8j);
+                await BuildColumnFunctionAsync();
+                await ApplyAllFunctionsAsync(db.Ae5j2z8g8j);
                 await AeqWZ6y.Aeq4z1z7b.AeJWW(db.Ae5j2z8g8j);
             }
             catch (Exception ex) { if (Ae5y6kz != null) Ae5y6kz = "!Exception " + ex?.Message; }
@@ -108,8 +108,8 @@ namespace PririTia
                 AeQ8j = args?.ItemData;
                 using aeDuckDB db = new aeDuckDB(AeqWZ6y.Ae5j2z8g8j);
 
-                await AejQ6x();
-                await Ae9jJW(db.Ae5j2z8g8j);
+                await BuildLayoutFunctionAsync();
+                await ApplyAllFunctionsAsync(db.Ae5j2z8g8j);
                 await AeqWZ6y.Aeq4z1z7b.AeJWW(db.Ae5j2z8g8j);
             }
             catch (Exception ex) { if (Ae5y6kz != null) Ae5y6kz = "!Exception " + ex?.Message; }
@@ -146,7 +146,7 @@ namespace PririTia
                 AeWjY = aeCore.Ae4wG3w(q.WriteToTextFile);
                 Ae2j9z3zq = q.Status;
 
-                await Ae9jJW(AeqWZ6y.Ae5j2z8g8j);
+                await ApplyAllFunctionsAsync(AeqWZ6y.Ae5j2z8g8j);
 
                 await AeqWZ6y.Aeq4z1z7b.AeJWW(AeqWZ6y.Ae5j2z8g8j);
                 AeqQ7qJ = true;

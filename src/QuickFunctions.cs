@@ -107,8 +107,8 @@ namespace PririTia
 
                 }
 
-                await AeJKx();
-                await Ae9jJW(cts);
+                await BuildTextFunctionAsync();
+                await ApplyAllFunctionsAsync(cts);
                 await AeqWZ6y.Aeq4z1z7b.AeJWW(cts);
 
             }
@@ -128,8 +128,8 @@ namespace PririTia
             // The scope wraps the shared token source for the length of both awaited calls.
             using (AeQxB8w scope = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
             {
-                await AeJKx();
-                await Ae9jJW(scope.Ae5j2z8g8j);
+                await BuildTextFunctionAsync();
+                await ApplyAllFunctionsAsync(scope.Ae5j2z8g8j);
             }
         }
 
@@ -359,7 +359,7 @@ namespace PririTia
                     // that are not already listed, so no key appears twice.
                     List<int> columns = new List<int>(aeTable.AeQWy5);
                     columns.Add(-1);
-                    foreach (int key in AeqWZ6y.Aeq4z1z7b.AeXgA.AeQ9q9g.AeQX5vV.Keys)
+                    foreach (int key in AeqWZ6y.Aeq4z1z7b.AeQX5vV["ᴁ Current Table"].Aeqz5zq.Keys)
                         if (aeTable.AeQWy5.Contains(key) == false)
                         {
                             columns.Add(key);
@@ -456,6 +456,12 @@ namespace PririTia
             }
         }
 
+        /// <summary>Whether the column is one of the working table's columns.</summary>
+        private bool AeWgvk(int column) => AeVjvQ.Contains(column);
+
+        /// <summary>A number or range as a command line writes it.</summary>
+        private string Aeq8(object value) => Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+
         private async Task Aejqk()
         {
             Ae6j2j2qg.Clear();
@@ -463,7 +469,7 @@ namespace PririTia
             using (AeQxB8w scope = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
             {
                 await AeXX9w();
-                await Ae9jJW(scope.Ae5j2z8g8j);
+                await ApplyAllFunctionsAsync(scope.Ae5j2z8g8j);
                 await AeqWZ6y.Aeq4z1z7b.AeJWW(scope.Ae5j2z8g8j);
             }
         }
@@ -513,7 +519,7 @@ namespace PririTia
             }
             AevB = Ae6qjQX;
             AeK6vG = Ae9qq8v;
-            await AeJKx();
+            await BuildTextFunctionAsync();
 
         }
         private void AeBWJ()
@@ -658,7 +664,7 @@ namespace PririTia
 
             using (AeQxB8w scope = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
             {
-                await Ae9jJW(scope.Ae5j2z8g8j);
+                await ApplyAllFunctionsAsync(scope.Ae5j2z8g8j);
             }
             // The snapshot is taken only after a "Done" status. After any other outcome the next
             // change is tried again.
@@ -753,15 +759,8 @@ namespace PririTia
 
         private async Task<List<string>> AeJk()
         {
-            List<string> functions = new List<string>();
-
-            foreach (int buffer in AeQ4zZ3y.AeY4kY.Keys)
-            {
-                string name = AeQ4zZ3y.AeY4kY[buffer];
-                if (Aeq7wY == false)
-                    name = aeCore.IndexToLetters(buffer) + " (" + AeQ4zZ3y.AeY4kY[buffer] + ")";
-                functions.Add(name);
-            }
+            // The columns to keep as the list shows them.
+            List<string> functions = Ae1q0gy.ToList();
 
             // A copy is returned, so callers can change it without touching the list built here.
             return functions.ToList();

@@ -9,7 +9,7 @@ namespace PririTia
     /// a type code (0 header only, 1 text, 2 number, 3 date); a typed column keeps its values in
     /// the storage of its type, every one of them Aeq4xB2j long.
     /// </summary>
-    public class aeTable
+    public partial class aeTable
     {
         private readonly AeQ4vQv owner;
 
