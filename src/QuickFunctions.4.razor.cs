@@ -8,6 +8,9 @@ namespace PririTia;
 
 public partial class QuickFunctions : ComponentBase
 {
+  /// <summary>Hands a button's action (its tag) to OnRadioButtonClick.</summary>
+  Task RunActionAsync(string action) => OnRadioButtonClick(action);
+
   /// <summary>
   /// Cancel is handled before the busy check so it still works while another action holds the busy
   /// state.
@@ -163,6 +166,41 @@ public partial class QuickFunctions : ComponentBase
       StateHasChanged();
     }
   }
+
+  /// <summary>Removes the selected columns to keep from the pivot, rebuilds it, runs and shows.</summary>
+  async Task AeQB(CancellationTokenSource cts)
+  {
+    foreach (var column in Ae0j4b ?? new string[0]) Ae1q0gy.Remove(column);
+    Ae0j4b = null;
+    await BuildColumnFunctionAsync();
+    await ApplyAllFunctionsAsync(cts);
+    await AeqWZ6y.Aeq4z1z7b.AeJWW(cts);
+  }
+
+  /// <summary>Puts every column back into the arrange list and clears its selection, then rebuilds, runs and shows.</summary>
+  async Task AejGq()
+  {
+    AeJjY = null;
+    await AeArrangeListAsync();
+    using var session = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j);
+    await BuildLayoutFunctionAsync();
+    await ApplyAllFunctionsAsync(session.Ae5j2z8g8j);
+    await AeqWZ6y.Aeq4z1z7b.AeJWW(session.Ae5j2z8g8j);
+  }
+
+  /// <summary>Removes the selected columns from the arrange list, then rebuilds, runs and shows.</summary>
+  async Task Aeg9v()
+  {
+    if (AeVX9v != null && AeJjY != null) await AeVX9v.RemoveItemAsync(AeJjY);
+    AeJjY = null;
+    using var session = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j);
+    await BuildLayoutFunctionAsync();
+    await ApplyAllFunctionsAsync(session.Ae5j2z8g8j);
+    await AeqWZ6y.Aeq4z1z7b.AeJWW(session.Ae5j2z8g8j);
+  }
+
+  /// <summary>No control of the page sends this tag; it does nothing.</summary>
+  Task AeQ0bz() => Task.CompletedTask;
 
   async Task ToggleChanged(ChangeEventArgs args)
   {

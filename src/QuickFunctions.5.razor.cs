@@ -9,150 +9,77 @@ namespace PririTia
 {
 	public partial class QuickFunctions : ComponentBase
 	{
-		#region Search Setup
-
-		#region Get Formula Lists 
-
-		/// <summary> Generates a list of all defined formulas in Parameter Tab </summary>
-		public async Task<List<string>> GetFormulaListAsync()
-		{
-			if (!aeCore.IsOnMainContext) await aeCore.MainContext;
-
-			List<string> ret = FormulaNames.ToList();
-			// Add in dynamically created Search Results values lists
-			if (SearchResultsDropDown != null) 
-			{ 
-				// When this drop-down exists, its list replaces the formula names outright; a null
-				// list gives an empty result.
-				IEnumerable<string>? ResultSetLists = SearchResultsDropDown.GetDataList();
-				if (ResultSetLists == null) ret = new List<string>(); 
-				else ret = ResultSetLists.ToList();
-			}
-
-			return ret;
-		}
-
 		#region DropDown Event Handlers
-		public async Task OnPayloadChanged(Microsoft.AspNetCore.Components.ChangeEventArgs Arguments)
+		/// <summary> The arrange choice changed: refills the column list for it, rebuilds the arrange block, runs and shows </summary>
+		public async Task ArrangeOptionChanged(Microsoft.AspNetCore.Components.ChangeEventArgs Arguments)
 		{
 			// Events that arrive while a previous one is still running are dropped, not queued.
 			if (IsBusy) return; if (Arguments == null) return;
 
-			Description = description;
+			Ae5y6kz = description;
 			// Shows the busy state first; the short delay gives the page a chance to render before
 			// the work starts.
 			IsBusy = true; await InvokeAsync(StateHasChanged); await Task.Delay(50); 
 
 			try 
 			{
-				NewTextPayload = (string?)Arguments?.Value;
+				Aeqzgz = (string?)Arguments?.Value;
 
-				using aeEpplus MyParameters = new aeEpplus(aeWorksheet.Package); 
+				using AeQxB8w MyParameters = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j); 
 
-				if (SelectRangesDropDown != null)
-				{ 
-					// Clear Select Ranges Selection 
-					IEnumerable<string>? ddValues = SelectRangesDropDown.GetDataList();
-					if (ddValues != null) await SelectRangesDropDown.RemoveItemAsync(ddValues.ToList());
+				await AeArrangeListAsync();
 
-					// Update data set items
-					List<string> newItems = new List<string>();
- 
-					// This choice only clears the selection, so no new items are added.
-					if (NewTextPayload == aeCore.Strings[787]) SelectedRangeItems.Clear();
-					else if (NewTextPayload == aeCore.Strings[790])
-						for (int i = 0; i < ColumnHeaders.Count; i++) newItems.Add(ColumnHeaders[i]);
-					else if (NewTextPayload == aeCore.Strings[788])
-						for (int i = 0; i < ColumnHeaders.Count; i++) 
-							newItems.Add(aeCore.IndexToLetters(i) + " (" + ColumnHeaders[i] + ")"); 
-					else if (NewTextPayload == aeCore.Strings[793])
-					{
-						for (int i = 0; i < ColumnHeaders.Count; i++) 
-							newItems.Add(aeCore.IndexToLetters(i) + " (" + ColumnHeaders[i] + ")"); 
-						// Appended after the per-column entries, so it is always last.
-						newItems.Add("ZZZ (LastColumn)"); 
-					}
-					await SelectRangesDropDown.AddItemsAsync(newItems); 
-
-					List<string>? AllExcelLists = await GetExcelListsAsync();
-					
-					// A null result leaves the previous ExcelLists in place.
-					if (AllExcelLists != null)
-					{
-						ExcelLists.Clear(); 
-						foreach (string Par in AllExcelLists) { ExcelLists.Add(Par); }
-					}
-				}
-
-				// Save the parameters into the package before storing it, or the stored package
-				// misses this change.
-				await RefreshRangesAsync();
-				await SaveParametersAsync(MyParameters.Package);
-				await aeWorksheet.Storage.StorePackageAsync(MyParameters.Package);
+				await BuildLayoutFunctionAsync();
+				await ApplyAllFunctionsAsync(MyParameters.Ae5j2z8g8j);
+				await AeqWZ6y.Aeq4z1z7b.AeJWW(MyParameters.Ae5j2z8g8j);
 			}
-			catch(Exception Ex) { if (Description != null) Description = "!Exception " + Ex.Message;	}
+			catch(Exception Ex) { if (Ae5y6kz != null) Ae5y6kz = "!Exception " + Ex.Message;	}
 			finally
 			{
 				// StateHasChanged must run on the renderer's context, so switch back first.
-				if (!aeCore.IsOnMainContext) await aeCore.MainContext;
+				if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
 				IsBusy = false; StateHasChanged(); 
 			}
 		}
 
-		/// <summary> Removes the current name selections and reloads the name lists </summary>
-		public async Task ClearNameSelectionsAsync()
+		/// <summary> Fills the arrange list box with every column in the form of the arrange choice and reloads the column list from it </summary>
+		private async Task AeArrangeListAsync()
 		{
-			// Without selections nothing is removed, reloaded or saved.
-			if (SelectedNames == null) return;
-			if (!aeCore.IsOnMainContext) await aeCore.MainContext;
+			if (AeVX9v != null)
+			{ 
+				// Clear Select Ranges Selection 
+				IEnumerable<string>? ddValues = AeVX9v.GetDataList();
+				if (ddValues != null) await AeVX9v.RemoveItemAsync(ddValues.ToList());
 
-			List<string> CurrentNames = SelectedNames.ToList();
-			await NamesDropDown.RemoveItemAsync(CurrentNames);
+				// Update data set items
+				List<string> newItems = new List<string>();
+ 
+				// This choice only clears the selection, so no new items are added.
+				if (Aeqzgz == aeCore.g[787]) AeJjY = null;
+				else if (Aeqzgz == aeCore.g[790])
+					for (int i = 0; i < AexJk.Count; i++) newItems.Add(AexJk[i]);
+				else if (Aeqzgz == aeCore.g[788])
+					for (int i = 0; i < AexJk.Count; i++) 
+						newItems.Add(aeCore.IndexToLetters(i) + " (" + AexJk[i] + ")"); 
+				else if (Aeqzgz == aeCore.g[793])
+				{
+					for (int i = 0; i < AexJk.Count; i++) 
+						newItems.Add(aeCore.IndexToLetters(i) + " (" + AexJk[i] + ")"); 
+					// Appended after the per-column entries, so it is always last.
+					newItems.Add("ZZZ (LastColumn)"); 
+				}
+				await AeVX9v.AddItemsAsync(newItems); 
 
-			List<string>? AllNamedLists = await GetNamedListsAsync();
-			if (AllNamedLists != null)
-			{
-				NamedLists.Clear();
-				foreach (string Par in AllNamedLists) { NamedLists.Add(Par); }
-			}
-
-			using aeEpplus MyParameters = new aeEpplus(aeWorksheet.Package);
-
-			await RefreshNamesAsync();
-			await SaveParametersAsync(MyParameters.Package);
-			await aeWorksheet.Storage.StorePackageAsync(MyParameters.Package);
-		}
-
-		//Task set select all item event
-		public async Task OnItemSelected(SelectEventArgs<string> Arguments)
-		{
-			if (IsBusy) return; if (Arguments == null) return;
-
-			Description = description;
-			IsBusy = true; 
-			await InvokeAsync(StateHasChanged); await Task.Delay(50); 
-
-			try 
-			{
-				SelectedItem = Arguments?.ItemData; 
+				List<string>? AllExcelLists = await FilterAvailableFunctionsAsync();
 				
-				using aeEpplus MyParameters = new aeEpplus(aeWorksheet.Package); 
-
-				// The selection is written into the package before it is saved and stored.
-				await ApplySelectedItemAsync(MyParameters.Package); await RefreshSelectionAsync(); 
-				await SaveParametersAsync(MyParameters.Package);
-				await aeWorksheet.Storage.StorePackageAsync(MyParameters.Package);
-			}
-			catch(Exception Ex) { if (Description != null) Description = "!Exception " + Ex.Message;	}
-			finally
-			{
-				if (!aeCore.IsOnMainContext) await aeCore.MainContext;
-				IsBusy = false; StateHasChanged(); 
+				// A null result leaves the previous list in place.
+				if (AllExcelLists != null)
+				{
+					AebXb.Clear(); 
+					foreach (string Par in AllExcelLists) { AebXb.Add(Par); }
+				}
 			}
 		}
-		#endregion
-		#endregion
-
 		#endregion
 	}
 }

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
 using static PririTia.aeCore;
-using aeStore = PririTia.aeCore.aeStore;
 
 namespace PririTia;
 

@@ -1,11 +1,11 @@
 using Microsoft.AspNetCore.Components;
 using Syncfusion.Blazor.DropDowns;
+using aeDuckDB = PririTia.AeQxB8w;
 
 namespace PririTia
 {
 
 
-    [Microsoft.AspNetCore.Components.Route("/quickfunctions")]
     public partial class QuickFunctions : ComponentBase
     {
 
@@ -123,6 +123,8 @@ namespace PririTia
         }
 
 
+        protected override Task OnAfterRenderAsync(bool firstRender) => pkQ4rW(firstRender);
+
         async Task pkQ4rW(bool firstRender)
         {
             // Loads only once. There is no busy check here.
@@ -133,9 +135,9 @@ namespace PririTia
             {
                 AeQ5jjy = AeqWZ6y.Aeq4z1z7b.Aey8vq.Name;
                 AeQ4zZ3y = new aeTable();
-                // Throws if the key is missing or not a string; the error is reported below and
+                // Throws if the key is missing; the error is reported below and
                 // AeqQ7qJ stays unset.
-                AeqWZ6y.Aeq4z1z7b.AewQJ((string)AeqWZ6y.Aeq4z1z7b.AeQX5vV["ᴁ Current Table"], AeQ4zZ3y);
+                AeqWZ6y.Aeq4z1z7b.AewQJ(AeqWZ6y.Aeq4z1z7b.AeQX5vV["ᴁ Current Table"], AeQ4zZ3y);
                 var q = AeqWZ6y.Aeq4z1z7b.Aey8vq;
                 AeqK4j4k = q.FilePath;
                 AeJZ6kX = aeCore.Ae4wG3w(q.Pivot);
