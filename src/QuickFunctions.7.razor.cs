@@ -123,6 +123,64 @@ namespace PririTia
         }
 
 
+        /// <summary>
+        /// The pivot column was picked: the columns to keep become the other columns, and the
+        /// pivot block is rebuilt, run and shown.
+        /// </summary>
+        async Task PivotColumnSelected(SelectEventArgs<string> args)
+        {
+            if (IsBusy || args == null) return;
+            Ae5y6kz = description;
+            IsBusy = true;
+            await InvokeAsync(this.StateHasChanged);
+            await Task.Delay(50);
+            try
+            {
+                AeVy = args?.ItemData;
+                using AeQxB8w scope = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j);
+
+                await AeqYg(scope.Ae5j2z8g8j);
+                await BuildColumnFunctionAsync();
+                await ApplyAllFunctionsAsync(scope.Ae5j2z8g8j);
+                await AeqWZ6y.Aeq4z1z7b.AeJWW(scope.Ae5j2z8g8j);
+            }
+            catch (Exception ex) { if (Ae5y6kz != null) Ae5y6kz = "!Exception " + ex?.Message; }
+            finally
+            {
+                if (!aeCore.AeQZ6bK) // (code may be invoked by internal processes)
+                    await aeCore.AeqjXX;
+                IsBusy = false;
+                StateHasChanged();
+            }
+        }
+
+        /// <summary>The filter mode (keep or remove matches) changed: the filter block is rebuilt, run and shown.</summary>
+        async Task FilterModeChanged(ChangeEventArgs args)
+        {
+            if (IsBusy || args == null) return;
+            Ae5y6kz = description;
+            IsBusy = true;
+            await InvokeAsync(this.StateHasChanged);
+            await Task.Delay(50);
+            try
+            {
+                Aeqq2gw = (string)args.Value;
+                using AeQxB8w scope = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j);
+
+                await BuildTextFunctionAsync();
+                await ApplyAllFunctionsAsync(scope.Ae5j2z8g8j);
+                await AeqWZ6y.Aeq4z1z7b.AeJWW(scope.Ae5j2z8g8j);
+            }
+            catch (Exception ex) { if (Ae5y6kz != null) Ae5y6kz = "!Exception " + ex?.Message; }
+            finally
+            {
+                if (!aeCore.AeQZ6bK) // (code may be invoked by internal processes)
+                    await aeCore.AeqjXX;
+                IsBusy = false;
+                StateHasChanged();
+            }
+        }
+
         protected override Task OnAfterRenderAsync(bool firstRender) => pkQ4rW(firstRender);
 
         async Task pkQ4rW(bool firstRender)

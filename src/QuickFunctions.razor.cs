@@ -1,10 +1,8 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using Syncfusion.Blazor.DropDowns;
-using Microsoft.Maui.Storage;
 using Syncfusion.Blazor.Navigations;
 using System;
-using AeWizCore;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
@@ -38,7 +36,7 @@ public partial class QuickFunctions : ComponentBase
         builder.AddContent(7, StatusText);
         builder.CloseElement();
         // The action string is only handed to RunActionAsync on click; nothing here checks it.
-        AddActionButton(builder, 8, "ae-button-refresh", null, "refresh", "ButtonRefresh_Click");
+        AddActionButton(builder, 8, "ae-button-refresh", null, "refresh", aeCore.g[762]);
         builder.CloseElement();
 
         builder.OpenElement(9, "div");
@@ -135,7 +133,7 @@ public partial class QuickFunctions : ComponentBase
             builder.AddAttribute(12, "style", "grid-row:3;grid-column:1/span 3;grid-template-columns:1fr auto auto;");
             builder.AddMarkupContent(13, "<div style=\"grid-column:1; align-self: center;\"><b>Columns to Keep</b></div>");
             builder.AddMarkupContent(14, "<div style=\"grid-column:2;justify-self:end; color:forestgreen;\">drag and drop to reorder</div>");
-            AddActionButton(builder, 15, "ae-button-delete", "grid-column:3; align-self: center;", "delete", "ListPivotKeepColumnsDelete_Click");
+            AddActionButton(builder, 15, "ae-button-delete", "grid-column:3; align-self: center;", "delete", aeCore.g[763]);
             builder.CloseElement();
 
             builder.OpenElement(16, "div");
@@ -173,36 +171,36 @@ public partial class QuickFunctions : ComponentBase
         // All five radio buttons share the group name rbArrange, so selecting one clears the rest.
         // Their value strings are compared literally further down, so renaming one here without
         // changing those comparisons hides its list.
-        AddRadioButton(builder, 6, "NONE", "rbArrange", "No Change", ArrangeOption, value => ArrangeOption = value, () => ArrangeOption, ArrangeOptionChanged);
+        AddRadioButton(builder, 6, aeCore.g[787], "rbArrange", "No Change", ArrangeOption, value => ArrangeOption = value, () => ArrangeOption, ArrangeOptionChanged);
         builder.CloseElement();
 
         builder.OpenElement(7, "div");
         builder.AddAttribute(8, "style", "grid-row:3; grid-column:1;");
-        AddRadioButton(builder, 9, "NAME", "rbArrange", "By Name", ArrangeOption, value => ArrangeOption = value, () => ArrangeOption, ArrangeOptionChanged);
+        AddRadioButton(builder, 9, aeCore.g[790], "rbArrange", "By Name", ArrangeOption, value => ArrangeOption = value, () => ArrangeOption, ArrangeOptionChanged);
         builder.CloseElement();
 
         builder.OpenElement(10, "div");
         builder.AddAttribute(11, "style", "grid-row:4; grid-column:1;");
-        AddRadioButton(builder, 12, "POSITION", "rbArrange", "By Position", ArrangeOption, value => ArrangeOption = value, () => ArrangeOption, ArrangeOptionChanged);
+        AddRadioButton(builder, 12, aeCore.g[788], "rbArrange", "By Position", ArrangeOption, value => ArrangeOption = value, () => ArrangeOption, ArrangeOptionChanged);
         builder.CloseElement();
 
         builder.OpenElement(13, "div");
         builder.AddAttribute(14, "style", "grid-row:5; grid-column:1;");
-        AddRadioButton(builder, 15, "SORT", "rbArrange", "Sort By Column Name", ArrangeOption, value => ArrangeOption = value, () => ArrangeOption, ArrangeOptionChanged);
+        AddRadioButton(builder, 15, aeCore.g[793], "rbArrange", "Sort By Column Name", ArrangeOption, value => ArrangeOption = value, () => ArrangeOption, ArrangeOptionChanged);
         builder.CloseElement();
 
         builder.OpenElement(16, "div");
         builder.AddAttribute(17, "style", "grid-row:6; grid-column:1;");
-        AddRadioButton(builder, 18, "MULTIROW", "rbArrange", "MultiColumn (-1,-2) to MultiRow", ArrangeOption, value => ArrangeOption = value, () => ArrangeOption, ArrangeOptionChanged);
+        AddRadioButton(builder, 18, aeCore.g[803], "rbArrange", "MultiColumn (-1,-2) to MultiRow", ArrangeOption, value => ArrangeOption = value, () => ArrangeOption, ArrangeOptionChanged);
         builder.CloseElement();
 
         // NAME and POSITION share one reorderable list; NONE and MULTIROW show no list at all.
-        if (ArrangeOption == "NAME" || ArrangeOption == "POSITION")
+        if (ArrangeOption == aeCore.g[790] || ArrangeOption == aeCore.g[788])
         {
             builder.AddMarkupContent(19, "<div class=\"ae-text-green\" style=\"grid-row:1; grid-column:2;justify-self:end;\">drag and drop to reorder</div>");
             // Uses the same action string as the reset button in the SORT branch.
-            AddActionButton(builder, 20, "ae-button-undo", "grid-row:1; grid-column: 3; align-self: center;", "reset", "AejGq");
-            AddActionButton(builder, 21, "ae-button-delete", "grid-row:1; grid-column: 4; align-self: center;", "delete", "ButtonArrangeDelete_Click");
+            AddActionButton(builder, 20, "ae-button-undo", "grid-row:1; grid-column: 3; align-self: center;", "reset", aeCore.g[764]);
+            AddActionButton(builder, 21, "ae-button-delete", "grid-row:1; grid-column: 4; align-self: center;", "delete", aeCore.g[765]);
 
             builder.OpenElement(22, "div");
             builder.AddAttribute(23, "style", "grid-row:2/span 8; grid-column:2/span 3;");
@@ -214,10 +212,10 @@ public partial class QuickFunctions : ComponentBase
             builder.CloseElement();
         }
 
-        if (ArrangeOption == "SORT")
+        if (ArrangeOption == aeCore.g[793])
         {
             builder.AddMarkupContent(25, "<div class=\"ae-text-green\" style=\"grid-row:1; grid-column:2/span 3;\">Sort from first-selected to last-selected column</div>");
-            AddActionButton(builder, 26, "ae-button-undo", "grid-row:1; grid-column: 4; align-self: center;", "reset", "AejGq");
+            AddActionButton(builder, 26, "ae-button-undo", "grid-row:1; grid-column: 4; align-self: center;", "reset", aeCore.g[764]);
 
             builder.OpenElement(27, "div");
             builder.AddAttribute(28, "style", "grid-row:7; grid-column:1;");
@@ -288,7 +286,7 @@ public partial class QuickFunctions : ComponentBase
         builder.AddAttribute(31, "style", "grid-column:2;");
         AddTextBox(builder, 32, FilterValue, value => FilterValue = value, () => FilterValue);
         builder.CloseElement();
-        AddActionButton(builder, 33, "btn btn-secondary ae-green", "grid-column:3;", null, "ButtonFilterAdd_Click", "Add");
+        AddActionButton(builder, 33, "btn btn-secondary ae-green", "grid-column:3;", null, aeCore.g[766], "Add");
         builder.CloseElement();
 
         builder.CloseElement();
@@ -302,14 +300,14 @@ public partial class QuickFunctions : ComponentBase
         builder.AddAttribute(39, "style", "grid-column:2;");
         // rbFilter is a group separate from rbArrange, so the filter mode and the arrange option
         // are chosen independently.
-        AddRadioButton(builder, 40, "KEEP", "rbFilter", "Keep matches", FilterMode, value => FilterMode = value, () => FilterMode, FilterModeChanged);
+        AddRadioButton(builder, 40, aeCore.g[811], "rbFilter", "Keep matches", FilterMode, value => FilterMode = value, () => FilterMode, FilterModeChanged);
         builder.CloseElement();
         builder.OpenElement(41, "div");
         builder.AddAttribute(42, "style", "grid-column:3;");
-        AddRadioButton(builder, 43, "REMOVE", "rbFilter", "Remove matches", FilterMode, value => FilterMode = value, () => FilterMode, FilterModeChanged);
+        AddRadioButton(builder, 43, aeCore.g[812], "rbFilter", "Remove matches", FilterMode, value => FilterMode = value, () => FilterMode, FilterModeChanged);
         builder.CloseElement();
         builder.AddMarkupContent(44, "<div style=\"grid-column:4;justify-self:end; color:forestgreen;\">drag and drop to reorder</div>");
-        AddActionButton(builder, 45, "ae-button-delete", "grid-column:5; justify-self:end; align-self: center;", "delete", "ButtonFilterDelete_Click");
+        AddActionButton(builder, 45, "ae-button-delete", "grid-column:5; justify-self:end; align-self: center;", "delete", aeCore.g[767]);
         builder.CloseElement();
 
         builder.OpenElement(46, "div");
@@ -352,8 +350,8 @@ public partial class QuickFunctions : ComponentBase
         builder.OpenElement(19, "div");
         builder.AddAttribute(20, "class", "ae-grid0");
         builder.AddAttribute(21, "style", "grid-row:2;margin-top:10px;grid-template-columns:1fr auto auto;");
-        AddActionButton(builder, 22, "btn btn-secondary ae-green", "grid-column:2;", null, "ButtonSortAscending_Click", "Ascending");
-        AddActionButton(builder, 23, "btn btn-secondary ae-green", "grid-column:3;", null, "ButtonSortDescending_Click", "Descending");
+        AddActionButton(builder, 22, "btn btn-secondary ae-green", "grid-column:2;", null, aeCore.g[769], "Ascending");
+        AddActionButton(builder, 23, "btn btn-secondary ae-green", "grid-column:3;", null, aeCore.g[770], "Descending");
         builder.CloseElement();
 
         builder.CloseElement();
@@ -364,7 +362,7 @@ public partial class QuickFunctions : ComponentBase
         builder.AddAttribute(26, "style", "grid-row:2;grid-template-columns:1fr auto auto;");
         builder.AddMarkupContent(27, "<div style=\"align-self: center;\"><b>Sorting Rules</b></div>");
         builder.AddMarkupContent(28, "<div style=\"grid-column:2;justify-self:end; color:forestgreen;\">drag and drop to reorder</div>");
-        AddActionButton(builder, 29, "ae-button-delete", "grid-column:3;align-self:center;", "delete", "ButtonSortDelete_Click");
+        AddActionButton(builder, 29, "ae-button-delete", "grid-column:3;align-self:center;", "delete", aeCore.g[771]);
         builder.CloseElement();
 
         builder.OpenElement(30, "div");
@@ -407,7 +405,7 @@ public partial class QuickFunctions : ComponentBase
         builder.AddAttribute(8, "style", "grid-column:2;align-self:center;");
         AddTextBox(builder, 9, OutputFolder, value => OutputFolder = value, () => OutputFolder);
         builder.CloseElement();
-        AddActionButton(builder, 10, "btn btn-secondary", "grid-column:3;align-self:center;", null, "WriteToFileBrowse", "Browse...");
+        AddActionButton(builder, 10, "btn btn-secondary", "grid-column:3;align-self:center;", null, aeCore.g[773], "Browse...");
         builder.CloseElement();
 
         builder.OpenElement(11, "div");
@@ -418,7 +416,7 @@ public partial class QuickFunctions : ComponentBase
         builder.AddAttribute(16, "style", "grid-column:2;align-self:center;");
         AddTextBox(builder, 17, DateFormat, value => DateFormat = value, () => DateFormat);
         builder.CloseElement();
-        AddActionButton(builder, 18, "btn btn-secondary", "grid-column:3;align-self:center;", null, "WriteToFileDateCodes", "See Codes");
+        AddActionButton(builder, 18, "btn btn-secondary", "grid-column:3;align-self:center;", null, aeCore.g[774], "See Codes");
         builder.CloseElement();
 
         builder.OpenElement(19, "div");
@@ -628,4 +626,68 @@ public partial class QuickFunctions : ComponentBase
         builder.CloseComponent();
         builder.CloseRegion();
     }
+    // The names the render tree uses, joined to the members that hold the state and do the work.
+    private string StatusText => Ae5y6kz;
+    private string StatusStyle => AeQXK5j;
+
+    private bool PivotByName { get => Aeq7wY; set => Aeq7wY = value; }
+    private Task PivotByNameChanged(ChangeEventArgs args) => OnOpenDialog(args);
+    private IEnumerable<string> PivotColumnList => AeJjZ;
+    private string PivotColumn => AeVy;
+    private bool IsPivotSet => AeVzB;
+    private IEnumerable<string> PivotKeepColumns => Ae1q0gy;
+    private string[] PivotKeepColumnsSelected { get => Ae0j4b; set => Ae0j4b = value; }
+    private IEnumerable<string> PivotCellValueColumns => Ae0x9kj;
+    private string PivotCellValueColumn => Ae9qq8v;
+    private Task PivotCellValueSelected(SelectEventArgs<string> args) => SelectDirOut_Selected2(args);
+    private IEnumerable<string> PivotAggregations => Ae0qBV;
+    private string PivotAggregation => AeJZ;
+    private Task PivotAggregationSelected(SelectEventArgs<string> args) => pkQ3sW(args);
+
+    private string ArrangeOption { get => Aeqzgz; set => Aeqzgz = value; }
+    private IEnumerable<string> ArrangeColumns => AebXb;
+    private string[] ArrangeColumnsSelected { get => AeJjY; set => AeJjY = value; }
+    private SfListBox<string[], string> ListArrangeColumns { get => AeVX9v; set => AeVX9v = value; }
+    private IEnumerable<string> ArrangeSortByList => new[] { aeCore.g[795], aeCore.g[797], aeCore.g[799] };
+    private string ArrangeSortBy { get => Ae8yk; set => Ae8yk = value; }
+    private Task ArrangeSortBySelected(SelectEventArgs<string> args) => OnQuerySelected(args);
+    // Only aeCore.g[313] writes a line; the page's "none" choice stands for the other order.
+    private IEnumerable<string> ArrangeSortOrderList => new[] { Ae6qjQX, aeCore.g[313] };
+    private string ArrangeSortOrder { get => Aeqg; set => Aeqg = value; }
+    private Task ArrangeSortOrderSelected(SelectEventArgs<string> args) => pkQ3tW(args);
+
+    private bool FilterByName { get => Ae3qb7q; set => Ae3qb7q = value; }
+    private Task FilterByNameChanged(ChangeEventArgs args) => pkQ3qY(args);
+    private IEnumerable<string> FilterColumns => AeJvq;
+    private string FilterColumn { get => Aey0y; set => Aey0y = value; }
+    private Task FilterColumnSelected(SelectEventArgs<string> args) => OnFunctionSelected(args);
+    private IEnumerable<string> FilterCriteriaList => AeJQg;
+    private string FilterCriteria { get => AevB; set => AevB = value; }
+    private string FilterValue { get => AeK6vG; set => AeK6vG = value; }
+    private string FilterMode { get => Aeqq2gw; set => Aeqq2gw = value; }
+    private IEnumerable<string> FilterRules => AeXGg;
+    private string[] FilterRulesSelected { get => Aeq8qg; set => Aeq8qg = value; }
+    // The blocks are built from the rule lists as they show, read back through the engine.
+    private SfListBox<string[], string> ListFilterRules { get => AexJ0w; set { AexJ0w = value; AeqWZ6y.Aeq4z1z7b.AeJu = new AeListSource() { AeQ3jA = value }; } }
+    // The rule lists' selection is bound; nothing else runs when it changes.
+    private Func<ListBoxChangeEventArgs<string[], string>, Task> FilterRulesChanged => null;
+
+    private bool SortByName { get => Aej9qy; set => Aej9qy = value; }
+    private Task SortByNameChanged(ChangeEventArgs args) => ToggleChanged(args);
+    private IEnumerable<string> SortColumns => AexkX;
+    private string SortColumn { get => AeQQB; set => AeQQB = value; }
+    private IEnumerable<string> SortRules => AevZY;
+    private string[] SortRulesSelected { get => Ae8q3yv; set => Ae8q3yv = value; }
+    private SfListBox<string[], string> ListSortRules { get => AeqWZ6y.Aeq4z1z7b.Aet1?.AeQ3jA; set => AeqWZ6y.Aeq4z1z7b.Aet1 = new AeListSource() { AeQ3jA = value }; }
+    private Func<ListBoxChangeEventArgs<string[], string>, Task> SortRulesChanged => null;
+    private string MaxRows { get => Aev4jK; set => Aev4jK = value; }
+
+    private string OutputFolder { get => Ae0vJ3b; set => Ae0vJ3b = value; }
+    private string DateFormat { get => AevjV; set => AevjV = value; }
+    private string BaseFileName { get => AeBvg; set => AeBvg = value; }
+    private string FileTimestamp { get => AekbQ; set => AekbQ = value; }
+    private IEnumerable<string> FileTypes => new[] { aeCore.g[326], aeCore.g[73] };
+    private string FileType { get => Aeqbx; set => Aeqbx = value; }
+    // The file the write block names.
+    private string ExampleFileName => AeBvg;
 }
