@@ -130,7 +130,8 @@ public partial class QuickFunctions : ComponentBase
                     {
                         for (int aeIndex = 0; aeIndex < aeColumnNames.Count; aeIndex++)
                         {
-                            if (col.StartsWith($"{aeCore.IndexToLetters(aeIndex)} "))
+                            // The list held names until now, so a bare name matches too.
+                            if (col.StartsWith($"{aeCore.IndexToLetters(aeIndex)} ") || col == aeColumnNames[aeIndex])
                             {
                                 aeSelectedColumns.Add($"{aeCore.IndexToLetters(aeIndex)} ({aeColumnNames[aeIndex]})");
                                 break;

@@ -124,6 +124,9 @@ namespace PririTia
         private async Task Ae0qV8g()
         {
             Aeqw9by.Clear();
+            // The selected rules leave the list that the block is rebuilt from.
+            await AexJ0w.RemoveItemAsync(Aeq8qg);
+            Aeq8qg = null;
 
             // The scope wraps the shared token source for the length of both awaited calls.
             using (AeQxB8w scope = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
