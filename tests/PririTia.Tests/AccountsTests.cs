@@ -34,6 +34,7 @@ namespace PririTia.Tests
             page.FindAll("li")[1].Click();
             page.Find("button[title=favorite]").Click();
             page.WaitForAssertion(() => Assert.Equal(new[] { "*blog", "shop" }, page.FindAll("li").Select(item => item.TextContent)));
+            page.WaitForAssertion(() => Assert.Empty(page.FindAll(".spinner-border")));
 
             page.FindAll("li")[0].Click();
             page.Find("button[title=delete]").Click();

@@ -24,6 +24,7 @@ namespace PririTia.Tests
 
         private static void SelectRow(IRenderedComponent<QueryPage> page, string name)
         {
+            page.WaitForAssertion(() => Assert.DoesNotContain("spinner-border", page.Markup));
             page.FindAll("tr.e-row").First(row => row.TextContent.Contains(name)).Click();
         }
 
