@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using PririTia.aeAnalysis;
 
 namespace PririTia.belveVia
 {
@@ -13,7 +12,7 @@ namespace PririTia.belveVia
         /// exception is caught and shown in the page description, and IsBusy always returns to
         /// false.
         /// </summary>
-        protected override async Task OnInitializedAsync()
+        private async Task ApplyPresetReportAsync()
         {
             // The one-millisecond delay yields once before the IsBusy check, so the method goes on
             // asynchronously and does not run straight through inside the caller's synchronous

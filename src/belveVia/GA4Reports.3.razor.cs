@@ -1,4 +1,3 @@
-using AeHelperFunctions;
 using PririTia;
 using PririTia.belveVia;
 using Microsoft.AspNetCore.Components;
@@ -14,7 +13,7 @@ namespace PririTia.belveVia
 {
     public partial class GA4Reports : ComponentBase
     {
-        private List<string> customFieldLookup;
+        private List<string> customFieldLookup = new List<string>();
 
         internal bool IsBusy
         {
@@ -49,67 +48,9 @@ namespace PririTia.belveVia
 
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {
-            try
-            {
-                List<string> lines = null;
-                string QueriedResult = null;
-                // When the script button triggered the render, the stored script is cleared and
-                // the flag reset so the next render loads normally.
-                if (!aeMW93.ShowButtonTrigger) // do not automatically trigger if script button is run to build, (show button run will bring scripts right away)
-                {
-                    IsBusy = true;
-                    description = AeqWZ6y.AejG7(aeCore.g[462]);
-                    StateHasChanged(); // force screen to refresh to show "please wait" dialog display.  
-                    var cts = new System.Threading.CancellationTokenSource();
-                    AeqWZ6y.CTS = cts;
-                    var t = Task.Run(() =>
-                    {
-                        if (!cts.IsCancellationRequested)
-                        {
-                            if (AeqWZ6y.Ae5g1q5 != null)
-                                if (!AeqWZ6y.Ae5g1q5.IsCancelled)
-                                    QueriedResult = Connector.Ae1qg7b6z.Ae9kgW(AeqWZ6y.Ae5g1q5, cts);
-
-                            IsBusy = false;
-                            StateHasChanged(); // force screen to refresh to hide dialog display.
-                        }
-                    });
-                    if (cts.IsCancellationRequested && (description != aeCore.g[264]))
-                    {
-                        IsBusy = false;
-                        await DialogService.CloseAsync();
-                        aeMW93.ShowButtonTrigger = false;
-                    }
-                    // The dialog is closed only if cancellation was already requested when the
-                    // task started; the task itself still runs to completion here.
-                    await t;
-                    if (QueriedResult != null)
-                    {
-                        // A result starting with '!' is an error message, shown without its
-                        // marker; an empty result yields an empty script, and a null result leaves
-                        // the form untouched.
-                        if (QueriedResult.Length == 0)
-                            lines = new List<string>();
-                        else if (QueriedResult[0] == '!')
-                            Ae5y6kz = QueriedResult.Substring(1);
-                        else
-                            lines = QueriedResult.Split('\n').ToList();
-                    }
-                    // Choices are applied only when the query produced lines; an error or null
-                    // result skips parsing entirely.
-                    if (lines != null)
-                        await ApplyScriptChoicesAsync(lines, cts);
-                }
-                else
-                {
-                    Ae8qXVG.Clear();
-                    aeMW93.ShowButtonTrigger = false;
-                }
-            }
-            catch (Exception e)
-            {
-                ExceptionHandler.HandleException(e);
-            }
+            // Once, after the first render: the form is filled from the popup's saved script, or
+            // given the default set-up when there is none.
+            if (firstRender) await AekvQ(true);
         }
 
         // Parses the script choices for the UI
@@ -812,26 +753,6 @@ namespace PririTia.belveVia
             }
         }
 
-        /// <summary>
-        ///  when user selects the GA Property number
-        /// </summary>
-        public string Aek4vK
-        {
-            get
-            {
-                return AexY4j;
-            }
-            set
-            {
-                // Dependents are updated only when the property value actually changes.
-                if (AexY4j != value)
-                {
-                    AexY4j = value;
-                    Aejyb(value); // update dependents
-                }
-            }
-        }
-
         private async Task<string> LoadAccountsAsync()
         {
             Aew2xB.Clear();
@@ -872,9 +793,9 @@ namespace PririTia.belveVia
         private async Task OnAccountSelectedAsync(Syncfusion.Blazor.DropDowns.SelectEventArgs<string> args)
         {
             // The account is taken only when the check on the chosen value succeeds.
-            if (await Ae1qJ9xK.Ae4gJ1g(args.Value))
+            if (await Ae1qJ9xK.Ae4gJ1g(args.ItemData))
             {
-                AewjW = args.Value;
+                AewjW = args.ItemData;
                 var t = Task.Run(() =>
                 {
                     LoadAccountsAsync();

@@ -1,4 +1,3 @@
-using AeControlsMaui.aeControlsBlazor;
 using PririTia;
 using Microsoft.AspNetCore.Components;
 using Syncfusion.Blazor.DropDowns;

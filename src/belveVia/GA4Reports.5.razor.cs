@@ -367,7 +367,7 @@ namespace PririTia.belveVia
         /// Starts at zero with a maximum of one. A WaitAsync blocks until something releases it,
         /// and a second Release before a wait would throw.
         /// </summary>
-        readonly private SemaphoreSlim semaphore = new SemaphoreSlim(0, 1);
+        private SemaphoreSlim semaphore = new SemaphoreSlim(0, 1);
         internal Dictionary<string, string> QueryTableLiteralValuesInUnitDictionary = new Dictionary<string, string>();
 
         #region UI events

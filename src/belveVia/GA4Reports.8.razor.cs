@@ -5,12 +5,10 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using PririTia;
-using PririTia.Objects;
 using Syncfusion.Blazor.DropDowns;
 
 namespace PririTia.belveVia
 {
-    [Route("/googleanalytics/ga4reports") ]
 	public partial class GA4Reports : ComponentBase
     {
       
@@ -64,7 +62,7 @@ namespace PririTia.belveVia
                             // Ae3bbq and the view is refreshed.
                             if (Connector.Ae7qz9zJ.ContainsKey(reportKey))
                             {
-                                GA4ReportsPage.RequestSettings request = Connector.Ae7qz9zJ[reportKey];
+                                AeGQ4v request = Connector.Ae7qz9zJ[reportKey];
 
                                 // Requests whose Aej0j9xk equals aeCore.g[580] go to the AejZY
                                 // list and are named through Ae8b0qg. All others go to AeJZ8w and
@@ -164,7 +162,7 @@ namespace PririTia.belveVia
 
                             if (Connector.Ae7qz9zJ.ContainsKey(reportKey))
                             {
-                                GA4ReportsPage.RequestSettings request = Connector.Ae7qz9zJ[reportKey];
+                                AeGQ4v request = Connector.Ae7qz9zJ[reportKey];
 
                                 if (request.Aej0j9xk == aeCore.g[580])
                                 {
@@ -309,7 +307,7 @@ namespace PririTia.belveVia
 
                             // Both cleaned name lists are combined into one Settings object and
                             // saved with the session value.
-                            Settings settingsToSave = Connector.Aeq5y5z(reportNames, indicatorNames);
+                            string settingsToSave = Connector.Aeq5y5z(reportNames, indicatorNames);
 
                             await aeCore.Ae3xkZ(settingsToSave, session.Ae5j2z8g8j);
                         }

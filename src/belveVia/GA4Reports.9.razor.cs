@@ -1,10 +1,3 @@
-using PririTia.Ae6;
-using PririTia.Ae5;
-using PririTia.Ae4;
-using PririTia.Ae3;
-using PririTia.Ae2;
-using PririTia.Ae1;
-using PririTia.belveVia.Ae7;
 
 using Microsoft.AspNetCore.Components;
 using Syncfusion.Blazor.DropDowns;
@@ -76,7 +69,7 @@ namespace PririTia.belveVia
                     // AeQZ6bK is false, before IsBusy is cleared.
                     if (aeCore.AeQZ6bK==false)
                     {
-                        await AsyncHelpers.GetAwaiter(aeCore.AeqjXX);
+                        await aeCore.AeqjXX;
                     }
 
                     IsBusy = false;
@@ -98,7 +91,7 @@ namespace PririTia.belveVia
             // Waits the same way as the handlers before reading the lists.
             if (aeCore.AeQZ6bK == false)
             {
-                await AsyncHelpers.GetAwaiter(aeCore.AeqjXX);
+                await aeCore.AeqjXX;
             }
 
             // Starts from a copy of AejbV. If AejZY exists, its data replaces that copy, and a
@@ -133,7 +126,7 @@ namespace PririTia.belveVia
             // block and leaves IsBusy true.
             if (aeCore.AeQZ6bK==false)
             {
-                await AsyncHelpers.GetAwaiter(aeCore.AeqjXX);
+                await aeCore.AeqjXX;
             }
 
             try
@@ -251,7 +244,7 @@ namespace PririTia.belveVia
             {
                 if (aeCore.AeQZ6bK==false)
                 {
-                    var awaiter = AsyncHelpers.GetAwaiter(aeCore.AeqjXX);
+                    var awaiter = aeCore.AeqjXX;
                     await awaiter;
                 }
 

@@ -1,4 +1,3 @@
-using PririTia.galneLor;
 using PririTia.belveVia;
 using Microsoft.AspNetCore.Components;
 using Syncfusion.Blazor.DropDowns;

@@ -1,20 +1,6 @@
-using PririTia.AePlugin;
-using PririTia.AePlugin.Connector;
-using PririTia.AePlugin.Serializable;
-using PririTia.AePlugin.Serializable.Item;
-using PririTia.AePlugin.Serializable.Item.AEConnect.UserSetting;
-using PririTia.belveVia.Component.Shared;
-using PririTia.belveVia.Function;
-using PririTia.belveVia.Service.Helper;
-using PririTia.belveVia.Service.Helper.GoogleAnalytics;
-using PririTia.belveVia.Service.Models.GoogleAnalytics.Queries;
-using PririTia.belveVia.Service.Models.GoogleAnalytics.Results;
-using PririTia.belveVia.Service.Models.GoogleAnalytics.Results.Ga4;
-using PririTia.belveVia.Service.Models.Settings;
 using Microsoft.AspNetCore.Components;
 using System.Threading;
-using static PririTia.belveVia.Service.Models.GoogleAnalytics.Results.Ga4.QueryResult;
-using static PririTia.belveVia.Service.Models.Settings.ExportSettings;
+using Ga4Item = PririTia.belveVia.Item;
 
 namespace PririTia.belveVia
 {
@@ -27,7 +13,7 @@ namespace PririTia.belveVia
         /// <summary>
         /// Pop up window ref
         /// </summary>
-        PopupWindow popup;
+        PopupWindow AeqWZ6y;
 
         /// <summary>
         /// current view id (to avoid using changeHTML url, directly change view by

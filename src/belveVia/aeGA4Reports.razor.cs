@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using AeCore;
 using PririTia;
-using PririTia.Connector;
 using Microsoft.AspNetCore.Components;
+using CancellationScope = PririTia.AeQxB8w;
+using ReportItem = PririTia.belveVia.AeqxJZ;
 
 namespace PririTia.belveVia
 {
@@ -51,7 +51,7 @@ namespace PririTia.belveVia
             if (tag.Equals("Help"))
             {
               string helpTopic = aeCore.g[1200];
-              aeCore.OpenUrl("https://help.example/function/" + helpTopic + aeCore.aeHelpUrlSuffix);
+              aeCore.OpenUrl("https://help.priritia.example/function/" + helpTopic + aeCore.aeHelpUrlSuffix);
             }
             else if (tag.Equals("OK"))
             {

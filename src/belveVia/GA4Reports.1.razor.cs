@@ -1,13 +1,11 @@
-    @page "/googleanalytics/ga4reports"
-    @namespace PririTia.belveVia
-    @using Syncfusion.Blazor.DropDowns
-    @using PririTia.belveVia
-    @using System.Collections.ObjectModel
-    @using PririTia
+using Microsoft.AspNetCore.Components;
+using System.Collections.ObjectModel;
 
-    <PageTitle>galneLorGA4 - GA4 Reports</PageTitle>
-    @code {
-        private async Task<List<AeqxJZ>> AegdZ9()
+namespace PririTia.belveVia
+{
+    public partial class GA4Reports : ComponentBase
+    {
+        private async Task<List<AeqxJZ>> Aeyw()
         {
             if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
             var reports = new List<AeqxJZ>(AeX3zv);
@@ -65,9 +63,9 @@
                         }
                     }
 
-                    if (Connector.AeV7xJ.Count > 0)
+                    if (Ae8qXVG.Count > 0)
                     {
-                        await AekvQ(Connector.AeV7xJ, scope.Ae5j2z8g8j);
+                        await AekvQ(Ae8qXVG, scope.Ae5j2z8g8j);
                         await Ae3bbq(scope.Ae5j2z8g8j);
                     }
                     else if (Aew2xB.Count > 0)
@@ -115,3 +113,4 @@
             }
         }
     }
+}
