@@ -10,6 +10,7 @@ using Syncfusion.Blazor.Calendars;
 using Syncfusion.Blazor.DropDowns;
 using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Navigations;
+using FieldItem = PririTia.belveVia.AeqxJZ;
 
 namespace PririTia.belveVia
 {
@@ -101,11 +102,11 @@ namespace PririTia.belveVia
             // Same layout as above: 42 to 46 are used, and the next literal is 48.
             AddTextBox(builder, 42, referenceName, v => referenceName = v, () => referenceName, enabled: referenceNameEnabled);
             builder.CloseElement();
-            AddTextButton(builder, 48, "btn btn-secondary ae-green", "grid-column:3; grid-row:2;", "OK", () => OnLoginButton("AccountLogin_LoginOK"));
+            AddTextButton(builder, 48, "btn btn-secondary ae-green", "grid-column:3; grid-row:2;", "OK", () => OnLoginButton(aeCore.g[985]));
             builder.CloseElement();
             builder.CloseElement();
 
-            AddTextButton(builder, 54, "btn btn-secondary ae-red", "grid-row:4;grid-column:1;justify-self:start;", "Cancel Login", () => OnLoginButton("AccountLogin_LoginCancel"));
+            AddTextButton(builder, 54, "btn btn-secondary ae-red", "grid-row:4;grid-column:1;justify-self:start;", "Cancel Login", () => OnLoginButton(aeCore.g[984]));
             builder.CloseElement();
         }
 
@@ -156,7 +157,7 @@ namespace PririTia.belveVia
             builder.OpenElement(77, "div");
             builder.AddAttribute(78, "class", "ae-grid");
             builder.AddAttribute(79, "style", "grid-template-columns:auto auto 1fr auto auto;");
-            AddIconButton(builder, 80, "grid-row:1;grid-column:1/span 5;", "ae-button-googlelogin", "add", () => OnAccountsButton("Accounts_AddAccount"));
+            AddIconButton(builder, 80, "grid-row:1;grid-column:1/span 5;", "ae-button-googlelogin", "add", () => OnAccountsButton(aeCore.g[972]));
             builder.AddMarkupContent(86, "<div style=\"grid-row:2;grid-column:1;align-self:center;\">Account</div>");
             builder.OpenElement(87, "div");
             builder.AddAttribute(88, "style", "grid-row:2;grid-column:2/span 2;");
@@ -181,8 +182,8 @@ namespace PririTia.belveVia
             }));
             builder.CloseComponent();
             builder.CloseElement();
-            AddIconButton(builder, 101, "grid-row:2;grid-column:4;align-self: center;", "ae-button-refresh", "refresh", () => OnAccountsButton("Accounts_RefreshAccount"));
-            AddIconButton(builder, 107, "grid-row:2; grid-column:5; align-self: center;", "ae-button-delete", "delete", () => OnAccountsButton("Accounts_DeleteAccount"));
+            AddIconButton(builder, 101, "grid-row:2;grid-column:4;align-self: center;", "ae-button-refresh", "refresh", () => OnAccountsButton(aeCore.g[975]));
+            AddIconButton(builder, 107, "grid-row:2; grid-column:5; align-self: center;", "ae-button-delete", "delete", () => OnAccountsButton(aeCore.g[977]));
             builder.AddMarkupContent(113, "<div style=\"grid-row:3; grid-column: 2; align-self:center;\">or value</div>");
             builder.OpenElement(114, "div");
             builder.AddAttribute(115, "style", "grid-row:3; grid-column: 3/span 2;");
@@ -267,7 +268,7 @@ namespace PririTia.belveVia
             builder.CloseElement();
 
             builder.AddMarkupContent(172, "<div class=\"ae-text-green\" style=\"grid-column:1;align-self:center;justify-self:end;\">copy the accounts/properties to the clipboard</div>");
-            AddIconButton(builder, 173, "grid-column:2;", "ae-button-copy", "copy", () => OnAccountsButton("GAPropertyItems_Copy"));
+            AddIconButton(builder, 173, "grid-column:2;", "ae-button-copy", "copy", () => OnAccountsButton(aeCore.g[1133]));
             builder.CloseElement();
         }
 
@@ -279,20 +280,20 @@ namespace PririTia.belveVia
             builder.AddMarkupContent(186, "<div class=\"ae-text-green\" style>Select a preset report to preselect field, date and sorting options</div>");
             builder.OpenElement(187, "div");
             builder.AddAttribute(188, "style", "grid-row:2;");
-            // The preset list groups by Category and uses Name as both text and value, so Name
-            // identifies the selected preset.
+            // The preset list's items hold the preset in Id and its group in Name, so it groups by
+            // Name and uses Id as both text and value. Picking one applies the preset.
             builder.OpenComponent<SfListBox<string, FieldItem>>(189);
             builder.AddComponentParameter(190, "DataSource", presetReports);
             builder.AddComponentParameter(191, "Height", "300px");
             builder.AddComponentParameter(192, "Value", selectedPresetReport);
-            builder.AddComponentParameter(193, "ValueChanged", EventCallback.Factory.Create<string>(this, v => selectedPresetReport = v));
+            builder.AddComponentParameter(193, "ValueChanged", EventCallback.Factory.Create<string>(this, v => { selectedPresetReport = v; return ApplyPresetReportAsync(); }));
             builder.AddComponentParameter(194, "ValueExpression", (Expression<Func<string>>)(() => selectedPresetReport));
             builder.AddAttribute(195, "ChildContent", (RenderFragment)(content =>
             {
                 content.OpenComponent<ListBoxFieldSettings>(196);
-                content.AddComponentParameter(197, "GroupBy", "Category");
-                content.AddComponentParameter(198, "Text", "Name");
-                content.AddComponentParameter(199, "Value", "Name");
+                content.AddComponentParameter(197, "GroupBy", "Name");
+                content.AddComponentParameter(198, "Text", "Id");
+                content.AddComponentParameter(199, "Value", "Id");
                 content.CloseComponent();
                 content.OpenComponent<ListBoxSelectionSettings>(201);
                 content.AddComponentParameter(202, "Mode", Syncfusion.Blazor.DropDowns.SelectionMode.Single);
@@ -340,7 +341,7 @@ namespace PririTia.belveVia
 
             builder.AddMarkupContent(230, "<div style=\"grid-row:3;grid-column:1;\"><b>Dimensions</b></div>");
             builder.AddMarkupContent(231, "<div style=\"grid-row:3;grid-column:2;justify-self:end;color:forestgreen;\">drag and drop to reorder</div>");
-            AddIconButton(builder, 232, "grid-row:3;grid-column:3;align-self:center;", "ae-button-delete", "delete", () => OnFieldsButton("FieldsDimensions_Delete"));
+            AddIconButton(builder, 232, "grid-row:3;grid-column:3;align-self:center;", "ae-button-delete", "delete", () => OnFieldsButton(aeCore.g[1141]));
 
             builder.OpenElement(238, "div");
             builder.AddAttribute(239, "style", "grid-row:4;grid-column:1/span 3");
@@ -373,7 +374,7 @@ namespace PririTia.belveVia
             // AddCheckBox uses 258 to 262, so the next literal is 264.
             AddCheckBox(builder, 258, "Include dynamic calculated metrics", includeCalculatedMetrics, v => includeCalculatedMetrics = v, () => includeCalculatedMetrics);
             builder.CloseElement();
-            AddIconButton(builder, 264, "grid-column:1;grid-column:6;", "ae-button-edit", "edit", () => OnFieldsButton("CalculatedMetrics_Edit"));
+            AddIconButton(builder, 264, "grid-column:1;grid-column:6;", "ae-button-edit", "edit", () => OnFieldsButton(aeCore.g[1143]));
 
             builder.OpenElement(270, "div");
             builder.AddAttribute(271, "style", "grid-row:2; grid-column:4/span 3;");
@@ -403,7 +404,7 @@ namespace PririTia.belveVia
 
             builder.AddMarkupContent(289, "<div style=\"grid-row:3;grid-column:4;\"><b>Metrics *</b></div>");
             builder.AddMarkupContent(290, "<div style=\"grid-row:3;grid-column:5;justify-self:end; color:forestgreen;\">drag and drop to reorder</div>");
-            AddIconButton(builder, 291, "grid-row:3;grid-column:6; align-self: center;", "ae-button-delete", "delete", () => OnFieldsButton("FieldsMetrics_Delete"));
+            AddIconButton(builder, 291, "grid-row:3;grid-column:6; align-self: center;", "ae-button-delete", "delete", () => OnFieldsButton(aeCore.g[1142]));
 
             builder.OpenElement(297, "div");
             builder.AddAttribute(298, "style", "grid-row:4;grid-column:4/span 3;");
@@ -507,9 +508,9 @@ namespace PririTia.belveVia
             builder.OpenElement(370, "div");
             builder.AddAttribute(371, "style", "grid-row:1; grid-column: 1; align-self:center;");
             // The three Start radios share the group name rbDateStart and the bound field
-            // startDateMode. Each button writes its own value, "startdate", "startat" or
-            // "startvalue", so startDateMode always holds one of those three.
-            AddRadioButton(builder, 372, "Start on", "rbDateStart", "startdate", startDateMode, v => startDateMode = v, () => startDateMode);
+            // startDateMode. Each button writes its own value, the start mode the script is built
+            // from (g[99], g[100] or g[101]), so startDateMode always holds one of those three.
+            AddRadioButton(builder, 372, "Start on", "rbDateStart", aeCore.g[99], startDateMode, v => startDateMode = v, () => startDateMode);
             builder.CloseElement();
             builder.OpenElement(380, "div");
             builder.AddAttribute(381, "style", "grid-row:1; grid-column: 2/span 2;");
@@ -519,7 +520,7 @@ namespace PririTia.belveVia
             builder.CloseElement();
             builder.OpenElement(388, "div");
             builder.AddAttribute(389, "style", "grid-row:2; grid-column: 1; align-self:center;");
-            AddRadioButton(builder, 390, "Start of", "rbDateStart", "startat", startDateMode, v => startDateMode = v, () => startDateMode);
+            AddRadioButton(builder, 390, "Start of", "rbDateStart", aeCore.g[100], startDateMode, v => startDateMode = v, () => startDateMode);
             builder.CloseElement();
             builder.OpenElement(398, "div");
             builder.AddAttribute(399, "style", "grid-row:2; grid-column: 2/span 2;");
@@ -527,7 +528,7 @@ namespace PririTia.belveVia
             builder.CloseElement();
             builder.OpenElement(406, "div");
             builder.AddAttribute(407, "style", "grid-row:3; grid-column: 1; align-self:center;");
-            AddRadioButton(builder, 408, "Value", "rbDateStart", "startvalue", startDateMode, v => startDateMode = v, () => startDateMode);
+            AddRadioButton(builder, 408, "Value", "rbDateStart", aeCore.g[101], startDateMode, v => startDateMode = v, () => startDateMode);
             builder.CloseElement();
             builder.OpenElement(416, "div");
             builder.AddAttribute(417, "style", "grid-row:3; grid-column: 2;");
@@ -561,9 +562,9 @@ namespace PririTia.belveVia
             builder.AddAttribute(458, "style", "grid-template-columns:auto 1fr; grid-template-rows:auto auto auto;");
             builder.OpenElement(459, "div");
             builder.AddAttribute(460, "style", "grid-row:1; grid-column: 1; align-self:center;");
-            // The End radios form their own group, rbDateEnd, with values "enddate", "endat" and
-            // "endvalue" stored in endDateMode.
-            AddRadioButton(builder, 461, "End on", "rbDateEnd", "enddate", endDateMode, v => endDateMode = v, () => endDateMode);
+            // The End radios form their own group, rbDateEnd, with the end modes g[117], g[118]
+            // and g[119] stored in endDateMode.
+            AddRadioButton(builder, 461, "End on", "rbDateEnd", aeCore.g[117], endDateMode, v => endDateMode = v, () => endDateMode);
             builder.CloseElement();
             builder.OpenElement(469, "div");
             builder.AddAttribute(470, "style", "grid-row:1; grid-column: 2/span 2;");
@@ -571,7 +572,7 @@ namespace PririTia.belveVia
             builder.CloseElement();
             builder.OpenElement(477, "div");
             builder.AddAttribute(478, "style", "grid-row:2; grid-column: 1; align-self:center;");
-            AddRadioButton(builder, 479, "End of", "rbDateEnd", "endat", endDateMode, v => endDateMode = v, () => endDateMode);
+            AddRadioButton(builder, 479, "End of", "rbDateEnd", aeCore.g[118], endDateMode, v => endDateMode = v, () => endDateMode);
             builder.CloseElement();
             builder.OpenElement(487, "div");
             builder.AddAttribute(488, "style", "grid-row:2; grid-column: 2/span 2;");
@@ -579,7 +580,7 @@ namespace PririTia.belveVia
             builder.CloseElement();
             builder.OpenElement(495, "div");
             builder.AddAttribute(496, "style", "grid-row:3; grid-column: 1; align-self:center;");
-            AddRadioButton(builder, 497, "Value", "rbDateEnd", "endvalue", endDateMode, v => endDateMode = v, () => endDateMode);
+            AddRadioButton(builder, 497, "Value", "rbDateEnd", aeCore.g[119], endDateMode, v => endDateMode = v, () => endDateMode);
             builder.CloseElement();
             builder.OpenElement(505, "div");
             builder.AddAttribute(506, "style", "grid-row:3; grid-column: 2;");
@@ -593,8 +594,8 @@ namespace PririTia.belveVia
         }
 
         /// <summary>
-        /// The radio values "none", "previousperiod", "previousyear" and "custom" are the values
-        /// the checks below compare against. Renaming one means changing those checks too.
+        /// The radio values g[1025] (none), g[465] (previous period), g[466] (year over year) and
+        /// g[1000] (custom) are the comparison modes the checks below and the script compare against.
         /// </summary>
         private void BuildDateComparisonSection(RenderTreeBuilder builder)
         {
@@ -607,25 +608,25 @@ namespace PririTia.belveVia
             builder.AddAttribute(521, "style", "grid-row:1;grid-column:1/span 4; grid-template-rows:auto;grid-template-columns:1fr 1fr 1fr 1fr;");
             builder.OpenElement(522, "div");
             builder.AddAttribute(523, "style", "grid-column:1;");
-            AddRadioButton(builder, 524, "No Comparison", "dateComparison", "none", dateComparison, v => dateComparison = v, () => dateComparison);
+            AddRadioButton(builder, 524, "No Comparison", "dateComparison", aeCore.g[1025], dateComparison, v => dateComparison = v, () => dateComparison);
             builder.CloseElement();
             builder.OpenElement(532, "div");
             builder.AddAttribute(533, "style", "grid-column:2;");
-            AddRadioButton(builder, 534, "Previous Period", "dateComparison", "previousperiod", dateComparison, v => dateComparison = v, () => dateComparison);
+            AddRadioButton(builder, 534, "Previous Period", "dateComparison", aeCore.g[465], dateComparison, v => dateComparison = v, () => dateComparison);
             builder.CloseElement();
             builder.OpenElement(542, "div");
             builder.AddAttribute(543, "style", "grid-column:3;");
-            AddRadioButton(builder, 544, "Year Over Year", "dateComparison", "previousyear", dateComparison, v => dateComparison = v, () => dateComparison);
+            AddRadioButton(builder, 544, "Year Over Year", "dateComparison", aeCore.g[466], dateComparison, v => dateComparison = v, () => dateComparison);
             builder.CloseElement();
             builder.OpenElement(552, "div");
             builder.AddAttribute(553, "style", "grid-column:4;");
-            AddRadioButton(builder, 554, "Custom", "dateComparison", "custom", dateComparison, v => dateComparison = v, () => dateComparison);
+            AddRadioButton(builder, 554, "Custom", "dateComparison", aeCore.g[1000], dateComparison, v => dateComparison = v, () => dateComparison);
             builder.CloseElement();
             builder.CloseElement();
 
             // The Difference and % Changed columns are only offered when some comparison is
             // chosen. Their flags keep their values while hidden.
-            if (dateComparison != "none")
+            if (dateComparison != aeCore.g[1025])
             {
                 builder.AddMarkupContent(561, "<div style=\"grid-row:2; grid-column: 1; align-self:center;\">Add column</div>");
                 builder.OpenElement(562, "div");
@@ -642,9 +643,9 @@ namespace PririTia.belveVia
             }
 
             // Custom compare start and end fields only appear in custom mode. Both groups use the
-            // radio values "date" and "value", but in separate groups, rbCompareStart and
+            // radio values g[272] (date) and g[83] (value), but in separate groups, rbCompareStart and
             // rbCompareEnd.
-            if (dateComparison == "custom")
+            if (dateComparison == aeCore.g[1000])
             {
                 builder.OpenElement(579, "fieldset");
                 builder.AddAttribute(580, "style", "grid-row:3;grid-column:1/span 4;background-color:whitesmoke;");
@@ -654,7 +655,7 @@ namespace PririTia.belveVia
                 builder.AddAttribute(584, "style", "grid-template-columns:auto 1fr auto; grid-template-rows:auto auto;");
                 builder.OpenElement(585, "div");
                 builder.AddAttribute(586, "style", "grid-row:1; grid-column: 1; align-self:center;");
-                AddRadioButton(builder, 587, "Start date", "rbCompareStart", "date", compareStartMode, v => compareStartMode = v, () => compareStartMode);
+                AddRadioButton(builder, 587, "Start date", "rbCompareStart", aeCore.g[272], compareStartMode, v => compareStartMode = v, () => compareStartMode);
                 builder.CloseElement();
                 builder.OpenElement(595, "div");
                 builder.AddAttribute(596, "style", "grid-row:1; grid-column: 2/span 2;");
@@ -662,7 +663,7 @@ namespace PririTia.belveVia
                 builder.CloseElement();
                 builder.OpenElement(603, "div");
                 builder.AddAttribute(604, "style", "grid-row:2; grid-column: 1; align-self:center;");
-                AddRadioButton(builder, 605, "Start value", "rbCompareStart", "value", compareStartMode, v => compareStartMode = v, () => compareStartMode);
+                AddRadioButton(builder, 605, "Start value", "rbCompareStart", aeCore.g[83], compareStartMode, v => compareStartMode = v, () => compareStartMode);
                 builder.CloseElement();
                 builder.OpenElement(613, "div");
                 builder.AddAttribute(614, "style", "grid-row:2; grid-column:2;");
@@ -679,7 +680,7 @@ namespace PririTia.belveVia
                 builder.AddAttribute(624, "style", "grid-template-columns:auto 1fr auto; grid-template-rows:auto auto;");
                 builder.OpenElement(625, "div");
                 builder.AddAttribute(626, "style", "grid-row:1; grid-column: 1; align-self:center;");
-                AddRadioButton(builder, 627, "End date", "rbCompareEnd", "date", compareEndMode, v => compareEndMode = v, () => compareEndMode);
+                AddRadioButton(builder, 627, "End date", "rbCompareEnd", aeCore.g[272], compareEndMode, v => compareEndMode = v, () => compareEndMode);
                 builder.CloseElement();
                 builder.OpenElement(635, "div");
                 builder.AddAttribute(636, "style", "grid-row:1; grid-column: 2/span 2;");
@@ -687,7 +688,7 @@ namespace PririTia.belveVia
                 builder.CloseElement();
                 builder.OpenElement(643, "div");
                 builder.AddAttribute(644, "style", "grid-row:2; grid-column: 1; align-self:center;");
-                AddRadioButton(builder, 645, "End value", "rbCompareEnd", "value", compareEndMode, v => compareEndMode = v, () => compareEndMode);
+                AddRadioButton(builder, 645, "End value", "rbCompareEnd", aeCore.g[83], compareEndMode, v => compareEndMode = v, () => compareEndMode);
                 builder.CloseElement();
                 builder.OpenElement(653, "div");
                 builder.AddAttribute(654, "style", "grid-row:2; grid-column:2;");
@@ -747,8 +748,8 @@ namespace PririTia.belveVia
             builder.CloseElement();
             // The And and Or buttons send different action names. The same field, criterion and
             // value inputs feed both.
-            AddTextButton(builder, 717, "btn btn-secondary ae-green", "grid-column:3;", "And", () => OnFiltersButton("ButtonFilterAnd_Click"));
-            AddTextButton(builder, 723, "btn btn-secondary ae-green", "grid-column:4;", "Or", () => OnFiltersButton("ButtonFilterOr_Click"));
+            AddTextButton(builder, 717, "btn btn-secondary ae-green", "grid-column:3;", "And", () => OnFiltersButton(aeCore.g[1186]));
+            AddTextButton(builder, 723, "btn btn-secondary ae-green", "grid-column:4;", "Or", () => OnFiltersButton(aeCore.g[1187]));
             builder.CloseElement();
 
             builder.CloseElement();
@@ -756,7 +757,7 @@ namespace PririTia.belveVia
 
             builder.AddMarkupContent(729, "<div style=\"grid-row:2;\"><b>Dimension Filters</b></div>");
             builder.AddMarkupContent(730, "<div style=\"grid-row:2;grid-column:2;justify-self:end; color:forestgreen;\">drag and drop to reorder</div>");
-            AddIconButton(builder, 731, "grid-row:2; grid-column:3; align-self: center;", "ae-button-delete", "delete", () => OnFiltersButton("FilterRuleDeleteDim"));
+            AddIconButton(builder, 731, "grid-row:2; grid-column:3; align-self: center;", "ae-button-delete", "delete", () => OnFiltersButton(aeCore.g[1188]));
 
             builder.OpenElement(737, "div");
             builder.AddAttribute(738, "style", "grid-row:3;grid-column:1/span 3;");
@@ -781,7 +782,7 @@ namespace PririTia.belveVia
 
             builder.AddMarkupContent(751, "<div style=\"grid-row:4;\"><b>Metric Filters</b></div>");
             builder.AddMarkupContent(752, "<div style=\"grid-row:4;grid-column:2;justify-self:end; color:forestgreen;\">drag and drop to reorder</div>");
-            AddIconButton(builder, 753, "grid-row:4; grid-column:3; align-self: center;", "ae-button-delete", "delete", () => OnFiltersButton("FilterRuleDeleteMet"));
+            AddIconButton(builder, 753, "grid-row:4; grid-column:3; align-self: center;", "ae-button-delete", "delete", () => OnFiltersButton(aeCore.g[1189]));
 
             builder.OpenElement(759, "div");
             builder.AddAttribute(760, "style", "grid-row:5;grid-column:1/span 3;");
@@ -806,7 +807,7 @@ namespace PririTia.belveVia
             builder.AddAttribute(774, "class", "ae-grid0");
             builder.AddAttribute(775, "style", "grid-row:6;grid-column:1/span 3;grid-template-columns:auto 1fr auto; grid-template-rows:auto;");
             builder.AddMarkupContent(776, "<div class=\"ae-text-green\" style=\"grid-column:2;align-self:center;justify-self:end;\">copy above filter expression to the clipboard</div>");
-            AddIconButton(builder, 777, "grid-column:3;", "ae-button-copy", "copy", () => OnFiltersButton("TextFilterRawValue_Copy"));
+            AddIconButton(builder, 777, "grid-column:3;", "ae-button-copy", "copy", () => OnFiltersButton(aeCore.g[1190]));
             builder.AddMarkupContent(783, "<div style=\"grid-row:2;grid-column:1;align-self:center;\">or value</div>");
             builder.OpenElement(784, "div");
             builder.AddAttribute(785, "style", "grid-row:2;grid-column: 2;");
@@ -853,8 +854,8 @@ namespace PririTia.belveVia
             builder.CloseElement();
             // Ascending and Descending use the column and type picked above. Only the action name
             // differs.
-            AddTextButton(builder, 837, "btn btn-secondary ae-green", "grid-column:3;", "Ascending", () => OnSortButton("Sort_SortRuleAscending"));
-            AddTextButton(builder, 843, "btn btn-secondary ae-green", "grid-column:4;", "Descending", () => OnSortButton("Sort_SortRuleDescending"));
+            AddTextButton(builder, 837, "btn btn-secondary ae-green", "grid-column:3;", "Ascending", () => OnSortButton(aeCore.g[1193]));
+            AddTextButton(builder, 843, "btn btn-secondary ae-green", "grid-column:4;", "Descending", () => OnSortButton(aeCore.g[1196]));
             builder.CloseElement();
 
             builder.CloseElement();
@@ -862,7 +863,7 @@ namespace PririTia.belveVia
 
             builder.AddMarkupContent(849, "<div style=\"grid-row:2;\"><b>Sorting Rules</b></div>");
             builder.AddMarkupContent(850, "<div style=\"grid-row:2;grid-column:2;justify-self:end; color:forestgreen;\">drag and drop to reorder</div>");
-            AddIconButton(builder, 851, "grid-row:2;grid-column:3; align-self: center;", "ae-button-delete", "delete", () => OnSortButton("Sort_SortRuleDelete"));
+            AddIconButton(builder, 851, "grid-row:2;grid-column:3; align-self: center;", "ae-button-delete", "delete", () => OnSortButton(aeCore.g[1199]));
 
             builder.OpenElement(857, "div");
             builder.AddAttribute(858, "style", "grid-row:3;grid-column:1/span 3;");
@@ -911,27 +912,27 @@ namespace PririTia.belveVia
             builder.AddMarkupContent(894, "<div style=\"grid-row:1;grid-column:1;\"><b>Dates</b></div>");
             builder.OpenElement(895, "div");
             builder.AddAttribute(896, "style", "grid-row:1;grid-column:2;");
-            // Two radios bound to dateOutputFormat: "exceldate" or "string". The string form looks
+            // Two radios bound to dateOutputFormat: g[1039] (Excel date) or g[1003] (string). The string form looks
             // like 20140728, a yyyyMMdd layout.
-            AddRadioButton(builder, 897, "Excel Date", "dateOutputFormat", "exceldate", dateOutputFormat, v => dateOutputFormat = v, () => dateOutputFormat);
+            AddRadioButton(builder, 897, "Excel Date", "dateOutputFormat", aeCore.g[1039], dateOutputFormat, v => dateOutputFormat = v, () => dateOutputFormat);
             builder.CloseElement();
             builder.OpenElement(905, "div");
             builder.AddAttribute(906, "style", "grid-row:1;grid-column:3;");
-            AddRadioButton(builder, 907, "String/Number", "dateOutputFormat", "string", dateOutputFormat, v => dateOutputFormat = v, () => dateOutputFormat);
+            AddRadioButton(builder, 907, "String/Number", "dateOutputFormat", aeCore.g[1003], dateOutputFormat, v => dateOutputFormat = v, () => dateOutputFormat);
             builder.CloseElement();
             builder.AddMarkupContent(915, "<div style=\"grid-row:2;grid-column:2/span 3;\" class=\"ae-text-green\">Dates as an Excel date or as a string of format 20140728.</div>");
 
             builder.AddMarkupContent(916, "<div style=\"grid-row:3;grid-column:1;\"><b>Time Metrics</b></div>");
             builder.OpenElement(917, "div");
             builder.AddAttribute(918, "style", "grid-row:3;grid-column:2;");
-            // "seconds" keeps values such as session duration as returned. "days" is for
+            // Seconds (g[1041]) keeps values such as session duration as returned. Days (g[126]) is for
             // formatting as time of day, where one day is 1.0, so 90 seconds becomes 90/86400 ≈
             // 0.00104.
-            AddRadioButton(builder, 919, "Seconds", "timeMetricUnit", "seconds", timeMetricUnit, v => timeMetricUnit = v, () => timeMetricUnit);
+            AddRadioButton(builder, 919, "Seconds", "timeMetricUnit", aeCore.g[1041], timeMetricUnit, v => timeMetricUnit = v, () => timeMetricUnit);
             builder.CloseElement();
             builder.OpenElement(927, "div");
             builder.AddAttribute(928, "style", "grid-row:3;grid-column:3;");
-            AddRadioButton(builder, 929, "Days", "timeMetricUnit", "days", timeMetricUnit, v => timeMetricUnit = v, () => timeMetricUnit);
+            AddRadioButton(builder, 929, "Days", "timeMetricUnit", aeCore.g[126], timeMetricUnit, v => timeMetricUnit = v, () => timeMetricUnit);
             builder.CloseElement();
             builder.AddMarkupContent(937, "<div style=\"grid-row:4;grid-column:2/span 3;\" class=\"ae-text-green\">Metrics like Session Duration are provided in Seconds, but select Days if you want to format as Time.</div>");
 
@@ -963,11 +964,11 @@ namespace PririTia.belveVia
             builder.AddMarkupContent(957, "<div style=\"grid-row:7;grid-column:1;\"><b>Annotations</b></div>");
             builder.OpenElement(958, "div");
             builder.AddAttribute(959, "style", "grid-row:7;grid-column:2;");
-            AddRadioButton(builder, 960, "Include System Generated", "annotationsMode", "include", annotationsMode, v => annotationsMode = v, () => annotationsMode);
+            AddRadioButton(builder, 960, "Include System Generated", "annotationsMode", aeCore.g[1043], annotationsMode, v => annotationsMode = v, () => annotationsMode);
             builder.CloseElement();
             builder.OpenElement(968, "div");
             builder.AddAttribute(969, "style", "grid-row:7;grid-column:3;");
-            AddRadioButton(builder, 970, "Exclude", "annotationsMode", "exclude", annotationsMode, v => annotationsMode = v, () => annotationsMode);
+            AddRadioButton(builder, 970, "Exclude", "annotationsMode", aeCore.g[1004], annotationsMode, v => annotationsMode = v, () => annotationsMode);
             builder.CloseElement();
             builder.AddMarkupContent(978, "<div style=\"grid-row:8;grid-column:2/span 3;\" class=\"ae-text-green\">Some annotations are automatically generated by Google Analytics</div>");
 
@@ -1000,7 +1001,7 @@ namespace PririTia.belveVia
             builder.AddAttribute(1004, "style", "grid-row:3;grid-column:1/span 2;");
             AddTextBox(builder, 1005, calculatedMetricFormula, v => calculatedMetricFormula = v, () => calculatedMetricFormula);
             builder.CloseElement();
-            AddTextButton(builder, 1010, "btn btn-success", "grid-row:3;grid-column:3;", "Add", () => OnCalculatedMetricsButton("CalculatedMetric_Add"));
+            AddTextButton(builder, 1010, "btn btn-success", "grid-row:3;grid-column:3;", "Add", () => OnCalculatedMetricsButton(aeCore.g[1144]));
 
             builder.OpenElement(1016, "div");
             builder.AddAttribute(1017, "class", "ae-grid0");
@@ -1009,7 +1010,7 @@ namespace PririTia.belveVia
             builder.OpenElement(1020, "div");
             builder.AddAttribute(1021, "style", "grid-column:2;");
             // The lookup lists metricChoices so the user can find API field names for the formula.
-            // Its value goes to lookupFieldName and does not change the formula text.
+            // Its value goes to lookupFieldName, which appends it to the formula text.
             AddFieldDropDown(builder, 1022, metricChoices, lookupFieldName, v => lookupFieldName = v, () => lookupFieldName);
             builder.CloseElement();
             builder.CloseElement();
@@ -1018,7 +1019,7 @@ namespace PririTia.belveVia
             builder.CloseElement();
 
             builder.AddMarkupContent(1035, "<div style=\"grid-row:2;\"><b>Saved Dynamic Calculated Metrics</b></div>");
-            AddIconButton(builder, 1036, "grid-row:2;grid-column:3; align-self: center;", "ae-button-delete", "delete", () => OnCalculatedMetricsButton("CalculatedMetric_Delete"));
+            AddIconButton(builder, 1036, "grid-row:2;grid-column:3; align-self: center;", "ae-button-delete", "delete", () => OnCalculatedMetricsButton(aeCore.g[1145]));
 
             builder.OpenElement(1042, "div");
             builder.AddAttribute(1043, "style", "grid-row:3;grid-column:1/span 3;");

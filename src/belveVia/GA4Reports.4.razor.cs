@@ -48,7 +48,7 @@ namespace PririTia.belveVia
         /// <summary>
         /// Reloads the account list for AeQVZ9y. Both lists are cleared first so profiles from a
         /// previous account never remain beside a new account list, even when the load fails or
-        /// returns an error. The result is always null.
+        /// returns an error; the error is shown in the status. The result is always null.
         /// </summary>
         private async Task<string> AeJ8zq(CancellationTokenSource cts)
         {
@@ -69,6 +69,7 @@ namespace PririTia.belveVia
                         this.Aey9wk.Add(new(account.Ae0qbBW, account.AeqQv5y + " " + account.Ae0qbBW));
                     }
                 }
+                else this.Ae5y6kz = err;
             }
             return null;
         }
