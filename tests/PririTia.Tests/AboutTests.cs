@@ -9,6 +9,7 @@ namespace PririTia.Tests
         {
             var page = RenderAt<About>("/about");
             page.WaitForAssertion(() => Assert.Equal(aeCore.AeW3k1v + aeCore.g[471] + aeCore.Ae4b9yg, page.FindAll("b")[1].TextContent));
+            page.WaitForAssertion(() => Assert.Empty(page.FindAll(".spinner-border")));
             return page;
         }
 

@@ -33,6 +33,13 @@ namespace PririTia.Tests
             aeCore.AeQxBQ["/query"] = new PopupWindow();
         }
 
+        /// <summary>Stops the work a test's page left running, so that none of it outlives the test.</summary>
+        protected override void Dispose(bool disposing)
+        {
+            aeCore.Ae0q6bv5g.Ae4yBw();
+            base.Dispose(disposing);
+        }
+
         /// <summary>The popup the engine opened at route, once it is open.</summary>
         protected static PopupWindow Popup(string route)
         {
