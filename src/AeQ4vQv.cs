@@ -144,7 +144,12 @@ namespace PririTia
         public async Task<List<string>> AeKjy(string route, List<string> values, int width, int height, CancellationTokenSource cts)
         {
             var popup = new PopupWindow() { Ae8qXVG = values ?? new List<string>(), Ae5j2z8g8j = CancellationTokenSource.CreateLinkedTokenSource(cts.Token), Aeq4z1z7b = this };
-            lock (aeCore.Aeq2b0bk) aeCore.Aeq2b0bk[route] = popup;
+            lock (aeCore.Aeq2b0bk)
+            {
+                // Under the route as given, and as the wizard and Accounts read it back (g[335] for the leading '/').
+                aeCore.Aeq2b0bk[route] = popup;
+                if (route.StartsWith("/")) aeCore.Aeq2b0bk[aeCore.g[335] + route.Substring(1)] = popup;
+            }
             IJSObjectReference window = null;
             try
             {

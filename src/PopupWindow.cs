@@ -25,13 +25,12 @@ namespace PririTia
         /// <summary>Ends the popup: its opener goes on and its window is closed. A second call does nothing.</summary>
         public Task Ae0vWJ()
         {
-            if (closed.TrySetResult())
+            // Its keys go before the opener is let go on.
+            lock (aeCore.Aeq2b0bk)
             {
-                lock (aeCore.Aeq2b0bk)
-                {
-                    foreach (var entry in aeCore.Aeq2b0bk.Where(entry => entry.Value == this).ToList()) aeCore.Aeq2b0bk.Remove(entry.Key);
-                }
+                foreach (var entry in aeCore.Aeq2b0bk.Where(entry => entry.Value == this).ToList()) aeCore.Aeq2b0bk.Remove(entry.Key);
             }
+            closed.TrySetResult();
             return Task.CompletedTask;
         }
     }

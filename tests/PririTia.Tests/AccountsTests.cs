@@ -6,14 +6,11 @@ namespace PririTia.Tests
 {
     public class AccountsTests : PageTest
     {
-        // The page builds its popup key with g[335] where the other pages use "/".
-        private static readonly string PopupKey = aeCore.g[335] + "googleanalytics/accounts";
-
         private Task<List<string>> opened;
 
         private IRenderedComponent<Accounts> OpenAccounts(params string[] listed)
         {
-            opened = new AeQ4vQv().AeKjy(PopupKey, null, 700, 800, new CancellationTokenSource());
+            opened = new AeQ4vQv().AeKjy("/googleanalytics/accounts", null, 700, 800, new CancellationTokenSource());
             var page = RenderAt<Accounts>("/googleanalytics/accounts");
             page.WaitForAssertion(() => Assert.Equal(listed, page.FindAll("li").Select(item => item.TextContent)));
             page.WaitForAssertion(() => Assert.Empty(page.FindAll(".spinner-border")));
@@ -100,7 +97,7 @@ namespace PririTia.Tests
             Assert.Null(await opened.WaitAsync(TimeSpan.FromSeconds(5)));
 
             page = OpenAccounts();
-            var popup = aeCore.Aeq2b0bk[PopupKey];
+            var popup = Popup("/googleanalytics/accounts");
             Click(page, "Cancel");
             Assert.Null(await opened.WaitAsync(TimeSpan.FromSeconds(5)));
             Assert.True(popup.Ae5j2z8g8j.IsCancellationRequested);

@@ -9,9 +9,6 @@ namespace PririTia.Tests
 {
     public class GA4ReportsTests : PageTest
     {
-        // The page builds its popup key with g[335] where the other pages use "/".
-        private static readonly string PopupKey = aeCore.g[335] + "googleanalytics/ga4reports";
-
         private Task<List<string>> opened;
         private IRenderedComponent<GA4Reports> page;
         // The opener's source: cancelled at the end, so that no popup or page work outlives the test.
@@ -41,8 +38,8 @@ namespace PririTia.Tests
         /// <summary>Opens the wizard as the engine does, with the saved script, and waits until it is filled.</summary>
         private void Open(params string[] script)
         {
-            opened = new AeQ4vQv().AeKjy(PopupKey, script.ToList(), 900, 900, opener);
-            page = RenderAt<GA4Reports>("/googleanalytics/ga4reports");
+            opened = new AeQ4vQv().AeKjy(aeCore.Ae0q6bv5g.Ae1v7kY[0].Id, script.ToList(), 900, 900, opener);
+            page = RenderAt<GA4Reports>(aeCore.Ae0q6bv5g.Ae1v7kY[0].Id);
             page.WaitForAssertion(() => Assert.NotEmpty(Pane(8).QuerySelectorAll("li")));
             Idle();
         }
@@ -411,7 +408,7 @@ namespace PririTia.Tests
             Click(page, "Help");
             page.WaitForAssertion(() => Assert.Equal(new[] { "https://help.priritia.example/function/" + aeCore.g[1200] + aeCore.AeqbVb }, Opened));
 
-            var popup = aeCore.Aeq2b0bk[PopupKey];
+            var popup = Popup(aeCore.Ae0q6bv5g.Ae1v7kY[0].Id);
             Idle();
             Click(page, "Cancel");
             Assert.Null(await opened.WaitAsync(TimeSpan.FromSeconds(5)));
