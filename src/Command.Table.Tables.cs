@@ -835,6 +835,7 @@ public partial class AeQ4vQv
                                         }
                                     }
                                 }
+                                else result.Ae2g9qK(newName);
                             }
                         }
                     }
@@ -897,6 +898,7 @@ public partial class AeQ4vQv
                                         }
                                     }
                                 }
+                                else result.Ae2g9qK(newName);
                             }
                         }
                         if (types[index] == 3) result.addColumn(current.Aeg5vx(index), headers[index]);
@@ -955,6 +957,7 @@ public partial class AeQ4vQv
                                         }
                                     }
                                 }
+                                else result.Ae2g9qK(newName);
                             }
                         }
                     }

@@ -630,10 +630,10 @@ namespace PririTia
         }
         private async Task RunNewQuery()
         {
-            // The query id always comes from the first entry of Ae1v7kY, so that list must not be
-            // empty when the button is clicked.
+            // The query id always comes from the first entry of Ae1v7kY; with no entry there is no
+            // id and nothing starts.
             if (IsBusy) return;
-            string queryId = aeCore.Ae0q6bv5g.Ae1v7kY[0].Id;
+            string queryId = aeCore.Ae0q6bv5g.Ae1v7kY.Count > 0 ? aeCore.Ae0q6bv5g.Ae1v7kY[0].Id : null;
             Aew3gG = null;
             Ae7bJK = null;
             // Empty ids and ids starting with the "ᴁ" marker do not start a query. The previous
@@ -683,7 +683,10 @@ namespace PririTia
                         }
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    Aew3gG = ex.Message;
+                }
             }
             finally
             {
@@ -1181,10 +1184,10 @@ namespace PririTia
                                 }
                                 else
                                 {
-                                    // Numbers of 100000 and above are cast to int, which drops the
-                                    // fraction. Smaller ones are cut to 7 characters, so
+                                    // Numbers of 100000 and above in size are cast to int, which
+                                    // drops the fraction. Smaller ones are cut to 7 characters, so
                                     // 12.3456789 shows as "12.3456".
-                                    if (100000 <= number)
+                                    if (100000 <= Math.Abs(number.Value))
                                     {
                                         SelectedSheetValues[row, column] = ((int)number.Value).ToString();
                                         SelectedSheetClasses[row, column] = cellClass + aeCore.g[734];

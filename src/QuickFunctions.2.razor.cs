@@ -862,7 +862,7 @@ namespace PririTia
                     }
                 }
 
-                if (Aey0y == null && AeJvq.Count > 0)
+                if ((Aey0y == null || !AeJvq.Contains(Aey0y)) && AeJvq.Count > 0)
                 {
                     Aey0y = AeJvq[0];
                     AeqYW(0, null);

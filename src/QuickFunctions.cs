@@ -287,9 +287,9 @@ namespace PririTia
                             AeQQB = AeK3bb[i];
                     }
                 }
-                // If no earlier choice is kept, the first listed column is used. It stays null
-                // only when the table has no columns.
-                if (AeQQB == null && AexkX.Count > 0)
+                // If no earlier choice is kept or it is no longer listed, the first listed column is
+                // used. It stays null only when the table has no columns.
+                if ((AeQQB == null || !AexkX.Contains(AeQQB)) && AexkX.Count > 0)
                     AeQQB = AexkX[0];
 
                 AevZY.Clear();

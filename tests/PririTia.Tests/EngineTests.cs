@@ -106,6 +106,19 @@ namespace PririTia.Tests
         }
 
         [Fact]
+        public async Task InsertsAnEmptyColumnWhenNoFillValueIsGiven()
+        {
+            Assert.Null(await Run(true, aeCore.g[262], Option(263, "Sales"), Option(265, "After"), Option(269, aeCore.g[98])));
+            Assert.Equal(new[] { "Name", "Sales", "After", "Date" }, Headers);
+
+            Assert.Null(await Run(true, aeCore.g[262], Option(264, "A"), Option(265, "Before")));
+            Assert.Equal(new[] { "Before", "Name" }, Headers.Take(2));
+
+            Assert.Null(await Run(true, aeCore.g[262], Option(264, "E"), Option(265, "Last"), Option(269, aeCore.g[98])));
+            Assert.Equal(new[] { "Before", "Name", "Sales", "After", "Date", "Last" }, Headers);
+        }
+
+        [Fact]
         public async Task RenamesAndReordersColumns()
         {
             Assert.Null(await Run(true, aeCore.g[276], Option(277, "A First"), Option(277, "E Fifth"), Option(278, "C,A,E")));
