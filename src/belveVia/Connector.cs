@@ -357,8 +357,9 @@ namespace PririTia.belveVia
                 }
                 if (endList.Equals(aeCore.g[111])) {
                     // Goes back to the most recent Sunday, which closes last Monday-based week. On
-                    // a Sunday this gives today.
+                    // a Sunday this goes back a whole week, as today still belongs to this week.
                     int daysToAdd = (int)dt.DayOfWeek - 0;
+                    if (daysToAdd == 0) daysToAdd = 7;
                     dt = dt.AddDays(-daysToAdd);
                     return dt.ToString(format);
                 }
@@ -722,12 +723,12 @@ namespace PririTia.belveVia
         }
 
         /// <summary>
-        /// True only for a string option equal to the true keyword, ignoring case. A non-string
-        /// value becomes null through as, and the Equals call then throws.
+        /// True only for an option equal to the true keyword, ignoring case. The value is read as
+        /// GetOption reads it, so a list gives its first item.
         /// </summary>
         internal static bool GetBoolValue(Dictionary<string, object> options, string name) {
             if (options.ContainsKey(name) && options[name] != null) {
-                if ((options[name] as string).Equals(aeCore.g[98], StringComparison.InvariantCultureIgnoreCase)) {
+                if (GetOption(options, name).Equals(aeCore.g[98], StringComparison.InvariantCultureIgnoreCase)) {
                     return true;
                 }
             }
@@ -848,11 +849,11 @@ namespace PririTia.belveVia
         }
 
         /// <summary>
-        /// Characters up to 255 are written as one raw byte, Latin-1 style, not through the
-        /// encoding. Only wider characters are encoded.
+        /// ASCII characters are written as one raw byte. Wider characters are encoded with e; a
+        /// %XX escape adds its byte directly.
         /// </summary>
         internal static void WriteCharBytes(System.Collections.IList buf, char ch, System.Text.Encoding e) {
-            if (ch > 255) {
+            if (ch > 127) {
                 foreach (byte b in e.GetBytes(new char[] { ch }))
                     buf.Add(b);
             }
@@ -931,7 +932,7 @@ namespace PririTia.belveVia
                         else
                             WriteCharBytes(bytes, '%', e);
                     } else if ((xchar = GetInt(s, i + 1, 2)) != -1) {
-                        WriteCharBytes(bytes, (char)xchar, e);
+                        bytes.Add((byte)xchar);
                         i += 2;
                     }
                     else {

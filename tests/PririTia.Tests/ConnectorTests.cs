@@ -37,6 +37,8 @@ namespace PririTia.Tests
             Assert.Equal(monthStart.AddMonths(-1).ToString("yyyy-MM-dd"), Connector.AffectTodayIfEmpty("", aeCore.g[112], "", "yyyy-MM-dd"));
             Assert.Equal(monthStart.AddDays(-1).ToString("yyyy-MM-dd"), Connector.AffectTodayIfEmptyEnd("", aeCore.g[112], "", "yyyy-MM-dd"));
             Assert.Equal(new DateTime(today.Year - 1, 12, 31).ToString("yyyy-MM-dd"), Connector.AffectTodayIfEmptyEnd("", aeCore.g[114], "", "yyyy-MM-dd"));
+            // Last Monday-to-Sunday week ends the day before this week's Monday, also on a Sunday.
+            Assert.Equal(today.AddDays(-(((int)today.DayOfWeek + 6) % 7) - 1).ToString("yyyy-MM-dd"), Connector.AffectTodayIfEmptyEnd("", aeCore.g[111], "", "yyyy-MM-dd"));
             Assert.Equal("2024-05-01", Connector.AffectTodayIfEmpty("2024-05-01", aeCore.g[104], "", "yyyy-MM-dd"));
             Assert.Equal("2024-06-01", Connector.AffectTodayIfEmpty("", "", "2024-06-01", "yyyy-MM-dd"));
         }
