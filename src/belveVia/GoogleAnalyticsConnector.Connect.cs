@@ -789,19 +789,19 @@ namespace PririTia.belveVia
                 else if (period == aeCore.g[487]) {
                     // Monday-based week to date. Sunday (0) gives -1, wraps to 6, and the week
                     // starts the previous Monday.
-                    int dow = (int)DateTime.Now.DayOfWeek - 1;
+                    int dow = (int)endDate.DayOfWeek - 1;
                     if (dow < 0) dow = dow + 7;
                     startDate = endDate.AddDays(-dow);
                 }
                 else if (period == aeCore.g[488]) {
                     // Sunday-based week to date. DayOfWeek is never negative, so the wrap never
                     // applies.
-                    int dow = (int)DateTime.Now.DayOfWeek;
+                    int dow = (int)endDate.DayOfWeek;
                     if (dow < 0) dow = dow + 7;
                     startDate = endDate.AddDays(-dow);
                 }
                 else if (period == aeCore.g[489]) {
-                    int dow = (int)DateTime.Now.DayOfWeek - 1;
+                    int dow = (int)endDate.DayOfWeek - 1;
                     if (dow < 0) dow = dow + 7;
                     // The full previous Monday-to-Sunday week. Example: Wednesday goes back 2 + 7
                     // days to last week's Monday, ends 6 days later.
@@ -809,7 +809,7 @@ namespace PririTia.belveVia
                     endDate = startDate.AddDays(6);
                 }
                 else if (period == aeCore.g[490]) {
-                    int dow = (int)DateTime.Now.DayOfWeek;
+                    int dow = (int)endDate.DayOfWeek;
                     if (dow < 0) dow = dow + 7;
                     startDate = endDate.AddDays(-dow - 7);
                     endDate = startDate.AddDays(6);
@@ -971,20 +971,29 @@ namespace PririTia.belveVia
                 if (previousPeriod) {
                     if (!string.IsNullOrEmpty(period)) {
                         endDate = startDate.AddDays(-1);
-                        if (period == aeCore.g[485]) {
+                        if (period == aeCore.g[485] || period == aeCore.g[504]) {
                             startDate = startDate.AddDays(-1);
                         }
-                        else if (period == aeCore.g[486]) {
+                        else if (period == aeCore.g[486] || period == aeCore.g[487] || period == aeCore.g[488] || period == aeCore.g[489] || period == aeCore.g[490]) {
                             startDate = startDate.AddDays(-7);
                         }
                         else if (period == aeCore.g[509]) {
                             startDate = startDate.AddDays(-14);
                         }
+                        else if (period == aeCore.g[491]) {
+                            startDate = startDate.AddDays(-28);
+                        }
                         else if (period == aeCore.g[492]) {
                             startDate = startDate.AddDays(-30);
                         }
+                        else if (period == aeCore.g[493]) {
+                            startDate = startDate.AddDays(-90);
+                        }
                         else if (period == aeCore.g[494]) {
                             startDate = startDate.AddMonths(-1);
+                        }
+                        else if (period == aeCore.g[495] || period == aeCore.g[496] || period == aeCore.g[497]) {
+                            startDate = startDate.AddMonths(-12);
                         }
                     }
                     else if (!string.IsNullOrEmpty(AeQ3q7j6j.Aeq7q2bG(aeCore.g[125]))) {
@@ -1102,9 +1111,8 @@ namespace PririTia.belveVia
                                 groupedDimensions.Insert(0, dateDimensions[dateGrouping]);
                                 DateTime from = startDate;
                                 // This grouping lets the first slice end on Sunday. Starting on a
-                                // Sunday gives a first slice of 8 days, because 7 - 0 = 7 are
-                                // added.
-                                DateTime to = from.AddDays(7 - (int)from.DayOfWeek).Date;
+                                // Sunday gives a first slice of that one day.
+                                DateTime to = from.AddDays((7 - (int)from.DayOfWeek) % 7).Date;
                                 if (to > endDate) to = endDate;
                                 while (from <= endDate) {
                                     dateRanges.Add("\"startDate\":\"" + from.ToString("yyyy-MM-dd") + "\",\"endDate\":\"" + to.ToString("yyyy-MM-dd") + "\"");
@@ -1292,7 +1300,7 @@ namespace PririTia.belveVia
                             }
                             else if (dateGrouping == aeCore.g[515]) {
                                 DateTime from = compareStart;
-                                DateTime to = from.AddDays(7 - (int)from.DayOfWeek).Date;
+                                DateTime to = from.AddDays((7 - (int)from.DayOfWeek) % 7).Date;
                                 if (to > compareEnd) to = compareEnd;
                                 while (from <= compareEnd) {
                                     dateRanges.Add("\"startDate\":\"" + from.ToString("yyyy-MM-dd") + "\",\"endDate\":\"" + to.ToString("yyyy-MM-dd") + "\"");

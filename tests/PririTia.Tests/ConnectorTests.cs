@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using PririTia.belveVia;
 using Xunit;
 
@@ -12,6 +14,49 @@ namespace PririTia.Tests
         {
             var lines = new List<string>() { "FUNCTION " + aeCore.g[548], Option(440, account), Option(444, "123"), Option(450, "sessions"), Option(451, "date"), Option(99, "2024-01-01"), Option(117, "2024-01-31") };
             return engine.Ae7jVW(lines, true, new CancellationTokenSource());
+        }
+
+        private readonly AeQ4vQv engine = new AeQ4vQv();
+        private readonly HttpListener listener = new HttpListener();
+
+        protected override void Dispose(bool disposing)
+        {
+            listener.Close();
+            base.Dispose(disposing);
+        }
+
+        /// <summary>The query of a linked account with the given date options; each failed request leaves one row.</summary>
+        private async Task<string> Report(params string[] options)
+        {
+            await Ae1qJ9xK.AeXBW("shop", new Dictionary<string, string>() { { aeCore.g[377], "token" } });
+            var lines = new List<string>() { "FUNCTION " + aeCore.g[548], Option(440, "shop"), Option(444, "123"), Option(450, "sessions") };
+            return await engine.Ae7jVW(lines.Concat(options).ToList(), true, new CancellationTokenSource());
+        }
+
+        private int Rows => engine.AeQX5vV["ᴁ Current Table"].Aeq4xB2j;
+
+        /// <summary>Points the data API at a listener of the test's own that answers every request with an error and keeps its body.</summary>
+        private List<string> Listen()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Connector.DataApi = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            listener.Prefixes.Add(Connector.DataApi);
+            listener.Start();
+            var bodies = new List<string>();
+            _ = Task.Run(async () =>
+            {
+                while (listener.IsListening)
+                {
+                    var context = await listener.GetContextAsync();
+                    string body = await new StreamReader(context.Request.InputStream).ReadToEndAsync();
+                    lock (bodies) bodies.Add(body);
+                    context.Response.StatusCode = 404;
+                    context.Response.Close();
+                }
+            });
+            return bodies;
         }
 
         [Fact]
@@ -41,6 +86,31 @@ namespace PririTia.Tests
             Assert.Equal(today.AddDays(-(((int)today.DayOfWeek + 6) % 7) - 1).ToString("yyyy-MM-dd"), Connector.AffectTodayIfEmptyEnd("", aeCore.g[111], "", "yyyy-MM-dd"));
             Assert.Equal("2024-05-01", Connector.AffectTodayIfEmpty("2024-05-01", aeCore.g[104], "", "yyyy-MM-dd"));
             Assert.Equal("2024-06-01", Connector.AffectTodayIfEmpty("", "", "2024-06-01", "yyyy-MM-dd"));
+        }
+
+        [Fact]
+        public async Task WeekToDateOfLastYearStartsOnTheMondayOfThatDaysWeek()
+        {
+            // Grouped by day, each day's failed request leaves a row: from that week's Monday to the day a year ago.
+            Assert.Null(await Report(Option(464, aeCore.g[487]), Option(466, aeCore.g[98]), Option(449, aeCore.g[517])));
+            Assert.Equal(((int)DateTime.Today.AddYears(-1).DayOfWeek + 6) % 7 + 1, Rows);
+        }
+
+        [Fact]
+        public async Task PreviousPeriodOfLastWeekAsksTheWeekBefore()
+        {
+            var bodies = Listen();
+            await Report(Option(464, aeCore.g[489]), Option(465, aeCore.g[98]));
+            var monday = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7) - 14);
+            Assert.Contains(bodies, body => body.Contains("\"startDate\":\"" + monday.ToString("yyyy-MM-dd") + "\",\"endDate\":\"" + monday.AddDays(6).ToString("yyyy-MM-dd") + "\""));
+        }
+
+        [Fact]
+        public async Task WeeksEndingOnSundayFromASundayEndTheFirstOneThatDay()
+        {
+            // 7 January 2024 is a Sunday: that day, then two whole weeks to 21 January, one row each.
+            Assert.Null(await Report(Option(449, aeCore.g[515]), Option(99, "2024-01-07"), Option(117, "2024-01-21")));
+            Assert.Equal(3, Rows);
         }
 
         [Fact]
