@@ -2904,23 +2904,28 @@ namespace PririTia.belveVia
                 StringBuilder sb = new StringBuilder(aeCore.g[593]);
                 if (dimensions.Count > 0) {
                     sb.Append("\"dimensions\":[");
-                    // Each item is followed by a comma, so the arrays rely on the closing text to
-                    // end correctly after a trailing comma.
+                    // A comma goes before each item but the first, so no array ends with one.
+                    bool needComma = false;
                     foreach (string dimension in dimensions) {
                         if (!dimension.StartsWith(aeCore.g[594])) {
+                            if (needComma) sb.Append(',');
+                            needComma = true;
                             sb.Append("{\"name\":\"");
                             sb.Append(dimension);
-                            sb.Append("\"},");
+                            sb.Append("\"}");
                         }
                     }
                     sb.Append(aeCore.g[595]);
                 }
                 if (metrics.Count > 0) {
                     sb.Append("\"metrics\":[");
+                    bool metricComma = false;
                     foreach (string metric in metrics) {
+                        if (metricComma) sb.Append(',');
+                        metricComma = true;
                         sb.Append("{\"name\":\"");
                         sb.Append(metric);
-                        sb.Append("\"},");
+                        sb.Append("\"}");
                     }
                     sb.Append(aeCore.g[595]);
                 }

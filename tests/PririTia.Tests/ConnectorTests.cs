@@ -114,6 +114,15 @@ namespace PririTia.Tests
         }
 
         [Fact]
+        public async Task CompatibilityCheckSeparatesItsFieldsWithoutATrailingComma()
+        {
+            var bodies = Listen();
+            await Ae1qJ9xK.AeXBW("shop", new Dictionary<string, string>() { { aeCore.g[377], "token" } });
+            await Connector.Ae1qg7b6z.CheckCompatibility("shop", "123", new List<string>() { "date", "country" }, new List<string>() { "sessions" }, null, null, new CancellationTokenSource());
+            Assert.Contains("[{\"name\":\"date\"},{\"name\":\"country\"}" + aeCore.g[595] + "\"metrics\":[{\"name\":\"sessions\"}" + aeCore.g[595], bodies.Single());
+        }
+
+        [Fact]
         public void ColumnLettersAndUrlEncodingRoundTrip()
         {
             Assert.Equal("AB", aeCore.IndexToLetters(27));
