@@ -1211,15 +1211,15 @@ namespace PririTia.belveVia
                                     if (dd == null) continue;
                                     if (annotation.annotationDateRange != null) {
                                         // A zero year, month or day in an annotation range acts as
-                                        // a wildcard. The parts are compared separately, not as
-                                        // whole dates.
+                                        // a wildcard: it takes the row's own part, and the ends
+                                        // are then compared as whole dates.
                                         if (
-                                            (annotation.annotationDateRange.startDate.year == 0 || annotation.annotationDateRange.startDate.year <= dd.Value.Year) &&
-                                            (annotation.annotationDateRange.startDate.month == 0 || annotation.annotationDateRange.startDate.month <= dd.Value.Month) &&
-                                            (annotation.annotationDateRange.startDate.day == 0 || annotation.annotationDateRange.startDate.day <= dd.Value.Day) &&
-                                            (annotation.annotationDateRange.endDate.year == 0 || annotation.annotationDateRange.endDate.year >= dd.Value.Year) &&
-                                            (annotation.annotationDateRange.endDate.month == 0 || annotation.annotationDateRange.endDate.month >= dd.Value.Month) &&
-                                            (annotation.annotationDateRange.endDate.day == 0 || annotation.annotationDateRange.endDate.day >= dd.Value.Day)
+                                            (annotation.annotationDateRange.startDate.year == 0 ? dd.Value.Year : annotation.annotationDateRange.startDate.year,
+                                             annotation.annotationDateRange.startDate.month == 0 ? dd.Value.Month : annotation.annotationDateRange.startDate.month,
+                                             annotation.annotationDateRange.startDate.day == 0 ? dd.Value.Day : annotation.annotationDateRange.startDate.day).CompareTo((dd.Value.Year, dd.Value.Month, dd.Value.Day)) <= 0 &&
+                                            (annotation.annotationDateRange.endDate.year == 0 ? dd.Value.Year : annotation.annotationDateRange.endDate.year,
+                                             annotation.annotationDateRange.endDate.month == 0 ? dd.Value.Month : annotation.annotationDateRange.endDate.month,
+                                             annotation.annotationDateRange.endDate.day == 0 ? dd.Value.Day : annotation.annotationDateRange.endDate.day).CompareTo((dd.Value.Year, dd.Value.Month, dd.Value.Day)) >= 0
                                             )
                                         {
                                             if (titles[r] == null) titles[r] = annotation.title;
@@ -1387,12 +1387,12 @@ namespace PririTia.belveVia
                                         if (dd == null) continue;
                                         if (annotation.annotationDateRange != null) {
                                             if (
-                                            (annotation.annotationDateRange.startDate.year == 0 || annotation.annotationDateRange.startDate.year <= dd.Value.Year) &&
-                                            (annotation.annotationDateRange.startDate.month == 0 || annotation.annotationDateRange.startDate.month <= dd.Value.Month) &&
-                                            (annotation.annotationDateRange.startDate.day == 0 || annotation.annotationDateRange.startDate.day <= dd.Value.Day) &&
-                                            (annotation.annotationDateRange.endDate.year == 0 || annotation.annotationDateRange.endDate.year >= dd.Value.Year) &&
-                                            (annotation.annotationDateRange.endDate.month == 0 || annotation.annotationDateRange.endDate.month >= dd.Value.Month) &&
-                                            (annotation.annotationDateRange.endDate.day == 0 || annotation.annotationDateRange.endDate.day >= dd.Value.Day)
+                                            (annotation.annotationDateRange.startDate.year == 0 ? dd.Value.Year : annotation.annotationDateRange.startDate.year,
+                                             annotation.annotationDateRange.startDate.month == 0 ? dd.Value.Month : annotation.annotationDateRange.startDate.month,
+                                             annotation.annotationDateRange.startDate.day == 0 ? dd.Value.Day : annotation.annotationDateRange.startDate.day).CompareTo((dd.Value.Year, dd.Value.Month, dd.Value.Day)) <= 0 &&
+                                            (annotation.annotationDateRange.endDate.year == 0 ? dd.Value.Year : annotation.annotationDateRange.endDate.year,
+                                             annotation.annotationDateRange.endDate.month == 0 ? dd.Value.Month : annotation.annotationDateRange.endDate.month,
+                                             annotation.annotationDateRange.endDate.day == 0 ? dd.Value.Day : annotation.annotationDateRange.endDate.day).CompareTo((dd.Value.Year, dd.Value.Month, dd.Value.Day)) >= 0
                                             )
                                             {
                                                 if (titles[r] == null) titles[r] = annotation.title;
