@@ -1002,8 +1002,9 @@ namespace PririTia.belveVia
                         string moveCount = AeQ3q7j6j.Aeq7q2bG(aeCore.g[124]);
                         string moveUnit = AeQ3q7j6j.Aeq7q2bG(aeCore.g[125]);
                         // Goes through the year-aware mover with an empty start, so the new range
-                        // ends the day before the old start and lastYear is applied again.
-                        MoveDateRange(ref startText, ref endText, lastYear, moveCount, moveUnit);
+                        // ends the day before the old start. That start already carries lastYear,
+                        // so the year is not taken off again.
+                        MoveDateRange(ref startText, ref endText, false, moveCount, moveUnit);
                         bool ok1 = DateTime.TryParseExact(startText, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out startDate);
                         bool ok2 = DateTime.TryParseExact(endText, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out endDate);
                         if (!ok1 || !ok2) {
