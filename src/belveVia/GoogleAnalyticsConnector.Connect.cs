@@ -194,8 +194,8 @@ namespace PririTia.belveVia
             // The test is inverted because heap sort moves the highest-ranked element to the end:
             // ranking smaller values higher gives a descending final order, and ranking larger
             // values higher gives an ascending one.
-            if (descending) return comparison > 0;
-            return comparison < 0;
+            if (descending) return comparison < 0;
+            return comparison > 0;
         }
 
         private void Swap<T>(int x, int y, ref T[] values, ref int[] indexes) {
