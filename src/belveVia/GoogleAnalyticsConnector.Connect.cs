@@ -194,8 +194,8 @@ namespace PririTia.belveVia
             // The test is inverted because heap sort moves the highest-ranked element to the end:
             // ranking smaller values higher gives a descending final order, and ranking larger
             // values higher gives an ascending one.
-            if (descending) return comparison > 0;
-            return comparison < 0;
+            if (descending) return comparison < 0;
+            return comparison > 0;
         }
 
         private void Swap<T>(int x, int y, ref T[] values, ref int[] indexes) {
@@ -789,19 +789,19 @@ namespace PririTia.belveVia
                 else if (period == aeCore.g[487]) {
                     // Monday-based week to date. Sunday (0) gives -1, wraps to 6, and the week
                     // starts the previous Monday.
-                    int dow = (int)DateTime.Now.DayOfWeek - 1;
+                    int dow = (int)endDate.DayOfWeek - 1;
                     if (dow < 0) dow = dow + 7;
                     startDate = endDate.AddDays(-dow);
                 }
                 else if (period == aeCore.g[488]) {
                     // Sunday-based week to date. DayOfWeek is never negative, so the wrap never
                     // applies.
-                    int dow = (int)DateTime.Now.DayOfWeek;
+                    int dow = (int)endDate.DayOfWeek;
                     if (dow < 0) dow = dow + 7;
                     startDate = endDate.AddDays(-dow);
                 }
                 else if (period == aeCore.g[489]) {
-                    int dow = (int)DateTime.Now.DayOfWeek - 1;
+                    int dow = (int)endDate.DayOfWeek - 1;
                     if (dow < 0) dow = dow + 7;
                     // The full previous Monday-to-Sunday week. Example: Wednesday goes back 2 + 7
                     // days to last week's Monday, ends 6 days later.
@@ -809,7 +809,7 @@ namespace PririTia.belveVia
                     endDate = startDate.AddDays(6);
                 }
                 else if (period == aeCore.g[490]) {
-                    int dow = (int)DateTime.Now.DayOfWeek;
+                    int dow = (int)endDate.DayOfWeek;
                     if (dow < 0) dow = dow + 7;
                     startDate = endDate.AddDays(-dow - 7);
                     endDate = startDate.AddDays(6);
@@ -971,20 +971,29 @@ namespace PririTia.belveVia
                 if (previousPeriod) {
                     if (!string.IsNullOrEmpty(period)) {
                         endDate = startDate.AddDays(-1);
-                        if (period == aeCore.g[485]) {
+                        if (period == aeCore.g[485] || period == aeCore.g[504]) {
                             startDate = startDate.AddDays(-1);
                         }
-                        else if (period == aeCore.g[486]) {
+                        else if (period == aeCore.g[486] || period == aeCore.g[487] || period == aeCore.g[488] || period == aeCore.g[489] || period == aeCore.g[490]) {
                             startDate = startDate.AddDays(-7);
                         }
                         else if (period == aeCore.g[509]) {
                             startDate = startDate.AddDays(-14);
                         }
+                        else if (period == aeCore.g[491]) {
+                            startDate = startDate.AddDays(-28);
+                        }
                         else if (period == aeCore.g[492]) {
                             startDate = startDate.AddDays(-30);
                         }
+                        else if (period == aeCore.g[493]) {
+                            startDate = startDate.AddDays(-90);
+                        }
                         else if (period == aeCore.g[494]) {
                             startDate = startDate.AddMonths(-1);
+                        }
+                        else if (period == aeCore.g[495] || period == aeCore.g[496] || period == aeCore.g[497]) {
+                            startDate = startDate.AddMonths(-12);
                         }
                     }
                     else if (!string.IsNullOrEmpty(AeQ3q7j6j.Aeq7q2bG(aeCore.g[125]))) {
@@ -993,8 +1002,9 @@ namespace PririTia.belveVia
                         string moveCount = AeQ3q7j6j.Aeq7q2bG(aeCore.g[124]);
                         string moveUnit = AeQ3q7j6j.Aeq7q2bG(aeCore.g[125]);
                         // Goes through the year-aware mover with an empty start, so the new range
-                        // ends the day before the old start and lastYear is applied again.
-                        MoveDateRange(ref startText, ref endText, lastYear, moveCount, moveUnit);
+                        // ends the day before the old start. That start already carries lastYear,
+                        // so the year is not taken off again.
+                        MoveDateRange(ref startText, ref endText, false, moveCount, moveUnit);
                         bool ok1 = DateTime.TryParseExact(startText, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out startDate);
                         bool ok2 = DateTime.TryParseExact(endText, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out endDate);
                         if (!ok1 || !ok2) {
@@ -1102,9 +1112,8 @@ namespace PririTia.belveVia
                                 groupedDimensions.Insert(0, dateDimensions[dateGrouping]);
                                 DateTime from = startDate;
                                 // This grouping lets the first slice end on Sunday. Starting on a
-                                // Sunday gives a first slice of 8 days, because 7 - 0 = 7 are
-                                // added.
-                                DateTime to = from.AddDays(7 - (int)from.DayOfWeek).Date;
+                                // Sunday gives a first slice of that one day.
+                                DateTime to = from.AddDays((7 - (int)from.DayOfWeek) % 7).Date;
                                 if (to > endDate) to = endDate;
                                 while (from <= endDate) {
                                     dateRanges.Add("\"startDate\":\"" + from.ToString("yyyy-MM-dd") + "\",\"endDate\":\"" + to.ToString("yyyy-MM-dd") + "\"");
@@ -1203,15 +1212,15 @@ namespace PririTia.belveVia
                                     if (dd == null) continue;
                                     if (annotation.annotationDateRange != null) {
                                         // A zero year, month or day in an annotation range acts as
-                                        // a wildcard. The parts are compared separately, not as
-                                        // whole dates.
+                                        // a wildcard: it takes the row's own part, and the ends
+                                        // are then compared as whole dates.
                                         if (
-                                            (annotation.annotationDateRange.startDate.year == 0 || annotation.annotationDateRange.startDate.year <= dd.Value.Year) &&
-                                            (annotation.annotationDateRange.startDate.month == 0 || annotation.annotationDateRange.startDate.month <= dd.Value.Month) &&
-                                            (annotation.annotationDateRange.startDate.day == 0 || annotation.annotationDateRange.startDate.day <= dd.Value.Day) &&
-                                            (annotation.annotationDateRange.endDate.year == 0 || annotation.annotationDateRange.endDate.year >= dd.Value.Year) &&
-                                            (annotation.annotationDateRange.endDate.month == 0 || annotation.annotationDateRange.endDate.month >= dd.Value.Month) &&
-                                            (annotation.annotationDateRange.endDate.day == 0 || annotation.annotationDateRange.endDate.day >= dd.Value.Day)
+                                            (annotation.annotationDateRange.startDate.year == 0 ? dd.Value.Year : annotation.annotationDateRange.startDate.year,
+                                             annotation.annotationDateRange.startDate.month == 0 ? dd.Value.Month : annotation.annotationDateRange.startDate.month,
+                                             annotation.annotationDateRange.startDate.day == 0 ? dd.Value.Day : annotation.annotationDateRange.startDate.day).CompareTo((dd.Value.Year, dd.Value.Month, dd.Value.Day)) <= 0 &&
+                                            (annotation.annotationDateRange.endDate.year == 0 ? dd.Value.Year : annotation.annotationDateRange.endDate.year,
+                                             annotation.annotationDateRange.endDate.month == 0 ? dd.Value.Month : annotation.annotationDateRange.endDate.month,
+                                             annotation.annotationDateRange.endDate.day == 0 ? dd.Value.Day : annotation.annotationDateRange.endDate.day).CompareTo((dd.Value.Year, dd.Value.Month, dd.Value.Day)) >= 0
                                             )
                                         {
                                             if (titles[r] == null) titles[r] = annotation.title;
@@ -1292,7 +1301,7 @@ namespace PririTia.belveVia
                             }
                             else if (dateGrouping == aeCore.g[515]) {
                                 DateTime from = compareStart;
-                                DateTime to = from.AddDays(7 - (int)from.DayOfWeek).Date;
+                                DateTime to = from.AddDays((7 - (int)from.DayOfWeek) % 7).Date;
                                 if (to > compareEnd) to = compareEnd;
                                 while (from <= compareEnd) {
                                     dateRanges.Add("\"startDate\":\"" + from.ToString("yyyy-MM-dd") + "\",\"endDate\":\"" + to.ToString("yyyy-MM-dd") + "\"");
@@ -1379,12 +1388,12 @@ namespace PririTia.belveVia
                                         if (dd == null) continue;
                                         if (annotation.annotationDateRange != null) {
                                             if (
-                                            (annotation.annotationDateRange.startDate.year == 0 || annotation.annotationDateRange.startDate.year <= dd.Value.Year) &&
-                                            (annotation.annotationDateRange.startDate.month == 0 || annotation.annotationDateRange.startDate.month <= dd.Value.Month) &&
-                                            (annotation.annotationDateRange.startDate.day == 0 || annotation.annotationDateRange.startDate.day <= dd.Value.Day) &&
-                                            (annotation.annotationDateRange.endDate.year == 0 || annotation.annotationDateRange.endDate.year >= dd.Value.Year) &&
-                                            (annotation.annotationDateRange.endDate.month == 0 || annotation.annotationDateRange.endDate.month >= dd.Value.Month) &&
-                                            (annotation.annotationDateRange.endDate.day == 0 || annotation.annotationDateRange.endDate.day >= dd.Value.Day)
+                                            (annotation.annotationDateRange.startDate.year == 0 ? dd.Value.Year : annotation.annotationDateRange.startDate.year,
+                                             annotation.annotationDateRange.startDate.month == 0 ? dd.Value.Month : annotation.annotationDateRange.startDate.month,
+                                             annotation.annotationDateRange.startDate.day == 0 ? dd.Value.Day : annotation.annotationDateRange.startDate.day).CompareTo((dd.Value.Year, dd.Value.Month, dd.Value.Day)) <= 0 &&
+                                            (annotation.annotationDateRange.endDate.year == 0 ? dd.Value.Year : annotation.annotationDateRange.endDate.year,
+                                             annotation.annotationDateRange.endDate.month == 0 ? dd.Value.Month : annotation.annotationDateRange.endDate.month,
+                                             annotation.annotationDateRange.endDate.day == 0 ? dd.Value.Day : annotation.annotationDateRange.endDate.day).CompareTo((dd.Value.Year, dd.Value.Month, dd.Value.Day)) >= 0
                                             )
                                             {
                                                 if (titles[r] == null) titles[r] = annotation.title;
@@ -2896,23 +2905,28 @@ namespace PririTia.belveVia
                 StringBuilder sb = new StringBuilder(aeCore.g[593]);
                 if (dimensions.Count > 0) {
                     sb.Append("\"dimensions\":[");
-                    // Each item is followed by a comma, so the arrays rely on the closing text to
-                    // end correctly after a trailing comma.
+                    // A comma goes before each item but the first, so no array ends with one.
+                    bool needComma = false;
                     foreach (string dimension in dimensions) {
                         if (!dimension.StartsWith(aeCore.g[594])) {
+                            if (needComma) sb.Append(',');
+                            needComma = true;
                             sb.Append("{\"name\":\"");
                             sb.Append(dimension);
-                            sb.Append("\"},");
+                            sb.Append("\"}");
                         }
                     }
                     sb.Append(aeCore.g[595]);
                 }
                 if (metrics.Count > 0) {
                     sb.Append("\"metrics\":[");
+                    bool metricComma = false;
                     foreach (string metric in metrics) {
+                        if (metricComma) sb.Append(',');
+                        metricComma = true;
                         sb.Append("{\"name\":\"");
                         sb.Append(metric);
-                        sb.Append("\"},");
+                        sb.Append("\"}");
                     }
                     sb.Append(aeCore.g[595]);
                 }
