@@ -142,15 +142,17 @@ namespace PririTia.belveVia {
                 try {
                     using (AeQxB8w x = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j)) {
                         if ((string)tag == g[1144]) {
-                            // Connector.Aegzj is rebuilt from the full list on every change. Two
-                            // entries with the same key make Add throw, and an entry without the
-                            // separator fails on s[1]; both end in the catch.
-                            Ae7jG8j.Add(Ae5j0qV + aeCore.AeQ6kyj + AeQx7v);
+                            // Connector.Aegzj is rebuilt from the full list and the new entry,
+                            // which goes into the list only once the rebuild took it. A key that
+                            // is already there makes Add throw on that last entry, which ends in
+                            // the catch with the list and the settings as they were.
+                            string added = Ae5j0qV + aeCore.AeQ6kyj + AeQx7v;
                             Connector.Aegzj.Clear();
-                            foreach (string raw in Ae7jG8j) {
+                            foreach (string raw in Ae7jG8j.Append(added)) {
                                 string[] s = raw.Split(aeCore.AeQ6kyj, StringSplitOptions.None);
                                 Connector.Aegzj.Add(s[0], s[1]);
                             }
+                            Ae7jG8j.Add(added);
                             Connector.Ae1qg7b6z.Ae2vgY();
                         } else if ((string)tag == g[1145]) {
                             // Nothing is selected, so nothing is removed and the settings stay as

@@ -251,6 +251,22 @@ namespace PririTia.Tests
         }
 
         [Fact]
+        public async Task ACalculatedMetricUnderATakenNameIsNotListedAndLaterOnesAreTaken()
+        {
+            await WithAccountAndFields();
+            Open();
+            foreach (var (name, formula) in new[] { ("per user", "sessions/2"), ("per user", "sessions/3"), ("other", "sessions/4") })
+            {
+                await Type(8, 0, name);
+                await Type(8, 1, formula);
+                await Press(8, "Add");
+            }
+            Idle();
+            Assert.DoesNotContain("per user" + aeCore.AeQ6kyj + "sessions/3", Items(Pane(8)));
+            Assert.Equal("sessions/4", Connector.Aegzj["other"]);
+        }
+
+        [Fact]
         public async Task APresetPreselectsItsFieldsAndDates()
         {
             Open();
