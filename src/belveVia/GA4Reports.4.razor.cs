@@ -718,17 +718,17 @@ namespace PririTia.belveVia
             SortedDictionary<string, AeGQ4v> sortedFields = new SortedDictionary<string, AeGQ4v>();
             foreach (AeGQ4v item in Connector.Ae7qz9zJ.Values)
             {
-                // On a repeated name both fields are re-added under composite keys that include
-                // Aeq4bYK, so each stays distinct, and the plain key is removed.
-                if (sortedFields.ContainsKey(item.AeQg1kW))
+                // On a repeated category and name both fields are re-added under composite keys
+                // that include Aeq4bYK, so each stays distinct, and the plain key is removed.
+                if (sortedFields.ContainsKey(item.AeQ1vJw + item.AeQg1kW))
                 {
-                    AeGQ4v existing = sortedFields[item.AeQg1kW];
+                    AeGQ4v existing = sortedFields[item.AeQ1vJw + item.AeQg1kW];
                     string existingKey = existing.AeQ1vJw + existing.AeQg1kW + aeCore.g[1138] + existing.Aeq4bYK;
                     if (!sortedFields.ContainsKey(existingKey))
                     {
                         sortedFields.Add(existingKey, existing);
-                        sortedFields.Add(existing.AeQ1vJw + item.AeQg1kW + aeCore.g[1138] + item.Aeq4bYK, item);
-                        sortedFields.Remove(item.AeQg1kW);
+                        sortedFields.Add(item.AeQ1vJw + item.AeQg1kW + aeCore.g[1138] + item.Aeq4bYK, item);
+                        sortedFields.Remove(item.AeQ1vJw + item.AeQg1kW);
                     }
                 }
                 else

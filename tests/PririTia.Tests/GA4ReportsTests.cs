@@ -231,6 +231,15 @@ namespace PririTia.Tests
         }
 
         [Fact]
+        public async Task FieldsOfTheSameCategoryAndNameAreBothListed()
+        {
+            await WithAccountAndFields();
+            Connector.Metadata.Add("countryId", new AeGQ4v("countryId", "Country", null, aeCore.g[580], "Geo", null));
+            Open();
+            Assert.Equal(new[] { "city", "country", "countryId" }, Pane(2).QuerySelectorAll("select")[0].QuerySelectorAll("option:not([disabled])").Select(option => option.GetAttribute("value")));
+        }
+
+        [Fact]
         public async Task CalculatedMetricsAreAddedWithTheLookupAndDeleted()
         {
             await WithAccountAndFields();
