@@ -71,10 +71,11 @@ namespace PririTia.belveVia
                                 {
                                     string ToName = request.Aeq4bYK + " " + Ae8b0qg[AevB] + " " + AeK6vG;
                                     List<string> targets = await AeVG();
-                                    // Appends " †" until the name is not already in the list. For
-                                    // example, if "A" and "A †" are both present, the result is "A
+                                    // Appends " †" until the name is not already in the list, bare
+                                    // or with the prefix that later entries carry. For example, if
+                                    // "A" and "» " + AND + "A †" are both present, the result is "A
                                     // † †".
-                                    while (targets.Contains(ToName))
+                                    while (targets.Contains(ToName) || targets.Contains("» " + AND + ToName))
                                     {
                                         ToName = ToName + " †";
                                     }
@@ -116,7 +117,7 @@ namespace PririTia.belveVia
                                     string ToName = request.Aeq4bYK + " " + AeWyy[AevB] + " " + AeK6vG;
 
                                     List<string> targets = await Aebz();
-                                    while (targets.Contains(ToName))
+                                    while (targets.Contains(ToName) || targets.Contains("» " + AND + ToName))
                                     {
                                         ToName = ToName + " †";
                                     }
@@ -168,7 +169,7 @@ namespace PririTia.belveVia
                                 {
                                     string ToName = request.Aeq4bYK + " " + Ae8b0qg[AevB] + " " + AeK6vG;
                                     List<string> targets = await AeVG();
-                                    while (targets.Contains(ToName))
+                                    while (targets.Contains(ToName) || targets.Contains(OR2 + ToName))
                                     {
                                         ToName = ToName + " †";
                                     }
@@ -206,7 +207,7 @@ namespace PririTia.belveVia
                                     string ToName = request.Aeq4bYK + " " + AeWyy[AevB] + " " + AeK6vG;
 
                                     List<string> targets = await Aebz();
-                                    while (targets.Contains(ToName))
+                                    while (targets.Contains(ToName) || targets.Contains(OR2 + ToName))
                                     {
                                         ToName = ToName + " †";
                                     }

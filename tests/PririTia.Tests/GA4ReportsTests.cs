@@ -369,6 +369,22 @@ namespace PririTia.Tests
         }
 
         [Fact]
+        public async Task AFilterAddedAgainGetsAMarkOfItsOwn()
+        {
+            await WithAccountAndFields();
+            Open();
+            for (int i = 0; i < 3; i++)
+            {
+                await Choose(5, 0, "country");
+                await Choose(5, 1, "contains");
+                await Type(5, 0, "DE");
+                await Press(5, "And");
+            }
+            Idle();
+            Assert.Equal(new[] { "country CONTAINS DE", "» " + aeCore.g[347] + "country CONTAINS DE †", "» " + aeCore.g[347] + "country CONTAINS DE † †" }, Items(Pane(5).QuerySelectorAll("ul")[0]));
+        }
+
+        [Fact]
         public async Task SortRulesAreAddedAscendingAndDescendingAndDeleted()
         {
             await WithAccountAndFields();
