@@ -798,7 +798,7 @@ namespace PririTia.belveVia
                 AewjW = args.ItemData;
                 var t = Task.Run(() =>
                 {
-                    LoadAccountsAsync();
+                    return LoadAccountsAsync();
                 });
                 await t;
                 OnPropertyChanged(aeCore.g[617]);
