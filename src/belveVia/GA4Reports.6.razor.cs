@@ -149,9 +149,9 @@ namespace PririTia.belveVia
 
                         dimFiltExpression.Append("\",\"value\":\"");
 
-                        // The value is inserted into the JSON text without escaping, so a quote or
-                        // backslash in it changes the request body.
-                        dimFiltExpression.Append(dimFiltValue);
+                        // The value is escaped as JSON string text, so a quote or backslash in it
+                        // stays part of the value.
+                        dimFiltExpression.Append(System.Text.Json.JsonEncodedText.Encode(dimFiltValue).Value);
 
                         dimFiltExpression.Append("\",\"caseSensitive\":");
 

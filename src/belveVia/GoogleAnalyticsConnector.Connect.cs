@@ -544,9 +544,9 @@ namespace PririTia.belveVia
                             exp.Append("\",\"stringFilter\":{\"matchType\":\"");
                             exp.Append(matchType);
                             exp.Append("\",\"value\":\"");
-                            // The value is inserted into the JSON without escaping, so quotes or
-                            // backslashes in it produce an invalid body.
-                            exp.Append(matchValue);
+                            // The value is escaped as JSON string text, so quotes or backslashes
+                            // in it stay part of the value.
+                            exp.Append(System.Text.Json.JsonEncodedText.Encode(matchValue ?? string.Empty).Value);
                             exp.Append("\",\"caseSensitive\":");
                             exp.Append(caseSensitive.ToString().ToLower());
                             exp.Append(aeCore.g[473]);
@@ -1674,7 +1674,7 @@ namespace PririTia.belveVia
                         exp.Append("\",\"stringFilter\":{\"matchType\":\"");
                         exp.Append(matchType);
                         exp.Append("\",\"value\":\"");
-                        exp.Append(matchValue);
+                        exp.Append(System.Text.Json.JsonEncodedText.Encode(matchValue ?? string.Empty).Value);
                         exp.Append("\",\"caseSensitive\":");
                         exp.Append(caseSensitive.ToString().ToLower());
                         exp.Append(aeCore.g[473]);
