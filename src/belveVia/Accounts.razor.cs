@@ -278,8 +278,8 @@ namespace PririTia.belveVia
 
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {
-            // Accounts load only once, after the first render. Any loading failure is swallowed so
-            // the spinner is always cleared.
+            // Accounts load only once, after the first render. A loading failure is shown in the
+            // status, and the spinner is always cleared.
             if (!firstRender) return;
             IsBusy = true;
             try
@@ -288,8 +288,9 @@ namespace PririTia.belveVia
                 {
                     await RefreshAccountsAsync();
                 }
-                catch
+                catch (Exception e)
                 {
+                    Status = "!Exception " + e?.Message;
                 }
             }
             finally

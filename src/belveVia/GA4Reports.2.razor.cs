@@ -1005,7 +1005,7 @@ namespace PririTia.belveVia
 
             builder.OpenElement(1016, "div");
             builder.AddAttribute(1017, "class", "ae-grid0");
-            builder.AddAttribute(1018, "style", "grid-row:4;grid-column:1/sopan 2;grid-template-columns:auto 1fr;");
+            builder.AddAttribute(1018, "style", "grid-row:4;grid-column:1/span 2;grid-template-columns:auto 1fr;");
             builder.AddMarkupContent(1019, "<div class=\"ae-text-green\" style=\"grid-column:1;align-self:center;\">Lookup apiFieldNames</div>");
             builder.OpenElement(1020, "div");
             builder.AddAttribute(1021, "style", "grid-column:2;");
