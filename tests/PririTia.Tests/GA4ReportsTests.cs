@@ -231,6 +231,15 @@ namespace PririTia.Tests
         }
 
         [Fact]
+        public async Task FieldsOfTheSameCategoryAndNameAreBothListed()
+        {
+            await WithAccountAndFields();
+            Connector.Metadata.Add("countryId", new AeGQ4v("countryId", "Country", null, aeCore.g[580], "Geo", null));
+            Open();
+            Assert.Equal(new[] { "city", "country", "countryId" }, Pane(2).QuerySelectorAll("select")[0].QuerySelectorAll("option:not([disabled])").Select(option => option.GetAttribute("value")));
+        }
+
+        [Fact]
         public async Task CalculatedMetricsAreAddedWithTheLookupAndDeleted()
         {
             await WithAccountAndFields();
@@ -248,6 +257,22 @@ namespace PririTia.Tests
             Idle();
             Assert.False(Connector.Aegzj.ContainsKey("per user"));
             Assert.Equal(6, Items(Pane(8)).Length);
+        }
+
+        [Fact]
+        public async Task ACalculatedMetricUnderATakenNameIsNotListedAndLaterOnesAreTaken()
+        {
+            await WithAccountAndFields();
+            Open();
+            foreach (var (name, formula) in new[] { ("per user", "sessions/2"), ("per user", "sessions/3"), ("other", "sessions/4") })
+            {
+                await Type(8, 0, name);
+                await Type(8, 1, formula);
+                await Press(8, "Add");
+            }
+            Idle();
+            Assert.DoesNotContain("per user" + aeCore.AeQ6kyj + "sessions/3", Items(Pane(8)));
+            Assert.Equal("sessions/4", Connector.Aegzj["other"]);
         }
 
         [Fact]
@@ -341,6 +366,22 @@ namespace PririTia.Tests
             var script = await opened.WaitAsync(TimeSpan.FromSeconds(5));
             Assert.Contains(Written(808, "raw"), script);
             Assert.DoesNotContain(script, line => line.StartsWith(aeCore.g[1035]) || line.StartsWith(aeCore.g[1036]));
+        }
+
+        [Fact]
+        public async Task AFilterAddedAgainGetsAMarkOfItsOwn()
+        {
+            await WithAccountAndFields();
+            Open();
+            for (int i = 0; i < 3; i++)
+            {
+                await Choose(5, 0, "country");
+                await Choose(5, 1, "contains");
+                await Type(5, 0, "DE");
+                await Press(5, "And");
+            }
+            Idle();
+            Assert.Equal(new[] { "country CONTAINS DE", "» " + aeCore.g[347] + "country CONTAINS DE †", "» " + aeCore.g[347] + "country CONTAINS DE † †" }, Items(Pane(5).QuerySelectorAll("ul")[0]));
         }
 
         [Fact]
