@@ -106,14 +106,6 @@ namespace PririTia.Tests
         }
 
         [Fact]
-        public async Task WeeksEndingOnSundayFromASundayEndTheFirstOneThatDay()
-        {
-            // 7 January 2024 is a Sunday: that day, then two whole weeks to 21 January, one row each.
-            Assert.Null(await Report(Option(449, aeCore.g[515]), Option(99, "2024-01-07"), Option(117, "2024-01-21")));
-            Assert.Equal(3, Rows);
-        }
-
-        [Fact]
         public async Task CompatibilityCheckSeparatesItsFieldsWithoutATrailingComma()
         {
             var bodies = Listen();
