@@ -122,10 +122,10 @@ namespace PririTia
             // popup table is keyed by. If no popup is registered under it, popup stays null and
             // selection stays an empty list.
             route = nm.Uri.Replace(nm.BaseUri, "/");
-            if (aeCore.Aeq2b0bk.ContainsKey(route))
+            if (aeCore.OpenPopups.ContainsKey(route))
             {
-                popup = aeCore.Aeq2b0bk[route];
-                selection = popup.Ae8qXVG;
+                popup = aeCore.OpenPopups[route];
+                selection = popup.Values;
             }
         }
 
@@ -153,7 +153,7 @@ namespace PririTia
                 {
                     // Waits on the shared task only while the flag is false, so the busy state is
                     // not cleared before that work settles.
-                    if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+                    if (!aeCore.IsOnUiContext) await aeCore.UiContext;
                     IsBusy = false;
                     StateHasChanged();
                 }
@@ -183,25 +183,25 @@ namespace PririTia
                 // The cancellation object is disposed when the action ends, whichever button was
                 // pressed. This line needs popup, so a click on a page with no registered popup
                 // lands in the catch below and shows as an exception status.
-                using (var cancellation = new AeQxB8w(popup.Ae5j2z8g8j))
+                using (var cancellation = new CancellationScope(popup.Ae5j2z8g8j))
                 {
                     if (tag is string button)
                     {
                         if (button.Equals("Cancel"))
                         {
-                            await popup.Ae0vWJ();
+                            await popup.CloseDialogAsync();
                         }
                         else if (button.Equals("Help"))
                         {
                             string ep = aeCore.g[645];
-                            aeCore.Aeq4q2wW("https://help.exporter.example/function/" + ep + aeCore.AeqbVb);
+                            aeCore.OpenUrl("https://help.exporter.example/function/" + ep + aeCore.AeqbVb);
                         }
                         else if (button.Equals("OK"))
                         {
                             // Hands the selection back to the popup before closing it; Cancel
                             // closes without doing this.
-                            popup.AevGw = selection;
-                            await popup.Ae0vWJ();
+                            popup.Result = selection;
+                            await popup.CloseDialogAsync();
                         }
                         else if (button.Equals(aeCore.g[646]))
                         {
@@ -218,7 +218,7 @@ namespace PririTia
             {
                 // The same wait as after the first render, so IsBusy drops and the last render
                 // happens only once the shared work allows it.
-                if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext) await aeCore.UiContext;
                 IsBusy = false;
                 StateHasChanged();
             }
@@ -380,7 +380,7 @@ namespace PririTia
                     string address = aeCore.AeVb0w();
                     // Opens a browser on the local address; this is the window the page text warns
                     // the user about.
-                    aeCore.Aeq4q2wW(address + aeCore.g[677]);
+                    aeCore.OpenUrl(address + aeCore.g[677]);
 
                     var query = await aeCore.AeQ2x0g(cts);
 

@@ -21,7 +21,7 @@ namespace PririTia
         protected override void OnInitialized()
         {
             string route = nm.Uri.Replace(nm.BaseUri, "/");
-            aeCore.Aeq2b0bk.TryGetValue(route, out popup);
+            aeCore.OpenPopups.TryGetValue(route, out popup);
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -32,7 +32,7 @@ namespace PririTia
             builder.OpenElement(3, "div");
             builder.AddAttribute(4, "class", "aewiz-content");
             builder.OpenElement(5, "div");
-            builder.AddContent(6, string.Join(" ", popup?.Ae8qXVG ?? new List<string>()));
+            builder.AddContent(6, string.Join(" ", popup?.Values ?? new List<string>()));
             builder.CloseElement();
             builder.OpenElement(7, "input");
             builder.AddAttribute(8, "type", "text");
@@ -61,8 +61,8 @@ namespace PririTia
         private async Task Close(bool ok)
         {
             if (popup == null) return;
-            if (ok && !string.IsNullOrWhiteSpace(path)) popup.AevGw = new List<string>() { path.Trim() };
-            await popup.Ae0vWJ();
+            if (ok && !string.IsNullOrWhiteSpace(path)) popup.Result = new List<string>() { path.Trim() };
+            await popup.CloseDialogAsync();
         }
     }
 }

@@ -2,18 +2,18 @@ using System.Text;
 
 namespace PririTia;
 
-public partial class AeQ4vQv
+public partial class Engine
 {
-    private async Task<string?> Ae3wV5k(string p, bool execute, CancellationTokenSource cts)
+    private async Task<string?> RunTableCommand(string p, bool execute, CancellationTokenSource cts)
     {
         // Cancellation returns the first entry of aeCore.g rather than null; null at the end
         // signals completion.
         if (cts.IsCancellationRequested) return aeCore.g[0];
         // The working table is created on first use so every branch can read the current table.
-        if (!AeQX5vV.ContainsKey("ᴁ Current Table")) AeQX5vV.Add("ᴁ Current Table", new aeTable(this));
-        var current = AeQX5vV["ᴁ Current Table"];
+        if (!Tables.ContainsKey("ᴁ Current Table")) Tables.Add("ᴁ Current Table", new aeTable(this));
+        var current = Tables["ᴁ Current Table"];
 
-        if (Aew3xg.ContainsKey(aeCore.g[247]))
+        if (Options.ContainsKey(aeCore.g[247]))
         {
             var result = new aeTable(this);
             var headers = current.AeY4kY;
@@ -23,11 +23,11 @@ public partial class AeQ4vQv
             var columnCount = current.AeY4kY.Count;
             var rowCount = current.Aeq4xB2j;
 
-            var names = AexGb(aeCore.g[248]);
+            var names = GetOptions(aeCore.g[248]);
             bool strict = false;
             // The strict check only runs when executing, so missing names never fail a
             // non-executing pass.
-            if (execute) strict = AeJ5bk(aeCore.g[249]);
+            if (execute) strict = GetBoolValue(aeCore.g[249]);
             foreach (var key in names)
             {
                 if (cts.IsCancellationRequested) return aeCore.g[0];
@@ -54,16 +54,16 @@ public partial class AeQ4vQv
                     result.Ae2g9qK(key);
                 }
             }
-            AeQX5vV["ᴁ Current Table"] = result;
+            Tables["ᴁ Current Table"] = result;
         }
-        else if (Aew3xg.ContainsKey(aeCore.g[251]))
+        else if (Options.ContainsKey(aeCore.g[251]))
         {
             var columnCount = current.AeY4kY.Count;
             var headers = current.AeY4kY;
             var types = current.Aeqz5zq;
             var indexes = new List<int>();
 
-            var columns = AexGb(aeCore.g[252]);
+            var columns = GetOptions(aeCore.g[252]);
             foreach (var key in columns)
             {
                 // "ZZZ" is a marker, not a column: it extends the selection from the lowest chosen
@@ -89,9 +89,9 @@ public partial class AeQ4vQv
                 }
             }
 
-            if (Aew3xg.ContainsKey(aeCore.g[253]))
+            if (Options.ContainsKey(aeCore.g[253]))
             {
-                var descending = AeJ5bk(aeCore.g[254]);
+                var descending = GetBoolValue(aeCore.g[254]);
                 var groups = new Dictionary<string, List<int>>();
                 var sortKeys = new List<string>();
                 var group = new List<int>();
@@ -160,11 +160,11 @@ public partial class AeQ4vQv
                         else result.Ae2g9qK(headers[source]);
                     }
                 }
-                AeQX5vV["ᴁ Current Table"] = result;
+                Tables["ᴁ Current Table"] = result;
             }
-            else if (Aew3xg.ContainsKey(aeCore.g[255]))
+            else if (Options.ContainsKey(aeCore.g[255]))
             {
-                var descending = AeJ5bk(aeCore.g[254]);
+                var descending = GetBoolValue(aeCore.g[254]);
                 var groups = new Dictionary<double, List<int>>();
                 var sortKeys = new List<double>();
                 var group = new List<int>();
@@ -230,11 +230,11 @@ public partial class AeQ4vQv
                         else result.Ae2g9qK(headers[source]);
                     }
                 }
-                AeQX5vV["ᴁ Current Table"] = result;
+                Tables["ᴁ Current Table"] = result;
             }
-            else if (Aew3xg.ContainsKey(aeCore.g[256]))
+            else if (Options.ContainsKey(aeCore.g[256]))
             {
-                var descending = AeJ5bk(aeCore.g[254]);
+                var descending = GetBoolValue(aeCore.g[254]);
                 var groups = new Dictionary<DateTime, List<int>>();
                 var sortKeys = new List<DateTime>();
                 var group = new List<int>();
@@ -300,10 +300,10 @@ public partial class AeQ4vQv
                         else result.Ae2g9qK(headers[source]);
                     }
                 }
-                AeQX5vV["ᴁ Current Table"] = result;
+                Tables["ᴁ Current Table"] = result;
             }
         }
-        else if (Aew3xg.ContainsKey(aeCore.g[257]))
+        else if (Options.ContainsKey(aeCore.g[257]))
         {
             var headers = current.AeY4kY;
             var types = current.Aeqz5zq;
@@ -641,9 +641,9 @@ public partial class AeQ4vQv
             if (cts.IsCancellationRequested) return aeCore.g[0];
             // Rows left entirely empty by the pivot are expected to be removed by this call.
             var compacted = result.AejXQ(true, false);
-            AeQX5vV["ᴁ Current Table"] = compacted;
+            Tables["ᴁ Current Table"] = compacted;
         }
-        else if (Aew3xg.ContainsKey(aeCore.g[259]))
+        else if (Options.ContainsKey(aeCore.g[259]))
         {
             if (execute)
             {
@@ -654,8 +654,8 @@ public partial class AeQ4vQv
                 var columnCount = current.AeY4kY.Count;
                 var rowCount = current.Aeq4xB2j;
 
-                var named = AexGb(aeCore.g[260]);
-                var letters = AexGb(aeCore.g[261]);
+                var named = GetOptions(aeCore.g[260]);
+                var letters = GetOptions(aeCore.g[261]);
                 // Named headers take precedence; letters are used only when no names were given.
                 if (named.Count > 0)
                 {
@@ -687,10 +687,10 @@ public partial class AeQ4vQv
                         }
                     }
                 }
-                AeQX5vV["ᴁ Current Table"] = result;
+                Tables["ᴁ Current Table"] = result;
             }
         }
-        else if (Aew3xg.ContainsKey(aeCore.g[262]))
+        else if (Options.ContainsKey(aeCore.g[262]))
         {
             if (execute)
             {
@@ -701,18 +701,18 @@ public partial class AeQ4vQv
                 var columnCount = current.AeY4kY.Count;
                 var rowCount = current.Aeq4xB2j;
 
-                var named = AexGb(aeCore.g[263]);
-                var letters = AexGb(aeCore.g[264]);
-                var newName = Aeq7q2bG(aeCore.g[265]);
+                var named = GetOptions(aeCore.g[263]);
+                var letters = GetOptions(aeCore.g[264]);
+                var newName = GetOption(aeCore.g[265]);
                 // Values containing '!' are resolved asynchronously before use.
                 if (newName.Contains(char.ToString('!'))) 
-                    newName = await AeXX1v(newName, cts);
-                var fillValue = Aeq7q2bG(aeCore.g[266]);
-                if (fillValue.Contains(char.ToString('!'))) fillValue = await AeXX1v(fillValue, cts);
-                var fillType = Aeq7q2bG(aeCore.g[267]);
+                    newName = await EvaluateCellReference(newName, cts);
+                var fillValue = GetOption(aeCore.g[266]);
+                if (fillValue.Contains(char.ToString('!'))) fillValue = await EvaluateCellReference(fillValue, cts);
+                var fillType = GetOption(aeCore.g[267]);
                 // Without a fill type the column is filled as text.
                 if (string.IsNullOrEmpty(fillType)) fillType = aeCore.g[268];
-                var after = AeJ5bk(aeCore.g[269]);
+                var after = GetBoolValue(aeCore.g[269]);
 
                 if (named.Count > 0)
                 {
@@ -962,14 +962,14 @@ public partial class AeQ4vQv
                         }
                     }
                 }
-                AeQX5vV["ᴁ Current Table"] = result;
+                Tables["ᴁ Current Table"] = result;
             }
         }
-        else if (Aew3xg.ContainsKey(aeCore.g[276]))
+        else if (Options.ContainsKey(aeCore.g[276]))
         {
-            if (Aew3xg.ContainsKey(aeCore.g[277]))
+            if (Options.ContainsKey(aeCore.g[277]))
             {
-                var commands = AexGb(aeCore.g[277]);
+                var commands = GetOptions(aeCore.g[277]);
 
                 foreach (var cmd in commands)
                 {
@@ -987,12 +987,12 @@ public partial class AeQ4vQv
                     }
                 }
             }
-            if (Aew3xg.ContainsKey(aeCore.g[278]))
+            if (Options.ContainsKey(aeCore.g[278]))
             {
                 var result = new aeTable(this);
                 var headers = current.AeY4kY;
                 var types = current.Aeqz5zq;
-                var cmd = Ae9k2kw(aeCore.g[278]);
+                var cmd = GetOptionText(aeCore.g[278]);
                 // The order is a comma-separated list of letters; unknown letters are dropped and
                 // repeated ones duplicate the column.
                 var order = (cmd ?? string.Empty).Split(',');
@@ -1013,7 +1013,7 @@ public partial class AeQ4vQv
                             result.Ae2g9qK(headers[index]);
                     }
                 }
-                AeQX5vV["ᴁ Current Table"] = result;
+                Tables["ᴁ Current Table"] = result;
             }
         }
         return null;

@@ -442,7 +442,7 @@ namespace PririTia
             if (aeCore.AeQxBQ.ContainsKey(pageKey))
             {
                 pageState = aeCore.AeQxBQ[pageKey];
-                pageItems = pageState.Ae8qXVG;
+                pageItems = pageState.Values;
             }
             // Registers this instance in aeCore so other code can reach the open page.
             aeCore.Aeq9j1jw = this;
@@ -486,7 +486,7 @@ namespace PririTia
                 }
                 finally
                 {
-                    if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+                    if (!aeCore.IsOnUiContext) await aeCore.UiContext;
                     IsBusy = false;
                     StateHasChanged();
                 }
@@ -495,7 +495,7 @@ namespace PririTia
         private async Task Initialize(CancellationTokenSource cts)
         {
             // The scope ties the query list read to the page's cancellation source.
-            using (AeQxB8w scope = new AeQxB8w(pageState.Ae5j2z8g8j))
+            using (CancellationScope scope = new CancellationScope(pageState.Ae5j2z8g8j))
             {
                 Queries = await DatabaseService.Ae9y8gk();
             }
@@ -538,7 +538,7 @@ namespace PririTia
                     {
                         IsBusy = true;
                         string functionName = aeCore.g[697];
-                        aeCore.Aeq4q2wW("https://help.docs-portal.example/function/" + functionName + aeCore.AeqbVb);
+                        aeCore.OpenUrl("https://help.docs-portal.example/function/" + functionName + aeCore.AeqbVb);
                         IsBusy = false;
                         functionName = null;
                     }
@@ -550,7 +550,7 @@ namespace PririTia
             }
             finally
             {
-                if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext) await aeCore.UiContext;
                 StateHasChanged();
             }
         }
@@ -566,7 +566,7 @@ namespace PririTia
                     aeCore.Ae0q6bv5g.Ae4yBw();
                 }
                 catch { }
-                if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext) await aeCore.UiContext;
                 AeYJg();
                 IsBusy = false;
                 StateHasChanged();
@@ -576,12 +576,12 @@ namespace PririTia
                 // Commands are ignored once the page's cancellation source has been cancelled.
                 if (!pageState.Ae5j2z8g8j.IsCancellationRequested)
                 {
-                    if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+                    if (!aeCore.IsOnUiContext) await aeCore.UiContext;
                     IsBusy = true;
                     StateHasChanged();
                     try
                     {
-                        using (AeQxB8w scope = new AeQxB8w(pageState.Ae5j2z8g8j))
+                        using (CancellationScope scope = new CancellationScope(pageState.Ae5j2z8g8j))
                         {
                             if (command == aeCore.g[699])
                             {
@@ -590,7 +590,7 @@ namespace PririTia
                             else if (command == aeCore.g[701])
                             {
                                 string functionName = aeCore.g[697];
-                                aeCore.Aeq4q2wW("https://help.docs-portal.example/function/" + functionName + aeCore.AeqbVb);
+                                aeCore.OpenUrl("https://help.docs-portal.example/function/" + functionName + aeCore.AeqbVb);
                             }
                             else if (command == aeCore.g[702])
                             {
@@ -599,13 +599,13 @@ namespace PririTia
                             else if (command == aeCore.g[704])
                             {
                                 string address = aeCore.g[42] + aeCore.Ae8gj2x + "-" + aeCore.Ae0q6bv5g.Aebz1k + aeCore.g[705];
-                                aeCore.Aeq4q2wW(address);
+                                aeCore.OpenUrl(address);
                                 address = null;
                             }
                         }
                     }
                     catch { }
-                    if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+                    if (!aeCore.IsOnUiContext) await aeCore.UiContext;
                     AeYJg();
                     IsBusy = false;
                     StateHasChanged();
@@ -640,14 +640,14 @@ namespace PririTia
             // status and preview are already cleared at this point.
             if (string.IsNullOrEmpty(queryId) || queryId.StartsWith("ᴁ")) return;
             if (aeCore.Ae0q6bv5g.Aeq8j3jv.IsCancellationRequested) return;
-            if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+            if (!aeCore.IsOnUiContext) await aeCore.UiContext;
             IsBusy = true;
             StateHasChanged();
             try
             {
                 try
                 {
-                    using (AeQxB8w scope = new AeQxB8w(aeCore.Ae0q6bv5g.Aeq8j3jv))
+                    using (CancellationScope scope = new CancellationScope(aeCore.Ae0q6bv5g.Aeq8j3jv))
                     {
                         // When AeYVj is set, the dialog is shown instead of running the query.
                         if (!String.IsNullOrEmpty(aeCore.Ae0q6bv5g.AeYVj))
@@ -690,7 +690,7 @@ namespace PririTia
             }
             finally
             {
-                if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext) await aeCore.UiContext;
                 AeYJg();
                 IsBusy = false;
                 StateHasChanged();
@@ -759,7 +759,7 @@ namespace PririTia
         {
             if (IsBusy || String.IsNullOrEmpty(value) || value.StartsWith("ᴁ")) return;
             if (aeCore.Ae0q6bv5g.Aeq8j3jv.IsCancellationRequested) return;
-            if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+            if (!aeCore.IsOnUiContext) await aeCore.UiContext;
             IsBusy = true;
             StateHasChanged();
             Aew3gG = null;
@@ -769,7 +769,7 @@ namespace PririTia
                 try
                 {
                     /* CANCELLATION TOKEN SOURCE */
-                    using (AeQxB8w scope = new AeQxB8w(aeCore.Ae0q6bv5g.Aeq8j3jv))
+                    using (CancellationScope scope = new CancellationScope(aeCore.Ae0q6bv5g.Aeq8j3jv))
                     {
                         // When AeYVj is set, every command shows the dialog and returns early.
                         // That return skips the selection clear at the end, but the finally block
@@ -818,7 +818,7 @@ namespace PririTia
                                     string originalPath = selected[0].FilePath;
                                     aeQueryRecord result = await aeCore.Ae0q6bv5g.AeQ5x0vK.Aeqjb(selected[0], scope.Ae5j2z8g8j);
                                     aeCore.Ae0q6bv5g.Ae6yv2w(aeCore.g[712] + result.Name);
-                                    if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+                                    if (!aeCore.IsOnUiContext) await aeCore.UiContext;
                                     if (result.Status != "ok")
                                     {
                                         Aew3gG = result.Status;
@@ -946,7 +946,7 @@ namespace PririTia
                                 List<string> lineValues = await aeCore.Ae0q6bv5g.AeQ5x0vK.AeKjy(aeCore.g[700], null, 700, 800, scope.Ae5j2z8g8j);
                                 return;
                             }
-                            string file = await AeQ4vQv.AewwZ(new List<string>() { aeCore.g[722] }, scope.Ae5j2z8g8j);
+                            string file = await Engine.AewwZ(new List<string>() { aeCore.g[722] }, scope.Ae5j2z8g8j);
                             if (!string.IsNullOrEmpty(file))
                             {
                                 aeQueryRecord record = new aeQueryRecord();
@@ -1001,7 +1001,7 @@ namespace PririTia
                                         }
                                     }
                                     aeQueryRecord result = await aeCore.Ae0q6bv5g.AeQ5x0vK.Aeqjb(record, scope.Ae5j2z8g8j);
-                                    if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+                                    if (!aeCore.IsOnUiContext) await aeCore.UiContext;
                                     if (result.Status != "ok")
                                     {
                                         Aew3gG = result.Status;
@@ -1052,7 +1052,7 @@ namespace PririTia
             }
             finally
             {
-                if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext) await aeCore.UiContext;
                 /* END COMMAND */
                 AeYJg();
                 IsBusy = false;
@@ -1085,8 +1085,8 @@ namespace PririTia
             try
             {
                 Ae8bvk = false;
-                aeCore.Ae0q6bv5g.AeQ5x0vK.Aew3xg.Clear();
-                aeCore.Ae0q6bv5g.AeQ5x0vK.AewKQ();
+                aeCore.Ae0q6bv5g.AeQ5x0vK.Options.Clear();
+                aeCore.Ae0q6bv5g.AeQ5x0vK.Reset();
                 StateHasChanged();
                 return true;
             }
@@ -1097,7 +1097,7 @@ namespace PririTia
         {
             // The table is looked up under the fixed key "ᴁ Current Table" before the try, so a
             // missing key throws to the caller. Ae8vk8z catches that and returns false.
-            aeTable table = aeCore.Ae0q6bv5g.AeQ5x0vK.AeQX5vV["ᴁ Current Table"];
+            aeTable table = aeCore.Ae0q6bv5g.AeQ5x0vK.Tables["ᴁ Current Table"];
             try
             {
                 int cellLimit = 20000;
@@ -1418,7 +1418,7 @@ namespace PririTia
                     // log leaves text null.
                     foreach (var line in aeCore.Ae0q6bv5g.Aeb8kk) text = text + line + Environment.NewLine;
                     await aeCore.Ae3xkZ(text, cts);
-                    if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+                    if (!aeCore.IsOnUiContext) await aeCore.UiContext;
                     text = null;
                 }
             }

@@ -39,10 +39,10 @@ namespace PririTia
         {
             AejZgV = nm.Uri.Replace(nm.BaseUri, char.ToString('/'));
 
-            if (aeCore.Aeq2b0bk.ContainsKey(AejZgV))
+            if (aeCore.OpenPopups.ContainsKey(AejZgV))
             {
-                popup = aeCore.Aeq2b0bk[AejZgV];
-                Ae8qXVG = popup.Ae8qXVG;
+                popup = aeCore.OpenPopups[AejZgV];
+                Ae8qXVG = popup.Values;
             }
         }
 
@@ -63,8 +63,8 @@ namespace PririTia
                 // which every load step reads. A run therefore always starts from the source and
                 // never from the output of an earlier run.
                 aeTable currentTable = new aeTable();
-                popup.Aeq4z1z7b.AewQJ(sourceTable, currentTable);
-                popup.Aeq4z1z7b.AeQX5vV["ᴁ Current Table"] = currentTable;
+                popup.Aeq4z1z7b.CopyTable(sourceTable, currentTable);
+                popup.Aeq4z1z7b.Tables["ᴁ Current Table"] = currentTable;
 
                 if (await LoadColumnFunctionAsync())
                 {
@@ -180,7 +180,7 @@ namespace PririTia
             // at targetChoices[i + 1]. Keep this offset if the list is ever built differently.
             targetChoices.Add(Ae6qjQX);
 
-            SortedDictionary<int, string> headers = popup.Aeq4z1z7b.AeQX5vV["ᴁ Current Table"].AeY4kY;
+            SortedDictionary<int, string> headers = popup.Aeq4z1z7b.Tables["ᴁ Current Table"].AeY4kY;
 
             foreach (int i in headers.Keys)
             {
@@ -371,7 +371,7 @@ namespace PririTia
             {
                 // With no stored lines, the key defaults to the first column whose type code is 2,
                 // otherwise to the first column, and every column is selected.
-                SortedDictionary<int, int> columnTypes = popup.Aeq4z1z7b.AeQX5vV["ᴁ Current Table"].Aeqz5zq;
+                SortedDictionary<int, int> columnTypes = popup.Aeq4z1z7b.Tables["ᴁ Current Table"].Aeqz5zq;
 
                 for (int i = 0; i < headers.Count; i++)
                 {
@@ -549,7 +549,7 @@ namespace PririTia
 
             if (AeVy != Ae6qjQX)
             {
-                err = await popup.Aeq4z1z7b.Ae7jVW(AeJZ6kX, false, cts);
+                err = await popup.Aeq4z1z7b.RunBlocks(AeJZ6kX, false, cts);
                 // A returned error gets a step prefix so the message shown says which stage
                 // failed.
                 if (!string.IsNullOrEmpty(err)) return aeCore.g[785] + err;
@@ -564,7 +564,7 @@ namespace PririTia
         /// </summary>
         private void FillModeOptions(int columnIndex)
         {
-            SortedDictionary<int, int> columnTypes = popup.Aeq4z1z7b.AeQX5vV["ᴁ Current Table"].Aeqz5zq;
+            SortedDictionary<int, int> columnTypes = popup.Aeq4z1z7b.Tables["ᴁ Current Table"].Aeqz5zq;
 
             Ae0qBV.Clear();
 
@@ -601,7 +601,7 @@ namespace PririTia
         {
             try
             {
-                AexJk = popup.Aeq4z1z7b.AeQX5vV["ᴁ Current Table"].AeY4kY;
+                AexJk = popup.Aeq4z1z7b.Tables["ᴁ Current Table"].AeY4kY;
                 AebXb.Clear();
                 // With no stored layout lines the layout defaults to the value that
                 // ApplyLayoutFunctionAsync skips, listing every header.
@@ -815,7 +815,7 @@ namespace PririTia
 
             if (Aeqzgz != aeCore.g[787])
             {
-                err = await popup.Aeq4z1z7b.Ae7jVW(AeqBYY, false, cts);
+                err = await popup.Aeq4z1z7b.RunBlocks(AeqBYY, false, cts);
                 if (!string.IsNullOrEmpty(err)) return aeCore.g[807] + err;
             }
             return err;
@@ -829,7 +829,7 @@ namespace PririTia
         {
             try
             {
-                Ae3x5yZ = popup.Aeq4z1z7b.AeQX5vV["ᴁ Current Table"].AeY4kY;
+                Ae3x5yZ = popup.Aeq4z1z7b.Tables["ᴁ Current Table"].AeY4kY;
                 string previous = Aey0y;
                 AeJvq.Clear();
 
@@ -940,7 +940,7 @@ namespace PririTia
             List<string> items = await AeQ5qW();
             if (items.Count > 0)
             {
-                err = await popup.Aeq4z1z7b.Ae7jVW(Aeqw9by, false, cts);
+                err = await popup.Aeq4z1z7b.RunBlocks(Aeqw9by, false, cts);
                 if (!string.IsNullOrEmpty(err)) return aeCore.g[813] + err;
             }
             return err;

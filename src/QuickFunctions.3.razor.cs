@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Syncfusion.Blazor.DropDowns;
 using static PririTia.aeCore;
-using aeQueryBuilder = PririTia.AeQxB8w;
 
 namespace PririTia
 {
@@ -35,7 +34,7 @@ namespace PririTia
             {
                 AekW = args.ItemData;
                 // Create query builder for this function type
-				var qb = new aeQueryBuilder(AeqWZ6y.Ae5j2z8g8j);
+				var qb = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
 
                 try
                 {
@@ -91,10 +90,10 @@ namespace PririTia
             {
                 // IsBusy is cleared here even after an exception, so the page cannot stay stuck
                 // busy.
-                if (!AeQZ6bK)
+                if (!IsOnUiContext)
                 {
                     // Give UI a moment to update and show the message
-                    await AeqjXX; // Thread u/i sync
+                    await UiContext; // Thread u/i sync
                 }
 
                 // Close new busy message and restore regular description
@@ -105,8 +104,8 @@ namespace PririTia
 
 		private async Task<List<string>> FilterAvailableFunctionsAsync()
         {
-            if (!AeQZ6bK)
-                await AeqjXX; // Thread u/i sync
+            if (!IsOnUiContext)
+                await UiContext; // Thread u/i sync
 
 			var result = AebXb.ToList();
 
@@ -140,7 +139,7 @@ namespace PririTia
             {
                 AekB = args.ItemData;
 
-                using (var qb = new aeQueryBuilder(AeqWZ6y.Ae5j2z8g8j))
+                using (var qb = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
                 {
                     // Awaited in order; a failure skips the later calls and goes to the catch
                     // after qb is disposed.
@@ -157,8 +156,8 @@ namespace PririTia
             }
             finally
             {
-                if (!AeQZ6bK)
-                    await AeqjXX; // Thread u/i sync
+                if (!IsOnUiContext)
+                    await UiContext; // Thread u/i sync
 
                 // Close busy message
                 IsBusy = false;

@@ -21,7 +21,7 @@ public partial class QuickFunctions : ComponentBase
     {
       case "Cancel":
         AeqWZ6y.Aeq4z1z7b.Aey8vq.Status = aeCore.g[0];
-        await AeqWZ6y.Ae0vWJ();
+        await AeqWZ6y.CloseDialogAsync();
         return;
     }
 
@@ -37,13 +37,13 @@ public partial class QuickFunctions : ComponentBase
     {
       try
       {
-        using var session = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j);
+        using var session = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
         var command = tag as string;
 
         if (command.Equals("Help"))
         {
           var function = aeCore.g[759];
-          aeCore.Aeq4q2wW("https://help.docs-portal.example/function/"+function+aeCore.AeqbVb);
+          aeCore.OpenUrl("https://help.docs-portal.example/function/"+function+aeCore.AeqbVb);
         }
         else if (command.Equals("OK"))
         {
@@ -74,7 +74,7 @@ public partial class QuickFunctions : ComponentBase
               }
             }
           }
-          // Every field below is set before Ae0vWJ is awaited, so it receives the completed
+          // Every field below is set before CloseDialogAsync is awaited, so it receives the completed
           // record.
           await AeWB(session.Ae5j2z8g8j);
 
@@ -89,7 +89,7 @@ public partial class QuickFunctions : ComponentBase
           AeqWZ6y.Aeq4z1z7b.Aey8vq.AeQvWB = aeCore.Ae0q6bv5g.AeQ5x0vK.Ae6q4xb7z;
           AeqWZ6y.Aeq4z1z7b.Aey8vq.Status = Ae2j9z3zq;
 
-          await AeqWZ6y.Ae0vWJ();
+          await AeqWZ6y.CloseDialogAsync();
         }
         else if (command.Equals(aeCore.g[762]))
         {
@@ -139,7 +139,7 @@ public partial class QuickFunctions : ComponentBase
         }
         else if (command.Equals(aeCore.g[773]))
         {
-          var s = await AeqWZ6y.AeY8jZ(session.Ae5j2z8g8j);
+          var s = await AeqWZ6y.ChooseFolder(session.Ae5j2z8g8j);
           // An empty result keeps the current folder.
           if (!string.IsNullOrEmpty(s))
             Ae0vJ3b = s;
@@ -147,7 +147,7 @@ public partial class QuickFunctions : ComponentBase
         else if (command.Equals(aeCore.g[774]))
         {
           var function = aeCore.g[775];
-          aeCore.Aeq4q2wW("https://help.docs-portal.example/function/"+function+aeCore.AeqbVb);
+          aeCore.OpenUrl("https://help.docs-portal.example/function/"+function+aeCore.AeqbVb);
         }
       }
       catch (Exception ex)
@@ -159,8 +159,8 @@ public partial class QuickFunctions : ComponentBase
     }
     finally
     {
-      // Unless AeQZ6bK is set, the pending AeqjXX task finishes before busy is cleared.
-      if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+      // Unless IsOnUiContext is set, the pending UiContext task finishes before busy is cleared.
+      if (!aeCore.IsOnUiContext) await aeCore.UiContext;
 
       IsBusy = false;
       StateHasChanged();
@@ -182,7 +182,7 @@ public partial class QuickFunctions : ComponentBase
   {
     AeJjY = null;
     await AeArrangeListAsync();
-    using var session = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j);
+    using var session = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
     await BuildLayoutFunctionAsync();
     await ApplyAllFunctionsAsync(session.Ae5j2z8g8j);
     await AeqWZ6y.Aeq4z1z7b.AeJWW(session.Ae5j2z8g8j);
@@ -193,7 +193,7 @@ public partial class QuickFunctions : ComponentBase
   {
     if (AeVX9v != null && AeJjY != null) await AeVX9v.RemoveItemAsync(AeJjY);
     AeJjY = null;
-    using var session = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j);
+    using var session = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
     await BuildLayoutFunctionAsync();
     await ApplyAllFunctionsAsync(session.Ae5j2z8g8j);
     await AeqWZ6y.Aeq4z1z7b.AeJWW(session.Ae5j2z8g8j);
@@ -216,7 +216,7 @@ public partial class QuickFunctions : ComponentBase
       try
       {
         AeQW0j = (bool)args.Value!;
-        using var session = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j);
+        using var session = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
         var csn = new List<string>();
         var text = AeQQB;
         // When Aej9qy is set, the list holds plain names and a selected "letters (name)" label
@@ -257,7 +257,7 @@ public partial class QuickFunctions : ComponentBase
     }
     finally
     {
-      if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+      if (!aeCore.IsOnUiContext) await aeCore.UiContext;
 
       IsBusy = false;
       StateHasChanged();

@@ -25,7 +25,7 @@ namespace PririTia
 			{
 				Aeqzgz = (string?)Arguments?.Value;
 
-				using AeQxB8w MyParameters = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j); 
+				using CancellationScope MyParameters = new CancellationScope(AeqWZ6y.Ae5j2z8g8j); 
 
 				await AeArrangeListAsync();
 
@@ -37,7 +37,7 @@ namespace PririTia
 			finally
 			{
 				// StateHasChanged must run on the renderer's context, so switch back first.
-				if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+				if (!aeCore.IsOnUiContext) await aeCore.UiContext;
 				IsBusy = false; StateHasChanged(); 
 			}
 		}

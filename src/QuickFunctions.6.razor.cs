@@ -13,7 +13,7 @@ public partial class QuickFunctions : ComponentBase
 {
     protected override async Task OnInitializedAsync()
     {
-        if (AeQZ6bK == false) await AeqjXX; // get SynchronizationContext
+        if (IsOnUiContext == false) await UiContext; // get SynchronizationContext
 
         // bind controls to data
         if (AeVX9v != null)
@@ -46,7 +46,7 @@ public partial class QuickFunctions : ComponentBase
             }
         }
 
-        using (var aeSQL = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
+        using (var aeSQL = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
         {
             await BuildLayoutFunctionAsync();
             await ApplyAllFunctionsAsync(aeSQL.Ae5j2z8g8j);
@@ -71,7 +71,7 @@ public partial class QuickFunctions : ComponentBase
         {
             AeqVj = (bool)args.Value;
 
-            using (var aeSQL = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
+            using (var aeSQL = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
             {
                 var aeSelectedColumns = new List<string>();
                 var aeAllColumns = new List<string>();
@@ -170,7 +170,7 @@ public partial class QuickFunctions : ComponentBase
         }
         finally
         {
-            if (AeQZ6bK == false) await AeqjXX;
+            if (IsOnUiContext == false) await UiContext;
 
             IsBusy = false;
             StateHasChanged(); // Update UI
@@ -190,7 +190,7 @@ public partial class QuickFunctions : ComponentBase
         {
             Ae0wg = args?.ItemData;
 
-            using (var aeSQL = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
+            using (var aeSQL = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
             {
                 var aeColumnNames = AeQ4zZ3y.AeY4kY;
                 var aedcolumnrefs = AeQ4zZ3y.Aeqz5zq;
@@ -221,7 +221,7 @@ public partial class QuickFunctions : ComponentBase
         }
         finally
         {
-            if (AeQZ6bK == false) await AeqjXX;
+            if (IsOnUiContext == false) await UiContext;
 
             IsBusy = false;
             StateHasChanged(); // Update UI

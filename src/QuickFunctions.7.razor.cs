@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Components;
 using Syncfusion.Blazor.DropDowns;
-using aeDuckDB = PririTia.AeQxB8w;
 
 namespace PririTia
 {
@@ -26,7 +25,7 @@ namespace PririTia
             { 
                 // A non-bool Value throws here and ends up in the catch below.
                 AeqJ4g = (bool)args.Value;
-                using aeDuckDB db = new aeDuckDB(AeqWZ6y.Ae5j2z8g8j);
+                using CancellationScope db = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
 
                 var list = new List<string>();
                 string tempValue = Aey0y;
@@ -60,8 +59,8 @@ namespace PririTia
             catch (Exception ex) { if (Ae5y6kz != null) Ae5y6kz = "!Exception " + ex?.Message; }
             finally
             {
-                if (!aeCore.AeQZ6bK) // (code may be invoked by internal processes)
-                    await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext) // (code may be invoked by internal processes)
+                    await aeCore.UiContext;
                 // Cleared in finally so a failure never leaves the page locked busy.
                 IsBusy = false;
                 StateHasChanged();
@@ -79,7 +78,7 @@ namespace PririTia
             {
                 Aeq0x = args?.ItemData;
 
-                using aeDuckDB db = new aeDuckDB(AeqWZ6y.Ae5j2z8g8j);
+                using CancellationScope db = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
 
                 // Runs in this order; db is disposed only after all three calls finish.
                 await BuildColumnFunctionAsync();
@@ -89,8 +88,8 @@ namespace PririTia
             catch (Exception ex) { if (Ae5y6kz != null) Ae5y6kz = "!Exception " + ex?.Message; }
             finally
             {
-                if (!aeCore.AeQZ6bK) // (code may be invoked by internal processes)
-                    await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext) // (code may be invoked by internal processes)
+                    await aeCore.UiContext;
                 IsBusy = false;
                 StateHasChanged();
             }
@@ -106,7 +105,7 @@ namespace PririTia
             try
             {
                 AeQ8j = args?.ItemData;
-                using aeDuckDB db = new aeDuckDB(AeqWZ6y.Ae5j2z8g8j);
+                using CancellationScope db = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
 
                 await BuildLayoutFunctionAsync();
                 await ApplyAllFunctionsAsync(db.Ae5j2z8g8j);
@@ -115,8 +114,8 @@ namespace PririTia
             catch (Exception ex) { if (Ae5y6kz != null) Ae5y6kz = "!Exception " + ex?.Message; }
             finally
             {
-                if (!aeCore.AeQZ6bK) // (code may be invoked by internal processes)
-                    await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext) // (code may be invoked by internal processes)
+                    await aeCore.UiContext;
                 IsBusy = false;
                 StateHasChanged();
             }
@@ -137,7 +136,7 @@ namespace PririTia
             try
             {
                 AeVy = args?.ItemData;
-                using AeQxB8w scope = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j);
+                using CancellationScope scope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
 
                 await AeqYg(scope.Ae5j2z8g8j);
                 await BuildColumnFunctionAsync();
@@ -147,8 +146,8 @@ namespace PririTia
             catch (Exception ex) { if (Ae5y6kz != null) Ae5y6kz = "!Exception " + ex?.Message; }
             finally
             {
-                if (!aeCore.AeQZ6bK) // (code may be invoked by internal processes)
-                    await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext) // (code may be invoked by internal processes)
+                    await aeCore.UiContext;
                 IsBusy = false;
                 StateHasChanged();
             }
@@ -165,7 +164,7 @@ namespace PririTia
             try
             {
                 Aeqq2gw = (string)args.Value;
-                using AeQxB8w scope = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j);
+                using CancellationScope scope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
 
                 await BuildTextFunctionAsync();
                 await ApplyAllFunctionsAsync(scope.Ae5j2z8g8j);
@@ -174,8 +173,8 @@ namespace PririTia
             catch (Exception ex) { if (Ae5y6kz != null) Ae5y6kz = "!Exception " + ex?.Message; }
             finally
             {
-                if (!aeCore.AeQZ6bK) // (code may be invoked by internal processes)
-                    await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext) // (code may be invoked by internal processes)
+                    await aeCore.UiContext;
                 IsBusy = false;
                 StateHasChanged();
             }
@@ -195,7 +194,7 @@ namespace PririTia
                 AeQ4zZ3y = new aeTable();
                 // Throws if the key is missing; the error is reported below and
                 // AeqQ7qJ stays unset.
-                AeqWZ6y.Aeq4z1z7b.AewQJ(AeqWZ6y.Aeq4z1z7b.AeQX5vV["ᴁ Current Table"], AeQ4zZ3y);
+                AeqWZ6y.Aeq4z1z7b.CopyTable(AeqWZ6y.Aeq4z1z7b.Tables["ᴁ Current Table"], AeQ4zZ3y);
                 var q = AeqWZ6y.Aeq4z1z7b.Aey8vq;
                 AeqK4j4k = q.FilePath;
                 AeJZ6kX = aeCore.Ae4wG3w(q.Pivot);
@@ -216,8 +215,8 @@ namespace PririTia
                 if (Ae5y6kz != null) Ae5y6kz = "!Exception " + ex?.Message; }
             finally
             {
-                if (!aeCore.AeQZ6bK) // (code may be invoked by internal processes)
-                    await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext) // (code may be invoked by internal processes)
+                    await aeCore.UiContext;
                 IsBusy = false;
                 StateHasChanged();
             }

@@ -129,7 +129,7 @@ namespace PririTia
             Aeq8qg = null;
 
             // The scope wraps the shared token source for the length of both awaited calls.
-            using (AeQxB8w scope = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
+            using (CancellationScope scope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
             {
                 await BuildTextFunctionAsync();
                 await ApplyAllFunctionsAsync(scope.Ae5j2z8g8j);
@@ -143,7 +143,7 @@ namespace PririTia
                 // -1 is always the first entry. When the stored selection is missing or negative,
                 // the fallback below picks this -1, not a real column.
                 List<int> columns = new List<int>() { -1 };
-                foreach (int key in AeqWZ6y.Aeq4z1z7b.AeQX5vV["ᴁ Current Table"].Aeqz5zq.Keys)
+                foreach (int key in AeqWZ6y.Aeq4z1z7b.Tables["ᴁ Current Table"].Aeqz5zq.Keys)
                     columns.Add(key);
                 AeVjvQ = columns;
                 if (AeQQkb < 0 || !AeVjvQ.Contains(AeQQkb))
@@ -168,7 +168,7 @@ namespace PririTia
 
         private void AeqYW(int column, string currentFunction)
         {
-            SortedDictionary<int, int> columnTypes = AeqWZ6y.Aeq4z1z7b.AeQX5vV["ᴁ Current Table"].Aeqz5zq;
+            SortedDictionary<int, int> columnTypes = AeqWZ6y.Aeq4z1z7b.Tables["ᴁ Current Table"].Aeqz5zq;
             ObservableCollection<string> functions = new ObservableCollection<string>();
             string selected_function = null;
             if (columnTypes.ContainsKey(column))
@@ -245,7 +245,7 @@ namespace PririTia
             // A negative column means nothing is selected, so the function list is not rebuilt.
             if (AeQQkb < 0)
                 return;
-            AeVjvQ = AeqWZ6y.Aeq4z1z7b.AeQX5vV["ᴁ Current Table"].AeVjvQ;
+            AeVjvQ = AeqWZ6y.Aeq4z1z7b.Tables["ᴁ Current Table"].AeVjvQ;
             string currentFunction = AevB;
             AeqYW(AeQQkb, currentFunction);
             // The command list is rebuilt only when the column names could be read. Any exception
@@ -261,7 +261,7 @@ namespace PririTia
         {
             try
             {
-                AeK3bb = AeqWZ6y.Aeq4z1z7b.AeQX5vV["ᴁ Current Table"].AeY4kY;
+                AeK3bb = AeqWZ6y.Aeq4z1z7b.Tables["ᴁ Current Table"].AeY4kY;
 
                 string previous = AeQQB;
 
@@ -339,7 +339,7 @@ namespace PririTia
             List<string> items = await Ae0qY9x();
             if (items.Count > 0)
             {
-                err = await AeqWZ6y.Aeq4z1z7b.Ae7jVW(Ae6j2j2qg, false, cts);
+                err = await AeqWZ6y.Aeq4z1z7b.RunBlocks(Ae6j2j2qg, false, cts);
                 if (!string.IsNullOrEmpty(err))
                 {
                     // A failure is returned with a prefix. Success returns null, or the empty
@@ -362,7 +362,7 @@ namespace PririTia
                     // that are not already listed, so no key appears twice.
                     List<int> columns = new List<int>(aeTable.AeQWy5);
                     columns.Add(-1);
-                    foreach (int key in AeqWZ6y.Aeq4z1z7b.AeQX5vV["ᴁ Current Table"].Aeqz5zq.Keys)
+                    foreach (int key in AeqWZ6y.Aeq4z1z7b.Tables["ᴁ Current Table"].Aeqz5zq.Keys)
                         if (aeTable.AeQWy5.Contains(key) == false)
                         {
                             columns.Add(key);
@@ -431,7 +431,7 @@ namespace PririTia
                             }
                             // The range commands below run only if the first batch returned no
                             // error, so a failed first batch leaves the range untouched.
-                            err = await AeqWZ6y.Aeq4z1z7b.Ae7jVW(commands, false, cts);
+                            err = await AeqWZ6y.Aeq4z1z7b.RunBlocks(commands, false, cts);
                             if (err == null)
                             {
                                 commands.Clear();
@@ -443,11 +443,11 @@ namespace PririTia
                                 else
                                     commands.Add("range=" + n);
 
-                                commands.Add(aeCore.g[140] + AevB + " (" + AeqWZ6y.Aeq4z1z7b.AeQX5vV["ᴁ Current Table"].AeXgX + ")");
+                                commands.Add(aeCore.g[140] + AevB + " (" + AeqWZ6y.Aeq4z1z7b.Tables["ᴁ Current Table"].AeXgX + ")");
                                 commands.Add("range=" + n);
                                 commands.Add(aeCore.g[141]);
 
-                                err = await AeqWZ6y.Aeq4z1z7b.Ae7jVW(commands, false, cts);
+                                err = await AeqWZ6y.Aeq4z1z7b.RunBlocks(commands, false, cts);
                             }
                         }
                     }
@@ -469,7 +469,7 @@ namespace PririTia
         {
             Ae6j2j2qg.Clear();
             AevZY.Clear();
-            using (AeQxB8w scope = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
+            using (CancellationScope scope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
             {
                 await AeXX9w();
                 await ApplyAllFunctionsAsync(scope.Ae5j2z8g8j);
@@ -504,7 +504,7 @@ namespace PririTia
             string err = null;
             if (top.Count > 0)
             {
-                err = await AeqWZ6y.Aeq4z1z7b.Ae7jVW(top, false, cts);
+                err = await AeqWZ6y.Aeq4z1z7b.RunBlocks(top, false, cts);
                 if (!string.IsNullOrEmpty(err))
                 {
                     return aeCore.g[820] + err;
@@ -645,7 +645,7 @@ namespace PririTia
             string err = null;
             if (AeWjY.Count > 0)
             {
-                err = await AeqWZ6y.Aeq4z1z7b.Ae7jVW(AeWjY, false, cts);
+                err = await AeqWZ6y.Aeq4z1z7b.RunBlocks(AeWjY, false, cts);
                 if (!string.IsNullOrEmpty(err))
                 {
                     return aeCore.g[828] + err;
@@ -665,7 +665,7 @@ namespace PririTia
                 return;
             }
 
-            using (AeQxB8w scope = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
+            using (CancellationScope scope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
             {
                 await ApplyAllFunctionsAsync(scope.Ae5j2z8g8j);
             }

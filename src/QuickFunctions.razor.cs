@@ -668,7 +668,7 @@ public partial class QuickFunctions : ComponentBase
     private IEnumerable<string> FilterRules => AeXGg;
     private string[] FilterRulesSelected { get => Aeq8qg; set => Aeq8qg = value; }
     // The blocks are built from the rule lists as they show, read back through the engine.
-    private SfListBox<string[], string> ListFilterRules { get => AexJ0w; set { AexJ0w = value; AeqWZ6y.Aeq4z1z7b.AeJu = new AeListSource() { AeQ3jA = value }; } }
+    private SfListBox<string[], string> ListFilterRules { get => AexJ0w; set { AexJ0w = value; AeqWZ6y.Aeq4z1z7b.AeJu = new ListSource() { AeQ3jA = value }; } }
     // The rule lists' selection is bound; nothing else runs when it changes.
     private Func<ListBoxChangeEventArgs<string[], string>, Task> FilterRulesChanged => null;
 
@@ -678,7 +678,7 @@ public partial class QuickFunctions : ComponentBase
     private string SortColumn { get => AeQQB; set => AeQQB = value; }
     private IEnumerable<string> SortRules => AevZY;
     private string[] SortRulesSelected { get => Ae8q3yv; set => Ae8q3yv = value; }
-    private SfListBox<string[], string> ListSortRules { get => AeqWZ6y.Aeq4z1z7b.Aet1?.AeQ3jA; set => AeqWZ6y.Aeq4z1z7b.Aet1 = new AeListSource() { AeQ3jA = value }; }
+    private SfListBox<string[], string> ListSortRules { get => AeqWZ6y.Aeq4z1z7b.Aet1?.AeQ3jA; set => AeqWZ6y.Aeq4z1z7b.Aet1 = new ListSource() { AeQ3jA = value }; }
     private Func<ListBoxChangeEventArgs<string[], string>, Task> SortRulesChanged => null;
     private string MaxRows { get => Aev4jK; set => Aev4jK = value; }
 

@@ -26,7 +26,7 @@ namespace PririTia
         }
 
         /// <summary>Runs the action on the main page's dispatcher, or here when there is none.</summary>
-        public static Task AeOnMainPage(Action action)
+        public static Task RunOnMainPage(Action action)
         {
             if (mainPageContext == null || SynchronizationContext.Current == mainPageContext)
             {

@@ -55,7 +55,7 @@ namespace PririTia
         public static bool Aeq1jbZ = false;
 
         /// <summary>The open popups by route.</summary>
-        public static Dictionary<string, PopupWindow> Aeq2b0bk = new Dictionary<string, PopupWindow>();
+        public static Dictionary<string, PopupWindow> OpenPopups = new Dictionary<string, PopupWindow>();
 
         /// <summary>Lines about this installation that the About page lists.</summary>
         public static IEnumerable<string> Aez()
@@ -71,19 +71,19 @@ namespace PririTia
         internal static readonly AsyncLocal<IJSRuntime> pageWindow = new AsyncLocal<IJSRuntime>();
 
         /// <summary>
-        /// Remembers the page dispatcher this flow runs on, so that AeqjXX can bring the flow back
+        /// Remembers the page dispatcher this flow runs on, so that UiContext can bring the flow back
         /// to it later. A cancellation scope calls it when a handler opens one.
         /// </summary>
-        internal static void AeKeepPage()
+        internal static void KeepPage()
         {
             if (SynchronizationContext.Current != null) page.Value = SynchronizationContext.Current;
         }
 
         /// <summary>True when this flow is on its page's dispatcher, or has no page.</summary>
-        public static bool AeQZ6bK => page.Value == null || SynchronizationContext.Current == page.Value;
+        public static bool IsOnUiContext => page.Value == null || SynchronizationContext.Current == page.Value;
 
         /// <summary>Awaited, brings this flow back onto its page's dispatcher.</summary>
-        public static PageAwaitable AeqjXX => new PageAwaitable(page.Value);
+        public static PageAwaitable UiContext => new PageAwaitable(page.Value);
 
         public readonly struct PageAwaitable : INotifyCompletion
         {
@@ -99,7 +99,7 @@ namespace PririTia
         public static Action<string> OpenInBrowser = url => Process.Start(new ProcessStartInfo(url) { UseShellExecute = true })?.Dispose();
 
         /// <summary>Opens the address in the machine's default browser; does nothing where none starts.</summary>
-        public static void Aeq4q2wW(string url)
+        public static void OpenUrl(string url)
         {
             try
             {

@@ -12,7 +12,7 @@ namespace PririTia
         public aeDatabaseService DatabaseService { get; set; }
 
         /// <summary>The engine that runs the queries.</summary>
-        public AeQ4vQv AeQ5x0vK { get; set; } = new AeQ4vQv();
+        public Engine AeQ5x0vK { get; set; } = new Engine();
 
         /// <summary>The shared log, one line per entry; lines starting with '!' are errors.</summary>
         public List<string> Aeb8kk { get; } = new List<string>();
@@ -26,7 +26,7 @@ namespace PririTia
             {
                 page.AeXqj.Enqueue(line);
                 page.AebY = line;
-                aeCore.AeOnMainPage(() => _ = page.Ae1vJq());
+                aeCore.RunOnMainPage(() => _ = page.Ae1vJq());
             }
         }
 

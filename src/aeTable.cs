@@ -11,11 +11,11 @@ namespace PririTia
     /// </summary>
     public partial class aeTable
     {
-        private readonly AeQ4vQv owner;
+        private readonly Engine owner;
 
         public aeTable() { }
 
-        public aeTable(AeQ4vQv owner)
+        public aeTable(Engine owner)
         {
             this.owner = owner;
         }

@@ -239,10 +239,10 @@ namespace PririTia.belveVia
             // The page's route relative to the base URI is the key used to find the window object
             // and its parameters.
             route = nm.Uri.Replace(nm.BaseUri, aeCore.g[335]);
-            if (aeCore.Aeq2b0bk.ContainsKey(route))
+            if (aeCore.OpenPopups.ContainsKey(route))
             {
-                popupWindow = aeCore.Aeq2b0bk[route];
-                popupParameters = popupWindow.Ae8qXVG;
+                popupWindow = aeCore.OpenPopups[route];
+                popupParameters = popupWindow.Values;
             }
         }
         #endregion
@@ -295,8 +295,8 @@ namespace PririTia.belveVia
             }
             finally
             {
-                if (!aeCore.AeQZ6bK)
-                    await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext)
+                    await aeCore.UiContext;
                 IsBusy = false;
                 StateHasChanged();
             }
@@ -318,7 +318,7 @@ namespace PririTia.belveVia
                 else
                 {
                     popupWindow.Ae5j2z8g8j?.Cancel();
-                    await popupWindow.Ae0vWJ();
+                    await popupWindow.CloseDialogAsync();
                 }
             }
             else if (!IsBusy)
@@ -326,15 +326,15 @@ namespace PririTia.belveVia
                 Status = Accounts.description;
                 if (tag.Equals("Help"))
                 {
-                    aeCore.Aeq4q2wW("https://help.priritia.example/function/" + helpTopic + aeCore.AeqbVb);
+                    aeCore.OpenUrl("https://help.priritia.example/function/" + helpTopic + aeCore.AeqbVb);
                 }
                 else if (tag.Equals("OK"))
                 {
-                    await popupWindow.Ae0vWJ();
+                    await popupWindow.CloseDialogAsync();
                 }
 
-                if (!aeCore.AeQZ6bK)
-                    await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext)
+                    await aeCore.UiContext;
 
             }
 
@@ -354,7 +354,7 @@ namespace PririTia.belveVia
             {
                 try
                 {
-                    using (AeQxB8w cancellation = new AeQxB8w(popupWindow.Ae5j2z8g8j))
+                    using (CancellationScope cancellation = new CancellationScope(popupWindow.Ae5j2z8g8j))
                     {
                         // Exposing the source lets Cancel and Cancel Login stop this action. The
                         // finally block clears it again, including after the early returns for no
@@ -447,8 +447,8 @@ namespace PririTia.belveVia
             finally
             {
                 loginCts = null;
-                if (!aeCore.AeQZ6bK)
-                    await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext)
+                    await aeCore.UiContext;
                 IsBusy = false;
                 StateHasChanged();
             }
@@ -595,7 +595,7 @@ namespace PririTia.belveVia
                 ReferenceName = null;
             }
 
-            aeCore.Aeq4q2wW(loginUrl.ToString());
+            aeCore.OpenUrl(loginUrl.ToString());
 
             await InvokeAsync(StateHasChanged);
 
@@ -652,8 +652,8 @@ namespace PririTia.belveVia
                     // return at once. Replacing it makes this wait block until a fresh OK arrives.
                     if (referenceNameSignal != null && referenceNameSignal.CurrentCount == 1)
                         referenceNameSignal = new SemaphoreSlim(0, 1);
-                    if (!aeCore.AeQZ6bK)
-                        await aeCore.AeqjXX;
+                    if (!aeCore.IsOnUiContext)
+                        await aeCore.UiContext;
 
                     IsBusy = false;
                     StateHasChanged();
@@ -805,8 +805,8 @@ namespace PririTia.belveVia
                     }
                 }
 
-                if (!aeCore.AeQZ6bK)
-                    await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext)
+                    await aeCore.UiContext;
 
             }
 

@@ -27,7 +27,7 @@ namespace PririTia.belveVia {
             await Task.Delay(50);
             try {
                 try {
-                    using (AeQxB8w x = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j)) {
+                    using (CancellationScope x = new CancellationScope(AeqWZ6y.Ae5j2z8g8j)) {
                         AeQ1jjX = x.Ae5j2z8g8j;
                         // Fetch: load the row with no key and no query. A row carrying the error
                         // key puts its text on the page and nothing is stored; a row with no id
@@ -120,7 +120,7 @@ namespace PririTia.belveVia {
                 // set after an error.
                 AeQ1jjX = null;
                 // Remove the busy indicator
-                if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext) await aeCore.UiContext;
                 IsBusy = false;
                 StateHasChanged();
             }
@@ -137,10 +137,10 @@ namespace PririTia.belveVia {
             // Start progress indicator
             await InvokeAsync(StateHasChanged);
             await Task.Delay(50);
-            if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+            if (!aeCore.IsOnUiContext) await aeCore.UiContext;
             try {
                 try {
-                    using (AeQxB8w x = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j)) {
+                    using (CancellationScope x = new CancellationScope(AeqWZ6y.Ae5j2z8g8j)) {
                         if ((string)tag == g[1144]) {
                             // Connector.Aegzj is rebuilt from the full list and the new entry,
                             // which goes into the list only once the rebuild took it. A key that
@@ -177,7 +177,7 @@ namespace PririTia.belveVia {
                 }
             } finally {
                 // Remove the busy indicator
-                if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext) await aeCore.UiContext;
                 IsBusy = false;
                 StateHasChanged();
             }
@@ -188,7 +188,7 @@ namespace PririTia.belveVia {
         /// that returns null gives an empty list, not the fallback.
         /// </summary>
         async Task<List<string>> GetTableData() {
-            if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+            if (!aeCore.IsOnUiContext) await aeCore.UiContext;
             List<string> result = Ae4jbb.ToList();
             if (AeJZ8w != null) {
                 IEnumerable<string> x = AeJZ8w.GetDataList();

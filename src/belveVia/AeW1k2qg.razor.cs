@@ -38,7 +38,7 @@ namespace PririTia.belveVia
                     // The scope object is created with a using declaration, so it is disposed when
                     // the try block ends, even when an exception is thrown. Its Ae5j2z8g8j value
                     // is passed on to the summary step near the end.
-                    using var reportScope = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j);
+                    using var reportScope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
                     // These are the defaults for any report value not matched below. The first
                     // branch sets nothing, so it also keeps these defaults.
                     var dimensionNames = aeCore.g[116];
@@ -528,8 +528,8 @@ namespace PririTia.belveVia
             finally
             {
                 // Before the busy flag is cleared, the load waits on a core task unless the
-                // AeQZ6bK flag is already set.
-                if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+                // IsOnUiContext flag is already set.
+                if (!aeCore.IsOnUiContext) await aeCore.UiContext;
                 IsBusy = false;
                 // StateHasChanged is called directly, not through InvokeAsync, to render the final
                 // state after success or failure.

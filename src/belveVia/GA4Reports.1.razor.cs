@@ -7,7 +7,7 @@ namespace PririTia.belveVia
     {
         private async Task<List<AeqxJZ>> Aeyw()
         {
-            if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+            if (!aeCore.IsOnUiContext) await aeCore.UiContext;
             var reports = new List<AeqxJZ>(AeX3zv);
             if (Ae5jXb != null)
             {
@@ -25,7 +25,7 @@ namespace PririTia.belveVia
         {
             try
             {
-                using (AeQxB8w scope = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
+                using (CancellationScope scope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
                 {
                     string query = args;
                     await AeVXg(query, scope.Ae5j2z8g8j);
@@ -38,7 +38,7 @@ namespace PririTia.belveVia
             }
             finally
             {
-                if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext) await aeCore.UiContext;
                 IsBusy = false;
                 StateHasChanged();
             }
@@ -51,7 +51,7 @@ namespace PririTia.belveVia
             await InvokeAsync(StateHasChanged);
             try
             {
-                using (AeQxB8w scope = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
+                using (CancellationScope scope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
                 {
                     AeY9x7v = new int[1];
                     await AeJ1y1j();
@@ -107,7 +107,7 @@ namespace PririTia.belveVia
             }
             finally
             {
-                if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext) await aeCore.UiContext;
                 IsBusy = false;
                 StateHasChanged();
             }

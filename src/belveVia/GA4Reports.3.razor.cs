@@ -39,10 +39,10 @@ namespace PririTia.belveVia
         protected override void OnInitialized()
         {
             AejZgV = nm.Uri.Replace(nm.BaseUri, aeCore.g[335]);
-            if (aeCore.Aeq2b0bk.ContainsKey(AejZgV))
+            if (aeCore.OpenPopups.ContainsKey(AejZgV))
             {
-                AeqWZ6y = aeCore.Aeq2b0bk[AejZgV];
-                Ae8qXVG = AeqWZ6y.Ae8qXVG;
+                AeqWZ6y = aeCore.OpenPopups[AejZgV];
+                Ae8qXVG = AeqWZ6y.Values;
             }
         }
 

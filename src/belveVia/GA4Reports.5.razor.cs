@@ -387,7 +387,7 @@ namespace PririTia.belveVia
 				await Task.Delay(50);
 				try
 				{
-					using AeQxB8w conn = new(AeqWZ6y.Ae5j2z8g8j);
+					using CancellationScope conn = new(AeqWZ6y.Ae5j2z8g8j);
 					string selectedItem = args.ItemData;
 					FilterFieldName = selectedItem;
 					connectorFolderName = selectedItem;
@@ -409,10 +409,10 @@ namespace PririTia.belveVia
 				}
 				finally
 				{
-					// Waits on aeCore.AeqjXX whenever aeCore.AeQZ6bK is false. This runs in
+					// Waits on aeCore.UiContext whenever aeCore.IsOnUiContext is false. This runs in
 					// finally, so it happens after both success and failure, before the busy flag
 					// is cleared.
-					if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+					if (!aeCore.IsOnUiContext) await aeCore.UiContext;
 					IsBusy = false;
 					StateHasChanged();
 				}
@@ -426,9 +426,9 @@ namespace PririTia.belveVia
         /// </summary>
         private async Task<List<string>> GA4_MetricName_DimensionSearchSelectionOrSearch()
         {
-            // Waits on aeCore.AeqjXX the same way the selection handler does, before any candidate
+            // Waits on aeCore.UiContext the same way the selection handler does, before any candidate
             // is read.
-            if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+            if (!aeCore.IsOnUiContext) await aeCore.UiContext;
             // Copies the collection so the caller can change the returned list without touching
             // GA4_MetricName_Dimension.
             List<string> CandidateList = new List<string>(GA4_MetricName_Dimension);

@@ -34,7 +34,7 @@ namespace PririTia.belveVia
                     SelectedPropertyId = null;
                 }
                 
-                aeCore.Aeq4q2wW(htmlTemplate.ToString());
+                aeCore.OpenUrl(htmlTemplate.ToString());
 
                 await InvokeAsync(StateHasChanged);
 
@@ -112,8 +112,8 @@ namespace PririTia.belveVia
                     if (Connection != null && Connection.CurrentCount == 1)
                         Connection = new SemaphoreSlim(0, 1);
 
-                    if (!aeCore.AeQZ6bK)
-                        await aeCore.AeqjXX;
+                    if (!aeCore.IsOnUiContext)
+                        await aeCore.UiContext;
 
                     IsBusy = false;
                     StateHasChanged();
@@ -178,14 +178,14 @@ namespace PririTia.belveVia
 
             if (AeG9y.Count == 0)
             {
-                using var scope = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j);
+                using var scope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
                 Connector.Ae9xJ0y = aeCore.g[258];
                 await Connector.Ae1qg7b6z.Ae9kgW(AeQVZ9y, AegZ1x, scope.Ae5j2z8g8j);
                 AeQK3x();
             }
 
-            if (!aeCore.AeQZ6bK)
-                await aeCore.AeqjXX;
+            if (!aeCore.IsOnUiContext)
+                await aeCore.UiContext;
 
             try
             {
@@ -197,7 +197,7 @@ namespace PririTia.belveVia
                         // The default entry is added only when the selected id has the g[594]
                         // prefix and no entry with id g[272] already exists.
                         bool addDefault = selected.Id.StartsWith(aeCore.g[594]);
-                        using var itemScope = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j);
+                        using var itemScope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
 
                         var existingItems = await AeJ2x();
                         bool found = false;
@@ -249,8 +249,8 @@ namespace PririTia.belveVia
             {
                 // The method waits until aeCore reports ready before clearing the busy flag,
                 // whether the try block succeeded or failed.
-                if (!aeCore.AeQZ6bK)
-                    await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext)
+                    await aeCore.UiContext;
 
                 IsBusy = false;
                 StateHasChanged();
@@ -275,7 +275,7 @@ namespace PririTia.belveVia
                 {
                     try
                     {
-                        using var scope = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j);
+                        using var scope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
 
                         Ae5jWx = args.ItemData?.Key;
                         Aeqz8zX = Ae5jWx;
@@ -289,8 +289,8 @@ namespace PririTia.belveVia
                 }
                 finally
                 {
-                    if (!aeCore.AeQZ6bK)
-                        await aeCore.AeqjXX;
+                    if (!aeCore.IsOnUiContext)
+                        await aeCore.UiContext;
 
                     IsBusy = false;
                     StateHasChanged();

@@ -33,7 +33,7 @@ namespace PririTia.belveVia
             await Task.Delay(50);
 
             // Waits for the core to be ready before any list or settings work is done.
-            if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+            if (!aeCore.IsOnUiContext) await aeCore.UiContext;
 
             try
             {
@@ -41,7 +41,7 @@ namespace PririTia.belveVia
                 {
                     // The session is disposed when this block ends, including on the early returns
                     // below.
-                    using (AeQxB8w session = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
+                    using (CancellationScope session = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
                     {
                         // Aey0y with every occurrence of Ae4qzvW removed. It stays null if Aey0y
                         // is null, which the check below treats like an empty key.
@@ -324,7 +324,7 @@ namespace PririTia.belveVia
             finally
             {
                 // Waits for the core again before the busy flag is released.
-                if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+                if (!aeCore.IsOnUiContext) await aeCore.UiContext;
 
                 IsBusy = false;
                 // Called directly rather than through InvokeAsync, unlike the other refreshes in

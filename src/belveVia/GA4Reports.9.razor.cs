@@ -36,7 +36,7 @@ namespace PririTia.belveVia
                 {
                     // The params object is disposed when the try block exits, so it is gone before
                     // the finally block runs.
-                    using var params0 = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j);
+                    using var params0 = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
 
                     // Get the full Query string Or comment line ("!")
 
@@ -65,11 +65,11 @@ namespace PririTia.belveVia
 
                 finally
                 {
-                    // Both the success and the failure path wait on aeCore.AeqjXX here whenever
-                    // AeQZ6bK is false, before IsBusy is cleared.
-                    if (aeCore.AeQZ6bK==false)
+                    // Both the success and the failure path wait on aeCore.UiContext here whenever
+                    // IsOnUiContext is false, before IsBusy is cleared.
+                    if (aeCore.IsOnUiContext==false)
                     {
-                        await aeCore.AeqjXX;
+                        await aeCore.UiContext;
                     }
 
                     IsBusy = false;
@@ -89,9 +89,9 @@ namespace PririTia.belveVia
         public async Task<List<string>> AeS0z3()
         {
             // Waits the same way as the handlers before reading the lists.
-            if (aeCore.AeQZ6bK == false)
+            if (aeCore.IsOnUiContext == false)
             {
-                await aeCore.AeqjXX;
+                await aeCore.UiContext;
             }
 
             // Starts from a copy of AejbV. If AejZY exists, its data replaces that copy, and a
@@ -124,14 +124,14 @@ namespace PririTia.belveVia
 
             // This wait runs before the try block, so an exception thrown here skips the finally
             // block and leaves IsBusy true.
-            if (aeCore.AeQZ6bK==false)
+            if (aeCore.IsOnUiContext==false)
             {
-                await aeCore.AeqjXX;
+                await aeCore.UiContext;
             }
 
             try
             {
-                using var params0 = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j);
+                using var params0 = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
 
                 // The tag must be a string; any other type throws InvalidCastException here,
                 // before the catch can see it.
@@ -242,9 +242,9 @@ namespace PririTia.belveVia
             }
             finally
             {
-                if (aeCore.AeQZ6bK==false)
+                if (aeCore.IsOnUiContext==false)
                 {
-                    var awaiter = aeCore.AeqjXX;
+                    var awaiter = aeCore.UiContext;
                     await awaiter;
                 }
 

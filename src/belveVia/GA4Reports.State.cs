@@ -113,7 +113,7 @@ namespace PririTia.belveVia
         /// <summary>The chosen dimensions: the list box's items once it is shown, else a copy of AeQGB.</summary>
         private async Task<List<AeqxJZ>> AeJ2x()
         {
-            if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
+            if (!aeCore.IsOnUiContext) await aeCore.UiContext;
             var dimensions = new List<AeqxJZ>(AeQGB);
             if (Ae5qVK != null)
             {

@@ -19,15 +19,15 @@ namespace PririTia.belveVia
             await InvokeAsync(StateHasChanged);
             // The short delay gives the busy state a chance to render before the work starts.
             await Task.Delay(50);
-            // When aeCore.AeQZ6bK is false, wait for aeCore.AeqjXX before touching data. The same
+            // When aeCore.IsOnUiContext is false, wait for aeCore.UiContext before touching data. The same
             // wait runs again in finally.
-            if (aeCore.AeQZ6bK == false)
-                await aeCore.AeqjXX;
+            if (aeCore.IsOnUiContext == false)
+                await aeCore.UiContext;
             try
             {
                 try
                 {
-                    using (AeQxB8w aeConnection = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
+                    using (CancellationScope aeConnection = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
                     {
                         if (tag.Equals(aeCore.g[1141]))
                         {
@@ -116,8 +116,8 @@ namespace PririTia.belveVia
             }
             finally
             {
-                if (aeCore.AeQZ6bK == false)
-                    await aeCore.AeqjXX;
+                if (aeCore.IsOnUiContext == false)
+                    await aeCore.UiContext;
                 IsBusy = false;
                 StateHasChanged();
             }
@@ -132,15 +132,15 @@ namespace PririTia.belveVia
             // reaching the finally that clears IsBusy.
             if (Aeqb0k.Count == 0)
             {
-                using (AeQxB8w aeConnection = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
+                using (CancellationScope aeConnection = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
                 {
                     Connector.Ae9xJ0y = aeCore.g[258];
                     string aeIdStr = await Connector.Ae1qg7b6z.Ae9kgW(AeQVZ9y, AegZ1x, aeConnection.Ae5j2z8g8j);
                     AeQK3x();
                 }
             }
-            if (aeCore.AeQZ6bK == false)
-                await aeCore.AeqjXX;
+            if (aeCore.IsOnUiContext == false)
+                await aeCore.UiContext;
             try
             {
                 try
@@ -148,7 +148,7 @@ namespace PririTia.belveVia
                     AeqxJZ aeSelected = AeQ2z;
                     if (aeSelected != null)
                     {
-                        using (AeQxB8w aeConnection = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
+                        using (CancellationScope aeConnection = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
                         {
                             List<AeqxJZ> aeCurrentItems = await Aeyw();
                             bool aeExists = false;
@@ -192,8 +192,8 @@ namespace PririTia.belveVia
             }
             finally
             {
-                if (aeCore.AeQZ6bK == false)
-                    await aeCore.AeqjXX;
+                if (aeCore.IsOnUiContext == false)
+                    await aeCore.UiContext;
                 IsBusy = false;
                 StateHasChanged();
             }
@@ -205,7 +205,7 @@ namespace PririTia.belveVia
             {
                 try
                 {
-                    using (AeQxB8w aeConnection = new AeQxB8w(AeqWZ6y.Ae5j2z8g8j))
+                    using (CancellationScope aeConnection = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
                     {
                         string aeValue = args;
                         AebB2b = aeValue;
@@ -237,8 +237,8 @@ namespace PririTia.belveVia
             {
                 // This handler never sets IsBusy, but it clears it. A value change during another
                 // busy operation therefore ends that busy state early.
-                if (aeCore.AeQZ6bK == false)
-                    await aeCore.AeqjXX;
+                if (aeCore.IsOnUiContext == false)
+                    await aeCore.UiContext;
                 IsBusy = false;
                 StateHasChanged();
             }

@@ -297,13 +297,13 @@ namespace PririTia.belveVia
         public async Task<object> AeJ2y0w(string request, CancellationTokenSource cts) {
             if (cts.IsCancellationRequested) return null;
 
-            string accountName = Connector.AeQ3q7j6j.Aeq7q2bG(aeCore.g[440]);
+            string accountName = Connector.AeQ3q7j6j.GetOption(aeCore.g[440]);
             if (string.IsNullOrEmpty(accountName) || accountName.StartsWith('*')) {
                 accountName = await Ae1qJ9xK.Aeqk8b();
             }
             await Ae1qJ9xK.AeqkW(accountName);
-            if (!aeCore.AeQZ6bK) {
-                await aeCore.AeqjXX;
+            if (!aeCore.IsOnUiContext) {
+                await aeCore.UiContext;
             }
             return aeCore.Ae4yGZ(aeCore.g[441] + aeCore.AeQ6kyj + accountName);
         }
@@ -320,15 +320,15 @@ namespace PririTia.belveVia
 
             Aeq1qXK result = new Aeq1qXK();
             string accountName = null;
-            if (Connector.AeQ3q7j6j.AeJ5bk(aeCore.g[442])) {
-                accountName = Connector.AeQ3q7j6j.Aeq7q2bG(aeCore.g[440]);
+            if (Connector.AeQ3q7j6j.GetBoolValue(aeCore.g[442])) {
+                accountName = Connector.AeQ3q7j6j.GetOption(aeCore.g[440]);
                 // The account setting may be a formula; it is evaluated first, and a failed
                 // evaluation becomes an empty name.
                 if (!string.IsNullOrEmpty(accountName) && accountName.Contains(aeCore.g[66])) {
-                    string s = await Connector.AeQ3q7j6j.AeXX1v(accountName, cts);
+                    string s = await Connector.AeQ3q7j6j.EvaluateCellReference(accountName, cts);
                     accountName = s ?? string.Empty;
                 }
-            } else accountName = Connector.AeQ3q7j6j.Aeq7q2bG(aeCore.g[440]);
+            } else accountName = Connector.AeQ3q7j6j.GetOption(aeCore.g[440]);
 
             if (string.IsNullOrEmpty(accountName) || accountName.StartsWith('*')) {
                 string defaultAccount = await Ae1qJ9xK.Aeqk8b();
@@ -339,15 +339,15 @@ namespace PririTia.belveVia
                 return aeCore.Ae4yGZ(aeCore.g[443] + aeCore.AeQ6kyj + accountName);
             }
 
-            List<string> properties = Connector.AeQ3q7j6j.AexGb(aeCore.g[444]);
+            List<string> properties = Connector.AeQ3q7j6j.GetOptions(aeCore.g[444]);
             if (properties.Count > 0) {
-                if (Connector.AeQ3q7j6j.AeJ5bk(aeCore.g[445])) {
+                if (Connector.AeQ3q7j6j.GetBoolValue(aeCore.g[445])) {
                     await LoadAccounts(accountName, cts);
                     // A single property given by name or id is turned into its id by searching the
                     // loaded accounts. Any prefix up to the first '.' is removed first. If nothing
                     // matches, the text is kept as it is.
                     string property = properties[0] ?? string.Empty;
-                    if (!string.IsNullOrEmpty(property) && property.Contains(aeCore.g[66])) property = await AeQ3q7j6j.AeXX1v(property, cts) ?? string.Empty;
+                    if (!string.IsNullOrEmpty(property) && property.Contains(aeCore.g[66])) property = await AeQ3q7j6j.EvaluateCellReference(property, cts) ?? string.Empty;
                     if (!string.IsNullOrEmpty(property) && property.Contains('.')) property = property.Substring(property.IndexOf('.') + 1);
                     bool found = false;
                     foreach (Ae9qZ5qK account in accounts) {
@@ -395,13 +395,13 @@ namespace PririTia.belveVia
                 return aeCore.Ae4yGZ(aeCore.g[448]);
             }
 
-            string dateGrouping = Connector.AeQ3q7j6j.Aeq7q2bG(aeCore.g[449]);
-            string metricsText = Connector.AeQ3q7j6j.Aeq7q2bG(aeCore.g[450]);
+            string dateGrouping = Connector.AeQ3q7j6j.GetOption(aeCore.g[449]);
+            string metricsText = Connector.AeQ3q7j6j.GetOption(aeCore.g[450]);
             List<string> metrics = new List<string>();
             if (!string.IsNullOrEmpty(metricsText))
                 metrics = metricsText.Split(',', StringSplitOptions.RemoveEmptyEntries).ToList();
 
-            string dimensionsText = Connector.AeQ3q7j6j.Aeq7q2bG(aeCore.g[451]);
+            string dimensionsText = Connector.AeQ3q7j6j.GetOption(aeCore.g[451]);
             List<string> dimensions = new List<string>();
             if (!string.IsNullOrEmpty(dimensionsText))
                 dimensions = dimensionsText.Split(',', StringSplitOptions.RemoveEmptyEntries).ToList();
@@ -409,7 +409,7 @@ namespace PririTia.belveVia
             // Load main data map
             await LoadMetadata(accountName, properties[0], cts);
 
-            List<string> categoryMappings = Connector.AeQ3q7j6j.AexGb(aeCore.g[452]);
+            List<string> categoryMappings = Connector.AeQ3q7j6j.GetOptions(aeCore.g[452]);
 
             if (cts.IsCancellationRequested) {
                 return aeCore.Ae4yGZ(aeCore.g[0]);
@@ -428,7 +428,7 @@ namespace PririTia.belveVia
                 }
             }
 
-            string filters = Connector.AeQ3q7j6j.Aeq7q2bG(aeCore.g[284]);
+            string filters = Connector.AeQ3q7j6j.GetOption(aeCore.g[284]);
             if (!string.IsNullOrEmpty(filters)) {
                 foreach (string key in FieldCategories.Keys) {
                     // Field detection in free-text filters relies on the field name being followed
@@ -437,11 +437,11 @@ namespace PririTia.belveVia
                         aeCore.Ae0q6bv5g.Ae6yv2w(aeCore.g[455] + key);
                     }
                 }
-                filters = await AeQ3q7j6j.AeXX1v(filters, cts);
+                filters = await AeQ3q7j6j.EvaluateCellReference(filters, cts);
             }
-            List<string> dimensionFilters = Connector.AeQ3q7j6j.AexGb(aeCore.g[456]);
-            List<string> metricFilters = Connector.AeQ3q7j6j.AexGb(aeCore.g[457]);
-            List<string> sortList = Connector.AeQ3q7j6j.AexGb(aeCore.g[458]);
+            List<string> dimensionFilters = Connector.AeQ3q7j6j.GetOptions(aeCore.g[456]);
+            List<string> metricFilters = Connector.AeQ3q7j6j.GetOptions(aeCore.g[457]);
+            List<string> sortList = Connector.AeQ3q7j6j.GetOptions(aeCore.g[458]);
             List<string> sorts = new List<string>();
             foreach (string sortItem in sortList) {
                 string sort = sortItem;
@@ -453,20 +453,20 @@ namespace PririTia.belveVia
                 sorts.Add(sort);
             }
 
-            string maxRowsText = Connector.AeQ3q7j6j.Aeq7q2bG(aeCore.g[460]);
+            string maxRowsText = Connector.AeQ3q7j6j.GetOption(aeCore.g[460]);
             int maxRows = 0;
             if (!int.TryParse(maxRowsText, out maxRows)) maxRows = 0;
-            bool rawDates = Connector.AeQ3q7j6j.AeJ5bk(aeCore.g[461]);
-            bool durationAsDays = Connector.AeQ3q7j6j.AeJ5bk(aeCore.g[462]);
-            bool excludeFlagged = Connector.AeQ3q7j6j.AeJ5bk(aeCore.g[463]);
-            string period = Connector.AeQ3q7j6j.Aeq7q2bG(aeCore.g[464]);
+            bool rawDates = Connector.AeQ3q7j6j.GetBoolValue(aeCore.g[461]);
+            bool durationAsDays = Connector.AeQ3q7j6j.GetBoolValue(aeCore.g[462]);
+            bool excludeFlagged = Connector.AeQ3q7j6j.GetBoolValue(aeCore.g[463]);
+            string period = Connector.AeQ3q7j6j.GetOption(aeCore.g[464]);
             if (!string.IsNullOrEmpty(period)) {
                 // Period keywords are normalised to upper case with underscores before being
                 // compared to the keyword list.
                 period = period.ToUpper().Replace(' ', '_');
             }
-            bool previousPeriod = Connector.AeQ3q7j6j.AeJ5bk(aeCore.g[465]);
-            bool lastYear = Connector.AeQ3q7j6j.AeJ5bk(aeCore.g[466]);
+            bool previousPeriod = Connector.AeQ3q7j6j.GetBoolValue(aeCore.g[465]);
+            bool lastYear = Connector.AeQ3q7j6j.GetBoolValue(aeCore.g[466]);
 
             // A report needs at least one metric, so the query stops here before any request is
             // made.
@@ -729,16 +729,16 @@ namespace PririTia.belveVia
             // With no preset period, the range comes from the start and end settings, which may be
             // formulas, and is then shifted by the year and move settings.
             if (string.IsNullOrEmpty(period)) {
-                string startText = AffectTodayIfEmpty(AeQ3q7j6j.Aew3xg, "yyyy-MM-dd");
+                string startText = AffectTodayIfEmpty(AeQ3q7j6j.Options, "yyyy-MM-dd");
                 if (startText.Contains(aeCore.g[66])) {
-                    startText = await AeQ3q7j6j.AeXX1v(startText, "yyyy-MM-dd", cts);
+                    startText = await AeQ3q7j6j.EvaluateCellReference(startText, "yyyy-MM-dd", cts);
                 }
-                string endText = AffectTodayIfEmptyEnd(AeQ3q7j6j.Aew3xg, "yyyy-MM-dd");
+                string endText = AffectTodayIfEmptyEnd(AeQ3q7j6j.Options, "yyyy-MM-dd");
                 if (endText.Contains(aeCore.g[66])) {
-                    endText = await AeQ3q7j6j.AeXX1v(endText, "yyyy-MM-dd", cts);
+                    endText = await AeQ3q7j6j.EvaluateCellReference(endText, "yyyy-MM-dd", cts);
                 }
-                string moveCount = AeQ3q7j6j.Aeq7q2bG(aeCore.g[124]);
-                string moveUnit = AeQ3q7j6j.Aeq7q2bG(aeCore.g[125]);
+                string moveCount = AeQ3q7j6j.GetOption(aeCore.g[124]);
+                string moveUnit = AeQ3q7j6j.GetOption(aeCore.g[125]);
                 MoveDateRange(ref startText, ref endText, lastYear, moveCount, moveUnit);
 
                 bool ok1 = DateTime.TryParseExact(startText, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out startDate);
@@ -866,11 +866,11 @@ namespace PririTia.belveVia
             DateTime compareStart = startDate;
             DateTime compareEnd = endDate;
 
-            bool comparePrevious = AeQ3q7j6j.AebXj(aeCore.g[499]);
-            bool compareYear = AeQ3q7j6j.AebXj(aeCore.g[500]);
-            bool compareCustom = AeQ3q7j6j.AebXj(aeCore.g[501]);
-            bool addDifference = AeQ3q7j6j.AebXj(aeCore.g[502]);
-            bool addPercentChange = AeQ3q7j6j.AebXj(aeCore.g[503]);
+            bool comparePrevious = AeQ3q7j6j.OptionExists(aeCore.g[499]);
+            bool compareYear = AeQ3q7j6j.OptionExists(aeCore.g[500]);
+            bool compareCustom = AeQ3q7j6j.OptionExists(aeCore.g[501]);
+            bool addDifference = AeQ3q7j6j.OptionExists(aeCore.g[502]);
+            bool addPercentChange = AeQ3q7j6j.OptionExists(aeCore.g[503]);
 
             // Compare-previous puts the comparison window directly before the main range, ending
             // the day before it starts, with each preset's own length. Presets without a branch
@@ -921,12 +921,12 @@ namespace PririTia.belveVia
                         compareStart = compareStart.AddMonths(-12);
                     }
                 }
-                else if (!string.IsNullOrEmpty(AeQ3q7j6j.Aeq7q2bG(aeCore.g[125]))) {
+                else if (!string.IsNullOrEmpty(AeQ3q7j6j.GetOption(aeCore.g[125]))) {
                     // Custom move ranges: the comparison ends the day before the main start, and
                     // its start is derived by moving back from that end.
                     string startText = aeCore.g[116];
                     string endText = compareStart.AddDays(-1).ToString("yyyy-MM-dd");
-                    AeQ3q7j6j.AeWXw(ref startText, ref endText, "yyyy-MM-dd");
+                    AeQ3q7j6j.MoveDateRange(ref startText, ref endText, "yyyy-MM-dd");
                     bool ok1 = DateTime.TryParseExact(startText, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out compareStart);
                     bool ok2 = DateTime.TryParseExact(endText, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out compareEnd);
                     if (!ok1 || !ok2) {
@@ -948,16 +948,16 @@ namespace PririTia.belveVia
             else if (compareCustom) {
                 // A literal custom date takes priority over its formula. A date that does not
                 // parse leaves DateTime.MinValue in compareStart or compareEnd.
-                string startText = AeQ3q7j6j.Aeq7q2bG(aeCore.g[505], "yyyy-MM-dd");
-                string startFormula = await AeQ3q7j6j.AeXX1v(AeQ3q7j6j.Aeq7q2bG(aeCore.g[506]), "yyyy-MM-dd", cts);
+                string startText = AeQ3q7j6j.GetOption(aeCore.g[505], "yyyy-MM-dd");
+                string startFormula = await AeQ3q7j6j.EvaluateCellReference(AeQ3q7j6j.GetOption(aeCore.g[506]), "yyyy-MM-dd", cts);
                 if (!string.IsNullOrEmpty(startText)) {
                     DateTime.TryParseExact(startText, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out compareStart);
                 }
                 else if (!string.IsNullOrEmpty(startFormula)) {
                     DateTime.TryParseExact(startFormula, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out compareStart);
                 }
-                string endText = AeQ3q7j6j.Aeq7q2bG(aeCore.g[507], "yyyy-MM-dd");
-                string endFormula = await AeQ3q7j6j.AeXX1v(AeQ3q7j6j.Aeq7q2bG(aeCore.g[508]), "yyyy-MM-dd", cts);
+                string endText = AeQ3q7j6j.GetOption(aeCore.g[507], "yyyy-MM-dd");
+                string endFormula = await AeQ3q7j6j.EvaluateCellReference(AeQ3q7j6j.GetOption(aeCore.g[508]), "yyyy-MM-dd", cts);
                 if (!string.IsNullOrEmpty(endText)) {
                     DateTime.TryParseExact(endText, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out compareEnd);
                 }
@@ -996,11 +996,11 @@ namespace PririTia.belveVia
                             startDate = startDate.AddMonths(-12);
                         }
                     }
-                    else if (!string.IsNullOrEmpty(AeQ3q7j6j.Aeq7q2bG(aeCore.g[125]))) {
+                    else if (!string.IsNullOrEmpty(AeQ3q7j6j.GetOption(aeCore.g[125]))) {
                         string startText = aeCore.g[116];
                         string endText = startDate.AddDays(-1).ToString("yyyy-MM-dd");
-                        string moveCount = AeQ3q7j6j.Aeq7q2bG(aeCore.g[124]);
-                        string moveUnit = AeQ3q7j6j.Aeq7q2bG(aeCore.g[125]);
+                        string moveCount = AeQ3q7j6j.GetOption(aeCore.g[124]);
+                        string moveUnit = AeQ3q7j6j.GetOption(aeCore.g[125]);
                         // Goes through the year-aware mover with an empty start, so the new range
                         // ends the day before the old start. That start already carries lastYear,
                         // so the year is not taken off again.
@@ -2069,7 +2069,7 @@ namespace PririTia.belveVia
 
         }
 
-        public Connector(AeQ4vQv settings) {
+        public Connector(Engine settings) {
             // The last connector created becomes the static instance, and its settings are shared
             // through the static property.
             Instance = this;
@@ -2096,8 +2096,8 @@ namespace PririTia.belveVia
             if (cts.IsCancellationRequested) {
                 return values;
             }
-            while (!aeCore.AeQZ6bK) {
-                await aeCore.AeqjXX;
+            while (!aeCore.IsOnUiContext) {
+                await aeCore.UiContext;
             }
             ListValues = new List<string>(values);
             try {
@@ -2982,7 +2982,7 @@ namespace PririTia.belveVia
         internal static string LoadedProperty = null;
         internal static Dictionary<string, string> Mappings = new Dictionary<string, string>();
 
-        public static AeQ4vQv AeQ3q7j6j { get; set; } = null;
+        public static Engine AeQ3q7j6j { get; set; } = null;
 
         internal static List<string> ListValues { get; set; } = new List<string>();
 

@@ -164,10 +164,10 @@ public class GoogleAnalyticsLogin : ComponentBase
         currentPath = nm.Uri.Replace(nm.BaseUri, '/'.ToString());
         // When no popup is registered for this path, popup stays null, and the later popup! uses
         // depend on a registration existing.
-        if (Aeq2b0bk.ContainsKey(currentPath))
+        if (OpenPopups.ContainsKey(currentPath))
         {
-            popup = Aeq2b0bk[currentPath];
-            popupItems = popup.Ae8qXVG;
+            popup = OpenPopups[currentPath];
+            popupItems = popup.Values;
         }
     }
 
@@ -180,7 +180,7 @@ public class GoogleAnalyticsLogin : ComponentBase
             IsBusy = true;
             try
             {
-                using AeQxB8w aewiz = new AeQxB8w(popup!.Ae5j2z8g8j);
+                using CancellationScope aewiz = new CancellationScope(popup!.Ae5j2z8g8j);
                 await Initialize(aewiz.Ae5j2z8g8j);
             }
             catch (Exception ex)
@@ -191,9 +191,9 @@ public class GoogleAnalyticsLogin : ComponentBase
             }
             finally
             {
-                // Waits on AeqjXX unless AeQZ6bK is set, then clears busy and re-renders.
-                if (!AeQZ6bK)
-                    await AeqjXX;
+                // Waits on UiContext unless IsOnUiContext is set, then clears busy and re-renders.
+                if (!IsOnUiContext)
+                    await UiContext;
                 IsBusy = false;
                 StateHasChanged();
             }
@@ -217,18 +217,18 @@ public class GoogleAnalyticsLogin : ComponentBase
         // popup.
         if (result.ContainsKey(g[392]))
         {
-            popup!.AevGw = new List<string>() { result[g[392]] };
-            // The popup token is cancelled before Ae0vWJ runs, and only when it is not already
+            popup!.Result = new List<string>() { result[g[392]] };
+            // The popup token is cancelled before CloseDialogAsync runs, and only when it is not already
             // cancelled.
             if (popup.Ae5j2z8g8j != null && !popup.Ae5j2z8g8j.IsCancellationRequested) popup.Ae5j2z8g8j.Cancel();
-            await popup.Ae0vWJ();
+            await popup.CloseDialogAsync();
         }
         else if (string.IsNullOrEmpty(accountKey))
         {
             Ae5y6kz = g[974];
-            popup!.AevGw = new List<string>() { g[865] + Ae5y6kz };
+            popup!.Result = new List<string>() { g[865] + Ae5y6kz };
             if (popup.Ae5j2z8g8j != null && !popup.Ae5j2z8g8j.IsCancellationRequested) popup.Ae5j2z8g8j.Cancel();
-            await popup.Ae0vWJ();
+            await popup.CloseDialogAsync();
         }
         else
         {
@@ -236,7 +236,7 @@ public class GoogleAnalyticsLogin : ComponentBase
             // popup closes.
             await Ae1qJ9xK.AeXBW(accountKey, result);
             if (popup!.Ae5j2z8g8j != null && !popup.Ae5j2z8g8j.IsCancellationRequested) popup.Ae5j2z8g8j.Cancel();
-            await popup.Ae0vWJ();
+            await popup.CloseDialogAsync();
         }
     }
 
@@ -245,7 +245,7 @@ public class GoogleAnalyticsLogin : ComponentBase
         if (tag.Equals("Help"))
         {
             var topic = g[1201];
-            Aeq4q2wW("https://help.priritia.example/function/" + topic + AeqbVb);
+            OpenUrl("https://help.priritia.example/function/" + topic + AeqbVb);
 
         }
         await Task.Yield();
@@ -280,7 +280,7 @@ public class GoogleAnalyticsLogin : ComponentBase
         {
             // The wrapper is disposed right after the URL is handled, so it lives only for this
             // call.
-            using (AeQxB8w aewiz = new AeQxB8w(popup!.Ae5j2z8g8j))
+            using (CancellationScope aewiz = new CancellationScope(popup!.Ae5j2z8g8j))
             {
                 await aeCore.Ae3xkZ(loginUrl, aewiz.Ae5j2z8g8j);
             }
@@ -303,8 +303,8 @@ public class GoogleAnalyticsLogin : ComponentBase
                 }
             }
 
-            if (!AeQZ6bK)
-                await AeqjXX;
+            if (!IsOnUiContext)
+                await UiContext;
         }
     }
 
@@ -370,7 +370,7 @@ public class GoogleAnalyticsLogin : ComponentBase
             referenceName = null;
         }
 
-        Aeq4q2wW(loginAddress.ToString());
+        OpenUrl(loginAddress.ToString());
 
         await InvokeAsync(StateHasChanged);
 
@@ -419,8 +419,8 @@ public class GoogleAnalyticsLogin : ComponentBase
                 // once. So when the count is already 1, a fresh semaphore at 0 is created before
                 // waiting.
                 if (referenceNameSignal != null && referenceNameSignal.CurrentCount == 1) referenceNameSignal = new(0, 1);
-                if (!AeQZ6bK)
-                    await AeqjXX;
+                if (!IsOnUiContext)
+                    await UiContext;
                 // Clearing IsBusy here is what lets OnButtonClick accept the OK click.
                 IsBusy = false;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using PririTia;
 using Microsoft.AspNetCore.Components;
-using CancellationScope = PririTia.AeQxB8w;
 using ReportItem = PririTia.belveVia.AeqxJZ;
 
 namespace PririTia.belveVia
@@ -51,7 +50,7 @@ namespace PririTia.belveVia
             if (tag.Equals("Help"))
             {
               string helpTopic = aeCore.g[1200];
-              aeCore.OpenUrl("https://help.priritia.example/function/" + helpTopic + aeCore.aeHelpUrlSuffix);
+              aeCore.OpenUrl("https://help.priritia.example/function/" + helpTopic + aeCore.AeqbVb);
             }
             else if (tag.Equals("OK"))
             {
@@ -60,7 +59,7 @@ namespace PririTia.belveVia
               {
                 // The property value is handed to the connector only after OK reports acceptance,
                 // and only then does the dialog close.
-                this.galneLor.aevHolder = this.aeProperty;
+                this.galneLor.Result = this.aeProperty;
                 await this.galneLor.CloseDialogAsync();
               }
             }
@@ -77,8 +76,8 @@ namespace PririTia.belveVia
         {
           // Returns to the stored UI context before touching component state, unless execution has
           // been stopped.
-          if (!aeCore.aeStopExecution)
-            await aeCore.aeSyncContext;
+          if (!aeCore.IsOnUiContext)
+            await aeCore.UiContext;
           this.IsBusy = false;
           this.StateHasChanged();
         }
@@ -116,16 +115,16 @@ namespace PririTia.belveVia
           this.aeEditMode = false;
         }
       }
-      if (!aeCore.aeStopExecution)
-        await aeCore.aeSyncContext;
+      if (!aeCore.IsOnUiContext)
+        await aeCore.UiContext;
       this.IsBusy = false;
       this.StateHasChanged();
     }
 
     private async Task<List<ReportItem>> GetGridDataAsync()
     {
-      if (!aeCore.aeStopExecution)
-        await aeCore.aeSyncContext;
+      if (!aeCore.IsOnUiContext)
+        await aeCore.UiContext;
       List<ReportItem> list = this.aeItems.ToList<ReportItem>();
       // Once the grid exists, its own data list replaces the items copy, and a null list gives an
       // empty result.
@@ -158,8 +157,8 @@ namespace PririTia.belveVia
       }
       finally
       {
-        if (!aeCore.aeStopExecution)
-          await aeCore.aeSyncContext;
+        if (!aeCore.IsOnUiContext)
+          await aeCore.UiContext;
         this.IsBusy = false;
         this.StateHasChanged();
       }

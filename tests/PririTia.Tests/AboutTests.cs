@@ -17,12 +17,12 @@ namespace PririTia.Tests
         public async Task OkHandsThePopupValuesBackAndCancelHandsNothing()
         {
             var values = new List<string>() { "one" };
-            var opened = new AeQ4vQv().AeKjy("/about", values, 700, 800, new CancellationTokenSource());
+            var opened = new Engine().AeKjy("/about", values, 700, 800, new CancellationTokenSource());
             Click(OpenAbout(), "OK");
             Assert.Same(values, await opened.WaitAsync(TimeSpan.FromSeconds(5)));
-            Assert.Empty(aeCore.Aeq2b0bk);
+            Assert.Empty(aeCore.OpenPopups);
 
-            opened = new AeQ4vQv().AeKjy("/about", values, 700, 800, new CancellationTokenSource());
+            opened = new Engine().AeKjy("/about", values, 700, 800, new CancellationTokenSource());
             Click(OpenAbout(), "Cancel");
             Assert.Null(await opened.WaitAsync(TimeSpan.FromSeconds(5)));
         }
@@ -46,7 +46,7 @@ namespace PririTia.Tests
                 string address = url.Substring(0, url.Length - aeCore.g[677].Length);
                 _ = new HttpClient().GetAsync(address + "?" + Uri.EscapeDataString(aeCore.g[678]) + "=1");
             };
-            _ = new AeQ4vQv().AeKjy("/about", null, 700, 800, new CancellationTokenSource());
+            _ = new Engine().AeKjy("/about", null, 700, 800, new CancellationTokenSource());
             var page = OpenAbout();
             Click(page, "Self Test");
             page.WaitForAssertion(() => Assert.Contains(aeCore.g[683], page.Markup), TimeSpan.FromSeconds(10));
@@ -61,7 +61,7 @@ namespace PririTia.Tests
         [Fact]
         public void HelpOpensTheHelpAddress()
         {
-            _ = new AeQ4vQv().AeKjy("/about", null, 700, 800, new CancellationTokenSource());
+            _ = new Engine().AeKjy("/about", null, 700, 800, new CancellationTokenSource());
             var page = OpenAbout();
             Click(page, "Help");
             page.WaitForAssertion(() => Assert.Equal(new[] { "https://help.exporter.example/function/" + aeCore.g[645] + aeCore.AeqbVb }, Opened));

@@ -10,7 +10,7 @@ namespace PririTia.Tests
 
         private IRenderedComponent<Accounts> OpenAccounts(params string[] listed)
         {
-            opened = new AeQ4vQv().AeKjy("/googleanalytics/accounts", null, 700, 800, new CancellationTokenSource());
+            opened = new Engine().AeKjy("/googleanalytics/accounts", null, 700, 800, new CancellationTokenSource());
             var page = RenderAt<Accounts>("/googleanalytics/accounts");
             page.WaitForAssertion(() => Assert.Equal(listed, page.FindAll("li").Select(item => item.TextContent)));
             page.WaitForAssertion(() => Assert.Empty(page.FindAll(".spinner-border")));

@@ -10,13 +10,13 @@ namespace PririTia.Tests
     {
         private static string Option(int key, string value) => aeCore.g[key] + "=" + value;
 
-        private static Task<string> RunQuery(AeQ4vQv engine, string account)
+        private static Task<string> RunQuery(Engine engine, string account)
         {
             var lines = new List<string>() { "FUNCTION " + aeCore.g[548], Option(440, account), Option(444, "123"), Option(450, "sessions"), Option(451, "date"), Option(99, "2024-01-01"), Option(117, "2024-01-31") };
-            return engine.Ae7jVW(lines, true, new CancellationTokenSource());
+            return engine.RunBlocks(lines, true, new CancellationTokenSource());
         }
 
-        private readonly AeQ4vQv engine = new AeQ4vQv();
+        private readonly Engine engine = new Engine();
         private readonly HttpListener listener = new HttpListener();
 
         protected override void Dispose(bool disposing)
@@ -30,10 +30,10 @@ namespace PririTia.Tests
         {
             await Ae1qJ9xK.AeXBW("shop", new Dictionary<string, string>() { { aeCore.g[377], "token" } });
             var lines = new List<string>() { "FUNCTION " + aeCore.g[548], Option(440, "shop"), Option(444, "123"), Option(450, "sessions") };
-            return await engine.Ae7jVW(lines.Concat(options).ToList(), true, new CancellationTokenSource());
+            return await engine.RunBlocks(lines.Concat(options).ToList(), true, new CancellationTokenSource());
         }
 
-        private int Rows => engine.AeQX5vV["ᴁ Current Table"].Aeq4xB2j;
+        private int Rows => engine.Tables["ᴁ Current Table"].Aeq4xB2j;
 
         /// <summary>Points the data API at a listener of the test's own that answers every request with an error and keeps its body.</summary>
         private List<string> Listen()
@@ -62,13 +62,13 @@ namespace PririTia.Tests
         [Fact]
         public async Task QueryEndsAtAnUnlinkedAccountOrAtItsFailedRequest()
         {
-            var engine = new AeQ4vQv();
+            var engine = new Engine();
             Assert.Equal(aeCore.g[443] + aeCore.AeQ6kyj + "shop", await RunQuery(engine, "shop"));
 
             await Ae1qJ9xK.AeXBW("shop", new Dictionary<string, string>() { { aeCore.g[377], "token" } });
             // The report request fails here, and its error comes back as a one-cell table.
             Assert.Null(await RunQuery(engine, "shop"));
-            var table = engine.AeQX5vV["ᴁ Current Table"];
+            var table = engine.Tables["ᴁ Current Table"];
             Assert.Equal(aeCore.g[51], table.AeY4kY[0]);
             Assert.StartsWith("!Exception", table.Ae2q7qXq[0].Single());
         }

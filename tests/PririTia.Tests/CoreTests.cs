@@ -9,7 +9,7 @@ namespace PririTia.Tests
         public void ScopeFollowsItsSourceAndNeverDisposesIt()
         {
             var source = new CancellationTokenSource();
-            var scope = new AeQxB8w(source);
+            var scope = new CancellationScope(source);
             source.Cancel();
             Assert.True(scope.Ae5j2z8g8j.IsCancellationRequested);
             scope.Dispose();
@@ -23,12 +23,12 @@ namespace PririTia.Tests
             bool offPage = false, backOnPage = false;
             await Renderer.Dispatcher.InvokeAsync(async () =>
             {
-                using (new AeQxB8w(new CancellationTokenSource()))
+                using (new CancellationScope(new CancellationTokenSource()))
                 {
                     await Task.Delay(10).ConfigureAwait(false);
-                    offPage = !aeCore.AeQZ6bK;
-                    if (!aeCore.AeQZ6bK) await aeCore.AeqjXX;
-                    backOnPage = Renderer.Dispatcher.CheckAccess() && aeCore.AeQZ6bK;
+                    offPage = !aeCore.IsOnUiContext;
+                    if (!aeCore.IsOnUiContext) await aeCore.UiContext;
+                    backOnPage = Renderer.Dispatcher.CheckAccess() && aeCore.IsOnUiContext;
                 }
             });
             Assert.True(offPage);

@@ -6,7 +6,7 @@ namespace PririTia.Tests
     /// <summary>The table commands run through the engine's runner, as the pages hand them blocks.</summary>
     public class EngineTests : PageTest
     {
-        private readonly AeQ4vQv engine = new AeQ4vQv();
+        private readonly Engine engine = new Engine();
 
         public EngineTests()
         {
@@ -14,16 +14,16 @@ namespace PririTia.Tests
             table.addColumn(new[] { "b", "a" }, "Name");
             table.addColumn(new double?[] { 1, 2 }, "Sales");
             table.addColumn(new DateTime?[] { new DateTime(2024, 1, 2), null }, "Date");
-            engine.AeQX5vV["ᴁ Current Table"] = table;
+            engine.Tables["ᴁ Current Table"] = table;
         }
 
-        private aeTable Current => engine.AeQX5vV["ᴁ Current Table"];
+        private aeTable Current => engine.Tables["ᴁ Current Table"];
 
         private static string Option(int key, string value) => aeCore.g[key] + "=" + value;
 
         private Task<string> Run(bool execute, params string[] lines)
         {
-            return engine.Ae7jVW(new[] { "FUNCTION test" }.Concat(lines).ToList(), execute, new CancellationTokenSource());
+            return engine.RunBlocks(new[] { "FUNCTION test" }.Concat(lines).ToList(), execute, new CancellationTokenSource());
         }
 
         private string[] Headers => Current.AeY4kY.Values.ToArray();
@@ -45,7 +45,7 @@ namespace PririTia.Tests
         {
             var table = new aeTable(engine);
             foreach (string header in new[] { "Key", "10", "9", "2024-03-01", "100" }) table.addColumn(new[] { header + "!" }, header);
-            engine.AeQX5vV["ᴁ Current Table"] = table;
+            engine.Tables["ᴁ Current Table"] = table;
 
             Assert.Null(await Run(true, aeCore.g[251], Option(252, "B"), Option(252, "ZZZ"), aeCore.g[255], Option(254, aeCore.g[98])));
             Assert.Equal(new[] { "Key", "100", "10", "9", "2024-03-01" }, Headers);
@@ -66,7 +66,7 @@ namespace PririTia.Tests
             table.addColumn(new double?[] { 1, 2 }, "Sales");
             table.addColumn(new double?[] { 10, null }, "Sales-2");
             table.addColumn(new double?[] { 100, 200 }, "Sales-3");
-            engine.AeQX5vV["ᴁ Current Table"] = table;
+            engine.Tables["ᴁ Current Table"] = table;
 
             Assert.Null(await Run(true, aeCore.g[257]));
             Assert.Equal(new[] { "ID", "Sales" }, Headers);
@@ -130,12 +130,12 @@ namespace PririTia.Tests
         public async Task RunsEachBlockAndStopsWhenCancelled()
         {
             var lines = new List<string>() { "FUNCTION one", aeCore.g[259], Option(260, "Sales"), aeCore.g[723], "FUNCTION two", aeCore.g[259], Option(260, "Date") };
-            Assert.Null(await engine.Ae7jVW(lines, true, new CancellationTokenSource()));
+            Assert.Null(await engine.RunBlocks(lines, true, new CancellationTokenSource()));
             Assert.Equal(new[] { "Name" }, Headers);
 
             var cancelled = new CancellationTokenSource();
             cancelled.Cancel();
-            Assert.Equal(aeCore.g[0], await engine.Ae7jVW(lines, true, cancelled));
+            Assert.Equal(aeCore.g[0], await engine.RunBlocks(lines, true, cancelled));
         }
     }
 }

@@ -38,7 +38,7 @@ namespace PririTia.Tests
         /// <summary>Opens the wizard as the engine does, with the saved script, and waits until it is filled.</summary>
         private void Open(params string[] script)
         {
-            opened = new AeQ4vQv().AeKjy(aeCore.Ae0q6bv5g.Ae1v7kY[0].Id, script.ToList(), 900, 900, opener);
+            opened = new Engine().AeKjy(aeCore.Ae0q6bv5g.Ae1v7kY[0].Id, script.ToList(), 900, 900, opener);
             page = RenderAt<GA4Reports>(aeCore.Ae0q6bv5g.Ae1v7kY[0].Id);
             page.WaitForAssertion(() => Assert.NotEmpty(Pane(8).QuerySelectorAll("li")));
             Idle();

@@ -10,7 +10,7 @@ namespace PririTia.Tests
 
         private IRenderedComponent<GoogleAnalyticsLogin> OpenLogin()
         {
-            opened = new AeQ4vQv().AeKjy("/googleanalytics/login", null, 700, 800, new CancellationTokenSource());
+            opened = new Engine().AeKjy("/googleanalytics/login", null, 700, 800, new CancellationTokenSource());
             var page = RenderAt<GoogleAnalyticsLogin>("/googleanalytics/login");
             page.WaitForAssertion(() => Assert.Single(Opened));
             Assert.Equal(Opened[0], page.Find("fieldset input").GetAttribute("value"));

@@ -26,7 +26,7 @@ namespace PririTia.Tests
             aeCore.Aexjj = Path.Combine(Folder, "output");
             aeCore.OpenInBrowser = url => Opened.Add(url);
             Connector.AdminApiAlpha = Connector.AdminApiBeta = Connector.DataApi = "http://127.0.0.1:9/";
-            aeCore.Aeq2b0bk.Clear();
+            aeCore.OpenPopups.Clear();
             aeCore.Ae0q6bv5g = new aeHost() { DatabaseService = new aeDatabaseService(aeCore.Ae5x1v0k) };
             Services.AddSingleton(aeCore.Ae0q6bv5g.DatabaseService);
             belveVia.GoogleAccountStore.StoredValues.Clear();
@@ -43,8 +43,8 @@ namespace PririTia.Tests
         /// <summary>The popup the engine opened at route, once it is open.</summary>
         protected static PopupWindow Popup(string route)
         {
-            Assert.True(SpinWait.SpinUntil(() => aeCore.Aeq2b0bk.ContainsKey(route), 5000), "no popup at " + route);
-            return aeCore.Aeq2b0bk[route];
+            Assert.True(SpinWait.SpinUntil(() => aeCore.OpenPopups.ContainsKey(route), 5000), "no popup at " + route);
+            return aeCore.OpenPopups[route];
         }
 
         /// <summary>Renders the page as the browser shows it at route.</summary>

@@ -71,11 +71,11 @@ namespace PririTia.Tests
             foreach (string command in new[] { "Google Analytics", "Load Query" })
             {
                 Click(page, command);
-                Popup(aeCore.g[700]).Ae0vWJ();
+                Popup(aeCore.g[700]).CloseDialogAsync();
                 page.WaitForAssertion(() => Assert.DoesNotContain("spinner-border", page.Markup));
             }
             Click(page, "License");
-            Popup(aeCore.g[700]).Ae0vWJ();
+            Popup(aeCore.g[700]).CloseDialogAsync();
         }
 
         [Fact]
@@ -102,16 +102,16 @@ namespace PririTia.Tests
             Click(page, "Google Analytics");
 
             var wizard = Popup("/googleanalytics/ga4reports");
-            Assert.Empty(wizard.Ae8qXVG);
-            wizard.AevGw = new List<string>() { "FUNCTION script", aeCore.g[276] };
-            await wizard.Ae0vWJ();
+            Assert.Empty(wizard.Values);
+            wizard.Result = new List<string>() { "FUNCTION script", aeCore.g[276] };
+            await wizard.CloseDialogAsync();
 
             var quickFunctions = Popup("/quickfunctions");
             var engine = quickFunctions.Aeq4z1z7b;
-            Assert.True(engine.AeQX5vV.ContainsKey("ᴁ Current Table"));
+            Assert.True(engine.Tables.ContainsKey("ᴁ Current Table"));
             engine.Aey8vq.FilePath = old.FilePath;
             engine.Aey8vq.Status = null;
-            await quickFunctions.Ae0vWJ();
+            await quickFunctions.CloseDialogAsync();
 
             page.WaitForAssertion(() => Assert.Equal("ok", page.Find(".ae-text-red").TextContent));
             var stored = Assert.Single(await database.Ae9y8gk());
@@ -141,15 +141,15 @@ namespace PririTia.Tests
             SelectRow(page, "keep");
             Click(page, "Edit");
             var wizard = Popup("/googleanalytics/ga4reports");
-            Assert.Equal(new List<string>() { "FUNCTION keep" }, wizard.Ae8qXVG);
-            await wizard.Ae0vWJ();
+            Assert.Equal(new List<string>() { "FUNCTION keep" }, wizard.Values);
+            await wizard.CloseDialogAsync();
             page.WaitForAssertion(() => Assert.Equal(aeCore.g[0], page.Find(".ae-text-red").TextContent));
 
             SelectRow(page, "keep");
             Click(page, "Schedule");
             var schedule = Popup(aeCore.g[716]);
             aeCore.Ae0q6bv5g.AeQ5x0vK.Aeqzz2w.ScheduleType = "daily";
-            await schedule.Ae0vWJ();
+            await schedule.CloseDialogAsync();
             page.WaitForAssertion(() => Assert.Equal("daily", database.Ae9y8gk().Result.Single().ScheduleType));
         }
 
@@ -171,15 +171,15 @@ namespace PririTia.Tests
 
             Click(page, "Load Query");
             var chooser = Popup("/choosepath");
-            Assert.Equal(new List<string>() { aeCore.g[722] }, chooser.Ae8qXVG);
-            chooser.AevGw = new List<string>() { file };
-            await chooser.Ae0vWJ();
+            Assert.Equal(new List<string>() { aeCore.g[722] }, chooser.Values);
+            chooser.Result = new List<string>() { file };
+            await chooser.CloseDialogAsync();
             var wizard = Popup("/googleanalytics/ga4reports");
-            wizard.AevGw = new List<string>() { "FUNCTION loaded" };
-            await wizard.Ae0vWJ();
+            wizard.Result = new List<string>() { "FUNCTION loaded" };
+            await wizard.CloseDialogAsync();
             var quickFunctions = Popup("/quickfunctions");
             quickFunctions.Aeq4z1z7b.Aey8vq.Status = null;
-            await quickFunctions.Ae0vWJ();
+            await quickFunctions.CloseDialogAsync();
             page.WaitForAssertion(() => Assert.Equal(Stored("FUNCTION loaded"), database.Ae9y8gk().Result.Single().Function));
         }
 
@@ -190,7 +190,7 @@ namespace PririTia.Tests
             var engine = aeCore.Ae0q6bv5g.AeQ5x0vK;
             var table = new aeTable(engine);
             table.addColumn(new[] { "first", "second" }, "Name");
-            engine.AeQX5vV["ᴁ Current Table"] = table;
+            engine.Tables["ᴁ Current Table"] = table;
             await engine.AeJWW(new CancellationTokenSource());
             // The cells are written inside the sheet's table by the page's own HTML fragments.
             page.WaitForAssertion(() => Assert.Contains("sheetgrid", page.Markup));

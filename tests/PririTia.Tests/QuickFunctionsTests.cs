@@ -10,7 +10,7 @@ namespace PririTia.Tests
     public class QuickFunctionsTests : PageTest
     {
         private static string[] g => aeCore.g;
-        private AeQ4vQv engine => aeCore.Ae0q6bv5g.AeQ5x0vK;
+        private Engine engine => aeCore.Ae0q6bv5g.AeQ5x0vK;
         private aeQueryRecord record;
         private Task<List<string>> closed;
         private readonly CancellationTokenSource opener = new CancellationTokenSource();
@@ -32,7 +32,7 @@ namespace PririTia.Tests
             table.addColumn(new double?[] { 3, 1 }, "Sales");
             table.addColumn(new[] { "north", "south" }, "Region");
             table.addColumn(new DateTime?[] { new DateTime(2024, 1, 2), null }, "Date");
-            engine.AeQX5vV["ᴁ Current Table"] = table;
+            engine.Tables["ᴁ Current Table"] = table;
             record = engine.Aey8vq = query ?? new aeQueryRecord() { Name = "query" };
             closed = engine.AeKjy("/quickfunctions", null, 700, 800, opener);
             var page = RenderAt<QuickFunctions>("/quickfunctions");
@@ -217,8 +217,8 @@ namespace PririTia.Tests
             var page = Open();
             Click(page, "Browse...");
             var chooser = Popup("/choosepath");
-            chooser.AevGw = new List<string>() { Folder };
-            await chooser.Ae0vWJ();
+            chooser.Result = new List<string>() { Folder };
+            await chooser.CloseDialogAsync();
             page.WaitForAssertion(() => Assert.Equal(Folder, Section(page, "Write to Text File").QuerySelector("input.e-textbox").GetAttribute("value")));
             await Act(Section(page, "Write to Text File").QuerySelector("select"), g[326]);
             await Act(Section(page, "Write to Text File").QuerySelectorAll("input.e-textbox")[2], "out.txt");
@@ -233,7 +233,7 @@ namespace PririTia.Tests
             Assert.Equal(new[] { "FUNCTION " + g[825] + "out.txt", g[730] + Folder, g[822], g[731] + "out.txt", g[826], g[729] }, Lines(record.WriteToTextFile));
             Assert.Null(record.Status);
             Assert.True(record.LastRun > DateTime.Now.AddMinutes(-1));
-            Assert.Empty(aeCore.Aeq2b0bk);
+            Assert.Empty(aeCore.OpenPopups);
         }
 
         [Fact]
@@ -277,12 +277,12 @@ namespace PririTia.Tests
             var page = Open();
             var other = new aeTable(engine);
             other.addColumn(new[] { "x" }, "Other");
-            engine.AeQX5vV["ᴁ Current Table"] = other;
+            engine.Tables["ᴁ Current Table"] = other;
             await engine.AeJWW(new CancellationTokenSource());
             main.WaitForAssertion(() => Assert.Contains("Other", main.Markup));
 
             await Act(page.Find("button[title=refresh]"));
-            var current = engine.AeQX5vV["ᴁ Current Table"];
+            var current = engine.Tables["ᴁ Current Table"];
             Assert.Equal(new[] { "Name", "Sales", "Region", "Date" }, current.AeY4kY.Values);
             main.WaitForAssertion(() => Assert.Contains("sheetgrid", main.Markup));
             string sheet = main.Markup.Substring(main.Markup.IndexOf("sheetgrid"));
@@ -290,7 +290,7 @@ namespace PririTia.Tests
             Assert.DoesNotContain("Other", sheet);
 
             await Act(Section(page, "Arrange").QuerySelector("input[value='" + g[790] + "']"), g[790]);
-            aeCore.Aeq2b0bk["/quickfunctions"].Ae5j2z8g8j.Cancel();
+            aeCore.OpenPopups["/quickfunctions"].Ae5j2z8g8j.Cancel();
             await Act(page.Find("button[title=refresh]"));
             var status = page.Find(".aewiz-header div:nth-child(2)");
             Assert.Equal(g[807] + g[0], status.TextContent);

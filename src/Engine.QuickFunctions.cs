@@ -7,13 +7,13 @@ namespace PririTia
     /// The engine's parts that Quick Functions uses: the page's rule lists, which its blocks are
     /// built from, and the matching of a typed value.
     /// </summary>
-    public partial class AeQ4vQv
+    public partial class Engine
     {
         /// <summary>The filter rules list of the Quick Functions page.</summary>
-        public AeListSource AeJu { get; set; }
+        public ListSource AeJu { get; set; }
 
         /// <summary>The sort rules list of the Quick Functions page.</summary>
-        public AeListSource Aet1 { get; set; }
+        public ListSource Aet1 { get; set; }
 
         /// <summary>
         /// Matches the text against the pattern: gives the number of matches, the first one in
@@ -29,7 +29,7 @@ namespace PririTia
     }
 
     /// <summary>A list a page shows: Ae70g(AeQ3jA) gives its items in their current order.</summary>
-    public class AeListSource
+    public class ListSource
     {
         public SfListBox<string[], string> AeQ3jA { get; set; }
 

@@ -6,7 +6,7 @@ namespace PririTia
     /// The engine's query calls: a new query and an edit through the wizard and Quick Functions,
     /// the run of a saved query, the text file a query writes, and the choice of a file.
     /// </summary>
-    public partial class AeQ4vQv
+    public partial class Engine
     {
         /// <summary>The query that Quick Functions works on.</summary>
         public aeQueryRecord Aey8vq { get; set; }
@@ -20,32 +20,32 @@ namespace PririTia
         /// <summary>Shows the working table in the main page's sheet preview.</summary>
         public Task AeJWW(CancellationTokenSource cts)
         {
-            return aeCore.AeOnMainPage(() => aeCore.Aeq9j1jw?.Ae8vk8z());
+            return aeCore.RunOnMainPage(() => aeCore.Aeq9j1jw?.Ae8vk8z());
         }
 
         /// <summary>A new query of the kind whose wizard opens at route.</summary>
         public Task<aeQueryRecord> AeBb(string route, CancellationTokenSource cts)
         {
-            return AeQuery(route, new aeQueryRecord(), cts);
+            return BuildQuery(route, new aeQueryRecord(), cts);
         }
 
         /// <summary>Edits a saved query, starting from its script and blocks.</summary>
         public Task<aeQueryRecord> Aeqjb(aeQueryRecord record, CancellationTokenSource cts)
         {
-            return AeQuery(aeCore.Ae0q6bv5g.Ae1v7kY[0].Id, record, cts);
+            return BuildQuery(aeCore.Ae0q6bv5g.Ae1v7kY[0].Id, record, cts);
         }
 
         /// <summary>
         /// Opens the wizard with the record's script, runs the script it returns, then opens
         /// Quick Functions on the result. Status is "ok", the cancel marker or the error.
         /// </summary>
-        private async Task<aeQueryRecord> AeQuery(string route, aeQueryRecord record, CancellationTokenSource cts)
+        private async Task<aeQueryRecord> BuildQuery(string route, aeQueryRecord record, CancellationTokenSource cts)
         {
             List<string> script = await AeKjy(route, aeCore.Ae4wG3w(record.Function), 700, 800, cts);
             record.Status = aeCore.g[0];
             if (script == null || script.Count == 0 || cts.IsCancellationRequested) return record;
             record.Function = aeCore.Aeygw(script);
-            string err = await Ae7jVW(script, true, cts);
+            string err = await RunBlocks(script, true, cts);
             if (err != null)
             {
                 record.Status = err;
@@ -67,7 +67,7 @@ namespace PririTia
         {
             var lines = new[] { record.Function, record.Pivot, record.Arrange, record.Filter, record.Sort, record.Top, record.WriteToTextFile }.SelectMany(aeCore.Ae4wG3w).ToList();
             Ae6q4xb7z = null;
-            string err = await Ae7jVW(lines, true, cts);
+            string err = await RunBlocks(lines, true, cts);
             record.Status = err ?? "ok";
             record.LastRun = DateTime.Now;
             if (Ae6q4xb7z != null) record.AeQvWB = Ae6q4xb7z;
@@ -85,7 +85,7 @@ namespace PririTia
         /// The write block: the working table as delimited text in the block's folder and file,
         /// with the header row when the block asks for it. Returns null or the error text.
         /// </summary>
-        private string AeWriteTextFile(List<string> block)
+        private string WriteTextFile(List<string> block)
         {
             string Value(string prefix) => block.FirstOrDefault(line => line.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))?.Substring(prefix.Length);
             string folder = Value(aeCore.g[730]);
@@ -94,7 +94,7 @@ namespace PririTia
             if (string.IsNullOrEmpty(file)) return aeCore.g[824];
             if (string.IsNullOrEmpty(folder)) folder = aeCore.Aexjj;
             if (string.IsNullOrEmpty(delimiter)) delimiter = "\t";
-            if (!AeQX5vV.TryGetValue("ᴁ Current Table", out aeTable table)) table = new aeTable(this);
+            if (!Tables.TryGetValue("ᴁ Current Table", out aeTable table)) table = new aeTable(this);
 
             var lines = new List<string>();
             if (block.Contains(aeCore.g[826])) lines.Add(string.Join(delimiter, table.AeY4kY.Values));

@@ -7,43 +7,43 @@ namespace PririTia
     /// <summary>
     /// The engine: opens pages as popups (this part), keeps the tables and runs the commands.
     /// </summary>
-    public partial class AeQ4vQv
+    public partial class Engine
     {
         /// <summary>The named tables; "ᴁ Current Table" is the working one.</summary>
-        public Dictionary<string, aeTable> AeQX5vV { get; } = new Dictionary<string, aeTable>();
+        public Dictionary<string, aeTable> Tables { get; } = new Dictionary<string, aeTable>();
 
         /// <summary>The options of the command being run: a string, or a list for a repeated key.</summary>
-        public Dictionary<string, object> Aew3xg { get; } = new Dictionary<string, object>();
+        public Dictionary<string, object> Options { get; } = new Dictionary<string, object>();
 
         public string Ae5b3yX { get; set; }
 
-        public List<string> AexGb(string name) => Connector.GetOptions(Aew3xg, name);
-        public bool AeJ5bk(string name) => Connector.GetBoolValue(Aew3xg, name);
-        public string Aeq7q2bG(string name) => Connector.GetOption(Aew3xg, name);
-        public string Aeq7q2bG(string name, string format) => Connector.GetOption(Aew3xg, name, format);
-        public bool AebXj(string name) => Connector.OptionExists(Aew3xg, name);
-        public void AeWXw(ref string start, ref string end, string format) => Connector.MoveDateRange(Aew3xg, ref start, ref end, format);
+        public List<string> GetOptions(string name) => Connector.GetOptions(Options, name);
+        public bool GetBoolValue(string name) => Connector.GetBoolValue(Options, name);
+        public string GetOption(string name) => Connector.GetOption(Options, name);
+        public string GetOption(string name, string format) => Connector.GetOption(Options, name, format);
+        public bool OptionExists(string name) => Connector.OptionExists(Options, name);
+        public void MoveDateRange(ref string start, ref string end, string format) => Connector.MoveDateRange(Options, ref start, ref end, format);
 
         /// <summary>The option's whole text; a list is joined with ','.</summary>
-        public string Ae9k2kw(string name) => string.Join(",", AexGb(name));
+        public string GetOptionText(string name) => string.Join(",", GetOptions(name));
 
         /// <summary>Copies the source table into the target.</summary>
-        public void AewQJ(aeTable source, aeTable target) => target.AeKyB(source);
+        public void CopyTable(aeTable source, aeTable target) => target.AeKyB(source);
 
         /// <summary>Resets the engine after a command: no options, no tables.</summary>
-        public void AewKQ()
+        public void Reset()
         {
-            Aew3xg.Clear();
-            AeQX5vV.Clear();
+            Options.Clear();
+            Tables.Clear();
         }
 
-        public Task<string> AeXX1v(string text, CancellationTokenSource cts) => AeXX1v(text, null, cts);
+        public Task<string> EvaluateCellReference(string text, CancellationTokenSource cts) => EvaluateCellReference(text, null, cts);
 
         /// <summary>
         /// Evaluates a reference to a cell of a named table, "Table!A2" (row 1 holds the headers),
         /// to the cell's text; a date is written with format. Null when it can't be evaluated.
         /// </summary>
-        public Task<string> AeXX1v(string text, string format, CancellationTokenSource cts)
+        public Task<string> EvaluateCellReference(string text, string format, CancellationTokenSource cts)
         {
             string value = null;
             int at = text?.LastIndexOf('!') ?? -1;
@@ -52,7 +52,7 @@ namespace PririTia
                 string name = text.Substring(0, at).Trim().TrimStart('=').Trim('\'');
                 string cell = text.Substring(at + 1).Trim().ToUpperInvariant();
                 int digits = cell.IndexOfAny("0123456789".ToCharArray());
-                if (AeQX5vV.TryGetValue(name, out aeTable table) && digits > 0 && int.TryParse(cell.Substring(digits), out int row))
+                if (Tables.TryGetValue(name, out aeTable table) && digits > 0 && int.TryParse(cell.Substring(digits), out int row))
                 {
                     int column = aeCore.Aew7y5v(cell.Substring(0, digits));
                     if (column >= 0 && column < table.AeY4kY.Count && row >= 1 && row <= table.Aeq4xB2j + 1)
@@ -75,7 +75,7 @@ namespace PririTia
         /// it handles the function, else to the table commands. Returns null,
         /// aeCore.g[0] when cancelled, or the error text.
         /// </summary>
-        public async Task<string> Ae7jVW(List<string> lines, bool execute, CancellationTokenSource cts)
+        public async Task<string> RunBlocks(List<string> lines, bool execute, CancellationTokenSource cts)
         {
             int start = -1;
             for (int i = 0; i <= lines.Count; i++)
@@ -84,7 +84,7 @@ namespace PririTia
                 bool function = i < lines.Count && lines[i].StartsWith("FUNCTION ", StringComparison.OrdinalIgnoreCase);
                 if (start >= 0 && (i == lines.Count || function || lines[i].StartsWith(aeCore.g[723], StringComparison.OrdinalIgnoreCase)))
                 {
-                    string err = await AeRunBlock(lines.GetRange(start, i - start), execute, cts);
+                    string err = await RunBlock(lines.GetRange(start, i - start), execute, cts);
                     if (err != null) return err;
                     start = -1;
                 }
@@ -93,34 +93,34 @@ namespace PririTia
             return null;
         }
 
-        private async Task<string> AeRunBlock(List<string> block, bool execute, CancellationTokenSource cts)
+        private async Task<string> RunBlock(List<string> block, bool execute, CancellationTokenSource cts)
         {
-            Aew3xg.Clear();
+            Options.Clear();
             foreach (string line in block.Skip(1))
             {
                 int at = line.IndexOf('=');
                 string key = at < 0 ? line : line.Substring(0, at);
                 string value = at < 0 ? string.Empty : line.Substring(at + 1);
-                if (!Aew3xg.TryGetValue(key, out object seen)) Aew3xg[key] = value;
+                if (!Options.TryGetValue(key, out object seen)) Options[key] = value;
                 else if (seen is List<string> list) list.Add(value);
-                else Aew3xg[key] = new List<string>() { (string)seen, value };
+                else Options[key] = new List<string>() { (string)seen, value };
             }
             string name = block[0].Substring("FUNCTION ".Length).Trim();
-            if (name.StartsWith(aeCore.g[825])) return AeWriteTextFile(block);
+            if (name.StartsWith(aeCore.g[825])) return WriteTextFile(block);
             string action = name.Split(' ')[0];
             object response = await new Connector(this).Aej0x0x(action, string.Join(Environment.NewLine, block), cts);
             if (cts.IsCancellationRequested) return aeCore.g[0];
             if (response is string message) return message;
             if (response is object[] rows)
             {
-                AeQX5vV["ᴁ Current Table"] = AeTableOf(rows);
+                Tables["ᴁ Current Table"] = TableOf(rows);
                 return null;
             }
-            return await Ae3wV5k(name, execute, cts);
+            return await RunTableCommand(name, execute, cts);
         }
 
         /// <summary>The table whose objects() are given: row 0 the headers, then one row per record.</summary>
-        private aeTable AeTableOf(object[] rows)
+        private aeTable TableOf(object[] rows)
         {
             var table = new aeTable(this);
             var headers = (object[])rows[0];
@@ -143,12 +143,12 @@ namespace PririTia
         /// </summary>
         public async Task<List<string>> AeKjy(string route, List<string> values, int width, int height, CancellationTokenSource cts)
         {
-            var popup = new PopupWindow() { Ae8qXVG = values ?? new List<string>(), Ae5j2z8g8j = CancellationTokenSource.CreateLinkedTokenSource(cts.Token), Aeq4z1z7b = this };
-            lock (aeCore.Aeq2b0bk)
+            var popup = new PopupWindow() { Values = values ?? new List<string>(), Ae5j2z8g8j = CancellationTokenSource.CreateLinkedTokenSource(cts.Token), Aeq4z1z7b = this };
+            lock (aeCore.OpenPopups)
             {
                 // Under the route as given, and as the wizard and Accounts read it back (g[335] for the leading '/').
-                aeCore.Aeq2b0bk[route] = popup;
-                if (route.StartsWith("/")) aeCore.Aeq2b0bk[aeCore.g[335] + route.Substring(1)] = popup;
+                aeCore.OpenPopups[route] = popup;
+                if (route.StartsWith("/")) aeCore.OpenPopups[aeCore.g[335] + route.Substring(1)] = popup;
             }
             IJSObjectReference window = null;
             try
@@ -167,7 +167,7 @@ namespace PririTia
             catch { }
             // Closed by hand or cancelled by the opener: the page's own work stops too.
             if (!popup.Closed.IsCompleted) popup.Ae5j2z8g8j.Cancel();
-            await popup.Ae0vWJ();
+            await popup.CloseDialogAsync();
             if (window != null)
             {
                 try
@@ -177,7 +177,7 @@ namespace PririTia
                 }
                 catch { }
             }
-            return popup.AevGw;
+            return popup.Result;
         }
     }
 }
