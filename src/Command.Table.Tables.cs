@@ -16,12 +16,12 @@ public partial class Engine
         if (Options.ContainsKey(aeCore.g[247]))
         {
             var result = new aeTable(this);
-            var headers = current.AeY4kY;
-            var types = current.Aeqz5zq;
+            var headers = current.Headers;
+            var types = current.Types;
 
             var indexes = new List<int>();
-            var columnCount = current.AeY4kY.Count;
-            var rowCount = current.Aeq4xB2j;
+            var columnCount = current.Headers.Count;
+            var rowCount = current.RowCount;
 
             var names = GetOptions(aeCore.g[248]);
             bool strict = false;
@@ -41,7 +41,7 @@ public partial class Engine
                         found = true;
                         // Column type codes: 1 string, 2 number, 3 date; any other code adds a
                         // header-only column.
-                        if (types[index] == 3) result.addColumn(current.Aeg5vx(index), key); else if (types[index] == 2) result.addColumn(current.Ae9yzw(index), key); else if (types[index] == 1) result.addColumn(current.Aeg7vB(index), key); else result.Ae2g9qK(key);
+                        if (types[index] == 3) result.addColumn(current.Aeg5vx(index), key); else if (types[index] == 2) result.addColumn(current.Ae9yzw(index), key); else if (types[index] == 1) result.addColumn(current.Aeg7vB(index), key); else result.AddHeaderOnlyColumn(key);
                     }
                 }
                 if (!found)
@@ -51,16 +51,16 @@ public partial class Engine
                     if (strict) return aeCore.g[250] + key;
                     // Without strict mode a missing name still yields an empty column, keeping the
                     // requested order and count.
-                    result.Ae2g9qK(key);
+                    result.AddHeaderOnlyColumn(key);
                 }
             }
             Tables["ᴁ Current Table"] = result;
         }
         else if (Options.ContainsKey(aeCore.g[251]))
         {
-            var columnCount = current.AeY4kY.Count;
-            var headers = current.AeY4kY;
-            var types = current.Aeqz5zq;
+            var columnCount = current.Headers.Count;
+            var headers = current.Headers;
+            var types = current.Types;
             var indexes = new List<int>();
 
             var columns = GetOptions(aeCore.g[252]);
@@ -133,7 +133,7 @@ public partial class Engine
                         if (types[col] == 1) result.addColumn(current.Aeg7vB(col), headers[col]);
                         else if (types[col] == 2) result.addColumn(current.Ae9yzw(col), headers[col]);
                         else if (types[col] == 3) result.addColumn(current.Aeg5vx(col), headers[col]);
-                        else result.Ae2g9qK(headers[col]);
+                        else result.AddHeaderOnlyColumn(headers[col]);
                     }
                     else
                     {
@@ -157,7 +157,7 @@ public partial class Engine
                         if (types[source] == 1) result.addColumn(current.Aeg7vB(source), headers[source]);
                         else if (types[source] == 2) result.addColumn(current.Ae9yzw(source), headers[source]);
                         else if (types[source] == 3) result.addColumn(current.Aeg5vx(source), headers[source]);
-                        else result.Ae2g9qK(headers[source]);
+                        else result.AddHeaderOnlyColumn(headers[source]);
                     }
                 }
                 Tables["ᴁ Current Table"] = result;
@@ -205,7 +205,7 @@ public partial class Engine
                         if (types[col] == 1) result.addColumn(current.Aeg7vB(col), headers[col]);
                         else if (types[col] == 2) result.addColumn(current.Ae9yzw(col), headers[col]);
                         else if (types[col] == 3) result.addColumn(current.Aeg5vx(col), headers[col]);
-                        else result.Ae2g9qK(headers[col]);
+                        else result.AddHeaderOnlyColumn(headers[col]);
                     }
                     else
                     {
@@ -227,7 +227,7 @@ public partial class Engine
                         if (types[source] == 1) result.addColumn(current.Aeg7vB(source), headers[source]);
                         else if (types[source] == 2) result.addColumn(current.Ae9yzw(source), headers[source]);
                         else if (types[source] == 3) result.addColumn(current.Aeg5vx(source), headers[source]);
-                        else result.Ae2g9qK(headers[source]);
+                        else result.AddHeaderOnlyColumn(headers[source]);
                     }
                 }
                 Tables["ᴁ Current Table"] = result;
@@ -275,7 +275,7 @@ public partial class Engine
                         if (types[col] == 1) result.addColumn(current.Aeg7vB(col), headers[col]);
                         else if (types[col] == 2) result.addColumn(current.Ae9yzw(col), headers[col]);
                         else if (types[col] == 3) result.addColumn(current.Aeg5vx(col), headers[col]);
-                        else result.Ae2g9qK(headers[col]);
+                        else result.AddHeaderOnlyColumn(headers[col]);
                     }
                     else
                     {
@@ -297,7 +297,7 @@ public partial class Engine
                         if (types[source] == 1) result.addColumn(current.Aeg7vB(source), headers[source]);
                         else if (types[source] == 2) result.addColumn(current.Ae9yzw(source), headers[source]);
                         else if (types[source] == 3) result.addColumn(current.Aeg5vx(source), headers[source]);
-                        else result.Ae2g9qK(headers[source]);
+                        else result.AddHeaderOnlyColumn(headers[source]);
                     }
                 }
                 Tables["ᴁ Current Table"] = result;
@@ -305,9 +305,9 @@ public partial class Engine
         }
         else if (Options.ContainsKey(aeCore.g[257]))
         {
-            var headers = current.AeY4kY;
-            var types = current.Aeqz5zq;
-            var columnCount = current.AeY4kY.Count;
+            var headers = current.Headers;
+            var types = current.Types;
+            var columnCount = current.Headers.Count;
 
             var maxParts = 0;
             for (int c = 0; c < columnCount; c++)
@@ -501,7 +501,7 @@ public partial class Engine
                 slotIndex++;
             }
             var result = new aeTable(this);
-            var rowCount = current.Aeq4xB2j;
+            var rowCount = current.RowCount;
             var slotCount = slots.Count;
             // The output holds slotCount rows for each source row, so source row r and slot s land
             // at r * slotCount + s; with 3 slots, row 2 slot 1 goes to index 7.
@@ -527,7 +527,7 @@ public partial class Engine
                 }
                 else
                 {
-                    result.Ae2g9qK(newHeaders[h]);
+                    result.AddHeaderOnlyColumn(newHeaders[h]);
                 }
             }
             // Source columns whose type differs from their merged target are converted in place on
@@ -540,9 +540,9 @@ public partial class Engine
                 int targetType = newTypes[target];
                 if (!(targetType == types[c]))
                 {
-                    if (targetType == 1) current.AeqZqW(c, current.AeyWw(c));
-                    else if (targetType == 2) current.AeqZqW(c, current.Ae1vb0x(c));
-                    else if (targetType == 3) current.AeqZqW(c, current.AeYw3y(c));
+                    if (targetType == 1) current.ReplaceColumn(c, current.ColumnAsText(c));
+                    else if (targetType == 2) current.ReplaceColumn(c, current.ColumnAsNumbers(c));
+                    else if (targetType == 3) current.ReplaceColumn(c, current.ColumnAsDates(c));
                 }
             }
             for (int r = 0; r < rowCount; r++)
@@ -556,11 +556,11 @@ public partial class Engine
                     int type = newTypes[target];
                     if (type == 1)
                     {
-                        var values = current.Ae2q7qXq[c];
+                        var values = current.Texts[c];
                         // Empty cells are not copied, so that slot stays null in the output.
                         if (values[r] is not null)
                         {
-                            var destination = result.Ae2q7qXq[target];
+                            var destination = result.Texts[target];
                             var slot = slotOf[c];
                             if (!used.Contains(slot)) used.Add(slot);
                             destination[r * slotCount + slot] = values[r];
@@ -568,10 +568,10 @@ public partial class Engine
                     }
                     else if (type == 2)
                     {
-                        var values = current.Ae6wx5q[c];
+                        var values = current.Numbers[c];
                         if (values[r].HasValue)
                         {
-                            var destination = result.Ae6wx5q[target];
+                            var destination = result.Numbers[target];
                             var slot = slotOf[c];
                             if (!used.Contains(slot)) used.Add(slot);
                             destination[r * slotCount + slot] = values[r];
@@ -579,10 +579,10 @@ public partial class Engine
                     }
                     else if (type == 3)
                     {
-                        var values = current.AeQ2qJX[c];
+                        var values = current.Dates[c];
                         if (values[r].HasValue)
                         {
-                            var destination = result.AeQ2qJX[target];
+                            var destination = result.Dates[target];
                             var slot = slotOf[c];
                             if (!used.Contains(slot)) used.Add(slot);
                             destination[r * slotCount + slot] = values[r];
@@ -610,8 +610,8 @@ public partial class Engine
                         int type = newTypes[target];
                         if (type == 1)
                         {
-                            var values = current.Ae2q7qXq[sourceColumn];
-                            var destination = result.Ae2q7qXq[target];
+                            var values = current.Texts[sourceColumn];
+                            var destination = result.Texts[target];
                             foreach (var slot in used)
                             {
                                 destination[r * slotCount + slot] = values[r];
@@ -619,8 +619,8 @@ public partial class Engine
                         }
                         else if (type == 2)
                         {
-                            var values = current.Ae6wx5q[sourceColumn];
-                            var destination = result.Ae6wx5q[target];
+                            var values = current.Numbers[sourceColumn];
+                            var destination = result.Numbers[target];
                             foreach (var slot in used)
                             {
                                 destination[r * slotCount + slot] = values[r];
@@ -628,8 +628,8 @@ public partial class Engine
                         }
                         else if (type == 3)
                         {
-                            var values = current.AeQ2qJX[sourceColumn];
-                            var destination = result.AeQ2qJX[target];
+                            var values = current.Dates[sourceColumn];
+                            var destination = result.Dates[target];
                             foreach (var slot in used)
                             {
                                 destination[r * slotCount + slot] = values[r];
@@ -640,7 +640,7 @@ public partial class Engine
             }
             if (cts.IsCancellationRequested) return aeCore.g[0];
             // Rows left entirely empty by the pivot are expected to be removed by this call.
-            var compacted = result.AejXQ(true, false);
+            var compacted = result.Compact(true, false);
             Tables["ᴁ Current Table"] = compacted;
         }
         else if (Options.ContainsKey(aeCore.g[259]))
@@ -648,11 +648,11 @@ public partial class Engine
             if (execute)
             {
                 var result = new aeTable(this);
-                var headers = current.AeY4kY;
-                var types = current.Aeqz5zq;
+                var headers = current.Headers;
+                var types = current.Types;
                 var indexes = new List<int>();
-                var columnCount = current.AeY4kY.Count;
-                var rowCount = current.Aeq4xB2j;
+                var columnCount = current.Headers.Count;
+                var rowCount = current.RowCount;
 
                 var named = GetOptions(aeCore.g[260]);
                 var letters = GetOptions(aeCore.g[261]);
@@ -667,7 +667,7 @@ public partial class Engine
                             if (types[index] == 3) result.addColumn(current.Aeg5vx(index), headers[index]);
                             else if (types[index] == 2) result.addColumn(current.Ae9yzw(index), headers[index]);
                             else if (types[index] == 1) result.addColumn(current.Aeg7vB(index), headers[index]);
-                            else result.Ae2g9qK(headers[index]);
+                            else result.AddHeaderOnlyColumn(headers[index]);
                         }
                     }
                 }
@@ -683,7 +683,7 @@ public partial class Engine
                             if (types[index] == 3) result.addColumn(current.Aeg5vx(index), headers[index]);
                             else if (types[index] == 2) result.addColumn(current.Ae9yzw(index), headers[index]);
                             else if (types[index] == 1) result.addColumn(current.Aeg7vB(index), headers[index]);
-                            else result.Ae2g9qK(headers[index]);
+                            else result.AddHeaderOnlyColumn(headers[index]);
                         }
                     }
                 }
@@ -695,11 +695,11 @@ public partial class Engine
             if (execute)
             {
                 var result = new aeTable(this);
-                var headers = current.AeY4kY;
-                var types = current.Aeqz5zq;
+                var headers = current.Headers;
+                var types = current.Types;
                 var indexes = new List<int>();
-                var columnCount = current.AeY4kY.Count;
-                var rowCount = current.Aeq4xB2j;
+                var columnCount = current.Headers.Count;
+                var rowCount = current.RowCount;
 
                 var named = GetOptions(aeCore.g[263]);
                 var letters = GetOptions(aeCore.g[264]);
@@ -727,115 +727,115 @@ public partial class Engine
                             {
                                 if (fillType == aeCore.g[270])
                                 {
-                                    var values = new double?[current.Aeq4xB2j];
+                                    var values = new double?[current.RowCount];
                                     // The counter fill type numbers rows from 1.
-                                    for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = r + 1;
+                                    for (int r = 0; r < current.RowCount; r++) values[r] = r + 1;
                                     result.addColumn(values, newName);
                                 }
                                 else if (!string.IsNullOrEmpty(fillValue))
                                 {
                                     if (fillType == aeCore.g[268])
                                     {
-                                        var values = new string[current.Aeq4xB2j];
-                                        for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = fillValue;
+                                        var values = new string[current.RowCount];
+                                        for (int r = 0; r < current.RowCount; r++) values[r] = fillValue;
                                         result.addColumn(values, newName);
                                     }
                                     else if (fillType == aeCore.g[271])
                                     {
-                                        var values = new double?[current.Aeq4xB2j];
+                                        var values = new double?[current.RowCount];
                                         // Number and date fill values parse with the current
                                         // culture and throw on unparsable text.
-                                        for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = Convert.ToDouble(fillValue, System.Globalization.CultureInfo.CurrentCulture);
+                                        for (int r = 0; r < current.RowCount; r++) values[r] = Convert.ToDouble(fillValue, System.Globalization.CultureInfo.CurrentCulture);
                                         result.addColumn(values, newName);
                                     }
                                     else if (fillType == aeCore.g[272])
                                     {
                                         if (fillValue.Equals(aeCore.g[273], StringComparison.OrdinalIgnoreCase))
                                         {
-                                            var values = new DateTime?[current.Aeq4xB2j];
-                                            for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = DateTime.Today;
+                                            var values = new DateTime?[current.RowCount];
+                                            for (int r = 0; r < current.RowCount; r++) values[r] = DateTime.Today;
                                                 result.addColumn(values, newName);
                                         }
                                         else if (fillValue.Equals(aeCore.g[274], StringComparison.OrdinalIgnoreCase))
                                         {
-                                            var values = new DateTime?[current.Aeq4xB2j];
-                                            for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = DateTime.Now;
+                                            var values = new DateTime?[current.RowCount];
+                                            for (int r = 0; r < current.RowCount; r++) values[r] = DateTime.Now;
                                                 result.addColumn(values, newName);
                                         }
                                         else if (fillValue.Equals(aeCore.g[275], StringComparison.OrdinalIgnoreCase))
                                         {
-                                            var values = new DateTime?[current.Aeq4xB2j];
-                                            for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = DateTime.Today.AddDays(-1);
+                                            var values = new DateTime?[current.RowCount];
+                                            for (int r = 0; r < current.RowCount; r++) values[r] = DateTime.Today.AddDays(-1);
                                                 result.addColumn(values, newName);
                                         }
                                         else
                                         {
-                                            var values = new DateTime?[current.Aeq4xB2j];
-                                            for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = Convert.ToDateTime(fillValue, System.Globalization.CultureInfo.CurrentCulture);
+                                            var values = new DateTime?[current.RowCount];
+                                            for (int r = 0; r < current.RowCount; r++) values[r] = Convert.ToDateTime(fillValue, System.Globalization.CultureInfo.CurrentCulture);
                                                 result.addColumn(values, newName);
                                         }
                                     }
                                 }
-                                else result.Ae2g9qK(newName);
+                                else result.AddHeaderOnlyColumn(newName);
                             }
                         }
                         if (types[index] == 3) result.addColumn(current.Aeg5vx(index), headers[index]);
                         else if (types[index] == 2) result.addColumn(current.Ae9yzw(index), headers[index]);
                         else if (types[index] == 1) result.addColumn(current.Aeg7vB(index), headers[index]);
-                        else result.Ae2g9qK(headers[index]);
+                        else result.AddHeaderOnlyColumn(headers[index]);
                         if (after)
                         {
                             if (named.Contains(headers[index]))
                             {
                                 if (fillType == aeCore.g[270])
                                 {
-                                    var values = new double?[current.Aeq4xB2j];
-                                    for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = r + 1;
+                                    var values = new double?[current.RowCount];
+                                    for (int r = 0; r < current.RowCount; r++) values[r] = r + 1;
                                     result.addColumn(values, newName);
                                 }
                                 else if (!string.IsNullOrEmpty(fillValue))
                                 {
                                     if (fillType == aeCore.g[268])
                                     {
-                                        var values = new string[current.Aeq4xB2j];
-                                        for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = fillValue;
+                                        var values = new string[current.RowCount];
+                                        for (int r = 0; r < current.RowCount; r++) values[r] = fillValue;
                                         result.addColumn(values, newName);
                                     }
                                     else if (fillType == aeCore.g[271])
                                     {
-                                        var values = new double?[current.Aeq4xB2j];
-                                        for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = Convert.ToDouble(fillValue, System.Globalization.CultureInfo.CurrentCulture);
+                                        var values = new double?[current.RowCount];
+                                        for (int r = 0; r < current.RowCount; r++) values[r] = Convert.ToDouble(fillValue, System.Globalization.CultureInfo.CurrentCulture);
                                         result.addColumn(values, newName);
                                     }
                                     else if (fillType == aeCore.g[272])
                                     {
                                         if (fillValue.Equals(aeCore.g[273], StringComparison.OrdinalIgnoreCase))
                                         {
-                                            var values = new DateTime?[current.Aeq4xB2j];
-                                            for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = DateTime.Today;
+                                            var values = new DateTime?[current.RowCount];
+                                            for (int r = 0; r < current.RowCount; r++) values[r] = DateTime.Today;
                                                 result.addColumn(values, newName);
                                         }
                                         else if (fillValue.Equals(aeCore.g[274], StringComparison.OrdinalIgnoreCase))
                                         {
-                                            var values = new DateTime?[current.Aeq4xB2j];
-                                            for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = DateTime.Now;
+                                            var values = new DateTime?[current.RowCount];
+                                            for (int r = 0; r < current.RowCount; r++) values[r] = DateTime.Now;
                                                 result.addColumn(values, newName);
                                         }
                                         else if (fillValue.Equals(aeCore.g[275], StringComparison.OrdinalIgnoreCase))
                                         {
-                                            var values = new DateTime?[current.Aeq4xB2j];
-                                            for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = DateTime.Today.AddDays(-1);
+                                            var values = new DateTime?[current.RowCount];
+                                            for (int r = 0; r < current.RowCount; r++) values[r] = DateTime.Today.AddDays(-1);
                                                 result.addColumn(values, newName);
                                         }
                                         else
                                         {
-                                            var values = new DateTime?[current.Aeq4xB2j];
-                                            for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = Convert.ToDateTime(fillValue, System.Globalization.CultureInfo.CurrentCulture);
+                                            var values = new DateTime?[current.RowCount];
+                                            for (int r = 0; r < current.RowCount; r++) values[r] = Convert.ToDateTime(fillValue, System.Globalization.CultureInfo.CurrentCulture);
                                                 result.addColumn(values, newName);
                                         }
                                     }
                                 }
-                                else result.Ae2g9qK(newName);
+                                else result.AddHeaderOnlyColumn(newName);
                             }
                         }
                     }
@@ -852,112 +852,112 @@ public partial class Engine
                             {
                                 if (fillType == aeCore.g[270])
                                 {
-                                    var values = new double?[current.Aeq4xB2j];
-                                    for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = r + 1;
+                                    var values = new double?[current.RowCount];
+                                    for (int r = 0; r < current.RowCount; r++) values[r] = r + 1;
                                     result.addColumn(values, newName);
                                 }
                                 else if (!string.IsNullOrEmpty(fillValue))
                                 {
                                     if (fillType == aeCore.g[268])
                                     {
-                                        var values = new string[current.Aeq4xB2j];
-                                        for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = fillValue;
+                                        var values = new string[current.RowCount];
+                                        for (int r = 0; r < current.RowCount; r++) values[r] = fillValue;
                                         result.addColumn(values, newName);
                                     }
                                     else if (fillType == aeCore.g[271])
                                     {
-                                        var values = new double?[current.Aeq4xB2j];
-                                        for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = Convert.ToDouble(fillValue, System.Globalization.CultureInfo.CurrentCulture);
+                                        var values = new double?[current.RowCount];
+                                        for (int r = 0; r < current.RowCount; r++) values[r] = Convert.ToDouble(fillValue, System.Globalization.CultureInfo.CurrentCulture);
                                         result.addColumn(values, newName);
                                     }
                                     else if (fillType == aeCore.g[272])
                                     {
                                         if (fillValue.Equals(aeCore.g[273], StringComparison.OrdinalIgnoreCase))
                                         {
-                                            var values = new DateTime?[current.Aeq4xB2j];
-                                            for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = DateTime.Today;
+                                            var values = new DateTime?[current.RowCount];
+                                            for (int r = 0; r < current.RowCount; r++) values[r] = DateTime.Today;
                                                 result.addColumn(values, newName);
                                         }
                                         else if (fillValue.Equals(aeCore.g[274], StringComparison.OrdinalIgnoreCase))
                                         {
-                                            var values = new DateTime?[current.Aeq4xB2j];
-                                            for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = DateTime.Now;
+                                            var values = new DateTime?[current.RowCount];
+                                            for (int r = 0; r < current.RowCount; r++) values[r] = DateTime.Now;
                                                 result.addColumn(values, newName);
                                         }
                                         else if (fillValue.Equals(aeCore.g[275], StringComparison.OrdinalIgnoreCase))
                                         {
-                                            var values = new DateTime?[current.Aeq4xB2j];
-                                            for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = DateTime.Today.AddDays(-1);
+                                            var values = new DateTime?[current.RowCount];
+                                            for (int r = 0; r < current.RowCount; r++) values[r] = DateTime.Today.AddDays(-1);
                                                 result.addColumn(values, newName);
                                         }
                                         else
                                         {
-                                            var values = new DateTime?[current.Aeq4xB2j];
-                                            for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = Convert.ToDateTime(fillValue, System.Globalization.CultureInfo.CurrentCulture);
+                                            var values = new DateTime?[current.RowCount];
+                                            for (int r = 0; r < current.RowCount; r++) values[r] = Convert.ToDateTime(fillValue, System.Globalization.CultureInfo.CurrentCulture);
                                                 result.addColumn(values, newName);
                                         }
                                     }
                                 }
-                                else result.Ae2g9qK(newName);
+                                else result.AddHeaderOnlyColumn(newName);
                             }
                         }
                         if (types[index] == 3) result.addColumn(current.Aeg5vx(index), headers[index]);
                         else if (types[index] == 2) result.addColumn(current.Ae9yzw(index), headers[index]);
                         else if (types[index] == 1) result.addColumn(current.Aeg7vB(index), headers[index]);
-                        else result.Ae2g9qK(headers[index]);
+                        else result.AddHeaderOnlyColumn(headers[index]);
                         if (after)
                         {
                             if (letters.Contains(letter))
                             {
                                 if (fillType == aeCore.g[270])
                                 {
-                                    var values = new double?[current.Aeq4xB2j];
-                                    for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = r + 1;
+                                    var values = new double?[current.RowCount];
+                                    for (int r = 0; r < current.RowCount; r++) values[r] = r + 1;
                                     result.addColumn(values, newName);
                                 }
                                 else if (!string.IsNullOrEmpty(fillValue))
                                 {
                                     if (fillType == aeCore.g[268])
                                     {
-                                        var values = new string[current.Aeq4xB2j];
-                                        for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = fillValue;
+                                        var values = new string[current.RowCount];
+                                        for (int r = 0; r < current.RowCount; r++) values[r] = fillValue;
                                         result.addColumn(values, newName);
                                     }
                                     else if (fillType == aeCore.g[271])
                                     {
-                                        var values = new double?[current.Aeq4xB2j];
-                                        for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = Convert.ToDouble(fillValue, System.Globalization.CultureInfo.CurrentCulture);
+                                        var values = new double?[current.RowCount];
+                                        for (int r = 0; r < current.RowCount; r++) values[r] = Convert.ToDouble(fillValue, System.Globalization.CultureInfo.CurrentCulture);
                                         result.addColumn(values, newName);
                                     }
                                     else if (fillType == aeCore.g[272])
                                     {
                                         if (fillValue.Equals(aeCore.g[273], StringComparison.OrdinalIgnoreCase))
                                         {
-                                            var values = new DateTime?[current.Aeq4xB2j];
-                                            for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = DateTime.Today;
+                                            var values = new DateTime?[current.RowCount];
+                                            for (int r = 0; r < current.RowCount; r++) values[r] = DateTime.Today;
                                                 result.addColumn(values, newName);
                                         }
                                         else if (fillValue.Equals(aeCore.g[274], StringComparison.OrdinalIgnoreCase))
                                         {
-                                            var values = new DateTime?[current.Aeq4xB2j];
-                                            for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = DateTime.Now;
+                                            var values = new DateTime?[current.RowCount];
+                                            for (int r = 0; r < current.RowCount; r++) values[r] = DateTime.Now;
                                                 result.addColumn(values, newName);
                                         }
                                         else if (fillValue.Equals(aeCore.g[275], StringComparison.OrdinalIgnoreCase))
                                         {
-                                            var values = new DateTime?[current.Aeq4xB2j];
-                                            for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = DateTime.Today.AddDays(-1);
+                                            var values = new DateTime?[current.RowCount];
+                                            for (int r = 0; r < current.RowCount; r++) values[r] = DateTime.Today.AddDays(-1);
                                                 result.addColumn(values, newName);
                                         }
                                         else
                                         {
-                                            var values = new DateTime?[current.Aeq4xB2j];
-                                            for (int r = 0; r < current.Aeq4xB2j; r++) values[r] = Convert.ToDateTime(fillValue, System.Globalization.CultureInfo.CurrentCulture);
+                                            var values = new DateTime?[current.RowCount];
+                                            for (int r = 0; r < current.RowCount; r++) values[r] = Convert.ToDateTime(fillValue, System.Globalization.CultureInfo.CurrentCulture);
                                                 result.addColumn(values, newName);
                                         }
                                     }
                                 }
-                                else result.Ae2g9qK(newName);
+                                else result.AddHeaderOnlyColumn(newName);
                             }
                         }
                     }
@@ -982,16 +982,16 @@ public partial class Engine
                         var value = cmd.Substring(spc + 1);
 
                         var position = aeCore.Aew7y5v(column);
-                        while (position > current.AeY4kY.Count - 1) current.Ae2g9qK(string.Empty);
-                        current.AeQ5xJV(position, value);
+                        while (position > current.Headers.Count - 1) current.AddHeaderOnlyColumn(string.Empty);
+                        current.RenameColumn(position, value);
                     }
                 }
             }
             if (Options.ContainsKey(aeCore.g[278]))
             {
                 var result = new aeTable(this);
-                var headers = current.AeY4kY;
-                var types = current.Aeqz5zq;
+                var headers = current.Headers;
+                var types = current.Types;
                 var cmd = GetOptionText(aeCore.g[278]);
                 // The order is a comma-separated list of letters; unknown letters are dropped and
                 // repeated ones duplicate the column.
@@ -1001,7 +1001,7 @@ public partial class Engine
                 {
                     if (cts.IsCancellationRequested) return aeCore.g[0];
                     var index = aeCore.Aew7y5v(column);
-                    if (index < current.AeY4kY.Count)
+                    if (index < current.Headers.Count)
                     {
                         if (types[index] == 1)
                             result.addColumn(current.Aeg7vB(index), headers[index]);
@@ -1010,7 +1010,7 @@ public partial class Engine
                         else if (types[index] == 3)
                             result.addColumn(current.Aeg5vx(index), headers[index]);
                         else
-                            result.Ae2g9qK(headers[index]);
+                            result.AddHeaderOnlyColumn(headers[index]);
                     }
                 }
                 Tables["ᴁ Current Table"] = result;

@@ -97,14 +97,14 @@ namespace PririTia
             if (!Tables.TryGetValue("ᴁ Current Table", out aeTable table)) table = new aeTable(this);
 
             var lines = new List<string>();
-            if (block.Contains(aeCore.g[826])) lines.Add(string.Join(delimiter, table.AeY4kY.Values));
-            for (int row = 0; row < table.Aeq4xB2j; row++)
+            if (block.Contains(aeCore.g[826])) lines.Add(string.Join(delimiter, table.Headers.Values));
+            for (int row = 0; row < table.RowCount; row++)
             {
-                lines.Add(string.Join(delimiter, table.AeY4kY.Keys.Select(column => table.Aeqz5zq[column] switch
+                lines.Add(string.Join(delimiter, table.Headers.Keys.Select(column => table.Types[column] switch
                 {
-                    1 => table.Ae2q7qXq[column][row],
-                    2 => table.Ae6wx5q[column][row]?.ToString(CultureInfo.InvariantCulture),
-                    3 => table.AeQ2qJX[column][row]?.ToString("yyyy-MM-dd"),
+                    1 => table.Texts[column][row],
+                    2 => table.Numbers[column][row]?.ToString(CultureInfo.InvariantCulture),
+                    3 => table.Dates[column][row]?.ToString("yyyy-MM-dd"),
                     _ => null
                 })));
             }

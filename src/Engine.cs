@@ -28,7 +28,7 @@ namespace PririTia
         public string GetOptionText(string name) => string.Join(",", GetOptions(name));
 
         /// <summary>Copies the source table into the target.</summary>
-        public void CopyTable(aeTable source, aeTable target) => target.AeKyB(source);
+        public void CopyTable(aeTable source, aeTable target) => target.AppendRows(source);
 
         /// <summary>Resets the engine after a command: no options, no tables.</summary>
         public void Reset()
@@ -55,12 +55,12 @@ namespace PririTia
                 if (Tables.TryGetValue(name, out aeTable table) && digits > 0 && int.TryParse(cell.Substring(digits), out int row))
                 {
                     int column = aeCore.Aew7y5v(cell.Substring(0, digits));
-                    if (column >= 0 && column < table.AeY4kY.Count && row >= 1 && row <= table.Aeq4xB2j + 1)
+                    if (column >= 0 && column < table.Headers.Count && row >= 1 && row <= table.RowCount + 1)
                     {
-                        if (row == 1) value = table.AeY4kY[column];
-                        else if (table.Aeqz5zq[column] == 1) value = table.Ae2q7qXq[column][row - 2];
-                        else if (table.Aeqz5zq[column] == 2) value = table.Ae6wx5q[column][row - 2]?.ToString(CultureInfo.CurrentCulture);
-                        else if (table.Aeqz5zq[column] == 3) value = table.AeQ2qJX[column][row - 2]?.ToString(format ?? "yyyy-MM-dd");
+                        if (row == 1) value = table.Headers[column];
+                        else if (table.Types[column] == 1) value = table.Texts[column][row - 2];
+                        else if (table.Types[column] == 2) value = table.Numbers[column][row - 2]?.ToString(CultureInfo.CurrentCulture);
+                        else if (table.Types[column] == 3) value = table.Dates[column][row - 2]?.ToString(format ?? "yyyy-MM-dd");
                     }
                 }
             }
@@ -132,7 +132,7 @@ namespace PririTia
                 if (first is double) table.addColumn(cells.Select(cell => (double?)cell), header);
                 else if (first is DateTime) table.addColumn(cells.Select(cell => (DateTime?)cell), header);
                 else if (first != null) table.addColumn(cells.Select(cell => cell?.ToString()), header);
-                else table.Ae2g9qK(header);
+                else table.AddHeaderOnlyColumn(header);
             }
             return table;
         }

@@ -1102,10 +1102,10 @@ namespace PririTia
             {
                 int cellLimit = 20000;
                 /* ROWS */
-                int rowCount = table.Aeq4xB2j;
+                int rowCount = table.RowCount;
                 if (rowCount < 1) rowCount = 1;
                 /* COLUMNS */
-                int columnCount = table.AeY4kY.Count;
+                int columnCount = table.Headers.Count;
                 if (columnCount < 1) columnCount = 1;
                 /* RESIZE */
                 int rows = rowCount + 2;
@@ -1146,10 +1146,10 @@ namespace PririTia
                     for (int column = 0; column < columns; column++)
                     {
                         string cellClass = aeCore.g[732];
-                        // Row 0 is the header and rows 1..Aeq4xB2j hold data, so a row equal to
+                        // Row 0 is the header and rows 1..RowCount hold data, so a row equal to
                         // the row count is still data. Cells past the table get only the base
                         // class and a null value.
-                        if (row > table.Aeq4xB2j || column + 1 > table.AeY4kY.Count)
+                        if (row > table.RowCount || column + 1 > table.Headers.Count)
                         {
                             /* BEYOND SIZE LIMIT */
                             SelectedSheetClasses[row, column] = cellClass;
@@ -1160,24 +1160,24 @@ namespace PririTia
                             {
                                 // A leading apostrophe is stripped from headers and text cells
                                 // before display, so 'abc shows as abc.
-                                string header = table.AeY4kY[column];
+                                string header = table.Headers[column];
                                 if (header != null)
                                     if (header.StartsWith('\'')) header = header.Substring(1);
                                 /* HEADER */
                                 SelectedSheetValues[row, column] = HttpUtility.HtmlEncode(header);
                                 SelectedSheetClasses[row, column] = cellClass;
                             }
-                            else if (table.Aeqz5zq[column] == 3)
+                            else if (table.Types[column] == 3)
                             {
                                 // Data arrays have no header slot, so sheet row r reads element r
                                 // - 1.
-                                DateTime? date = table.AeQ2qJX[column][row - 1];
+                                DateTime? date = table.Dates[column][row - 1];
                                 SelectedSheetValues[row, column] = date?.ToString("yyyy-MM-dd");
                                 SelectedSheetClasses[row, column] = cellClass + aeCore.g[733];
                             }
-                            else if (table.Aeqz5zq[column] == 2)
+                            else if (table.Types[column] == 2)
                             {
-                                double? number = table.Ae6wx5q[column][row - 1];
+                                double? number = table.Numbers[column][row - 1];
                                 if (number == null)
                                 {
                                     SelectedSheetClasses[row, column] = cellClass;
@@ -1200,9 +1200,9 @@ namespace PririTia
                                     }
                                 }
                             }
-                            else if (table.Aeqz5zq[column] == 1)
+                            else if (table.Types[column] == 1)
                             {
-                                string text = table.Ae2q7qXq[column][row - 1];
+                                string text = table.Texts[column][row - 1];
                                 if (String.IsNullOrWhiteSpace(text))
                                 {
                                     SelectedSheetClasses[row, column] = cellClass;
@@ -1215,10 +1215,10 @@ namespace PririTia
                                     SelectedSheetClasses[row, column] = cellClass;
                                 }
                             }
-                            else if (table.Aeqz5zq[column] == 10)
+                            else if (table.Types[column] == 10)
                             {
                                 /* STAMP IS FIXED LENGTH SO ISN'T AN ISSUE */
-                                SelectedSheetValues[row, column] = table.Ae3y0kG[column];
+                                SelectedSheetValues[row, column] = table.StampTexts[column];
                                 SelectedSheetClasses[row, column] = cellClass + aeCore.g[735];
                             }
                             else

@@ -180,7 +180,7 @@ namespace PririTia
             // at targetChoices[i + 1]. Keep this offset if the list is ever built differently.
             targetChoices.Add(Ae6qjQX);
 
-            SortedDictionary<int, string> headers = popup.Aeq4z1z7b.Tables["ᴁ Current Table"].AeY4kY;
+            SortedDictionary<int, string> headers = popup.Aeq4z1z7b.Tables["ᴁ Current Table"].Headers;
 
             foreach (int i in headers.Keys)
             {
@@ -371,7 +371,7 @@ namespace PririTia
             {
                 // With no stored lines, the key defaults to the first column whose type code is 2,
                 // otherwise to the first column, and every column is selected.
-                SortedDictionary<int, int> columnTypes = popup.Aeq4z1z7b.Tables["ᴁ Current Table"].Aeqz5zq;
+                SortedDictionary<int, int> columnTypes = popup.Aeq4z1z7b.Tables["ᴁ Current Table"].Types;
 
                 for (int i = 0; i < headers.Count; i++)
                 {
@@ -564,7 +564,7 @@ namespace PririTia
         /// </summary>
         private void FillModeOptions(int columnIndex)
         {
-            SortedDictionary<int, int> columnTypes = popup.Aeq4z1z7b.Tables["ᴁ Current Table"].Aeqz5zq;
+            SortedDictionary<int, int> columnTypes = popup.Aeq4z1z7b.Tables["ᴁ Current Table"].Types;
 
             Ae0qBV.Clear();
 
@@ -601,7 +601,7 @@ namespace PririTia
         {
             try
             {
-                AexJk = popup.Aeq4z1z7b.Tables["ᴁ Current Table"].AeY4kY;
+                AexJk = popup.Aeq4z1z7b.Tables["ᴁ Current Table"].Headers;
                 AebXb.Clear();
                 // With no stored layout lines the layout defaults to the value that
                 // ApplyLayoutFunctionAsync skips, listing every header.
@@ -829,7 +829,7 @@ namespace PririTia
         {
             try
             {
-                Ae3x5yZ = popup.Aeq4z1z7b.Tables["ᴁ Current Table"].AeY4kY;
+                Ae3x5yZ = popup.Aeq4z1z7b.Tables["ᴁ Current Table"].Headers;
                 string previous = Aey0y;
                 AeJvq.Clear();
 

@@ -79,7 +79,7 @@ public partial class QuickFunctions : ComponentBase
 
                 var aeSel3 = Ae9qq8v;
                 var aeSel2 = AeVy;
-                var aeColumnNames = AeQ4zZ3y.AeY4kY;
+                var aeColumnNames = AeQ4zZ3y.Headers;
 
                 if (Aeq7wY)
                 {
@@ -192,10 +192,10 @@ public partial class QuickFunctions : ComponentBase
 
             using (var aeSQL = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
             {
-                var aeColumnNames = AeQ4zZ3y.AeY4kY;
-                var aedcolumnrefs = AeQ4zZ3y.Aeqz5zq;
+                var aeColumnNames = AeQ4zZ3y.Headers;
+                var aedcolumnrefs = AeQ4zZ3y.Types;
 
-                // The loop counts Aeqz5zq but indexes aeColumnNames, so aeColumnNames must have at
+                // The loop counts Types but indexes aeColumnNames, so aeColumnNames must have at
                 // least as many entries.
                 for (int aeIndex = 0; aeIndex < aedcolumnrefs.Count; aeIndex++)
                 {

@@ -143,7 +143,7 @@ namespace PririTia
                 // -1 is always the first entry. When the stored selection is missing or negative,
                 // the fallback below picks this -1, not a real column.
                 List<int> columns = new List<int>() { -1 };
-                foreach (int key in AeqWZ6y.Aeq4z1z7b.Tables["ᴁ Current Table"].Aeqz5zq.Keys)
+                foreach (int key in AeqWZ6y.Aeq4z1z7b.Tables["ᴁ Current Table"].Types.Keys)
                     columns.Add(key);
                 AeVjvQ = columns;
                 if (AeQQkb < 0 || !AeVjvQ.Contains(AeQQkb))
@@ -168,7 +168,7 @@ namespace PririTia
 
         private void AeqYW(int column, string currentFunction)
         {
-            SortedDictionary<int, int> columnTypes = AeqWZ6y.Aeq4z1z7b.Tables["ᴁ Current Table"].Aeqz5zq;
+            SortedDictionary<int, int> columnTypes = AeqWZ6y.Aeq4z1z7b.Tables["ᴁ Current Table"].Types;
             ObservableCollection<string> functions = new ObservableCollection<string>();
             string selected_function = null;
             if (columnTypes.ContainsKey(column))
@@ -245,7 +245,7 @@ namespace PririTia
             // A negative column means nothing is selected, so the function list is not rebuilt.
             if (AeQQkb < 0)
                 return;
-            AeVjvQ = AeqWZ6y.Aeq4z1z7b.Tables["ᴁ Current Table"].AeVjvQ;
+            AeVjvQ = AeqWZ6y.Aeq4z1z7b.Tables["ᴁ Current Table"].ColumnIndexes;
             string currentFunction = AevB;
             AeqYW(AeQQkb, currentFunction);
             // The command list is rebuilt only when the column names could be read. Any exception
@@ -261,7 +261,7 @@ namespace PririTia
         {
             try
             {
-                AeK3bb = AeqWZ6y.Aeq4z1z7b.Tables["ᴁ Current Table"].AeY4kY;
+                AeK3bb = AeqWZ6y.Aeq4z1z7b.Tables["ᴁ Current Table"].Headers;
 
                 string previous = AeQQB;
 
@@ -358,12 +358,12 @@ namespace PririTia
 
                 if (refreshColumns)
                 {
-                    // Columns from aeTable.AeQWy5 come first, then -1, then any remaining keys
+                    // Columns from aeTable.LeadingColumns come first, then -1, then any remaining keys
                     // that are not already listed, so no key appears twice.
-                    List<int> columns = new List<int>(aeTable.AeQWy5);
+                    List<int> columns = new List<int>(aeTable.LeadingColumns);
                     columns.Add(-1);
-                    foreach (int key in AeqWZ6y.Aeq4z1z7b.Tables["ᴁ Current Table"].Aeqz5zq.Keys)
-                        if (aeTable.AeQWy5.Contains(key) == false)
+                    foreach (int key in AeqWZ6y.Aeq4z1z7b.Tables["ᴁ Current Table"].Types.Keys)
+                        if (aeTable.LeadingColumns.Contains(key) == false)
                         {
                             columns.Add(key);
                         }
@@ -443,7 +443,7 @@ namespace PririTia
                                 else
                                     commands.Add("range=" + n);
 
-                                commands.Add(aeCore.g[140] + AevB + " (" + AeqWZ6y.Aeq4z1z7b.Tables["ᴁ Current Table"].AeXgX + ")");
+                                commands.Add(aeCore.g[140] + AevB + " (" + AeqWZ6y.Aeq4z1z7b.Tables["ᴁ Current Table"].RowCount + ")");
                                 commands.Add("range=" + n);
                                 commands.Add(aeCore.g[141]);
 
@@ -699,8 +699,8 @@ namespace PririTia
         private async Task AeqYg(CancellationTokenSource cts)
         {
             List<string> columns = new List<string>();
-            SortedDictionary<int, string> names = AeQ4zZ3y.AeY4kY;
-            SortedDictionary<int, int> types = AeQ4zZ3y.Aeqz5zq;
+            SortedDictionary<int, string> names = AeQ4zZ3y.Headers;
+            SortedDictionary<int, int> types = AeQ4zZ3y.Types;
 
             foreach (int key in names.Keys)
             {

@@ -4,12 +4,9 @@ namespace PririTia
     public partial class aeTable
     {
         /// <summary>The column indexes.</summary>
-        public List<int> AeVjvQ => AeY4kY.Keys.ToList();
-
-        /// <summary>The number of rows, as a command line gives the table's size.</summary>
-        public int AeXgX => Aeq4xB2j;
+        public List<int> ColumnIndexes => Headers.Keys.ToList();
 
         /// <summary>The column indexes every column list begins with; none.</summary>
-        public static readonly List<int> AeQWy5 = new List<int>();
+        public static readonly List<int> LeadingColumns = new List<int>();
     }
 }

@@ -7,7 +7,7 @@ namespace PririTia
     /// A table of typed columns: the engine's working tables and the connector's report tables
     /// (which know it as Aeq1qXK). Columns are numbered from 0 without gaps. Each has a header and
     /// a type code (0 header only, 1 text, 2 number, 3 date); a typed column keeps its values in
-    /// the storage of its type, every one of them Aeq4xB2j long.
+    /// the storage of its type, every one of them RowCount long.
     /// </summary>
     public partial class aeTable
     {
@@ -21,84 +21,81 @@ namespace PririTia
         }
 
         /// <summary>Headers by column.</summary>
-        public readonly SortedDictionary<int, string> AeY4kY = new SortedDictionary<int, string>();
+        public readonly SortedDictionary<int, string> Headers = new SortedDictionary<int, string>();
         /// <summary>Type codes by column.</summary>
-        public readonly SortedDictionary<int, int> Aeqz5zq = new SortedDictionary<int, int>();
+        public readonly SortedDictionary<int, int> Types = new SortedDictionary<int, int>();
         /// <summary>Number of rows.</summary>
-        public int Aeq4xB2j { get; private set; }
+        public int RowCount { get; private set; }
 
         /// <summary>The stored values of the text, number and date columns (live, writable).</summary>
-        public readonly SortedDictionary<int, List<string>> Ae2q7qXq = new SortedDictionary<int, List<string>>();
-        public readonly SortedDictionary<int, List<double?>> Ae6wx5q = new SortedDictionary<int, List<double?>>();
-        public readonly SortedDictionary<int, List<DateTime?>> AeQ2qJX = new SortedDictionary<int, List<DateTime?>>();
-        public SortedDictionary<int, List<string>> AeqJ1x5j => Ae2q7qXq;
-        public SortedDictionary<int, List<double?>> AeG7zV => Ae6wx5q;
-        public SortedDictionary<int, List<DateTime?>> AeQ2jjb => AeQ2qJX;
+        public readonly SortedDictionary<int, List<string>> Texts = new SortedDictionary<int, List<string>>();
+        public readonly SortedDictionary<int, List<double?>> Numbers = new SortedDictionary<int, List<double?>>();
+        public readonly SortedDictionary<int, List<DateTime?>> Dates = new SortedDictionary<int, List<DateTime?>>();
         /// <summary>The text shown for a column of type 10 (stamp).</summary>
-        public readonly SortedDictionary<int, string> Ae3y0kG = new SortedDictionary<int, string>();
+        public readonly SortedDictionary<int, string> StampTexts = new SortedDictionary<int, string>();
 
         /// <summary>The table's title.</summary>
-        public string Aeqbb4b { get; set; }
+        public string Title { get; set; }
         /// <summary>The error the table stands for, if any.</summary>
-        public string Ae2j9z3zq { get; set; }
+        public string Error { get; set; }
 
         public void addColumn(IEnumerable<string> values, string header)
         {
-            int column = AeY4kY.Count;
-            AeY4kY[column] = header;
-            Aeqz5zq[column] = 1;
-            Ae2q7qXq[column] = new List<string>(values);
-            Ae0qyY();
+            int column = Headers.Count;
+            Headers[column] = header;
+            Types[column] = 1;
+            Texts[column] = new List<string>(values);
+            PadColumns();
         }
 
         public void addColumn(IEnumerable<double?> values, string header)
         {
-            int column = AeY4kY.Count;
-            AeY4kY[column] = header;
-            Aeqz5zq[column] = 2;
-            Ae6wx5q[column] = new List<double?>(values);
-            Ae0qyY();
+            int column = Headers.Count;
+            Headers[column] = header;
+            Types[column] = 2;
+            Numbers[column] = new List<double?>(values);
+            PadColumns();
         }
 
         public void addColumn(IEnumerable<DateTime?> values, string header)
         {
-            int column = AeY4kY.Count;
-            AeY4kY[column] = header;
-            Aeqz5zq[column] = 3;
-            AeQ2qJX[column] = new List<DateTime?>(values);
-            Ae0qyY();
+            int column = Headers.Count;
+            Headers[column] = header;
+            Types[column] = 3;
+            Dates[column] = new List<DateTime?>(values);
+            PadColumns();
         }
 
         /// <summary>Adds a column that has only a header.</summary>
-        public void Ae2g9qK(string header)
+        public void AddHeaderOnlyColumn(string header)
         {
-            int column = AeY4kY.Count;
-            AeY4kY[column] = header;
-            Aeqz5zq[column] = 0;
+            int column = Headers.Count;
+            Headers[column] = header;
+            Types[column] = 0;
         }
 
         /// <summary>Renames a column.</summary>
-        public void AeQ5xJV(int column, string header)
+        public void RenameColumn(int column, string header)
         {
-            if (AeY4kY.ContainsKey(column)) AeY4kY[column] = header;
+            if (Headers.ContainsKey(column)) Headers[column] = header;
         }
 
         /// <summary>Inserts a text column at position; the columns from there on move one to the right.</summary>
-        public void AeQzbq(int position, List<string> values, string header)
+        public void InsertTextColumn(int position, List<string> values, string header)
         {
-            position = Math.Min(position, AeY4kY.Count);
-            for (int column = AeY4kY.Count - 1; column >= position; column--)
+            position = Math.Min(position, Headers.Count);
+            for (int column = Headers.Count - 1; column >= position; column--)
             {
-                Move(AeY4kY, column);
-                Move(Aeqz5zq, column);
-                Move(Ae2q7qXq, column);
-                Move(Ae6wx5q, column);
-                Move(AeQ2qJX, column);
+                Move(Headers, column);
+                Move(Types, column);
+                Move(Texts, column);
+                Move(Numbers, column);
+                Move(Dates, column);
             }
-            AeY4kY[position] = header;
-            Aeqz5zq[position] = 1;
-            Ae2q7qXq[position] = new List<string>(values);
-            Ae0qyY();
+            Headers[position] = header;
+            Types[position] = 1;
+            Texts[position] = new List<string>(values);
+            PadColumns();
         }
 
         private static void Move<T>(SortedDictionary<int, T> values, int column)
@@ -107,62 +104,62 @@ namespace PririTia
         }
 
         /// <summary>Pads the shorter columns with empty cells to the longest one, which gives the row count.</summary>
-        public void Ae0qyY()
+        public void PadColumns()
         {
             int rows = 0;
-            foreach (var values in Ae2q7qXq.Values) rows = Math.Max(rows, values.Count);
-            foreach (var values in Ae6wx5q.Values) rows = Math.Max(rows, values.Count);
-            foreach (var values in AeQ2qJX.Values) rows = Math.Max(rows, values.Count);
-            foreach (var values in Ae2q7qXq.Values) while (values.Count < rows) values.Add(null);
-            foreach (var values in Ae6wx5q.Values) while (values.Count < rows) values.Add(null);
-            foreach (var values in AeQ2qJX.Values) while (values.Count < rows) values.Add(null);
-            Aeq4xB2j = rows;
+            foreach (var values in Texts.Values) rows = Math.Max(rows, values.Count);
+            foreach (var values in Numbers.Values) rows = Math.Max(rows, values.Count);
+            foreach (var values in Dates.Values) rows = Math.Max(rows, values.Count);
+            foreach (var values in Texts.Values) while (values.Count < rows) values.Add(null);
+            foreach (var values in Numbers.Values) while (values.Count < rows) values.Add(null);
+            foreach (var values in Dates.Values) while (values.Count < rows) values.Add(null);
+            RowCount = rows;
         }
 
-        public int AegVj(int column)
+        public int ColumnType(int column)
         {
-            return Aeqz5zq[column];
+            return Types[column];
         }
 
         /// <summary>The name a column goes by (its header).</summary>
-        public string Ae1q3jgZ(int column)
+        public string ColumnName(int column)
         {
-            return AeY4kY[column];
+            return Headers[column];
         }
 
         // Readers. Each returns a copy; a column of another type comes converted (a header-only
         // column gives empty cells).
-        public List<string> Aeg7vB(int column) => AeyWw(column);
-        public List<double?> Ae9yzw(int column) => Ae1vb0x(column);
-        public List<DateTime?> Aeg5vx(int column) => AeYw3y(column);
+        public List<string> Aeg7vB(int column) => ColumnAsText(column);
+        public List<double?> Ae9yzw(int column) => ColumnAsNumbers(column);
+        public List<DateTime?> Aeg5vx(int column) => ColumnAsDates(column);
 
         /// <summary>The column as text: numbers in the current culture, dates as yyyy-MM-dd (with the time when there is one).</summary>
-        public List<string> AeyWw(int column)
+        public List<string> ColumnAsText(int column)
         {
-            var values = new List<string>(Aeq4xB2j);
-            for (int row = 0; row < Aeq4xB2j; row++) values.Add(Text(Cell(column, row)));
+            var values = new List<string>(RowCount);
+            for (int row = 0; row < RowCount; row++) values.Add(Text(Cell(column, row)));
             return values;
         }
 
         /// <summary>The column as numbers: text parsed in the current culture, dates as OLE Automation dates.</summary>
-        public List<double?> Ae1vb0x(int column)
+        public List<double?> ColumnAsNumbers(int column)
         {
-            var values = new List<double?>(Aeq4xB2j);
-            for (int row = 0; row < Aeq4xB2j; row++) values.Add(Number(Cell(column, row)));
+            var values = new List<double?>(RowCount);
+            for (int row = 0; row < RowCount; row++) values.Add(Number(Cell(column, row)));
             return values;
         }
 
         /// <summary>The column as dates: text parsed in the current culture, numbers as OLE Automation dates.</summary>
-        public List<DateTime?> AeYw3y(int column)
+        public List<DateTime?> ColumnAsDates(int column)
         {
-            var values = new List<DateTime?>(Aeq4xB2j);
-            for (int row = 0; row < Aeq4xB2j; row++) values.Add(Date(Cell(column, row)));
+            var values = new List<DateTime?>(RowCount);
+            for (int row = 0; row < RowCount; row++) values.Add(Date(Cell(column, row)));
             return values;
         }
 
         public string[] Ae1xGk(int column, List<int> rows)
         {
-            var values = AeyWw(column);
+            var values = ColumnAsText(column);
             return rows.Select(row => values[row]).ToArray();
         }
 
@@ -172,38 +169,32 @@ namespace PririTia
             return rows.Select(row => values[row]).ToArray();
         }
 
-        public double?[] Aeq2gx(int column, List<int> rows)
-        {
-            var values = Ae1vb0x(column);
-            return rows.Select(row => values[row]).ToArray();
-        }
-
         // Replace a column's values, which gives it the type of the values.
-        public void AeqZqW(int column, IEnumerable<string> values)
+        public void ReplaceColumn(int column, IEnumerable<string> values)
         {
-            Ae6wx5q.Remove(column);
-            AeQ2qJX.Remove(column);
-            Ae2q7qXq[column] = new List<string>(values);
-            Aeqz5zq[column] = 1;
-            Ae0qyY();
+            Numbers.Remove(column);
+            Dates.Remove(column);
+            Texts[column] = new List<string>(values);
+            Types[column] = 1;
+            PadColumns();
         }
 
-        public void AeqZqW(int column, IEnumerable<double?> values)
+        public void ReplaceColumn(int column, IEnumerable<double?> values)
         {
-            Ae2q7qXq.Remove(column);
-            AeQ2qJX.Remove(column);
-            Ae6wx5q[column] = new List<double?>(values);
-            Aeqz5zq[column] = 2;
-            Ae0qyY();
+            Texts.Remove(column);
+            Dates.Remove(column);
+            Numbers[column] = new List<double?>(values);
+            Types[column] = 2;
+            PadColumns();
         }
 
-        public void AeqZqW(int column, IEnumerable<DateTime?> values)
+        public void ReplaceColumn(int column, IEnumerable<DateTime?> values)
         {
-            Ae2q7qXq.Remove(column);
-            Ae6wx5q.Remove(column);
-            AeQ2qJX[column] = new List<DateTime?>(values);
-            Aeqz5zq[column] = 3;
-            Ae0qyY();
+            Texts.Remove(column);
+            Numbers.Remove(column);
+            Dates[column] = new List<DateTime?>(values);
+            Types[column] = 3;
+            PadColumns();
         }
 
         /// <summary>
@@ -211,26 +202,26 @@ namespace PririTia
         /// is added (so an empty table takes other's whole structure); a header-only column takes
         /// the type of the values appended to it, and a column whose types differ becomes text.
         /// </summary>
-        public void AeKyB(aeTable other)
+        public void AppendRows(aeTable other)
         {
-            if (string.IsNullOrEmpty(Aeqbb4b)) Aeqbb4b = other.Aeqbb4b;
+            if (string.IsNullOrEmpty(Title)) Title = other.Title;
             // Types first, while every column still has this table's rows; then the values.
-            for (int column = 0; column < other.AeY4kY.Count; column++)
+            for (int column = 0; column < other.Headers.Count; column++)
             {
-                if (column == AeY4kY.Count) Ae2g9qK(other.AeY4kY[column]);
-                int type = other.Aeqz5zq[column];
-                int own = Aeqz5zq[column];
+                if (column == Headers.Count) AddHeaderOnlyColumn(other.Headers[column]);
+                int type = other.Types[column];
+                int own = Types[column];
                 if (type >= 1 && type <= 3 && own != type) Retype(column, own >= 1 && own <= 3 ? 1 : type);
             }
-            for (int column = 0; column < other.AeY4kY.Count; column++)
+            for (int column = 0; column < other.Headers.Count; column++)
             {
-                int type = other.Aeqz5zq[column];
+                int type = other.Types[column];
                 if (type < 1 || type > 3) continue;
-                if (Aeqz5zq[column] == 1) Ae2q7qXq[column].AddRange(other.AeyWw(column));
-                else if (Aeqz5zq[column] == 2) Ae6wx5q[column].AddRange(other.Ae1vb0x(column));
-                else AeQ2qJX[column].AddRange(other.AeYw3y(column));
+                if (Types[column] == 1) Texts[column].AddRange(other.ColumnAsText(column));
+                else if (Types[column] == 2) Numbers[column].AddRange(other.ColumnAsNumbers(column));
+                else Dates[column].AddRange(other.ColumnAsDates(column));
             }
-            Ae0qyY();
+            PadColumns();
         }
 
         /// <summary>
@@ -239,16 +230,16 @@ namespace PririTia
         /// headers; other's rows that match no row here are added below. Rows with equal keys pair
         /// up in order.
         /// </summary>
-        public void AeqZ1jk(aeTable other, List<string> keyColumns, string headerPrefix)
+        public void MergeByKeys(aeTable other, List<string> keyColumns, string headerPrefix)
         {
             var keys = new List<int>();
             var otherKeys = new List<int>();
-            var targets = new int[other.AeY4kY.Count];
-            for (int column = 0; column < AeY4kY.Count; column++)
+            var targets = new int[other.Headers.Count];
+            for (int column = 0; column < Headers.Count; column++)
             {
-                if (!keyColumns.Contains(AeY4kY[column])) continue;
+                if (!keyColumns.Contains(Headers[column])) continue;
                 keys.Add(column);
-                otherKeys.Add(other.AeY4kY.FirstOrDefault(h => h.Value == AeY4kY[column], new KeyValuePair<int, string>(-1, null)).Key);
+                otherKeys.Add(other.Headers.FirstOrDefault(h => h.Value == Headers[column], new KeyValuePair<int, string>(-1, null)).Key);
             }
             for (int column = 0; column < targets.Length; column++)
             {
@@ -257,33 +248,33 @@ namespace PririTia
                     targets[column] = -1;
                     continue;
                 }
-                string header = other.AeY4kY[column];
+                string header = other.Headers[column];
                 if (!keyColumns.Contains(header)) header = headerPrefix + header;
-                targets[column] = AeY4kY.Count;
-                int type = other.Aeqz5zq[column];
-                if (type == 1) addColumn(new string[Aeq4xB2j], header);
-                else if (type == 2) addColumn(new double?[Aeq4xB2j], header);
-                else if (type == 3) addColumn(new DateTime?[Aeq4xB2j], header);
-                else Ae2g9qK(header);
+                targets[column] = Headers.Count;
+                int type = other.Types[column];
+                if (type == 1) addColumn(new string[RowCount], header);
+                else if (type == 2) addColumn(new double?[RowCount], header);
+                else if (type == 3) addColumn(new DateTime?[RowCount], header);
+                else AddHeaderOnlyColumn(header);
             }
             var rowsByKey = new Dictionary<string, Queue<int>>();
-            for (int row = 0; row < Aeq4xB2j; row++)
+            for (int row = 0; row < RowCount; row++)
             {
                 string key = Key(keys, row);
                 if (!rowsByKey.TryGetValue(key, out var rows)) rowsByKey[key] = rows = new Queue<int>();
                 rows.Enqueue(row);
             }
-            for (int otherRow = 0; otherRow < other.Aeq4xB2j; otherRow++)
+            for (int otherRow = 0; otherRow < other.RowCount; otherRow++)
             {
                 int row;
                 if (rowsByKey.TryGetValue(other.Key(otherKeys, otherRow), out var rows) && rows.Count > 0) row = rows.Dequeue();
                 else
                 {
-                    row = Aeq4xB2j;
-                    foreach (var values in Ae2q7qXq.Values) values.Add(null);
-                    foreach (var values in Ae6wx5q.Values) values.Add(null);
-                    foreach (var values in AeQ2qJX.Values) values.Add(null);
-                    Aeq4xB2j++;
+                    row = RowCount;
+                    foreach (var values in Texts.Values) values.Add(null);
+                    foreach (var values in Numbers.Values) values.Add(null);
+                    foreach (var values in Dates.Values) values.Add(null);
+                    RowCount++;
                     for (int k = 0; k < keys.Count; k++) SetCell(keys[k], row, otherKeys[k] < 0 ? null : other.Cell(otherKeys[k], otherRow));
                 }
                 for (int column = 0; column < targets.Length; column++)
@@ -297,22 +288,22 @@ namespace PririTia
         /// A compacted copy: without the rows whose cells are all empty (removeEmptyRows) and/or
         /// without the columns whose cells are all empty (removeEmptyColumns).
         /// </summary>
-        public aeTable AejXQ(bool removeEmptyRows, bool removeEmptyColumns)
+        public aeTable Compact(bool removeEmptyRows, bool removeEmptyColumns)
         {
             var rows = new List<int>();
-            for (int row = 0; row < Aeq4xB2j; row++)
+            for (int row = 0; row < RowCount; row++)
             {
-                if (!removeEmptyRows || AeY4kY.Keys.Any(column => Cell(column, row) is not null and not "")) rows.Add(row);
+                if (!removeEmptyRows || Headers.Keys.Any(column => Cell(column, row) is not null and not "")) rows.Add(row);
             }
-            var result = new aeTable(owner) { Aeqbb4b = Aeqbb4b };
-            for (int column = 0; column < AeY4kY.Count; column++)
+            var result = new aeTable(owner) { Title = Title };
+            for (int column = 0; column < Headers.Count; column++)
             {
                 if (removeEmptyColumns && !rows.Any(row => Cell(column, row) is not null and not "")) continue;
-                int type = Aeqz5zq[column];
-                if (type == 1) result.addColumn(rows.Select(row => Ae2q7qXq[column][row]), AeY4kY[column]);
-                else if (type == 2) result.addColumn(rows.Select(row => Ae6wx5q[column][row]), AeY4kY[column]);
-                else if (type == 3) result.addColumn(rows.Select(row => AeQ2qJX[column][row]), AeY4kY[column]);
-                else result.Ae2g9qK(AeY4kY[column]);
+                int type = Types[column];
+                if (type == 1) result.addColumn(rows.Select(row => Texts[column][row]), Headers[column]);
+                else if (type == 2) result.addColumn(rows.Select(row => Numbers[column][row]), Headers[column]);
+                else if (type == 3) result.addColumn(rows.Select(row => Dates[column][row]), Headers[column]);
+                else result.AddHeaderOnlyColumn(Headers[column]);
             }
             return result;
         }
@@ -323,11 +314,11 @@ namespace PririTia
         /// </summary>
         public object[] objects()
         {
-            var rows = new object[Aeq4xB2j + 1];
-            rows[0] = AeY4kY.Values.Cast<object>().ToArray();
-            for (int row = 0; row < Aeq4xB2j; row++)
+            var rows = new object[RowCount + 1];
+            rows[0] = Headers.Values.Cast<object>().ToArray();
+            for (int row = 0; row < RowCount; row++)
             {
-                var cells = new object[AeY4kY.Count];
+                var cells = new object[Headers.Count];
                 for (int column = 0; column < cells.Length; column++) cells[column] = Cell(column, row);
                 rows[row + 1] = cells;
             }
@@ -335,14 +326,14 @@ namespace PririTia
         }
 
         /// <summary>A date in the exact format (invariant culture), or null.</summary>
-        public static DateTime? Ae2q3g1k6b(string text, string format)
+        public static DateTime? ParseExactDate(string text, string format)
         {
             if (DateTime.TryParseExact(text, format, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date)) return date;
             return null;
         }
 
         /// <summary>A number in the invariant culture, or null.</summary>
-        public static double? Aeq9k3g9b(string text)
+        public static double? ParseInvariantNumber(string text)
         {
             if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var number)) return number;
             return null;
@@ -350,30 +341,30 @@ namespace PririTia
 
         private object Cell(int column, int row)
         {
-            switch (Aeqz5zq[column])
+            switch (Types[column])
             {
-                case 1: return Ae2q7qXq[column][row];
-                case 2: return Ae6wx5q[column][row];
-                case 3: return AeQ2qJX[column][row];
+                case 1: return Texts[column][row];
+                case 2: return Numbers[column][row];
+                case 3: return Dates[column][row];
                 default: return null;
             }
         }
 
         private void SetCell(int column, int row, object value)
         {
-            switch (Aeqz5zq[column])
+            switch (Types[column])
             {
-                case 1: Ae2q7qXq[column][row] = Text(value); break;
-                case 2: Ae6wx5q[column][row] = Number(value); break;
-                case 3: AeQ2qJX[column][row] = Date(value); break;
+                case 1: Texts[column][row] = Text(value); break;
+                case 2: Numbers[column][row] = Number(value); break;
+                case 3: Dates[column][row] = Date(value); break;
             }
         }
 
         private void Retype(int column, int type)
         {
-            if (type == 1) AeqZqW(column, AeyWw(column));
-            else if (type == 2) AeqZqW(column, Ae1vb0x(column));
-            else if (type == 3) AeqZqW(column, AeYw3y(column));
+            if (type == 1) ReplaceColumn(column, ColumnAsText(column));
+            else if (type == 2) ReplaceColumn(column, ColumnAsNumbers(column));
+            else if (type == 3) ReplaceColumn(column, ColumnAsDates(column));
         }
 
         private string Key(List<int> columns, int row)

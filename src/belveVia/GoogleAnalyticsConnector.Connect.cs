@@ -27,8 +27,8 @@ namespace PririTia.belveVia
             int column = sortColumns[level];
             bool descending = false;
             if (descendingColumns.ContainsKey(column)) descending = descendingColumns[column];
-            if (column >= table.AeY4kY.Count) return null;
-            int type = table.AegVj(column);
+            if (column >= table.Headers.Count) return null;
+            int type = table.ColumnType(column);
             List<int> sorted = new List<int>();
             string[] texts = new string[0];
             double?[] numbers = new double?[0];
@@ -37,7 +37,7 @@ namespace PririTia.belveVia
                 kind = 1;
                 // This column sorts by a replacement text from the names table, so known values
                 // order by their mapped label rather than their raw text.
-                if (table.Ae1q3jgZ(column) == aeCore.g[413]) {
+                if (table.ColumnName(column) == aeCore.g[413]) {
                     Dictionary<string, string> names = new Dictionary<string, string>();
                     names.Add(aeCore.g[414], aeCore.g[258]);
                     names.Add(aeCore.g[415], aeCore.g[416]);
@@ -49,9 +49,9 @@ namespace PririTia.belveVia
                     // Without a subset every row is read directly. The sorted positions are then
                     // table row numbers.
                     if (subset == null) {
-                        texts = new string[table.Aeq4xB2j];
-                        for (int r = 0; r < table.Aeq4xB2j; r++) {
-                            string text = table.AeqJ1x5j[column][r];
+                        texts = new string[table.RowCount];
+                        for (int r = 0; r < table.RowCount; r++) {
+                            string text = table.Texts[column][r];
                             if (names.ContainsKey(text)) texts[r] = names[text];
                             else texts[r] = text;
                         }
@@ -84,8 +84,8 @@ namespace PririTia.belveVia
             }
             else if (type == 3) {
                 kind = 2;
-                if (subset == null) numbers = (double?[])table.Ae1vb0x(column).ToArray().Clone();
-                else numbers = table.Aeq2gx(column, subset);
+                if (subset == null) numbers = (double?[])table.ColumnAsNumbers(column).ToArray().Clone();
+                else numbers = table.AeJ9bx(column, subset);
                 sorted = HeapSortIndexes<double?>(ref numbers, descending);
             }
             else {
@@ -1170,11 +1170,11 @@ namespace PririTia.belveVia
                                 // inserted at column 0, then appended in order.
                                 string label = i.ToString(aeCore.g[519]);
                                 List<string> labels = new List<string>();
-                                for (int rc = results[i].Aeq4xB2j, r = 0; r < rc; r++) {
+                                for (int rc = results[i].RowCount, r = 0; r < rc; r++) {
                                     labels.Add(label);
                                 }
-                                results[i].AeQzbq(0, labels, dateDimensions[dateGrouping]);
-                                currentTable.AeKyB(results[i]);
+                                results[i].InsertTextColumn(0, labels, dateDimensions[dateGrouping]);
+                                currentTable.AppendRows(results[i]);
                             }
                         }
                     }
@@ -1186,8 +1186,8 @@ namespace PririTia.belveVia
                         List<string> descriptions = new List<string>();
                         List<string> colors = new List<string>();
                         int dateColumn = -1;
-                        for (int c = 0; c < currentTable.AeY4kY.Count; c++) {
-                            if (currentTable.AeY4kY[c] == aeCore.g[272] && currentTable.Aeqz5zq[c] == 3) {
+                        for (int c = 0; c < currentTable.Headers.Count; c++) {
+                            if (currentTable.Headers[c] == aeCore.g[272] && currentTable.Types[c] == 3) {
                                 dateColumn = c;
                                 break;
                             }
@@ -1198,7 +1198,7 @@ namespace PririTia.belveVia
 
                         string annotationError = await LoadAnnotations(accountName, propertyId, startDate.ToString("yyyy-MM-dd"), endDate.ToString("yyyy-MM-dd"), cts);
                         if (annotationError == null) {
-                            for (int r = 0; r < currentTable.Aeq4xB2j; r++) {
+                            for (int r = 0; r < currentTable.RowCount; r++) {
                                 titles.Add(null); // Title
                                 descriptions.Add(null); // Description
                                 colors.Add(null); // Color
@@ -1208,7 +1208,7 @@ namespace PririTia.belveVia
                                 // lines stay paired.
                                 foreach (Aex3q8b annotation in annotations) {
                                     if (excludeFlagged && annotation.Aew1jZ) continue;
-                                    DateTime? dd = currentTable.AeQ2jjb[dateColumn][r];
+                                    DateTime? dd = currentTable.Dates[dateColumn][r];
                                     if (dd == null) continue;
                                     if (annotation.annotationDateRange != null) {
                                         // A zero year, month or day in an annotation range acts as
@@ -1252,13 +1252,13 @@ namespace PririTia.belveVia
                         // Fill All data with Annotations
                         for (int c = 0; c < dimensions.Count; c++) {
                             if (dimensions[c] == aeCore.g[520]) {
-                                currentTable.AeQzbq(c, titles, aeCore.g[520]);
+                                currentTable.InsertTextColumn(c, titles, aeCore.g[520]);
                             }
                             else if (dimensions[c] == aeCore.g[521]) {
-                                currentTable.AeQzbq(c, descriptions, aeCore.g[521]);
+                                currentTable.InsertTextColumn(c, descriptions, aeCore.g[521]);
                             }
                             else if (dimensions[c] == aeCore.g[522]) {
-                                currentTable.AeQzbq(c, colors, aeCore.g[522]);
+                                currentTable.InsertTextColumn(c, colors, aeCore.g[522]);
                             }
                         }
                     }
@@ -1352,11 +1352,11 @@ namespace PririTia.belveVia
                             for (int i = 0; i < dateRanges.Count; i++) {
                                 string label = i.ToString(aeCore.g[519]);
                                 List<string> labels = new List<string>();
-                                for (int rc = results[i].Aeq4xB2j, r = 0; r < rc; r++) {
+                                for (int rc = results[i].RowCount, r = 0; r < rc; r++) {
                                     labels.Add(label);
                                 }
-                                results[i].AeQzbq(0, labels, dateDimensions[dateGrouping]);
-                                previousTable.AeKyB(results[i]);
+                                results[i].InsertTextColumn(0, labels, dateDimensions[dateGrouping]);
+                                previousTable.AppendRows(results[i]);
                             }
                         }
 
@@ -1365,8 +1365,8 @@ namespace PririTia.belveVia
                             List<string> descriptions = new List<string>();
                             List<string> colors = new List<string>();
                             int dateColumn = -1;
-                            for (int c = 0; c < previousTable.AeY4kY.Count; c++) {
-                                if (previousTable.AeY4kY[c] == aeCore.g[272] && previousTable.Aeqz5zq[c] == 3) {
+                            for (int c = 0; c < previousTable.Headers.Count; c++) {
+                                if (previousTable.Headers[c] == aeCore.g[272] && previousTable.Types[c] == 3) {
                                     dateColumn = c;
                                     break;
                                 }
@@ -1377,14 +1377,14 @@ namespace PririTia.belveVia
 
                             string annotationError = await LoadAnnotations(accountName, propertyId, compareStart.ToString("yyyy-MM-dd"), compareEnd.ToString("yyyy-MM-dd"), cts);
                             if (annotationError == null) {
-                                for (int r = 0; r < previousTable.Aeq4xB2j; r++) {
+                                for (int r = 0; r < previousTable.RowCount; r++) {
                                     titles.Add(null); // Title
                                     descriptions.Add(null); // Description
                                     colors.Add(null); // Color
 
                                     foreach (Aex3q8b annotation in annotations) {
                                         if (excludeFlagged && annotation.Aew1jZ) continue;
-                                        DateTime? dd = previousTable.AeQ2jjb[dateColumn][r];
+                                        DateTime? dd = previousTable.Dates[dateColumn][r];
                                         if (dd == null) continue;
                                         if (annotation.annotationDateRange != null) {
                                             if (
@@ -1425,13 +1425,13 @@ namespace PririTia.belveVia
                             // Fill All data with Annotations
                             for (int c = 0; c < dimensions.Count; c++) {
                                 if (dimensions[c] == aeCore.g[520]) {
-                                    previousTable.AeQzbq(c, titles, aeCore.g[520]);
+                                    previousTable.InsertTextColumn(c, titles, aeCore.g[520]);
                                 }
                                 else if (dimensions[c] == aeCore.g[521]) {
-                                    previousTable.AeQzbq(c, descriptions, aeCore.g[521]);
+                                    previousTable.InsertTextColumn(c, descriptions, aeCore.g[521]);
                                 }
                                 else if (dimensions[c] == aeCore.g[522]) {
-                                    previousTable.AeQzbq(c, colors, aeCore.g[522]);
+                                    previousTable.InsertTextColumn(c, colors, aeCore.g[522]);
                                 }
                             }
                         }
@@ -1444,27 +1444,27 @@ namespace PririTia.belveVia
                     // From all the mined data to create the table to show
                     Aeq1qXK merged = new Aeq1qXK();
                     if (startDate == compareStart) {
-                        propertyTable.AeKyB(currentTable);
+                        propertyTable.AppendRows(currentTable);
                     }
                     else {
                         // Both periods are merged side by side, comparison first. Their columns
                         // get a "start - end" prefix on a first line, so the second line names the
                         // metric in both periods.
                         if (!cts.IsCancellationRequested) {
-                            if (previousTable.Aeq4xB2j > 0) {
-                                string title = previousTable.Aeqbb4b;
-                                if (!string.IsNullOrEmpty(title)) merged.Aeqbb4b = title;
+                            if (previousTable.RowCount > 0) {
+                                string title = previousTable.Title;
+                                if (!string.IsNullOrEmpty(title)) merged.Title = title;
 
                                 string prefix = compareStart.ToString(aeCore.g[524]) + aeCore.g[525] + compareEnd.ToString("yyyy-MM-dd") + aeCore.g[50] + Environment.NewLine;
-                                merged.AeqZ1jk(previousTable, groupedDimensions, prefix);
+                                merged.MergeByKeys(previousTable, groupedDimensions, prefix);
                             }
 
-                            if (currentTable.Aeq4xB2j > 0) {
-                                string title = currentTable.Aeqbb4b;
-                                if (!string.IsNullOrEmpty(title)) merged.Aeqbb4b = title;
+                            if (currentTable.RowCount > 0) {
+                                string title = currentTable.Title;
+                                if (!string.IsNullOrEmpty(title)) merged.Title = title;
 
                                 string prefix = startDate.ToString(aeCore.g[524]) + aeCore.g[525] + endDate.ToString("yyyy-MM-dd") + aeCore.g[50] + Environment.NewLine;
-                                merged.AeqZ1jk(currentTable, groupedDimensions, prefix);
+                                merged.MergeByKeys(currentTable, groupedDimensions, prefix);
                             }
                         }
                         // In comparison mode the output is rebuilt: text and date columns keep
@@ -1473,57 +1473,57 @@ namespace PririTia.belveVia
                         // a percent-change column.
                         if (comparePrevious || compareYear || compareCustom) {
                             Aeq1qXK comparison = new Aeq1qXK();
-                            comparison.Aeqbb4b = merged.Aeqbb4b;
+                            comparison.Title = merged.Title;
                             List<int> numericColumns = new List<int>();
-                            for (int c = 0; c < merged.AeY4kY.Count; c++) {
-                                if (merged.Aeqz5zq[c] == 1) {
-                                    comparison.addColumn(merged.AeqJ1x5j[c], merged.AeY4kY[c]);
+                            for (int c = 0; c < merged.Headers.Count; c++) {
+                                if (merged.Types[c] == 1) {
+                                    comparison.addColumn(merged.Texts[c], merged.Headers[c]);
                                 }
-                                else if (merged.Aeqz5zq[c] == 2) {
+                                else if (merged.Types[c] == 2) {
                                     numericColumns.Add(c); // Join in a second round
                                 }
-                                else if (merged.Aeqz5zq[c] == 3) {
-                                    comparison.addColumn(merged.AeQ2jjb[c], merged.AeY4kY[c]);
+                                else if (merged.Types[c] == 3) {
+                                    comparison.addColumn(merged.Dates[c], merged.Headers[c]);
                                 }
-                                else if (merged.Aeqz5zq[c] == 0) {
-                                    comparison.Ae2g9qK(merged.AeY4kY[c]);
+                                else if (merged.Types[c] == 0) {
+                                    comparison.AddHeaderOnlyColumn(merged.Headers[c]);
                                 }
                             }
 
                             List<string> doneNames = new List<string>();
                             for (int n = 0; n < numericColumns.Count; n++) {
                                 int i = numericColumns[n];
-                                string name = merged.AeY4kY[i];
+                                string name = merged.Headers[i];
                                 if (name.Contains(Environment.NewLine)) {
                                     // The text after the first line break identifies the metric,
                                     // so the comparison and current columns of one metric share
                                     // it.
                                     string suffix = name.Substring(name.IndexOf(Environment.NewLine) + Environment.NewLine.Length);
                                     if (!doneNames.Contains(suffix)) {
-                                        comparison.addColumn(merged.AeG7zV[i], merged.AeY4kY[i]);
+                                        comparison.addColumn(merged.Numbers[i], merged.Headers[i]);
                                         for (int n2 = n + 1; n2 < numericColumns.Count; n2++) {
                                             int j = numericColumns[n2];
-                                            string otherName = merged.AeY4kY[j];
+                                            string otherName = merged.Headers[j];
                                             if (otherName.Contains(Environment.NewLine)) {
                                                 string otherSuffix = otherName.Substring(otherName.IndexOf(Environment.NewLine) + Environment.NewLine.Length);
                                                 if (otherSuffix == suffix) {
-                                                    comparison.addColumn(merged.AeG7zV[j], merged.AeY4kY[j]);
+                                                    comparison.addColumn(merged.Numbers[j], merged.Headers[j]);
 
                                                     if (addDifference) {
                                                         List<double?> values = new List<double?>();
-                                                        for (int r = 0; r < merged.AeG7zV[i].Count; r++) {
+                                                        for (int r = 0; r < merged.Numbers[i].Count; r++) {
                                                             // Difference = current − comparison, with missing
                                                             // values counted as 0. Example: 120 now against 100
                                                             // before gives 20.
-                                                            values.Add((merged.AeG7zV[j][r] ?? 0d) - (merged.AeG7zV[i][r] ?? 0d));
+                                                            values.Add((merged.Numbers[j][r] ?? 0d) - (merged.Numbers[i][r] ?? 0d));
                                                         }
                                                         comparison.addColumn(values, aeCore.g[526] + Environment.NewLine + suffix);
                                                     }
                                                     if (addPercentChange) {
                                                         List<double?> values = new List<double?>();
-                                                        for (int r = 0; r < merged.Aeq4xB2j; r++) {
-                                                            double? from = merged.AeG7zV[i][r];
-                                                            double? to = merged.AeG7zV[j][r];
+                                                        for (int r = 0; r < merged.RowCount; r++) {
+                                                            double? from = merged.Numbers[i][r];
+                                                            double? to = merged.Numbers[j][r];
                                                             // Percent change is (current − comparison) /
                                                             // comparison as a fraction, so 120 against 100 gives
                                                             // 0.2. A comparison value of zero or null gives null
@@ -1548,7 +1548,7 @@ namespace PririTia.belveVia
                                 }
                             }
 
-                            comparison.Ae0qyY();
+                            comparison.PadColumns();
                             propertyTable = comparison;
                         }
                         else {
@@ -1556,7 +1556,7 @@ namespace PririTia.belveVia
                         }
                     }
 
-                    SortedDictionary<int, string> headers = propertyTable.AeY4kY;
+                    SortedDictionary<int, string> headers = propertyTable.Headers;
                     string newLine = Environment.NewLine;
                     char lastChar = newLine[newLine.Length - 1];
                     // Headers are renamed to display names: first from metadata, then from the
@@ -1602,17 +1602,17 @@ namespace PririTia.belveVia
                     if (properties.Count > 1) {
                         List<string> ids = new List<string>();
                         List<string> names = new List<string>();
-                        for (int rc = propertyTable.Aeq4xB2j, r = 0; r < rc; r++) {
+                        for (int rc = propertyTable.RowCount, r = 0; r < rc; r++) {
                             ids.Add(propertyId);
                             names.Add(propertyName);
                         }
-                        propertyTable.AeQzbq(0, ids, aeCore.g[528]);
-                        propertyTable.AeQzbq(1, names, aeCore.g[529]);
+                        propertyTable.InsertTextColumn(0, ids, aeCore.g[528]);
+                        propertyTable.InsertTextColumn(1, names, aeCore.g[529]);
                     }
 
                     // Join current property data
-                    if (result.Aeq4xB2j == 0) result = propertyTable;
-                    else result.AeKyB(propertyTable);
+                    if (result.RowCount == 0) result = propertyTable;
+                    else result.AppendRows(propertyTable);
                 }
 
             }
@@ -2719,8 +2719,8 @@ namespace PririTia.belveVia
                     List<string> errors = new List<string>();
                     errors.Add(response);
                     page.addColumn(errors, aeCore.g[51]);
-                    page.Ae0qyY();
-                    page.Ae2j9z3zq = errors[0];
+                    page.PadColumns();
+                    page.Error = errors[0];
                     results.TryAdd(index, page);
                     return false;
                 }
@@ -2728,7 +2728,7 @@ namespace PririTia.belveVia
                 if (parsed != null && parsed.GetType() == typeof(System.Collections.Hashtable)) {
                     var ht = (System.Collections.Hashtable)parsed;
                     page = ParseReport(ht, durationAsDays, rawDates);
-                    int pageRows = page.Aeq4xB2j;
+                    int pageRows = page.RowCount;
                     totalRows += pageRows;
                     // A page within 100 rows of the page size counts as full and triggers the next
                     // offset. Paging stops once maxRows rows have arrived.
@@ -2778,8 +2778,8 @@ namespace PririTia.belveVia
                     }
                 }
                 // Pages are appended in order into one table per slice.
-                if (report.Aeq4xB2j == 0) report = page;
-                else report.AeKyB(page);
+                if (report.RowCount == 0) report = page;
+                else report.AppendRows(page);
             } while (morePages);
             results.TryAdd(index, report);
             return true;
@@ -2812,7 +2812,7 @@ namespace PririTia.belveVia
                         }
                         columnCount++;
                     }
-                    table.Ae0qyY();
+                    table.PadColumns();
                 }
                 catch { }
             }
@@ -2847,15 +2847,15 @@ namespace PririTia.belveVia
                             foreach (System.Collections.Hashtable dimensionValue in dimensionValues) {
                                 string text = dimensionValue[aeCore.g[83]].ToString();
                                 if (columnTypes[cont] == aeCore.g[630]) {
-                                    DateTime? date = Aeq1qXK.Ae2q3g1k6b(text, aeCore.g[637]);
-                                    table.AeQ2jjb[cont].Add(date);
+                                    DateTime? date = Aeq1qXK.ParseExactDate(text, aeCore.g[637]);
+                                    table.Dates[cont].Add(date);
                                 }
                                 else if (columnTypes[cont] == aeCore.g[638]) {
-                                    double? number = Aeq1qXK.Aeq9k3g9b(text);
-                                    table.AeG7zV[cont].Add(number);
+                                    double? number = Aeq1qXK.ParseInvariantNumber(text);
+                                    table.Numbers[cont].Add(number);
                                 }
                                 else {
-                                    table.AeqJ1x5j[cont].Add(text);
+                                    table.Texts[cont].Add(text);
                                 }
                                 cont++;
                             }
@@ -2867,17 +2867,17 @@ namespace PririTia.belveVia
                                 if (columnTypes[cont] == aeCore.g[634] && durationAsDays) {
                                     // Seconds to days: 86400 seconds are 1.0 day, and 43200 are
                                     // 0.5.
-                                    double? number = Aeq1qXK.Aeq9k3g9b(text) / 86400;
-                                    table.AeG7zV[cont].Add(number);
+                                    double? number = Aeq1qXK.ParseInvariantNumber(text) / 86400;
+                                    table.Numbers[cont].Add(number);
                                 }
                                 else {
-                                    double? number = Aeq1qXK.Aeq9k3g9b(text);
-                                    table.AeG7zV[cont].Add(number);
+                                    double? number = Aeq1qXK.ParseInvariantNumber(text);
+                                    table.Numbers[cont].Add(number);
                                 }
                                 cont++;
                             }
                         }
-                        table.Ae0qyY();
+                        table.PadColumns();
                         // The loop stops once a row has more values than there are headers, so the
                         // rest of the rows are never read.
                         if (cont > columnCount) {

@@ -33,7 +33,7 @@ namespace PririTia.Tests
             return await engine.RunBlocks(lines.Concat(options).ToList(), true, new CancellationTokenSource());
         }
 
-        private int Rows => engine.Tables["ᴁ Current Table"].Aeq4xB2j;
+        private int Rows => engine.Tables["ᴁ Current Table"].RowCount;
 
         /// <summary>Points the data API at a listener of the test's own that answers every request with an error and keeps its body.</summary>
         private List<string> Listen()
@@ -69,8 +69,8 @@ namespace PririTia.Tests
             // The report request fails here, and its error comes back as a one-cell table.
             Assert.Null(await RunQuery(engine, "shop"));
             var table = engine.Tables["ᴁ Current Table"];
-            Assert.Equal(aeCore.g[51], table.AeY4kY[0]);
-            Assert.StartsWith("!Exception", table.Ae2q7qXq[0].Single());
+            Assert.Equal(aeCore.g[51], table.Headers[0]);
+            Assert.StartsWith("!Exception", table.Texts[0].Single());
         }
 
         [Fact]

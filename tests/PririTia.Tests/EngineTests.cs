@@ -26,7 +26,7 @@ namespace PririTia.Tests
             return engine.RunBlocks(new[] { "FUNCTION test" }.Concat(lines).ToList(), execute, new CancellationTokenSource());
         }
 
-        private string[] Headers => Current.AeY4kY.Values.ToArray();
+        private string[] Headers => Current.Headers.Values.ToArray();
 
         [Fact]
         public async Task SelectsColumnsByNameAndStrictStopsAtAMissingOne()
@@ -36,8 +36,8 @@ namespace PririTia.Tests
 
             Assert.Null(await Run(true, aeCore.g[247], Option(248, "Date"), Option(248, "Name"), Option(248, "Missing")));
             Assert.Equal(new[] { "Date", "Name", "Missing" }, Headers);
-            Assert.Equal(new[] { "b", "a" }, Current.Ae2q7qXq[1]);
-            Assert.Equal(0, Current.Aeqz5zq[2]);
+            Assert.Equal(new[] { "b", "a" }, Current.Texts[1]);
+            Assert.Equal(0, Current.Types[2]);
         }
 
         [Fact]
@@ -49,7 +49,7 @@ namespace PririTia.Tests
 
             Assert.Null(await Run(true, aeCore.g[251], Option(252, "B"), Option(252, "ZZZ"), aeCore.g[255], Option(254, aeCore.g[98])));
             Assert.Equal(new[] { "Key", "100", "10", "9", "2024-03-01" }, Headers);
-            Assert.Equal(new[] { "100!" }, Current.Ae2q7qXq[1]);
+            Assert.Equal(new[] { "100!" }, Current.Texts[1]);
 
             Assert.Null(await Run(true, aeCore.g[251], Option(252, "C"), Option(252, "E"), Option(252, "D"), aeCore.g[253]));
             Assert.Equal(new[] { "Key", "100", "10", "2024-03-01", "9" }, Headers);
@@ -70,8 +70,8 @@ namespace PririTia.Tests
 
             Assert.Null(await Run(true, aeCore.g[257]));
             Assert.Equal(new[] { "ID", "Sales" }, Headers);
-            Assert.Equal(new[] { "a", "a", "a", "b", "b" }, Current.Ae2q7qXq[0]);
-            Assert.Equal(new double?[] { 1, 10, 100, 2, 200 }, Current.Ae6wx5q[1]);
+            Assert.Equal(new[] { "a", "a", "a", "b", "b" }, Current.Texts[0]);
+            Assert.Equal(new double?[] { 1, 10, 100, 2, 200 }, Current.Numbers[1]);
         }
 
         [Fact]
@@ -92,17 +92,17 @@ namespace PririTia.Tests
         {
             Assert.Null(await Run(true, aeCore.g[262], Option(263, "Sales"), Option(265, "Row"), Option(267, aeCore.g[270])));
             Assert.Equal(new[] { "Name", "Row", "Sales", "Date" }, Headers);
-            Assert.Equal(new double?[] { 1, 2 }, Current.Ae6wx5q[1]);
+            Assert.Equal(new double?[] { 1, 2 }, Current.Numbers[1]);
 
             Assert.Null(await Run(true, aeCore.g[262], Option(264, "A"), Option(265, "Tag"), Option(266, "x"), Option(269, aeCore.g[98])));
             Assert.Equal(new[] { "Name", "Tag", "Row" }, Headers.Take(3));
-            Assert.Equal(new[] { "x", "x" }, Current.Ae2q7qXq[1]);
+            Assert.Equal(new[] { "x", "x" }, Current.Texts[1]);
 
             Assert.Null(await Run(true, aeCore.g[262], Option(263, "Date"), Option(265, "Two"), Option(266, "2"), Option(267, aeCore.g[271])));
-            Assert.Equal(new double?[] { 2, 2 }, Current.Ae6wx5q[Headers.ToList().IndexOf("Two")]);
+            Assert.Equal(new double?[] { 2, 2 }, Current.Numbers[Headers.ToList().IndexOf("Two")]);
 
             Assert.Null(await Run(true, aeCore.g[262], Option(263, "Date"), Option(265, "Day"), Option(266, aeCore.g[273]), Option(267, aeCore.g[272])));
-            Assert.Equal(new DateTime?[] { DateTime.Today, DateTime.Today }, Current.AeQ2qJX[Headers.ToList().IndexOf("Day")]);
+            Assert.Equal(new DateTime?[] { DateTime.Today, DateTime.Today }, Current.Dates[Headers.ToList().IndexOf("Day")]);
         }
 
         [Fact]
@@ -123,7 +123,7 @@ namespace PririTia.Tests
         {
             Assert.Null(await Run(true, aeCore.g[276], Option(277, "A First"), Option(277, "E Fifth"), Option(278, "C,A,E")));
             Assert.Equal(new[] { "Date", "First", "Fifth" }, Headers);
-            Assert.Equal(new[] { "b", "a" }, Current.Ae2q7qXq[1]);
+            Assert.Equal(new[] { "b", "a" }, Current.Texts[1]);
         }
 
         [Fact]

@@ -283,7 +283,7 @@ namespace PririTia.Tests
 
             await Act(page.Find("button[title=refresh]"));
             var current = engine.Tables["ᴁ Current Table"];
-            Assert.Equal(new[] { "Name", "Sales", "Region", "Date" }, current.AeY4kY.Values);
+            Assert.Equal(new[] { "Name", "Sales", "Region", "Date" }, current.Headers.Values);
             main.WaitForAssertion(() => Assert.Contains("sheetgrid", main.Markup));
             string sheet = main.Markup.Substring(main.Markup.IndexOf("sheetgrid"));
             Assert.Contains("Region", sheet);

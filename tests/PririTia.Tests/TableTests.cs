@@ -10,7 +10,7 @@ namespace PririTia.Tests
             var table = new aeTable();
             table.addColumn(new[] { "a", "b" }, "id");
             table.addColumn(new double?[] { 1, 2 }, "n");
-            table.Ae2g9qK("h");
+            table.AddHeaderOnlyColumn("h");
             return table;
         }
 
@@ -18,9 +18,9 @@ namespace PririTia.Tests
         public void AppendAlignsColumnsByPositionAndTurnsMixedTypesToText()
         {
             var empty = new aeTable();
-            empty.AeKyB(Sample());
-            Assert.Equal(new[] { "id", "n", "h" }, empty.AeY4kY.Values);
-            Assert.Equal(new[] { 1, 2, 0 }, empty.Aeqz5zq.Values);
+            empty.AppendRows(Sample());
+            Assert.Equal(new[] { "id", "n", "h" }, empty.Headers.Values);
+            Assert.Equal(new[] { 1, 2, 0 }, empty.Types.Values);
 
             var table = Sample();
             var other = new aeTable();
@@ -28,12 +28,12 @@ namespace PririTia.Tests
             other.addColumn(new[] { "x" }, "n");
             other.addColumn(new double?[] { 7 }, "h");
             other.addColumn(new double?[] { 9 }, "extra");
-            table.AeKyB(other);
-            Assert.Equal(3, table.Aeq4xB2j);
-            Assert.Equal(new[] { 1, 1, 2, 2 }, table.Aeqz5zq.Values);
-            Assert.Equal(new[] { "1", "2", "x" }, table.Ae2q7qXq[1]);
-            Assert.Equal(new double?[] { null, null, 7 }, table.Ae6wx5q[2]);
-            Assert.Equal(new double?[] { null, null, 9 }, table.Ae6wx5q[3]);
+            table.AppendRows(other);
+            Assert.Equal(3, table.RowCount);
+            Assert.Equal(new[] { 1, 1, 2, 2 }, table.Types.Values);
+            Assert.Equal(new[] { "1", "2", "x" }, table.Texts[1]);
+            Assert.Equal(new double?[] { null, null, 7 }, table.Numbers[2]);
+            Assert.Equal(new double?[] { null, null, 9 }, table.Numbers[3]);
         }
 
         [Fact]
@@ -47,33 +47,33 @@ namespace PririTia.Tests
             current.addColumn(new double?[] { 30, 20 }, "m");
 
             var merged = new aeTable();
-            merged.AeqZ1jk(previous, ["k"], "P ");
-            merged.AeqZ1jk(current, ["k"], "C ");
-            Assert.Equal(new[] { "k", "P m", "C m" }, merged.AeY4kY.Values);
-            Assert.Equal(new[] { "a", "b", "c" }, merged.Ae2q7qXq[0]);
-            Assert.Equal(new double?[] { 1, 2, null }, merged.Ae6wx5q[1]);
-            Assert.Equal(new double?[] { null, 20, 30 }, merged.Ae6wx5q[2]);
+            merged.MergeByKeys(previous, ["k"], "P ");
+            merged.MergeByKeys(current, ["k"], "C ");
+            Assert.Equal(new[] { "k", "P m", "C m" }, merged.Headers.Values);
+            Assert.Equal(new[] { "a", "b", "c" }, merged.Texts[0]);
+            Assert.Equal(new double?[] { 1, 2, null }, merged.Numbers[1]);
+            Assert.Equal(new double?[] { null, 20, 30 }, merged.Numbers[2]);
         }
 
         [Fact]
         public void InsertShiftsColumnsAndCompactionDropsEmptyRows()
         {
             var table = Sample();
-            table.AeQzbq(1, ["x"], "label");
-            Assert.Equal(new[] { "id", "label", "n", "h" }, table.AeY4kY.Values);
-            Assert.Equal(new[] { 1, 1, 2, 0 }, table.Aeqz5zq.Values);
-            Assert.Equal(new string[] { "x", null }, table.Ae2q7qXq[1]);
-            Assert.Equal(new double?[] { 1, 2 }, table.Ae6wx5q[2]);
+            table.InsertTextColumn(1, ["x"], "label");
+            Assert.Equal(new[] { "id", "label", "n", "h" }, table.Headers.Values);
+            Assert.Equal(new[] { 1, 1, 2, 0 }, table.Types.Values);
+            Assert.Equal(new string[] { "x", null }, table.Texts[1]);
+            Assert.Equal(new double?[] { 1, 2 }, table.Numbers[2]);
 
             var pivoted = new aeTable();
             pivoted.addColumn(new[] { "a", null, "b", "" }, "id");
             pivoted.addColumn(new double?[] { 1, null, null, null }, "v");
-            pivoted.Ae2g9qK("h");
-            var compacted = pivoted.AejXQ(true, false);
-            Assert.Equal(2, compacted.Aeq4xB2j);
-            Assert.Equal(new[] { "a", "b" }, compacted.Ae2q7qXq[0]);
-            Assert.Equal(new double?[] { 1, null }, compacted.Ae6wx5q[1]);
-            Assert.Equal(new[] { 1, 2, 0 }, compacted.Aeqz5zq.Values);
+            pivoted.AddHeaderOnlyColumn("h");
+            var compacted = pivoted.Compact(true, false);
+            Assert.Equal(2, compacted.RowCount);
+            Assert.Equal(new[] { "a", "b" }, compacted.Texts[0]);
+            Assert.Equal(new double?[] { 1, null }, compacted.Numbers[1]);
+            Assert.Equal(new[] { 1, 2, 0 }, compacted.Types.Values);
         }
 
         [Fact]
@@ -86,22 +86,22 @@ namespace PririTia.Tests
             CultureInfo.CurrentCulture = comma;
             try
             {
-                Assert.Equal(1.5, aeTable.Aeq9k3g9b("1.5"));
-                Assert.Null(aeTable.Aeq9k3g9b("abc"));
-                Assert.Equal(new DateTime(2024, 1, 5), aeTable.Ae2q3g1k6b("20240105", "yyyyMMdd"));
-                Assert.Null(aeTable.Ae2q3g1k6b("2024-01-05", "yyyyMMdd"));
+                Assert.Equal(1.5, aeTable.ParseInvariantNumber("1.5"));
+                Assert.Null(aeTable.ParseInvariantNumber("abc"));
+                Assert.Equal(new DateTime(2024, 1, 5), aeTable.ParseExactDate("20240105", "yyyyMMdd"));
+                Assert.Null(aeTable.ParseExactDate("2024-01-05", "yyyyMMdd"));
 
                 var table = new aeTable();
                 table.addColumn(new DateTime?[] { new DateTime(2024, 1, 5), null }, "d");
                 table.addColumn(new[] { "1,5", "x" }, "t");
-                table.Ae2g9qK("h");
-                Assert.Equal(new double?[] { new DateTime(2024, 1, 5).ToOADate(), null }, table.Ae1vb0x(0));
-                Assert.Equal(new string[] { "2024-01-05", null }, table.AeyWw(0));
-                Assert.Equal(new double?[] { 1.5, null }, table.Ae1vb0x(1));
-                Assert.Equal(new DateTime?[] { null, null }, table.AeYw3y(2));
-                table.AeqZqW(2, table.AeyWw(2));
-                Assert.Equal(1, table.Aeqz5zq[2]);
-                Assert.Equal(new string[] { null, null }, table.Ae2q7qXq[2]);
+                table.AddHeaderOnlyColumn("h");
+                Assert.Equal(new double?[] { new DateTime(2024, 1, 5).ToOADate(), null }, table.ColumnAsNumbers(0));
+                Assert.Equal(new string[] { "2024-01-05", null }, table.ColumnAsText(0));
+                Assert.Equal(new double?[] { 1.5, null }, table.ColumnAsNumbers(1));
+                Assert.Equal(new DateTime?[] { null, null }, table.ColumnAsDates(2));
+                table.ReplaceColumn(2, table.ColumnAsText(2));
+                Assert.Equal(1, table.Types[2]);
+                Assert.Equal(new string[] { null, null }, table.Texts[2]);
             }
             finally
             {
