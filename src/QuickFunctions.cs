@@ -42,7 +42,7 @@ namespace PririTia
             }
         }
 
-        private async Task AeqWV(CancellationTokenSource cts)
+        private async Task AddFilterRuleAsync(CancellationTokenSource cts)
         {
             // A run that was already cancelled does nothing and leaves the list box and status
             // unchanged.
@@ -78,14 +78,14 @@ namespace PririTia
                         sb.Append(aeCore.AeQ6kyj).Append(value);
                         sb.Append(aeCore.AeQ6kyj).Append(aeCore.g[131]);
                     }
-                    List<string> items = await AeQ5qW();
+                    List<string> items = await ReadFilterRulesAsync();
                     // When the source already holds items, the new entry gets a leading marker. In
                     // both branches AeXGg is then rebuilt from a fresh read, so it mirrors the
                     // source, not the text added here.
                     if (items.Count > 0)
                     {
                         await AexJ0w.AddItemsAsync(new string[] { aeCore.g[347] + sb.ToString() });
-                        IEnumerable<string> mod = await AeQ5qW();
+                        IEnumerable<string> mod = await ReadFilterRulesAsync();
                         if (mod != null)
                         {
                             AeXGg.Clear();
@@ -96,7 +96,7 @@ namespace PririTia
                     else
                     {
                         await AexJ0w.AddItemsAsync(new string[] { sb.ToString() });
-                        IEnumerable<string> mod = await AeQ5qW();
+                        IEnumerable<string> mod = await ReadFilterRulesAsync();
                         if (mod != null)
                         {
                             AeXGg.Clear();
@@ -121,12 +121,12 @@ namespace PririTia
             }
         }
 
-        private async Task Ae0qV8g()
+        private async Task DeleteFilterRulesAsync()
         {
             Aeqw9by.Clear();
             // The selected rules leave the list that the block is rebuilt from.
-            await AexJ0w.RemoveItemAsync(Aeq8qg);
-            Aeq8qg = null;
+            await AexJ0w.RemoveItemAsync(FilterRulesSelected);
+            FilterRulesSelected = null;
 
             // The scope wraps the shared token source for the length of both awaited calls.
             using (CancellationScope scope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
@@ -250,14 +250,14 @@ namespace PririTia
             AeqYW(AeQQkb, currentFunction);
             // The command list is rebuilt only when the column names could be read. Any exception
             // there returns false.
-            if (Ae2yQ1b())
+            if (LoadSortFunction())
             {
-                await AeXX9w();
+                await BuildSortFunctionAsync();
                 return;
             }
         }
 
-        private bool Ae2yQ1b()
+        private bool LoadSortFunction()
         {
             try
             {
@@ -266,7 +266,7 @@ namespace PririTia
                 string previous = AeQQB;
 
                 AexkX.Clear();
-                if (AeQW0j)
+                if (sortByName)
                 {
                     for (int i = 0; i < AeK3bb.Count; i++)
                     {
@@ -315,12 +315,12 @@ namespace PririTia
             return true;
         }
 
-        private async Task AeXX9w()
+        private async Task BuildSortFunctionAsync()
         {
             Ae6j2j2qg.Clear();
-            List<string> items = await Ae0qY9x();
+            List<string> items = await ReadSortRulesAsync();
             // The block is written only when the source has items. An empty source leaves
-            // Ae6j2j2qg empty, and Ae0k2v7v then runs nothing.
+            // Ae6j2j2qg empty, and ApplySortFunctionAsync then runs nothing.
             if (items.Count > 0)
             {
                 Ae6j2j2qg.Add("FUNCTION " + aeCore.g[236]);
@@ -333,10 +333,10 @@ namespace PririTia
 
         }
 
-        private async Task<string> Ae0k2v7v(CancellationTokenSource cts)
+        private async Task<string> ApplySortFunctionAsync(CancellationTokenSource cts)
         {
             string err = null;
-            List<string> items = await Ae0qY9x();
+            List<string> items = await ReadSortRulesAsync();
             if (items.Count > 0)
             {
                 err = await AeqWZ6y.Aeq4z1z7b.RunBlocks(Ae6j2j2qg, false, cts);
@@ -465,19 +465,19 @@ namespace PririTia
         /// <summary>A number or range as a command line writes it.</summary>
         private string Aeq8(object value) => Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
 
-        private async Task Aejqk()
+        private async Task DeleteSortRulesAsync()
         {
             Ae6j2j2qg.Clear();
             AevZY.Clear();
             using (CancellationScope scope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
             {
-                await AeXX9w();
+                await BuildSortFunctionAsync();
                 await ApplyAllFunctionsAsync(scope.Ae5j2z8g8j);
                 await AeqWZ6y.Aeq4z1z7b.AeJWW(scope.Ae5j2z8g8j);
             }
         }
 
-        private bool AeW2zk()
+        private bool LoadTopFunction()
         {
             try
             {
@@ -499,7 +499,7 @@ namespace PririTia
             return true;
         }
 
-        private async Task<string> AeVQ4g(CancellationTokenSource cts)
+        private async Task<string> ApplyTopFunctionAsync(CancellationTokenSource cts)
         {
             string err = null;
             if (top.Count > 0)
@@ -525,11 +525,11 @@ namespace PririTia
             await BuildTextFunctionAsync();
 
         }
-        private void AeBWJ()
+        private void BuildTopFunction()
         {
             top.Clear();
             // The block is built only for a non-empty value that differs from the excluded
-            // constant. Otherwise top stays empty and AeVQ4g runs nothing.
+            // constant. Otherwise top stays empty and ApplyTopFunctionAsync runs nothing.
             if (Aev4jK != null && Aev4jK.Length > 0 && Aev4jK != aeCore.g[258])
             {
                 top.Add(aeCore.g[817] + Aev4jK);
@@ -540,7 +540,7 @@ namespace PririTia
             }
         }
 
-        private bool AeQ2yb()
+        private bool LoadWriteFunction()
         {
             try
             {
@@ -567,7 +567,7 @@ namespace PririTia
                         else if (l.StartsWith(aeCore.g[821], StringComparison.OrdinalIgnoreCase))
                         {
                             string value = l.Substring(l.IndexOf('=') + 1);
-                            // This reads back the flag that Aeqx7k writes as one of two lines.
+                            // This reads back the flag that BuildWriteFunction writes as one of two lines.
                             // Only the one matching value maps to g[326], and anything else maps
                             // to g[73].
                             if (value == aeCore.g[325])
@@ -597,14 +597,14 @@ namespace PririTia
             return true;
         }
 
-        private void Aeqx7k()
+        private void BuildWriteFunction()
         {
             Ae5y6kz = description;
             AeWjY.Clear();
 
             string filename = Path.GetFileName(AeBvg);
             string folder = Path.GetDirectoryName(AeBvg);
-            // Without a file name the status reports it and AeWjY stays empty, so AeWB sends
+            // Without a file name the status reports it and AeWjY stays empty, so ApplyWriteFunctionAsync sends
             // nothing.
             if (string.IsNullOrEmpty(filename))
             {
@@ -640,7 +640,7 @@ namespace PririTia
             AeWjY.Add(aeCore.g[729]);
         }
 
-        private async Task<string> AeWB(CancellationTokenSource cts)
+        private async Task<string> ApplyWriteFunctionAsync(CancellationTokenSource cts)
         {
             string err = null;
             if (AeWjY.Count > 0)
@@ -684,7 +684,7 @@ namespace PririTia
             else
                 AeesW7 = false;
             Aepg = AekbQ;
-            Aeqx7k();
+            BuildWriteFunction();
         }
 
         private async Task AeXZB(ListBoxChangeEventArgs<string[], string> args)
@@ -728,7 +728,7 @@ namespace PririTia
             }
 
             bool unchanged = true;
-            List<string> current = await AeJk();
+            List<string> current = await ReadPivotKeepColumnsAsync();
             // The order of the entries matters. Ae1q0gy is rewritten only when the lists differ,
             // so unchanged lists do not trigger change notifications.
             if (current.Count != columns.Count)
@@ -760,7 +760,7 @@ namespace PririTia
                 AeVzB = true;
         }
 
-        private async Task<List<string>> AeJk()
+        private async Task<List<string>> ReadPivotKeepColumnsAsync()
         {
             // The columns to keep as the list shows them.
             List<string> functions = Ae1q0gy.ToList();
@@ -769,23 +769,23 @@ namespace PririTia
             return functions.ToList();
         }
 
-        public string[]? Ae0j4b { get => Ae5q4v; set { Ae5q4v = value; OnPropertyChanged("Ae0j4b"); } }
+        public string[]? PivotKeepColumnsSelected { get => pivotKeepColumnsSelected; set { pivotKeepColumnsSelected = value; OnPropertyChanged("PivotKeepColumnsSelected"); } }
 
         public string? Ae9qq8v { get => Ae0wg; set { if (Ae0wg != value) { Ae0wg = value; OnPropertyChanged("Ae9qq8v"); } } }
 
         public string? AeJZ { get => Aeq0x; set { if (Aeq0x != value) { Aeq0x = value; OnPropertyChanged("AeJZ"); } } }
 
-        public string[]? AeJjY { get => AeQw7x; set { if (AeQw7x != value) { AeQw7x = value; OnPropertyChanged("AeJjY"); } } }
+        public string[]? ArrangeColumnsSelected { get => arrangeColumnsSelected; set { if (arrangeColumnsSelected != value) { arrangeColumnsSelected = value; OnPropertyChanged("ArrangeColumnsSelected"); } } }
 
         public string? Aeqzgz { get => Ae8g0zg; set { Ae8g0zg = value; OnPropertyChanged("Aeqzgz"); } }
 
         public string? Ae8yk { get => AekB; set { AekB = value; OnPropertyChanged("Ae8yk"); } }
 
-        public string? Aeqg { get => AeQ8j; set { AeQ8j = value; OnPropertyChanged("Aeqg"); } }
+        public string? ArrangeSortOrder { get => arrangeSortOrder; set { arrangeSortOrder = value; OnPropertyChanged("ArrangeSortOrder"); } }
 
         public string? Aey0y { get => AekW; set { AekW = value; OnPropertyChanged("Aey0y"); } }
 
-        public string[]? Aeq8qg { get => Aeg7q; set { Aeg7q = value; OnPropertyChanged("Aeq8qg"); } }
+        public string[]? FilterRulesSelected { get => filterRulesSelected; set { filterRulesSelected = value; OnPropertyChanged("FilterRulesSelected"); } }
 
         public string? AevB { get => AeXK; set { AeXK = value; OnPropertyChanged("AevB"); } }
 
@@ -793,17 +793,17 @@ namespace PririTia
 
         public bool Ae3qb7q { get => AeqJ4g; set { AeqJ4g = value; OnPropertyChanged("Ae3qb7q"); } }
 
-        public string? Aeqq2gw { get => Aeqz2zg; set { Aeqz2zg = value; OnPropertyChanged("Aeqq2gw"); } }
+        public string? FilterMode { get => filterMode; set { filterMode = value; OnPropertyChanged("FilterMode"); } }
 
-        public bool Aej9qy { get => AeQW0j; set { AeQW0j = value; OnPropertyChanged("Aej9qy"); } }
+        public bool SortByName { get => sortByName; set { sortByName = value; OnPropertyChanged("SortByName"); } }
 
-        public string[]? Ae8q3yv { get => AeQxj; set { AeQxj = value; OnPropertyChanged("Ae8q3yv"); } }
+        public string[]? SortRulesSelected { get => sortRulesSelected; set { sortRulesSelected = value; OnPropertyChanged("SortRulesSelected"); } }
 
         public string? AeQQB { get => AeG0z; set { AeG0z = value; OnPropertyChanged("AeQQB"); } }
 
         public string? Aev4jK { get => Ae5kJ8j; set { Ae5kJ8j = value; OnPropertyChanged("Aev4jK"); } }
 
-        private async Task<List<string>> AeQ5qW()
+        private async Task<List<string>> ReadFilterRulesAsync()
         {
             List<string> functions = new List<string>();
 
@@ -827,7 +827,7 @@ namespace PririTia
             return functions.ToList();
         }
 
-        private async Task<List<string>> Ae0qY9x()
+        private async Task<List<string>> ReadSortRulesAsync()
         {
             List<string> functions = new List<string>();
 
@@ -880,7 +880,7 @@ namespace PririTia
         /// This returns one of three labels: the default description, the waiting message, or
         /// anything else.
         /// </summary>
-        public string? AeQXK5j { get { if (Aeb5zX == description) return aeCore.g[647]; else if (Ae5y6kz == "...WAITING FOR MAIN WINDOW ACTION...") return aeCore.g[648]; else return aeCore.g[649]; } }
+        public string? StatusStyle { get { if (Aeb5zX == description) return aeCore.g[647]; else if (Ae5y6kz == "...WAITING FOR MAIN WINDOW ACTION...") return aeCore.g[648]; else return aeCore.g[649]; } }
     }
 
 }

@@ -628,56 +628,40 @@ public partial class QuickFunctions : ComponentBase
     }
     // The names the render tree uses, joined to the members that hold the state and do the work.
     private string StatusText => Ae5y6kz;
-    private string StatusStyle => AeQXK5j;
 
     private bool PivotByName { get => Aeq7wY; set => Aeq7wY = value; }
-    private Task PivotByNameChanged(ChangeEventArgs args) => OnOpenDialog(args);
     private IEnumerable<string> PivotColumnList => AeJjZ;
     private string PivotColumn => AeVy;
     private bool IsPivotSet => AeVzB;
     private IEnumerable<string> PivotKeepColumns => Ae1q0gy;
-    private string[] PivotKeepColumnsSelected { get => Ae0j4b; set => Ae0j4b = value; }
     private IEnumerable<string> PivotCellValueColumns => Ae0x9kj;
     private string PivotCellValueColumn => Ae9qq8v;
-    private Task PivotCellValueSelected(SelectEventArgs<string> args) => SelectDirOut_Selected2(args);
     private IEnumerable<string> PivotAggregations => Ae0qBV;
     private string PivotAggregation => AeJZ;
-    private Task PivotAggregationSelected(SelectEventArgs<string> args) => pkQ3sW(args);
 
     private string ArrangeOption { get => Aeqzgz; set => Aeqzgz = value; }
     private IEnumerable<string> ArrangeColumns => AebXb;
-    private string[] ArrangeColumnsSelected { get => AeJjY; set => AeJjY = value; }
     private SfListBox<string[], string> ListArrangeColumns { get => AeVX9v; set => AeVX9v = value; }
     private IEnumerable<string> ArrangeSortByList => new[] { aeCore.g[795], aeCore.g[797], aeCore.g[799] };
     private string ArrangeSortBy { get => Ae8yk; set => Ae8yk = value; }
-    private Task ArrangeSortBySelected(SelectEventArgs<string> args) => OnQuerySelected(args);
     // Only aeCore.g[313] writes a line; the page's "none" choice stands for the other order.
     private IEnumerable<string> ArrangeSortOrderList => new[] { Ae6qjQX, aeCore.g[313] };
-    private string ArrangeSortOrder { get => Aeqg; set => Aeqg = value; }
-    private Task ArrangeSortOrderSelected(SelectEventArgs<string> args) => pkQ3tW(args);
 
     private bool FilterByName { get => Ae3qb7q; set => Ae3qb7q = value; }
-    private Task FilterByNameChanged(ChangeEventArgs args) => pkQ3qY(args);
     private IEnumerable<string> FilterColumns => AeJvq;
     private string FilterColumn { get => Aey0y; set => Aey0y = value; }
-    private Task FilterColumnSelected(SelectEventArgs<string> args) => OnFunctionSelected(args);
     private IEnumerable<string> FilterCriteriaList => AeJQg;
     private string FilterCriteria { get => AevB; set => AevB = value; }
     private string FilterValue { get => AeK6vG; set => AeK6vG = value; }
-    private string FilterMode { get => Aeqq2gw; set => Aeqq2gw = value; }
     private IEnumerable<string> FilterRules => AeXGg;
-    private string[] FilterRulesSelected { get => Aeq8qg; set => Aeq8qg = value; }
     // The blocks are built from the rule lists as they show, read back through the engine.
     private SfListBox<string[], string> ListFilterRules { get => AexJ0w; set { AexJ0w = value; AeqWZ6y.Aeq4z1z7b.AeJu = new ListSource() { AeQ3jA = value }; } }
     // The rule lists' selection is bound; nothing else runs when it changes.
     private Func<ListBoxChangeEventArgs<string[], string>, Task> FilterRulesChanged => null;
 
-    private bool SortByName { get => Aej9qy; set => Aej9qy = value; }
-    private Task SortByNameChanged(ChangeEventArgs args) => ToggleChanged(args);
     private IEnumerable<string> SortColumns => AexkX;
     private string SortColumn { get => AeQQB; set => AeQQB = value; }
     private IEnumerable<string> SortRules => AevZY;
-    private string[] SortRulesSelected { get => Ae8q3yv; set => Ae8q3yv = value; }
     private SfListBox<string[], string> ListSortRules { get => AeqWZ6y.Aeq4z1z7b.Aet1?.AeQ3jA; set => AeqWZ6y.Aeq4z1z7b.Aet1 = new ListSource() { AeQ3jA = value }; }
     private Func<ListBoxChangeEventArgs<string[], string>, Task> SortRulesChanged => null;
     private string MaxRows { get => Aev4jK; set => Aev4jK = value; }

@@ -84,19 +84,19 @@ namespace PririTia
 
                                     if (string.IsNullOrEmpty(err))
                                     {
-                                        if (Ae2yQ1b())
+                                        if (LoadSortFunction())
                                         {
-                                            err = await Ae0k2v7v(cts);
+                                            err = await ApplySortFunctionAsync(cts);
 
                                             if (string.IsNullOrEmpty(err))
                                             {
-                                                if (AeW2zk())
+                                                if (LoadTopFunction())
                                                 {
-                                                    err = await AeVQ4g(cts);
+                                                    err = await ApplyTopFunctionAsync(cts);
 
                                                     if (string.IsNullOrEmpty(err))
                                                     {
-                                                        AeQ2yb();
+                                                        LoadWriteFunction();
                                                     }
                                                 }
                                             }
@@ -130,9 +130,9 @@ namespace PririTia
             await BuildColumnFunctionAsync();
             await BuildLayoutFunctionAsync();
             await BuildTextFunctionAsync();
-            await AeXX9w();
-            AeBWJ();
-            Aeqx7k();
+            await BuildSortFunctionAsync();
+            BuildTopFunction();
+            BuildWriteFunction();
 
             Ae2j9z3zq = null;
         }
@@ -455,7 +455,7 @@ namespace PririTia
             ok = true;
             // The selection is compared against the UI's current selection and replaced only when
             // it differs in count or in order.
-            List<string> currentSelection = await AeJk();
+            List<string> currentSelection = await ReadPivotKeepColumnsAsync();
             if (currentSelection.Count != selectedColumns.Count)
             {
                 ok = false;
@@ -492,7 +492,7 @@ namespace PririTia
 
                 if (!string.IsNullOrEmpty(AeVy) && AeVy != Ae6qjQX)
                 {
-                    var selection = await AeJk();
+                    var selection = await ReadPivotKeepColumnsAsync();
 
                     if (Aeq7wY)
                     {
@@ -682,14 +682,14 @@ namespace PririTia
                     }
                     else if (s.StartsWith(aeCore.g[800], StringComparison.OrdinalIgnoreCase))
                     {
-                        Aeqg = aeCore.g[313];
+                        ArrangeSortOrder = aeCore.g[313];
                     }
                     else if (s.StartsWith(aeCore.g[801], StringComparison.OrdinalIgnoreCase))
                     {
                         string value = s.Substring(s.IndexOf('=') + 1);
 
                         bool found = false;
-                        var items = await FilterAvailableFunctionsAsync();
+                        var items = await ReadArrangeColumnsAsync();
                         foreach (string item in items)
                         {
                             string val = item;
@@ -717,7 +717,7 @@ namespace PririTia
 
                 // Null, and not an empty array, means nothing was selected.
                 // BuildLayoutFunctionAsync checks for null before writing item lines.
-                if (selectedItems.Count > 0) AeJjY = selectedItems.ToArray(); else AeJjY = null;
+                if (selectedItems.Count > 0) ArrangeColumnsSelected = selectedItems.ToArray(); else ArrangeColumnsSelected = null;
             }
             catch
             {
@@ -739,7 +739,7 @@ namespace PririTia
                 AeqBYY.Add("FUNCTION " + aeCore.g[804]);
                 AeqBYY.Add(aeCore.g[778]);
 
-                var items = await FilterAvailableFunctionsAsync();
+                var items = await ReadArrangeColumnsAsync();
                 foreach (string item in items)
                 {
                     if (!string.IsNullOrEmpty(item)) AeqBYY.Add(aeCore.g[791] + item);
@@ -752,7 +752,7 @@ namespace PririTia
                 AeqBYY.Add("FUNCTION " + aeCore.g[805]);
                 AeqBYY.Add(aeCore.g[776]);
 
-                var items = await FilterAvailableFunctionsAsync();
+                var items = await ReadArrangeColumnsAsync();
 
                 var sb = new StringBuilder();
                 foreach (string item in items)
@@ -781,14 +781,14 @@ namespace PririTia
                 if (Ae8yk == aeCore.g[797]) AeqBYY.Add(aeCore.g[796]);
                 else if (Ae8yk == aeCore.g[799]) AeqBYY.Add(aeCore.g[798]);
                 else AeqBYY.Add(aeCore.g[794]);
-                if (Aeqg == aeCore.g[313]) AeqBYY.Add(aeCore.g[800]);
+                if (ArrangeSortOrder == aeCore.g[313]) AeqBYY.Add(aeCore.g[800]);
 
-                if (AeJjY != null)
+                if (ArrangeColumnsSelected != null)
                 {
-                    var items = await FilterAvailableFunctionsAsync();
+                    var items = await ReadArrangeColumnsAsync();
                     foreach (string item in items)
                     {
-                        if (AeJjY.Contains(item))
+                        if (ArrangeColumnsSelected.Contains(item))
                         {
                             string value = item;
                             if (value?.Contains(aeCore.g[471]) == true)
@@ -900,7 +900,7 @@ namespace PririTia
 
                 // The last flag line in the stored list wins. With no flag line, the first option
                 // is chosen.
-                if (ok) Aeqq2gw = aeCore.g[811]; else Aeqq2gw = aeCore.g[812];
+                if (ok) FilterMode = aeCore.g[811]; else FilterMode = aeCore.g[812];
             }
             catch (Exception e)
             {
@@ -913,7 +913,7 @@ namespace PririTia
         private async Task BuildTextFunctionAsync()
         {
             Aeqw9by.Clear();
-            List<string> items = await AeQ5qW();
+            List<string> items = await ReadFilterRulesAsync();
 
             // Text lines are written only when there is at least one item. ApplyTextFunctionAsync
             // checks the same count, so an empty item list skips the step and does not send an
@@ -922,7 +922,7 @@ namespace PririTia
             {
                 Aeqw9by.Add("FUNCTION " + aeCore.g[235]);
 
-                if (Aeqq2gw == aeCore.g[811]) Aeqw9by.Add(aeCore.g[809]); else if (Aeqq2gw == aeCore.g[812]) Aeqw9by.Add(aeCore.g[810]);
+                if (FilterMode == aeCore.g[811]) Aeqw9by.Add(aeCore.g[809]); else if (FilterMode == aeCore.g[812]) Aeqw9by.Add(aeCore.g[810]);
 
                 foreach (string item in items)
                 {
@@ -937,7 +937,7 @@ namespace PririTia
         {
             string err = null;
 
-            List<string> items = await AeQ5qW();
+            List<string> items = await ReadFilterRulesAsync();
             if (items.Count > 0)
             {
                 err = await popup.Aeq4z1z7b.RunBlocks(Aeqw9by, false, cts);

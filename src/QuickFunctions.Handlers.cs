@@ -12,7 +12,7 @@ namespace PririTia
         /// Ignores the event while another handler is busy or when no args arrive, so a second
         /// toggle cannot interleave with this one.
         /// </summary>
-        async Task pkQ3qY(ChangeEventArgs args)
+        async Task FilterByNameChanged(ChangeEventArgs args)
         {
             if (IsBusy || args == null) return;
             Ae5y6kz = description;
@@ -67,7 +67,7 @@ namespace PririTia
             }
         }
 
-        async Task pkQ3sW(SelectEventArgs<string> args) 
+        async Task PivotAggregationSelected(SelectEventArgs<string> args) 
         {
             if (IsBusy || args == null) return;
             Ae5y6kz = description;
@@ -95,7 +95,7 @@ namespace PririTia
             }
         }
 
-        async Task pkQ3tW(SelectEventArgs<string> args)
+        async Task ArrangeSortOrderSelected(SelectEventArgs<string> args)
         {
             if (IsBusy || args == null) return;
             Ae5y6kz = description;
@@ -104,7 +104,7 @@ namespace PririTia
             await Task.Delay(50);
             try
             {
-                AeQ8j = args?.ItemData;
+                arrangeSortOrder = args?.ItemData;
                 using CancellationScope db = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
 
                 await BuildLayoutFunctionAsync();
@@ -163,7 +163,7 @@ namespace PririTia
             await Task.Delay(50);
             try
             {
-                Aeqq2gw = (string)args.Value;
+                FilterMode = (string)args.Value;
                 using CancellationScope scope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
 
                 await BuildTextFunctionAsync();
@@ -180,9 +180,9 @@ namespace PririTia
             }
         }
 
-        protected override Task OnAfterRenderAsync(bool firstRender) => pkQ4rW(firstRender);
+        protected override Task OnAfterRenderAsync(bool firstRender) => LoadQueryAsync(firstRender);
 
-        async Task pkQ4rW(bool firstRender)
+        async Task LoadQueryAsync(bool firstRender)
         {
             // Loads only once. There is no busy check here.
             if (!firstRender) return;

@@ -33,9 +33,9 @@ namespace PririTia
         private List<string> AeWjY = new List<string>();
 
         // Backing fields of the properties.
-        private bool AegQQ, Aeqx9bb, Ae6qq6jg, Ae0q9v3qJ, Ae3qJxQ, AeKJ4z, AeqVj, AeqJ4g, AeQW0j, Ae9qB3b2x;
-        private string Ae3xv, Ae0wg, Aeq0x, Ae8g0zg, AekB, AeQ8j, AekW, AeXK, AeXyX, Aeqz2zg, AeG0z, Ae5kJ8j, Aeb5zX;
-        private string[] Ae5q4v, AeQw7x, Aeg7q, AeQxj;
+        private bool AegQQ, Aeqx9bb, Ae6qq6jg, Ae0q9v3qJ, Ae3qJxQ, AeKJ4z, AeqVj, AeqJ4g, sortByName, Ae9qB3b2x;
+        private string Ae3xv, Ae0wg, Aeq0x, Ae8g0zg, AekB, arrangeSortOrder, AekW, AeXK, AeXyX, filterMode, AeG0z, Ae5kJ8j, Aeb5zX;
+        private string[] pivotKeepColumnsSelected, arrangeColumnsSelected, filterRulesSelected, sortRulesSelected;
 
         // Pivot: target choices, key (cell value) choices, columns to keep, aggregations.
         private ObservableCollection<string> AeJjZ = new ObservableCollection<string>();

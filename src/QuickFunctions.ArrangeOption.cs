@@ -27,7 +27,7 @@ namespace PririTia
 
 				using CancellationScope MyParameters = new CancellationScope(AeqWZ6y.Ae5j2z8g8j); 
 
-				await AeArrangeListAsync();
+				await FillArrangeListAsync();
 
 				await BuildLayoutFunctionAsync();
 				await ApplyAllFunctionsAsync(MyParameters.Ae5j2z8g8j);
@@ -43,7 +43,7 @@ namespace PririTia
 		}
 
 		/// <summary> Fills the arrange list box with every column in the form of the arrange choice and reloads the column list from it </summary>
-		private async Task AeArrangeListAsync()
+		private async Task FillArrangeListAsync()
 		{
 			if (AeVX9v != null)
 			{ 
@@ -55,7 +55,7 @@ namespace PririTia
 				List<string> newItems = new List<string>();
  
 				// This choice only clears the selection, so no new items are added.
-				if (Aeqzgz == aeCore.g[787]) AeJjY = null;
+				if (Aeqzgz == aeCore.g[787]) ArrangeColumnsSelected = null;
 				else if (Aeqzgz == aeCore.g[790])
 					for (int i = 0; i < AexJk.Count; i++) newItems.Add(AexJk[i]);
 				else if (Aeqzgz == aeCore.g[788])
@@ -70,7 +70,7 @@ namespace PririTia
 				}
 				await AeVX9v.AddItemsAsync(newItems); 
 
-				List<string>? AllExcelLists = await FilterAvailableFunctionsAsync();
+				List<string>? AllExcelLists = await ReadArrangeColumnsAsync();
 				
 				// A null result leaves the previous list in place.
 				if (AllExcelLists != null)

@@ -8,14 +8,11 @@ namespace PririTia;
 
 public partial class QuickFunctions : ComponentBase
 {
-  /// <summary>Hands a button's action (its tag) to OnRadioButtonClick.</summary>
-  Task RunActionAsync(string action) => OnRadioButtonClick(action);
-
   /// <summary>
   /// Cancel is handled before the busy check so it still works while another action holds the busy
   /// state.
   /// </summary>
-  async Task OnRadioButtonClick(object tag)
+  async Task RunActionAsync(object tag)
   {
     switch (tag)
     {
@@ -76,7 +73,7 @@ public partial class QuickFunctions : ComponentBase
           }
           // Every field below is set before CloseDialogAsync is awaited, so it receives the completed
           // record.
-          await AeWB(session.Ae5j2z8g8j);
+          await ApplyWriteFunctionAsync(session.Ae5j2z8g8j);
 
           AeqWZ6y.Aeq4z1z7b.Aey8vq.FilePath = File;
           AeqWZ6y.Aeq4z1z7b.Aey8vq.Pivot = aeCore.Aeygw(AeJZ6kX);
@@ -99,23 +96,23 @@ public partial class QuickFunctions : ComponentBase
         }
         else if (command.Equals(aeCore.g[763]))
         {
-          await AeQB(session.Ae5j2z8g8j);
+          await DeletePivotKeepColumnsAsync(session.Ae5j2z8g8j);
         }
         else if (command.Equals(aeCore.g[764]))
         {
-          await AejGq();
+          await ResetArrangeListAsync();
         }
         else if (command.Equals(aeCore.g[765]))
         {
-          await Aeg9v();
+          await DeleteArrangeColumnsAsync();
         }
         else if (command.Equals(aeCore.g[766]))
         {
-          await AeqWV(session.Ae5j2z8g8j);
+          await AddFilterRuleAsync(session.Ae5j2z8g8j);
         }
         else if (command.Equals(aeCore.g[767]))
         {
-          await Ae0qV8g();
+          await DeleteFilterRulesAsync();
         }
         else if (command.Equals(aeCore.g[768]))
         {
@@ -131,7 +128,7 @@ public partial class QuickFunctions : ComponentBase
         }
         else if (command.Equals(aeCore.g[771]))
         {
-          await Aejqk();
+          await DeleteSortRulesAsync();
         }
         else if (command.Equals(aeCore.g[772]))
         {
@@ -168,20 +165,20 @@ public partial class QuickFunctions : ComponentBase
   }
 
   /// <summary>Removes the selected columns to keep from the pivot, rebuilds it, runs and shows.</summary>
-  async Task AeQB(CancellationTokenSource cts)
+  async Task DeletePivotKeepColumnsAsync(CancellationTokenSource cts)
   {
-    foreach (var column in Ae0j4b ?? new string[0]) Ae1q0gy.Remove(column);
-    Ae0j4b = null;
+    foreach (var column in PivotKeepColumnsSelected ?? new string[0]) Ae1q0gy.Remove(column);
+    PivotKeepColumnsSelected = null;
     await BuildColumnFunctionAsync();
     await ApplyAllFunctionsAsync(cts);
     await AeqWZ6y.Aeq4z1z7b.AeJWW(cts);
   }
 
   /// <summary>Puts every column back into the arrange list and clears its selection, then rebuilds, runs and shows.</summary>
-  async Task AejGq()
+  async Task ResetArrangeListAsync()
   {
-    AeJjY = null;
-    await AeArrangeListAsync();
+    ArrangeColumnsSelected = null;
+    await FillArrangeListAsync();
     using var session = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
     await BuildLayoutFunctionAsync();
     await ApplyAllFunctionsAsync(session.Ae5j2z8g8j);
@@ -189,10 +186,10 @@ public partial class QuickFunctions : ComponentBase
   }
 
   /// <summary>Removes the selected columns from the arrange list, then rebuilds, runs and shows.</summary>
-  async Task Aeg9v()
+  async Task DeleteArrangeColumnsAsync()
   {
-    if (AeVX9v != null && AeJjY != null) await AeVX9v.RemoveItemAsync(AeJjY);
-    AeJjY = null;
+    if (AeVX9v != null && ArrangeColumnsSelected != null) await AeVX9v.RemoveItemAsync(ArrangeColumnsSelected);
+    ArrangeColumnsSelected = null;
     using var session = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
     await BuildLayoutFunctionAsync();
     await ApplyAllFunctionsAsync(session.Ae5j2z8g8j);
@@ -202,7 +199,7 @@ public partial class QuickFunctions : ComponentBase
   /// <summary>No control of the page sends this tag; it does nothing.</summary>
   Task AeQ0bz() => Task.CompletedTask;
 
-  async Task ToggleChanged(ChangeEventArgs args)
+  async Task SortByNameChanged(ChangeEventArgs args)
   {
     if (IsBusy || (args is null)) return;
 
@@ -215,14 +212,14 @@ public partial class QuickFunctions : ComponentBase
     {
       try
       {
-        AeQW0j = (bool)args.Value!;
+        sortByName = (bool)args.Value!;
         using var session = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
         var csn = new List<string>();
         var text = AeQQB;
-        // When Aej9qy is set, the list holds plain names and a selected "letters (name)" label
+        // When SortByName is set, the list holds plain names and a selected "letters (name)" label
         // turns back into its name. Otherwise labels are built and a selected plain name becomes
         // its label.
-        if (Aej9qy)
+        if (SortByName)
         {
           // Each item is added in the loop's increment step, so it lands after the selection test
           // for the same index.

@@ -11,7 +11,7 @@ namespace PririTia
 		/// Ignores a new selection while one is still running; a null args returns before any state
 		/// is changed.
 		/// </summary>
-		public async Task OnFunctionSelected(SelectEventArgs<string> args)
+		public async Task FilterColumnSelected(SelectEventArgs<string> args)
         {
             // Prevent recursive calls while busy
             if (IsBusy || args == null)
@@ -102,7 +102,7 @@ namespace PririTia
             }
         }
 
-		private async Task<List<string>> FilterAvailableFunctionsAsync()
+		private async Task<List<string>> ReadArrangeColumnsAsync()
         {
             if (!IsOnUiContext)
                 await UiContext; // Thread u/i sync
@@ -120,7 +120,7 @@ namespace PririTia
 			return result;
         }
 
-		public async Task OnQuerySelected(SelectEventArgs<string> args)
+		public async Task ArrangeSortBySelected(SelectEventArgs<string> args)
         {
             // Prevent recursive calls while busy
             if (IsBusy || args == null)

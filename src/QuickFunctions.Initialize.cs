@@ -32,7 +32,7 @@ public partial class QuickFunctions : ComponentBase
             if (Aeqzgz == aeCore.g[793]) col1info.Add("ZZZ (LastColumn)");
 
             await AeVX9v.AddItemsAsync(col1info);
-            var dir_demoHTML = await FilterAvailableFunctionsAsync();
+            var dir_demoHTML = await ReadArrangeColumnsAsync();
 
             if (dir_demoHTML != null)
             {
@@ -54,7 +54,7 @@ public partial class QuickFunctions : ComponentBase
         }
     }
 
-    async Task OnOpenDialog(ChangeEventArgs args)
+    async Task PivotByNameChanged(ChangeEventArgs args)
     {
         // Calls arriving while IsBusy is set are dropped, not queued.
         if (IsBusy || args == null) return;
@@ -96,7 +96,7 @@ public partial class QuickFunctions : ComponentBase
                         if (aeSel3 != null && aeSel3.StartsWith($"{aeCore.IndexToLetters(aeIndex)} ")) aeSel3 = aeColumnNames[aeIndex];
                     }
 
-                    var cols = await AeJk();
+                    var cols = await ReadPivotKeepColumnsAsync();
                     foreach (var col in cols)
                     {
                         for (int aeIndex = 0; aeIndex < aeColumnNames.Count; aeIndex++)
@@ -125,7 +125,7 @@ public partial class QuickFunctions : ComponentBase
                         if (aeSel3 != null && aeSel3 == aeColumnNames[aeIndex]) aeSel3 = aeStringRef;
                     }
 
-                    var cols = await AeJk();
+                    var cols = await ReadPivotKeepColumnsAsync();
                     foreach (var col in cols)
                     {
                         for (int aeIndex = 0; aeIndex < aeColumnNames.Count; aeIndex++)
@@ -177,7 +177,7 @@ public partial class QuickFunctions : ComponentBase
         }
     }
 
-    protected async Task SelectDirOut_Selected2(SelectEventArgs<string> args)
+    protected async Task PivotCellValueSelected(SelectEventArgs<string> args)
     {
         if (IsBusy || args == null) return;
 
