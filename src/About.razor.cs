@@ -271,12 +271,12 @@ namespace PririTia
             string newLine = "\r\n";
             try
             {
-                Title = aeCore.AeW3k1v + aeCore.g[471] + aeCore.Ae4b9yg;
+                Title = aeCore.ProgramTitle + aeCore.g[471] + aeCore.ProgramVersion;
                 // DateTime.Now is the local time, formatted with a pattern from the shared string
                 // table.
                 Details += aeCore.g[650] + DateTime.Now.ToString(aeCore.g[651]) + newLine;
-                Details += aeCore.g[652] + aeCore.Ae8gj2x + newLine;
-                Details += aeCore.g[653] + aeCore.Ae4b9yg + newLine;
+                Details += aeCore.g[652] + aeCore.ProgramFileName + newLine;
+                Details += aeCore.g[653] + aeCore.ProgramVersion + newLine;
                 Details += aeCore.g[654] + aeCore.AeqWQZ + newLine;
                 Details += aeCore.g[655] + aeCore.AeqX3b6y + newLine;
                 Details += aeCore.g[656] + aeCore.AeqB4bJ + newLine;
@@ -285,8 +285,8 @@ namespace PririTia
                 foreach (var i in lines) { Details += i + newLine; }
                 Details += newLine;
                 Details += newLine;
-                Details += aeCore.g[657] + aeCore.Ae5x1v0k + newLine;
-                Details += aeCore.g[658] + aeCore.Aexjj + newLine;
+                Details += aeCore.g[657] + aeCore.DataFolder + newLine;
+                Details += aeCore.g[658] + aeCore.OutputFolder + newLine;
                 OperatingSystem os = Environment.OSVersion;
                 Details += aeCore.g[659] + RuntimeInformation.FrameworkDescription + newLine;
                 Details += aeCore.g[660] + RuntimeInformation.OSArchitecture.ToString() + newLine;
@@ -322,7 +322,7 @@ namespace PririTia
                 // The setter always pushes the value to the core flag, even when it has not
                 // changed, so the checkbox and the core setting stay in step.
                 debugMode = value;
-                aeCore.Aeq1jbZ = value;
+                aeCore.DebugMode = value;
             }
         }
 
@@ -368,7 +368,7 @@ namespace PririTia
                 var response = await aeCore.AeQk2x3g(
                     "GET",
                     aeCore.g[675],
-                    (string)null, (NameValueCollection)null, (string)null, (string)null, false, 100, cts);
+                    null, null, null, null, false, 100, cts);
                 // Turns the literal two-character "\n" sequences in the response into real line
                 // breaks.
                 Details += aeCore.g[676] + response.Replace("\\n", newLine) + newLine;

@@ -15,22 +15,22 @@ namespace PririTia
         public aeQueryRecord Aeqzz2w { get; set; }
 
         /// <summary>The file the last write block wrote.</summary>
-        public string Ae6q4xb7z { get; set; }
+        public string LastWrittenFile { get; set; }
 
         /// <summary>Shows the working table in the main page's sheet preview.</summary>
         public Task AeJWW(CancellationTokenSource cts)
         {
-            return aeCore.RunOnMainPage(() => aeCore.Aeq9j1jw?.Ae8vk8z());
+            return aeCore.RunOnMainPage(() => aeCore.Aeq9j1jw?.ShowSheetPreview());
         }
 
         /// <summary>A new query of the kind whose wizard opens at route.</summary>
-        public Task<aeQueryRecord> AeBb(string route, CancellationTokenSource cts)
+        public Task<aeQueryRecord> NewQuery(string route, CancellationTokenSource cts)
         {
             return BuildQuery(route, new aeQueryRecord(), cts);
         }
 
         /// <summary>Edits a saved query, starting from its script and blocks.</summary>
-        public Task<aeQueryRecord> Aeqjb(aeQueryRecord record, CancellationTokenSource cts)
+        public Task<aeQueryRecord> EditQuery(aeQueryRecord record, CancellationTokenSource cts)
         {
             return BuildQuery(aeCore.Ae0q6bv5g.Ae1v7kY[0].Id, record, cts);
         }
@@ -63,19 +63,19 @@ namespace PririTia
         }
 
         /// <summary>Runs a saved query's blocks with no popups.</summary>
-        public async Task<aeQueryRecord> Ae9vq3j(aeQueryRecord record, CancellationTokenSource cts)
+        public async Task<aeQueryRecord> RunQuery(aeQueryRecord record, CancellationTokenSource cts)
         {
             var lines = new[] { record.Function, record.Pivot, record.Arrange, record.Filter, record.Sort, record.Top, record.WriteToTextFile }.SelectMany(aeCore.Ae4wG3w).ToList();
-            Ae6q4xb7z = null;
+            LastWrittenFile = null;
             string err = await RunBlocks(lines, true, cts);
             record.Status = err ?? "ok";
             record.LastRun = DateTime.Now;
-            if (Ae6q4xb7z != null) record.AeQvWB = Ae6q4xb7z;
+            if (LastWrittenFile != null) record.AeQvWB = LastWrittenFile;
             return record;
         }
 
         /// <summary>Asks for a file through the program's path popup; null when none is chosen.</summary>
-        public static async Task<string> AewwZ(List<string> filters, CancellationTokenSource cts)
+        public static async Task<string> ChooseFile(List<string> filters, CancellationTokenSource cts)
         {
             List<string> chosen = await aeCore.Ae0q6bv5g.AeQ5x0vK.AeKjy("/choosepath", filters, 500, 300, cts);
             return chosen?.FirstOrDefault();
@@ -92,7 +92,7 @@ namespace PririTia
             string file = Value(aeCore.g[731]);
             string delimiter = Value(aeCore.g[822]);
             if (string.IsNullOrEmpty(file)) return aeCore.g[824];
-            if (string.IsNullOrEmpty(folder)) folder = aeCore.Aexjj;
+            if (string.IsNullOrEmpty(folder)) folder = aeCore.OutputFolder;
             if (string.IsNullOrEmpty(delimiter)) delimiter = "\t";
             if (!Tables.TryGetValue("ᴁ Current Table", out aeTable table)) table = new aeTable(this);
 
@@ -111,7 +111,7 @@ namespace PririTia
             string path = Path.Combine(folder, file);
             Directory.CreateDirectory(folder);
             File.WriteAllLines(path, lines);
-            Ae6q4xb7z = path;
+            LastWrittenFile = path;
             return null;
         }
     }

@@ -21,12 +21,12 @@ namespace PririTia
             builder.Services.AddRazorComponents().AddInteractiveServerComponents();
             builder.Services.AddScoped<CircuitHandler, PageCircuit>();
             builder.Services.AddSyncfusionBlazor();
-            aeCore.Ae5x1v0k = builder.Configuration["DataFolder"] ?? aeCore.Ae5x1v0k;
-            aeCore.Aexjj = builder.Configuration["OutputFolder"] ?? aeCore.Aexjj;
+            aeCore.DataFolder = builder.Configuration["DataFolder"] ?? aeCore.DataFolder;
+            aeCore.OutputFolder = builder.Configuration["OutputFolder"] ?? aeCore.OutputFolder;
             Connector.AdminApiAlpha = builder.Configuration["AdminApiAlpha"] ?? Connector.AdminApiAlpha;
             Connector.AdminApiBeta = builder.Configuration["AdminApiBeta"] ?? Connector.AdminApiBeta;
             Connector.DataApi = builder.Configuration["DataApi"] ?? Connector.DataApi;
-            aeCore.Ae0q6bv5g = new aeHost() { DatabaseService = new aeDatabaseService(aeCore.Ae5x1v0k) };
+            aeCore.Ae0q6bv5g = new aeHost() { DatabaseService = new aeDatabaseService(aeCore.DataFolder) };
             builder.Services.AddSingleton(aeCore.Ae0q6bv5g.DatabaseService);
             aeCore.AeQxBQ["/query"] = new PopupWindow();
 

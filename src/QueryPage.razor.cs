@@ -56,21 +56,21 @@ namespace PririTia
         private bool IsBusy { get; set; } = false;
 
         /* STRING */
-        public string Ae4jj0q { get; set; } = null;
+        public string NewQueryButtonText { get; set; } = null;
         public string Ae7bJK { get; set; } = null;
 
         /* BOOLEAN */
-        public bool Aeqjw { get; set; } = false;
+        public bool IsUpdateAvailable { get; set; } = false;
         public string Ae5y6kz { get; set; } = description;
         public bool Ae1xB3j { get; set; } = false;
-        public bool Ae8bvk { get; set; } = false;
+        public bool IsSheetPreviewShown { get; set; } = false;
         string[,] SelectedSheetClasses { get; set; } = new string[,] { { aeCore.g[732], aeCore.g[732], aeCore.g[732] }, { aeCore.g[732], aeCore.g[732], aeCore.g[732] }, { aeCore.g[732], aeCore.g[732], aeCore.g[732] } };
         string[,] SelectedSheetValues { get; set; } = new string[3, 3];
         int SelectedSheetMore { get; set; } = 0;
 
         /* QUEUE<STRING> */
-        public ConcurrentQueue<string> AeXqj { get; set; } = new ConcurrentQueue<string>();
-        public string AebY { get; set; } = null;
+        public ConcurrentQueue<string> PendingLogLines { get; set; } = new ConcurrentQueue<string>();
+        public string LatestLogLine { get; set; } = null;
         public ObservableCollection<string> Aeb8kk { get; set; } = new ObservableCollection<string>
         {
             aeCore.g[696]
@@ -104,30 +104,30 @@ namespace PririTia
             builder.OpenElement(9, "button");
             builder.AddAttribute(10, "type", "button");
             builder.AddAttribute(11, "class", "btn btn-light no-outline");
-            builder.AddAttribute(12, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Aew8v3b(aeCore.g[699])));
+            builder.AddAttribute(12, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnHeaderButtonClick(aeCore.g[699])));
             builder.AddContent(13, "License");
             builder.CloseElement();
             builder.AddMarkupContent(14, "\r\n            ");
             builder.OpenElement(15, "button");
             builder.AddAttribute(16, "type", "button");
             builder.AddAttribute(17, "class", "btn btn-light no-outline");
-            builder.AddAttribute(18, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Aew8v3b(aeCore.g[701])));
+            builder.AddAttribute(18, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnHeaderButtonClick(aeCore.g[701])));
             builder.AddContent(19, "Help");
             builder.CloseElement();
             builder.AddMarkupContent(20, "\r\n            ");
             builder.OpenElement(21, "button");
             builder.AddAttribute(22, "type", "button");
             builder.AddAttribute(23, "class", "btn btn-light no-outline");
-            builder.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Aew8v3b(aeCore.g[702])));
+            builder.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnHeaderButtonClick(aeCore.g[702])));
             builder.AddContent(25, "About");
             builder.CloseElement();
-            // The Update button appears only after Initialize has set Aeqjw.
-            if (Aeqjw)
+            // The Update button appears only after Initialize has set IsUpdateAvailable.
+            if (IsUpdateAvailable)
             {
                 builder.OpenElement(26, "button");
                 builder.AddAttribute(27, "type", "button");
                 builder.AddAttribute(28, "class", "btn btn-info");
-                builder.AddAttribute(29, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Aew8v3b(aeCore.g[704])));
+                builder.AddAttribute(29, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnHeaderButtonClick(aeCore.g[704])));
                 builder.AddContent(30, "Update");
                 builder.CloseElement();
             }
@@ -136,7 +136,7 @@ namespace PririTia
             builder.OpenElement(32, "div");
             builder.AddAttribute(33, "style", "grid-column:3;align-self:center;");
             builder.OpenElement(34, "b");
-            builder.AddContent(35, Ae2v8kJ);
+            builder.AddContent(35, ProductName);
             builder.CloseElement();
             builder.CloseElement();
             builder.CloseElement();
@@ -148,8 +148,8 @@ namespace PririTia
             {
                 builder.AddMarkupContent(40, "<div class=\"spinner-border text-primary\" role=\"status\"><span class=\"visually-hidden\">Loading...</span></div>");
             }
-            // Ae8bvk switches the whole content area between the sheet preview and the query grid.
-            if (Ae8bvk)
+            // IsSheetPreviewShown switches the whole content area between the sheet preview and the query grid.
+            if (IsSheetPreviewShown)
             {
                 builder.OpenElement(41, "div");
                 builder.AddAttribute(42, "style", "width:100%;height:100%;display:grid;grid-template-rows:auto 1fr auto;grid-template-columns:1fr;");
@@ -262,7 +262,7 @@ namespace PririTia
                 builder.OpenElement(117, "button");
                 builder.AddAttribute(118, "class", "btn btn-success");
                 builder.AddAttribute(119, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => RunNewQuery()));
-                builder.AddContent(120, Ae4jj0q);
+                builder.AddContent(120, NewQueryButtonText);
                 builder.CloseElement();
                 builder.CloseElement();
                 builder.AddMarkupContent(121, "\r\n                    ");
@@ -325,8 +325,8 @@ namespace PririTia
                     gridBuilder.CloseComponent();
                     gridBuilder.AddMarkupContent(158, "\r\n                        ");
                     gridBuilder.OpenComponent<GridEvents<aeQueryRecord>>(159);
-                    gridBuilder.AddAttribute(160, "RowSelected", EventCallback.Factory.Create<RowSelectEventArgs<aeQueryRecord>>(this, Ae7jY0y));
-                    gridBuilder.AddAttribute(161, "RowDeselected", EventCallback.Factory.Create<RowDeselectEventArgs<aeQueryRecord>>(this, Ae9jZj));
+                    gridBuilder.AddAttribute(160, "RowSelected", EventCallback.Factory.Create<RowSelectEventArgs<aeQueryRecord>>(this, OnRowSelected));
+                    gridBuilder.AddAttribute(161, "RowDeselected", EventCallback.Factory.Create<RowDeselectEventArgs<aeQueryRecord>>(this, OnRowDeselected));
                     gridBuilder.CloseComponent();
                     gridBuilder.AddMarkupContent(162, "\r\n                        ");
                     gridBuilder.OpenComponent<GridColumns>(163);
@@ -395,7 +395,7 @@ namespace PririTia
             builder.AddAttribute(208, "class", "aewiz-footer");
             builder.OpenElement(209, "button");
             builder.AddAttribute(210, "class", "btn btn-secondary");
-            builder.AddAttribute(211, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Ae8wvV("Help")));
+            builder.AddAttribute(211, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnFooterButtonClick("Help")));
             builder.AddContent(212, "Help");
             builder.CloseElement();
             builder.AddMarkupContent(213, "\r\n        ");
@@ -427,7 +427,7 @@ namespace PririTia
             builder.AddMarkupContent(224, "\r\n        <div></div>\r\n        ");
             builder.OpenElement(225, "button");
             builder.AddAttribute(226, "class", "btn btn-secondary");
-            builder.AddAttribute(227, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Ae8wvV("Cancel")));
+            builder.AddAttribute(227, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnFooterButtonClick("Cancel")));
             builder.AddContent(228, "Cancel");
             builder.CloseElement();
             builder.CloseElement();
@@ -450,7 +450,7 @@ namespace PririTia
             // The New Query button caption is taken from the first entry, only when there is one.
             if (aeCore.Ae0q6bv5g.Ae1v7kY.Count > 0)
             {
-                Ae4jj0q = aeCore.Ae0q6bv5g.Ae1v7kY[0].Text;
+                NewQueryButtonText = aeCore.Ae0q6bv5g.Ae1v7kY[0].Text;
             }
         }
 
@@ -499,21 +499,21 @@ namespace PririTia
             {
                 Queries = await DatabaseService.Ae9y8gk();
             }
-            aeCore.Ae0q6bv5g.Ae6yv2w(aeCore.Ae5x1v0k);
+            aeCore.Ae0q6bv5g.Ae6yv2w(aeCore.DataFolder);
             aeCore.Ae0q6bv5g.Ae6yv2w(aeCore.Aev4qy);
             aeCore.Ae0q6bv5g.Ae6yv2w(aeCore.AeJvX);
             aeCore.Ae0q6bv5g.Ae6yv2w(aeCore.AeVGk);
             aeCore.Ae0q6bv5g.Ae6yv2w(aeCore.g[696]);
             await aeCore.Ae0q6bv5g.AeGg(false, cts);
-            // Aeqjw decides whether the Update button is rendered in the header.
-            if (aeCore.Ae6yG1y(aeCore.Ae0q6bv5g.Aebz1k, aeCore.Ae4b9yg))
+            // IsUpdateAvailable decides whether the Update button is rendered in the header.
+            if (aeCore.Ae6yG1y(aeCore.Ae0q6bv5g.Aebz1k, aeCore.ProgramVersion))
             {
-                Aeqjw = true;
+                IsUpdateAvailable = true;
             }
-            else Aeqjw = false;
+            else IsUpdateAvailable = false;
         }
 
-        public async Task Ae8wvV(object tag)
+        public async Task OnFooterButtonClick(object tag)
         {
             // Cancel is checked before the busy test so it can interrupt a running operation. It
             // also leaves the sheet preview.
@@ -554,10 +554,10 @@ namespace PririTia
                 StateHasChanged();
             }
         }
-        public async Task Aew8v3b(object tag)
+        public async Task OnHeaderButtonClick(object tag)
         {
             string command = tag?.ToString();
-            // The first command is handled even while busy, like Cancel in Ae8wvV. Any error from
+            // The first command is handled even while busy, like Cancel in OnFooterButtonClick. Any error from
             // the stop call is ignored so the page state is still reset.
             if (command == aeCore.g[698])
             {
@@ -598,7 +598,7 @@ namespace PririTia
                             }
                             else if (command == aeCore.g[704])
                             {
-                                string address = aeCore.g[42] + aeCore.Ae8gj2x + "-" + aeCore.Ae0q6bv5g.Aebz1k + aeCore.g[705];
+                                string address = aeCore.g[42] + aeCore.ProgramFileName + "-" + aeCore.Ae0q6bv5g.Aebz1k + aeCore.g[705];
                                 aeCore.OpenUrl(address);
                                 address = null;
                             }
@@ -612,7 +612,7 @@ namespace PririTia
                 }
             }
         }
-        public string AeQXK5j
+        public string StatusStyle
         {
             get
             {
@@ -657,7 +657,7 @@ namespace PririTia
                         else
                         {
                             aeCore.Ae0q6bv5g.Ae6yv2w(aeCore.g[706] + queryId);
-                            aeQueryRecord record = await aeCore.Ae0q6bv5g.AeQ5x0vK.AeBb(queryId, scope.Ae5j2z8g8j);
+                            aeQueryRecord record = await aeCore.Ae0q6bv5g.AeQ5x0vK.NewQuery(queryId, scope.Ae5j2z8g8j);
                             record.Category = aeCore.g[707];
                             record.LastRun = DateTime.Now;
                             Aew3gG = record.Status;
@@ -700,7 +700,7 @@ namespace PririTia
         /// Selecting a row enables the row commands and previews up to 50 lines of the file at
         /// AeQvWB. When more lines remain, an extra marker line is added.
         /// </summary>
-        public void Ae7jY0y(RowSelectEventArgs<aeQueryRecord> args)
+        public void OnRowSelected(RowSelectEventArgs<aeQueryRecord> args)
         {
             Ae1xB3j = true;
             Ae7bJK = null;
@@ -744,7 +744,7 @@ namespace PririTia
         /// Any deselect disables the row buttons and clears the preview, even if other rows stay
         /// selected in multiple-selection mode.
         /// </summary>
-        public void Ae9jZj(RowDeselectEventArgs<aeQueryRecord> args)
+        public void OnRowDeselected(RowDeselectEventArgs<aeQueryRecord> args)
         {
             Ae7bJK = null;
             Ae1xB3j = false;
@@ -791,7 +791,7 @@ namespace PririTia
                                 foreach (var record in selected)
                                 {
                                     aeCore.Ae0q6bv5g.Ae6yv2w(aeCore.g[710] + record.Name);
-                                    aeQueryRecord result = await aeCore.Ae0q6bv5g.AeQ5x0vK.Ae9vq3j(record, scope.Ae5j2z8g8j);
+                                    aeQueryRecord result = await aeCore.Ae0q6bv5g.AeQ5x0vK.RunQuery(record, scope.Ae5j2z8g8j);
                                     await DatabaseService.AeYK5x(result);
                                     if (result.Status != "ok")
                                     {
@@ -816,7 +816,7 @@ namespace PririTia
                                 if (selected.Count > 0)
                                 {
                                     string originalPath = selected[0].FilePath;
-                                    aeQueryRecord result = await aeCore.Ae0q6bv5g.AeQ5x0vK.Aeqjb(selected[0], scope.Ae5j2z8g8j);
+                                    aeQueryRecord result = await aeCore.Ae0q6bv5g.AeQ5x0vK.EditQuery(selected[0], scope.Ae5j2z8g8j);
                                     aeCore.Ae0q6bv5g.Ae6yv2w(aeCore.g[712] + result.Name);
                                     if (!aeCore.IsOnUiContext) await aeCore.UiContext;
                                     if (result.Status != "ok")
@@ -946,7 +946,7 @@ namespace PririTia
                                 List<string> lineValues = await aeCore.Ae0q6bv5g.AeQ5x0vK.AeKjy(aeCore.g[700], null, 700, 800, scope.Ae5j2z8g8j);
                                 return;
                             }
-                            string file = await Engine.AewwZ(new List<string>() { aeCore.g[722] }, scope.Ae5j2z8g8j);
+                            string file = await Engine.ChooseFile(new List<string>() { aeCore.g[722] }, scope.Ae5j2z8g8j);
                             if (!string.IsNullOrEmpty(file))
                             {
                                 aeQueryRecord record = new aeQueryRecord();
@@ -1000,7 +1000,7 @@ namespace PririTia
                                             }
                                         }
                                     }
-                                    aeQueryRecord result = await aeCore.Ae0q6bv5g.AeQ5x0vK.Aeqjb(record, scope.Ae5j2z8g8j);
+                                    aeQueryRecord result = await aeCore.Ae0q6bv5g.AeQ5x0vK.EditQuery(record, scope.Ae5j2z8g8j);
                                     if (!aeCore.IsOnUiContext) await aeCore.UiContext;
                                     if (result.Status != "ok")
                                     {
@@ -1064,11 +1064,11 @@ namespace PririTia
         /// Switches the page to the sheet preview. The preview is built before the render so
         /// WorksheetHtml sees the new arrays.
         /// </summary>
-        internal bool Ae8vk8z()
+        internal bool ShowSheetPreview()
         {
             try
             {
-                Ae8bvk = true;
+                IsSheetPreviewShown = true;
                 BuildSheetPreview();
                 StateHasChanged();
                 return true;
@@ -1084,7 +1084,7 @@ namespace PririTia
         {
             try
             {
-                Ae8bvk = false;
+                IsSheetPreviewShown = false;
                 aeCore.Ae0q6bv5g.AeQ5x0vK.Options.Clear();
                 aeCore.Ae0q6bv5g.AeQ5x0vK.Reset();
                 StateHasChanged();
@@ -1096,7 +1096,7 @@ namespace PririTia
         bool BuildSheetPreview()
         {
             // The table is looked up under the fixed key "ᴁ Current Table" before the try, so a
-            // missing key throws to the caller. Ae8vk8z catches that and returns false.
+            // missing key throws to the caller. ShowSheetPreview catches that and returns false.
             aeTable table = aeCore.Ae0q6bv5g.AeQ5x0vK.Tables["ᴁ Current Table"];
             try
             {
@@ -1301,12 +1301,12 @@ namespace PririTia
         /// least one line was moved, and it is marshalled through InvokeAsync so other threads can
         /// call it.
         /// </summary>
-        public async Task Ae1vJq()
+        public async Task FlushPendingLogLines()
         {
             try
             {
                 bool added = false;
-                while (AeXqj.TryDequeue(out var line))
+                while (PendingLogLines.TryDequeue(out var line))
                 {
                     Aeb8kk.Add(line);
                     added = true;
@@ -1330,8 +1330,8 @@ namespace PririTia
                 {
                     /* CLEAR QUEUE */
                     Aeb8kk.Clear();
-                    AeXqj.Clear();
-                    AeXqj.Enqueue(aeCore.g[751]);
+                    PendingLogLines.Clear();
+                    PendingLogLines.Enqueue(aeCore.g[751]);
                     Ae0vq6x = value;
                 }
                 else if (Ae0vq6x)
@@ -1339,14 +1339,14 @@ namespace PririTia
                     /* LAST LINE - TO CHECK IF ITS COMPLETE */
                     string lastLine = null;
                     if (Aeb8kk.Count > 0) lastLine = Aeb8kk[Aeb8kk.Count - 1];
-                    // If lines are still queued, AebY stands in for the last line, because the
+                    // If lines are still queued, LatestLogLine stands in for the last line, because the
                     // displayed list does not hold the newest line yet.
-                    if (!AeXqj.IsEmpty) lastLine = AebY;
+                    if (!PendingLogLines.IsEmpty) lastLine = LatestLogLine;
                     /* ADD COMPLETION NOTE IF NEEDED */
-                    if (lastLine != null && !lastLine.StartsWith(aeCore.g[66])) AeXqj.Enqueue(aeCore.g[752] + DateTime.Now.ToString(aeCore.g[753]));
+                    if (lastLine != null && !lastLine.StartsWith(aeCore.g[66])) PendingLogLines.Enqueue(aeCore.g[752] + DateTime.Now.ToString(aeCore.g[753]));
                     Ae0vq6x = value;
                     // The drain is not awaited, so the caller does not wait for the render.
-                    _ = Ae1vJq();
+                    _ = FlushPendingLogLines();
                 }
             }
             catch (Exception ex)
@@ -1354,11 +1354,11 @@ namespace PririTia
                 string message = ex.Message;
             }
         }
-        public string Ae2v8kJ
+        public string ProductName
         {
             get
             {
-                return aeCore.AeW3k1v;
+                return aeCore.ProgramTitle;
             }
         }
         /* COLOR */
@@ -1385,11 +1385,11 @@ namespace PririTia
                 {
                     try
                     {
-                        if (aeCore.Ae0q6bv5g.Aeb8kk.Count == 0)
+                        if (aeCore.Ae0q6bv5g.LogLines.Count == 0)
                         {
                             return aeCore.g[756];
                         }
-                        string lastLine = aeCore.Ae0q6bv5g.Aeb8kk[aeCore.Ae0q6bv5g.Aeb8kk.Count - 1];
+                        string lastLine = aeCore.Ae0q6bv5g.LogLines[aeCore.Ae0q6bv5g.LogLines.Count - 1];
                         if (lastLine != null && lastLine.StartsWith(aeCore.g[66]))
                         {
                             return aeCore.g[757];
@@ -1404,7 +1404,7 @@ namespace PririTia
             }
         }
 
-        public async Task Aex8qQ(ChangeEventArgs args)
+        public async Task CopyLogToClipboard(ChangeEventArgs args)
         {
             // Runs only while the page's cancellation source is live. The linked source also
             // cancels if the page source is cancelled.
@@ -1416,7 +1416,7 @@ namespace PririTia
                     string text = null;
                     // All lines of the shared log are joined, each followed by a newline. An empty
                     // log leaves text null.
-                    foreach (var line in aeCore.Ae0q6bv5g.Aeb8kk) text = text + line + Environment.NewLine;
+                    foreach (var line in aeCore.Ae0q6bv5g.LogLines) text = text + line + Environment.NewLine;
                     await aeCore.Ae3xkZ(text, cts);
                     if (!aeCore.IsOnUiContext) await aeCore.UiContext;
                     text = null;

@@ -83,7 +83,7 @@ public partial class QuickFunctions : ComponentBase
           AeqWZ6y.Aeq4z1z7b.Aey8vq.Top = aeCore.Aeygw(top);
           AeqWZ6y.Aeq4z1z7b.Aey8vq.WriteToTextFile = aeCore.Aeygw(AeWjY);
           AeqWZ6y.Aeq4z1z7b.Aey8vq.LastRun = DateTime.Now;
-          AeqWZ6y.Aeq4z1z7b.Aey8vq.AeQvWB = aeCore.Ae0q6bv5g.AeQ5x0vK.Ae6q4xb7z;
+          AeqWZ6y.Aeq4z1z7b.Aey8vq.AeQvWB = aeCore.Ae0q6bv5g.AeQ5x0vK.LastWrittenFile;
           AeqWZ6y.Aeq4z1z7b.Aey8vq.Status = Ae2j9z3zq;
 
           await AeqWZ6y.CloseDialogAsync();

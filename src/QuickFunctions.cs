@@ -621,7 +621,7 @@ namespace PririTia
             // An empty folder falls back to the default from aeCore.
             if (string.IsNullOrEmpty(Ae0vJ3b))
             {
-                Ae0vJ3b = aeCore.Aexjj;
+                Ae0vJ3b = aeCore.OutputFolder;
             }
 
             AeWjY.Add("FUNCTION " + aeCore.g[825] + AeBvg);

@@ -27,7 +27,7 @@ namespace PririTia
         }
 
         /// <summary>The folder the connector keeps its files in: the data folder.</summary>
-        public static string AeKB1j => Ae5x1v0k;
+        public static string AeKB1j => DataFolder;
 
         public static string Ae6ywj(string folder, string file)
         {

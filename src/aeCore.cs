@@ -41,18 +41,18 @@ namespace PririTia
         private static readonly Assembly program = typeof(aeCore).Assembly;
 
         /// <summary>The program's title.</summary>
-        public static string AeW3k1v = program.GetCustomAttribute<AssemblyProductAttribute>()?.Product ?? program.GetName().Name;
+        public static string ProgramTitle = program.GetCustomAttribute<AssemblyProductAttribute>()?.Product ?? program.GetName().Name;
         /// <summary>The program's version.</summary>
-        public static string Ae4b9yg = program.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion.Split('+')[0] ?? program.GetName().Version.ToString();
+        public static string ProgramVersion = program.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion.Split('+')[0] ?? program.GetName().Version.ToString();
         /// <summary>The program's file name, as its downloads are named.</summary>
-        public static string Ae8gj2x = program.GetName().Name;
+        public static string ProgramFileName = program.GetName().Name;
         /// <summary>The data folder (setting "DataFolder").</summary>
-        public static string Ae5x1v0k = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), program.GetName().Name);
+        public static string DataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), program.GetName().Name);
         /// <summary>The default output folder (setting "OutputFolder").</summary>
-        public static string Aexjj = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), program.GetName().Name);
+        public static string OutputFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), program.GetName().Name);
 
         /// <summary>Debug mode, set from the About page.</summary>
-        public static bool Aeq1jbZ = false;
+        public static bool DebugMode = false;
 
         /// <summary>The open popups by route.</summary>
         public static Dictionary<string, PopupWindow> OpenPopups = new Dictionary<string, PopupWindow>();
@@ -109,7 +109,7 @@ namespace PririTia
         }
 
         private static IDataProtector protector;
-        private static IDataProtector Protector => protector ??= DataProtectionProvider.Create(new DirectoryInfo(Path.Combine(Ae5x1v0k, "keys"))).CreateProtector(AeW3k1v);
+        private static IDataProtector Protector => protector ??= DataProtectionProvider.Create(new DirectoryInfo(Path.Combine(DataFolder, "keys"))).CreateProtector(ProgramTitle);
 
         /// <summary>Protects a value for storage; Aeq1z7ky gives it back.</summary>
         public static string AeqZ3kw(string value)
@@ -208,7 +208,7 @@ namespace PririTia
             {
                 var context = await listener.GetContextAsync().WaitAsync(cts.Token).ConfigureAwait(false);
                 var query = context.Request.QueryString;
-                byte[] reply = Encoding.UTF8.GetBytes("<html><body>" + WebUtility.HtmlEncode(AeW3k1v) + ": received. This window can be closed.</body></html>");
+                byte[] reply = Encoding.UTF8.GetBytes("<html><body>" + WebUtility.HtmlEncode(ProgramTitle) + ": received. This window can be closed.</body></html>");
                 context.Response.ContentType = "text/html; charset=utf-8";
                 await context.Response.OutputStream.WriteAsync(reply, cts.Token).ConfigureAwait(false);
                 context.Response.Close();

@@ -15,18 +15,18 @@ namespace PririTia
         public Engine AeQ5x0vK { get; set; } = new Engine();
 
         /// <summary>The shared log, one line per entry; lines starting with '!' are errors.</summary>
-        public List<string> Aeb8kk { get; } = new List<string>();
+        public List<string> LogLines { get; } = new List<string>();
 
         /// <summary>Appends a line to the shared log, and to the main page's footer.</summary>
         public void Ae6yv2w(string line)
         {
-            lock (Aeb8kk) Aeb8kk.Add(line);
+            lock (LogLines) LogLines.Add(line);
             QueryPage page = aeCore.Aeq9j1jw;
             if (page != null)
             {
-                page.AeXqj.Enqueue(line);
-                page.AebY = line;
-                aeCore.RunOnMainPage(() => _ = page.Ae1vJq());
+                page.PendingLogLines.Enqueue(line);
+                page.LatestLogLine = line;
+                aeCore.RunOnMainPage(() => _ = page.FlushPendingLogLines());
             }
         }
 

@@ -8,7 +8,7 @@ namespace PririTia.Tests
         private IRenderedComponent<About> OpenAbout()
         {
             var page = RenderAt<About>("/about");
-            page.WaitForAssertion(() => Assert.Equal(aeCore.AeW3k1v + aeCore.g[471] + aeCore.Ae4b9yg, page.FindAll("b")[1].TextContent));
+            page.WaitForAssertion(() => Assert.Equal(aeCore.ProgramTitle + aeCore.g[471] + aeCore.ProgramVersion, page.FindAll("b")[1].TextContent));
             page.WaitForAssertion(() => Assert.Empty(page.FindAll(".spinner-border")));
             return page;
         }
@@ -32,9 +32,9 @@ namespace PririTia.Tests
         {
             var page = OpenAbout();
             page.Find("input[type=checkbox]").Change(true);
-            Assert.True(aeCore.Aeq1jbZ);
+            Assert.True(aeCore.DebugMode);
             page.Find("input[type=checkbox]").Change(false);
-            Assert.False(aeCore.Aeq1jbZ);
+            Assert.False(aeCore.DebugMode);
         }
 
         [Fact]

@@ -38,7 +38,7 @@ namespace PririTia.Tests
             page.WaitForAssertion(() => Assert.Equal(new[] { "shop" }, page.FindAll("li").Select(item => item.TextContent)));
             // The account's own row goes with its suffix rows.
             Assert.All((await aeCore.Ae0q6bv5g.DatabaseService.AeY3zB()).Keys, key => Assert.StartsWith("shop", key));
-            Assert.Equal(new[] { aeCore.g[991], aeCore.g[978] }, aeCore.Ae0q6bv5g.Aeb8kk);
+            Assert.Equal(new[] { aeCore.g[991], aeCore.g[978] }, aeCore.Ae0q6bv5g.LogLines);
         }
 
         [Fact]

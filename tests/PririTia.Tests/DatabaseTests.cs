@@ -21,7 +21,7 @@ namespace PririTia.Tests
             await database.Ae4y8xX("key", "two");
             await database.Ae4y8xX("gone", "x");
             await database.AeVV8q("gone");
-            var again = new aeDatabaseService(aeCore.Ae5x1v0k);
+            var again = new aeDatabaseService(aeCore.DataFolder);
             Assert.Equal(new Dictionary<string, string>() { { "key", "two" } }, await again.AeY3zB());
             Assert.Single(await again.Ae9y8gk());
         }

@@ -22,12 +22,12 @@ namespace PririTia.Tests
         {
             JSInterop.Mode = JSRuntimeMode.Loose;
             Services.AddSyncfusionBlazor();
-            aeCore.Ae5x1v0k = Path.Combine(Folder, "data");
-            aeCore.Aexjj = Path.Combine(Folder, "output");
+            aeCore.DataFolder = Path.Combine(Folder, "data");
+            aeCore.OutputFolder = Path.Combine(Folder, "output");
             aeCore.OpenInBrowser = url => Opened.Add(url);
             Connector.AdminApiAlpha = Connector.AdminApiBeta = Connector.DataApi = "http://127.0.0.1:9/";
             aeCore.OpenPopups.Clear();
-            aeCore.Ae0q6bv5g = new aeHost() { DatabaseService = new aeDatabaseService(aeCore.Ae5x1v0k) };
+            aeCore.Ae0q6bv5g = new aeHost() { DatabaseService = new aeDatabaseService(aeCore.DataFolder) };
             Services.AddSingleton(aeCore.Ae0q6bv5g.DatabaseService);
             belveVia.GoogleAccountStore.StoredValues.Clear();
             aeCore.AeQxBQ["/query"] = new PopupWindow();
