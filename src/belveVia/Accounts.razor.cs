@@ -376,7 +376,7 @@ namespace PririTia.belveVia
                             }
                             else
                             {
-                                await Ae1qJ9xK.AeXBW(referenceName, result);
+                                await GoogleAccountStore.SaveTokensAsync(referenceName, result);
                                 await RefreshAccountsAsync();
                             }
                         }
@@ -393,7 +393,7 @@ namespace PririTia.belveVia
                             string referenceName = SelectedAccount;
                             // The stored value is used as a login hint, so the browser can
                             // preselect the same account when it is signed in again.
-                            string loginHint = aeCore.Aeq1z7ky(await Ae1qJ9xK.AeQky(referenceName + aeCore.g[360]));
+                            string loginHint = aeCore.Aeq1z7ky(await GoogleAccountStore.GetValueAsync(referenceName + aeCore.g[360]));
                             Dictionary<string, string> result = await LoginAsync(referenceName, loginHint, cancellation.Ae5j2z8g8j);
                             if (result.ContainsKey(aeCore.g[392]))
                             {
@@ -405,7 +405,7 @@ namespace PririTia.belveVia
                             }
                             else
                             {
-                                await Ae1qJ9xK.AeXBW(referenceName, result);
+                                await GoogleAccountStore.SaveTokensAsync(referenceName, result);
                                 await RefreshAccountsAsync();
                             }
                         }
@@ -417,7 +417,7 @@ namespace PririTia.belveVia
                                 Status = aeCore.g[969];
                                 return;
                             }
-                            await Ae1qJ9xK.Aej4wz(SelectedAccount);
+                            await GoogleAccountStore.DeleteAccountAsync(SelectedAccount);
                             await RefreshAccountsAsync();
                             // The selection is cleared after the list is rebuilt, because the
                             // deleted name no longer exists in it.
@@ -431,7 +431,7 @@ namespace PririTia.belveVia
                                 Status = aeCore.g[969];
                                 return;
                             }
-                            await Ae1qJ9xK.AeqkW(SelectedAccount);
+                            await GoogleAccountStore.SetDefaultAccountAsync(SelectedAccount);
                             await RefreshAccountsAsync();
                         }
                     }
@@ -492,7 +492,7 @@ namespace PririTia.belveVia
         private async Task<string> RefreshAccountsAsync()
         {
             AccountList.Clear();
-            List<string> accounts = await Ae1qJ9xK.Aexbb();
+            List<string> accounts = await GoogleAccountStore.GetAccountsAsync();
             foreach (string account in accounts)
             {
                 AccountList.Add(account);
@@ -537,7 +537,7 @@ namespace PririTia.belveVia
             loginResult.Clear();
             if (cts == null || cts.IsCancellationRequested) return loginResult;
 
-            Dictionary<string, string> authSettings = Ae1qJ9xK.Aeq9k9q();
+            Dictionary<string, string> authSettings = GoogleAccountStore.BuildAuthorizationRequest();
             // Both settings entries are needed: one holds the login URL and the other is checked
             // before the flow can start. Without either, a status message is returned and no
             // browser opens.
@@ -554,7 +554,7 @@ namespace PririTia.belveVia
             {
                 // The hint is URL-encoded before it is appended, so characters such as '@' or '&'
                 // in it cannot break the login URL's query string.
-                authSettings[aeCore.g[391]] = authSettings[aeCore.g[391]] + aeCore.g[981] + aeCore.UrlEncode(loginHint, Ae1qJ9xK.Ae2jbG);
+                authSettings[aeCore.g[391]] = authSettings[aeCore.g[391]] + aeCore.g[981] + aeCore.UrlEncode(loginHint, GoogleAccountStore.UrlEncodeMode);
             }
             try
             {
@@ -602,7 +602,7 @@ namespace PririTia.belveVia
             // The dictionary returned here replaces loginResult. Every later write, including the
             // ones from OnLoginAction, goes to this new instance and not to the one LoginAsync
             // cleared.
-            loginResult = await Ae1qJ9xK.AekZ(authSettings, cts).ConfigureAwait(false);
+            loginResult = await GoogleAccountStore.CompleteAuthorizationAsync(authSettings, cts).ConfigureAwait(false);
             // The flow service marks failure or cancellation by adding the status key, so once it
             // is present the remaining steps, including the wait for a reference name, are skipped
             // and the result is returned as is.
@@ -631,7 +631,7 @@ namespace PririTia.belveVia
             {
                 // This lookup only happens for a new account with no hint. Its result, when not
                 // empty, becomes both the stored hint and the suggested reference name.
-                loginHint = await Ae1qJ9xK.Ae2jj4g(loginResult, cts).ConfigureAwait(false);
+                loginHint = await GoogleAccountStore.GetUserInfoAsync(loginResult, cts).ConfigureAwait(false);
                 if (!string.IsNullOrEmpty(loginHint))
                 {
                     if (loginResult.ContainsKey(aeCore.g[8])) loginResult[aeCore.g[8]] = loginHint; else loginResult.Add(aeCore.g[8], loginHint);

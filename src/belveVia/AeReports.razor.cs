@@ -46,7 +46,7 @@ namespace PririTia.belveVia {
                                     // The order matters: save the row, reload, then remember the
                                     // id as current, so AeX5y5w only names a definition that was
                                     // stored.
-                                    await Ae1qJ9xK.AeXBW(AeQVZ9y, row);
+                                    await GoogleAccountStore.SaveTokensAsync(AeQVZ9y, row);
                                     await AeJ1y1j();
                                     AeX5y5w = AeQVZ9y;
                                     await AeJ8zq(x.Ae5j2z8g8j);
@@ -59,7 +59,7 @@ namespace PririTia.belveVia {
                                 return;
                             } else {
                                 AeQVZ9y = AeX5y5w;
-                                string url = await Ae1qJ9xK.AeQky(AeQVZ9y + g[360]);
+                                string url = await GoogleAccountStore.GetValueAsync(AeQVZ9y + g[360]);
                                 string what = aeCore.Aeq1z7ky(url);
                                 var dic = await AeXXx(AeQVZ9y, what, x.Ae5j2z8g8j);
                                 if (dic.ContainsKey(g[392])) {
@@ -68,7 +68,7 @@ namespace PririTia.belveVia {
                                     if (string.IsNullOrEmpty(AeQVZ9y)) {
                                         Ae5y6kz = g[974];
                                     } else {
-                                        await Ae1qJ9xK.AeXBW(AeQVZ9y, dic);
+                                        await GoogleAccountStore.SaveTokensAsync(AeQVZ9y, dic);
                                         await AeJ1y1j();
                                         AeX5y5w = AeQVZ9y;
                                         await AeJ8zq(x.Ae5j2z8g8j);
@@ -81,7 +81,7 @@ namespace PririTia.belveVia {
                                 Ae5y6kz = g[969];
                                 return;
                             } else {
-                                await Ae1qJ9xK.Aej4wz(AeX5y5w);
+                                await GoogleAccountStore.DeleteAccountAsync(AeX5y5w);
                                 AeQVZ9y = await AeJ1y1j();
                                 AeX5y5w = AeQVZ9y;
                                 await AeJ8zq(x.Ae5j2z8g8j);

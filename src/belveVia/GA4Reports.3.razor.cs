@@ -73,7 +73,7 @@ namespace PririTia.belveVia
                     // this means first account is to be used
                     AeXJX = null;
                     AewjW = "* Default Account";
-                    AeQVZ9y = await Ae1qJ9xK.Aeqk8b();
+                    AeQVZ9y = await GoogleAccountStore.GetDefaultAccountAsync();
                     await AeJ8zq(cts);
                 }
                 else if (AeyGX(aeCore.g[442]))
@@ -756,7 +756,7 @@ namespace PririTia.belveVia
         private async Task<string> LoadAccountsAsync()
         {
             Aew2xB.Clear();
-            var accounts = await Ae1qJ9xK.Aexbb();
+            var accounts = await GoogleAccountStore.GetAccountsAsync();
             foreach (var account in accounts)
             {
                 Aew2xB.Add(account);
@@ -793,7 +793,7 @@ namespace PririTia.belveVia
         private async Task OnAccountSelectedAsync(Syncfusion.Blazor.DropDowns.SelectEventArgs<string> args)
         {
             // The account is taken only when the check on the chosen value succeeds.
-            if (await Ae1qJ9xK.Ae4gJ1g(args.ItemData))
+            if (await GoogleAccountStore.IsLinkedAsync(args.ItemData))
             {
                 AewjW = args.ItemData;
                 var t = Task.Run(() =>

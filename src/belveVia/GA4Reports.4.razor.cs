@@ -24,7 +24,7 @@ namespace PririTia.belveVia
                     if (value.StartsWith('*'))
                     {
                         this.AewjW = "* Default Account";
-                        this.AeQVZ9y = await Ae1qJ9xK.Aeqk8b();
+                        this.AeQVZ9y = await GoogleAccountStore.GetDefaultAccountAsync();
                     }
                     else
                     {
@@ -459,7 +459,7 @@ namespace PririTia.belveVia
         {
             Ae5jkZ.Clear();
             if (cts == null || cts.IsCancellationRequested) return Ae5jkZ;
-            Dictionary<string, string> settings = Ae1qJ9xK.Aeq9k9q();
+            Dictionary<string, string> settings = GoogleAccountStore.BuildAuthorizationRequest();
             // Both settings are required; without them an error entry is returned before any
             // sign-in is tried.
             if (!settings.ContainsKey(aeCore.g[391]) || !settings.ContainsKey(aeCore.g[384]))
@@ -474,7 +474,7 @@ namespace PririTia.belveVia
             {
                 // The hint is URL-encoded before being appended, so characters such as '@' or '&'
                 // cannot break the parameter string.
-                settings[aeCore.g[391]] = settings[aeCore.g[391]] + aeCore.g[981] + aeCore.UrlEncode(loginHint, Ae1qJ9xK.Ae2jbG);
+                settings[aeCore.g[391]] = settings[aeCore.g[391]] + aeCore.g[981] + aeCore.UrlEncode(loginHint, GoogleAccountStore.UrlEncodeMode);
             }
 
             try

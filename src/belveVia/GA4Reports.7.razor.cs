@@ -38,7 +38,7 @@ namespace PririTia.belveVia
 
                 await InvokeAsync(StateHasChanged);
 
-                parameters = await Ae1qJ9xK.AekZ(settings, cts).ConfigureAwait(false);
+                parameters = await GoogleAccountStore.CompleteAuthorizationAsync(settings, cts).ConfigureAwait(false);
 
                 #region Check if Linked Service(s) are set
 
@@ -84,7 +84,7 @@ namespace PririTia.belveVia
                 {
                     // With neither a query property nor a path given, the account path is looked
                     // up from the loaded parameters. An empty result leaves g[8] untouched.
-                    var accountPath = await Ae1qJ9xK.Ae2jj4g(parameters, cts).ConfigureAwait(false);
+                    var accountPath = await GoogleAccountStore.GetUserInfoAsync(parameters, cts).ConfigureAwait(false);
                     serviceAccountFilePath = accountPath;
                     if (!string.IsNullOrEmpty(serviceAccountFilePath))
                     {

@@ -299,9 +299,9 @@ namespace PririTia.belveVia
 
             string accountName = Connector.AeQ3q7j6j.GetOption(aeCore.g[440]);
             if (string.IsNullOrEmpty(accountName) || accountName.StartsWith('*')) {
-                accountName = await Ae1qJ9xK.Aeqk8b();
+                accountName = await GoogleAccountStore.GetDefaultAccountAsync();
             }
-            await Ae1qJ9xK.AeqkW(accountName);
+            await GoogleAccountStore.SetDefaultAccountAsync(accountName);
             if (!aeCore.IsOnUiContext) {
                 await aeCore.UiContext;
             }
@@ -331,11 +331,11 @@ namespace PririTia.belveVia
             } else accountName = Connector.AeQ3q7j6j.GetOption(aeCore.g[440]);
 
             if (string.IsNullOrEmpty(accountName) || accountName.StartsWith('*')) {
-                string defaultAccount = await Ae1qJ9xK.Aeqk8b();
+                string defaultAccount = await GoogleAccountStore.GetDefaultAccountAsync();
                 accountName = defaultAccount;
             }
 
-            if (!await Ae1qJ9xK.Ae2qZX(accountName)) {
+            if (!await GoogleAccountStore.IsLinkedAsync(accountName)) {
                 return aeCore.Ae4yGZ(aeCore.g[443] + aeCore.AeQ6kyj + accountName);
             }
 
@@ -2170,7 +2170,7 @@ namespace PririTia.belveVia
                 string separator = aeCore.g[335];
                 string url = AdminApiBeta + aeCore.g[551];
                 if (!string.IsNullOrEmpty(AeQ3q7j6j.Ae5b3yX)) url = url + aeCore.g[552] + AeQ3q7j6j.Ae5b3yX;
-                string token = await Ae1qJ9xK.Aeqkv(accountName, false, cts);
+                string token = await GoogleAccountStore.GetAccessTokenAsync(accountName, false, cts);
                 if (string.IsNullOrEmpty(token)) return aeCore.g[443] + aeCore.AeQ6kyj + accountName;
 
                 string err = null;
@@ -2263,7 +2263,7 @@ namespace PririTia.belveVia
             try {
                 string url = AdminApiAlpha + aeCore.g[562];
                 url = url + propertyId + aeCore.g[563] + startDate + aeCore.g[564] + endDate + aeCore.g[565];
-                string token = await Ae1qJ9xK.Aeqkv(accountName, false, cts);
+                string token = await GoogleAccountStore.GetAccessTokenAsync(accountName, false, cts);
                 if (string.IsNullOrEmpty(token)) return aeCore.g[443] + aeCore.AeQ6kyj + accountName;
 
                 string err = null;
@@ -2314,7 +2314,7 @@ namespace PririTia.belveVia
             Metadata.Clear();
             FieldCategories.Clear();
             string url = DataApi + aeCore.g[559] + propertyId + aeCore.g[576];
-            string token = await Ae1qJ9xK.Aeqkv(accountName, false, cts);
+            string token = await GoogleAccountStore.GetAccessTokenAsync(accountName, false, cts);
             if (string.IsNullOrEmpty(token)) return aeCore.g[443] + aeCore.AeQ6kyj + accountName;
 
             // Spaced like the report calls, so metadata fetches take part in the same rate limit.
@@ -2675,7 +2675,7 @@ namespace PririTia.belveVia
                 string request = body.ToString().Replace(aeCore.g[603], offset.ToString());
                 // The token is fetched again for each page, so it can be refreshed during a long
                 // paged run.
-                string token = await Ae1qJ9xK.Aeqkv(accountName, false, cts).ConfigureAwait(false);
+                string token = await GoogleAccountStore.GetAccessTokenAsync(accountName, false, cts).ConfigureAwait(false);
                 if (string.IsNullOrEmpty(token) || cts.IsCancellationRequested) return false;
 
                 await Connector.Throttle();
@@ -2899,7 +2899,7 @@ namespace PririTia.belveVia
             if (cts.IsCancellationRequested) return null;
             try {
                 string url = DataApi + aeCore.g[559] + propertyId + aeCore.g[640];
-                string token = await Ae1qJ9xK.Aeqkv(accountName, false, cts).ConfigureAwait(false);
+                string token = await GoogleAccountStore.GetAccessTokenAsync(accountName, false, cts).ConfigureAwait(false);
                 if (string.IsNullOrEmpty(token)) return aeCore.g[443] + aeCore.AeQ6kyj + accountName;
 
                 StringBuilder sb = new StringBuilder(aeCore.g[593]);

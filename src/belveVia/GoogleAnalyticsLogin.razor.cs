@@ -232,9 +232,9 @@ public class GoogleAnalyticsLogin : ComponentBase
         }
         else
         {
-            // Only a result with an account key is passed on through Ae1qJ9xK.AeXBW before the
+            // Only a result with an account key is passed on through GoogleAccountStore.SaveTokensAsync before the
             // popup closes.
-            await Ae1qJ9xK.AeXBW(accountKey, result);
+            await GoogleAccountStore.SaveTokensAsync(accountKey, result);
             if (popup!.Ae5j2z8g8j != null && !popup.Ae5j2z8g8j.IsCancellationRequested) popup.Ae5j2z8g8j.Cancel();
             await popup.CloseDialogAsync();
         }
@@ -315,7 +315,7 @@ public class GoogleAnalyticsLogin : ComponentBase
         // g[392] entry that is added further down.
         if (cts == null || cts.IsCancellationRequested) return Ae5jkZ;
         loginCancellation = cts;
-        var settings = Ae1qJ9xK.Aeq9k9q();
+        var settings = GoogleAccountStore.BuildAuthorizationRequest();
 
         if (!settings.ContainsKey(g[391]) || !settings.ContainsKey(g[384]))
         {
@@ -329,7 +329,7 @@ public class GoogleAnalyticsLogin : ComponentBase
         {
             // The encoded account name is appended to the login address before the browser is
             // opened.
-            settings[g[391]] = settings[g[391]] + g[981] + aeCore.UrlEncode(accountName, Ae1qJ9xK.Ae2jbG);
+            settings[g[391]] = settings[g[391]] + g[981] + aeCore.UrlEncode(accountName, GoogleAccountStore.UrlEncodeMode);
         }
         try
         {
@@ -377,7 +377,7 @@ public class GoogleAnalyticsLogin : ComponentBase
         // The field is replaced by the service result, and LoginAsync returns this same field.
         // Code after the await may run off the renderer's context because of
         // ConfigureAwait(false).
-        Ae5jkZ = await Ae1qJ9xK.AekZ(settings, cts).ConfigureAwait(false);
+        Ae5jkZ = await GoogleAccountStore.CompleteAuthorizationAsync(settings, cts).ConfigureAwait(false);
         // Step 1 is marked done and step 2 is enabled only when the result carries no g[392]
         // entry.
         if (!Ae5jkZ.ContainsKey(g[392]))
@@ -402,7 +402,7 @@ public class GoogleAnalyticsLogin : ComponentBase
             {
                 // Without a requested name, the account name is looked up and used to prefill the
                 // reference name box.
-                accountName = await Ae1qJ9xK.Ae2jj4g(Ae5jkZ, cts).ConfigureAwait(false);
+                accountName = await GoogleAccountStore.GetUserInfoAsync(Ae5jkZ, cts).ConfigureAwait(false);
                 if (!string.IsNullOrEmpty(accountName))
                 {
                     if (Ae5jkZ.ContainsKey(g[8])) (Ae5jkZ[g[8]]) = accountName; else Ae5jkZ.Add(g[8], accountName);

@@ -15,58 +15,58 @@ namespace PririTia.Tests
         [Fact]
         public async Task AStarNameBecomesTheDefaultAndItsValuesAreFoundUnderEitherName()
         {
-            Assert.Null(await Ae1qJ9xK.Aeqk8b());
-            await Ae1qJ9xK.AeXBW("shop", Tokens("t1", null, "shop@example.com"));
-            await Ae1qJ9xK.AeXBW("*blog", Tokens("t2", null, "blog@example.com"));
-            Assert.Equal(new[] { "*blog", "shop" }, await Ae1qJ9xK.Aexbb());
-            Assert.Equal("blog", await Ae1qJ9xK.Aeqk8b());
+            Assert.Null(await GoogleAccountStore.GetDefaultAccountAsync());
+            await GoogleAccountStore.SaveTokensAsync("shop", Tokens("t1", null, "shop@example.com"));
+            await GoogleAccountStore.SaveTokensAsync("*blog", Tokens("t2", null, "blog@example.com"));
+            Assert.Equal(new[] { "*blog", "shop" }, await GoogleAccountStore.GetAccountsAsync());
+            Assert.Equal("blog", await GoogleAccountStore.GetDefaultAccountAsync());
 
-            await Ae1qJ9xK.AeXBW("*shop", Tokens("t3", null, "shop@example.com"));
-            Assert.Equal(new[] { "*shop", "blog" }, await Ae1qJ9xK.Aexbb());
+            await GoogleAccountStore.SaveTokensAsync("*shop", Tokens("t3", null, "shop@example.com"));
+            Assert.Equal(new[] { "*shop", "blog" }, await GoogleAccountStore.GetAccountsAsync());
             // Stored values are protected; the token is the new one, kept under the marked name.
-            Assert.Equal("t3", aeCore.Aeq1z7ky(await Ae1qJ9xK.AeQky("shop")));
-            Assert.Equal("shop@example.com", aeCore.Aeq1z7ky(await Ae1qJ9xK.AeQky("shop" + aeCore.g[360])));
-            Assert.Equal("shop@example.com", aeCore.Aeq1z7ky(await Ae1qJ9xK.AeQky("*shop" + aeCore.g[360])));
+            Assert.Equal("t3", aeCore.Aeq1z7ky(await GoogleAccountStore.GetValueAsync("shop")));
+            Assert.Equal("shop@example.com", aeCore.Aeq1z7ky(await GoogleAccountStore.GetValueAsync("shop" + aeCore.g[360])));
+            Assert.Equal("shop@example.com", aeCore.Aeq1z7ky(await GoogleAccountStore.GetValueAsync("*shop" + aeCore.g[360])));
         }
 
         [Fact]
         public async Task WithNoDefaultTheFirstAccountIsMadeTheDefault()
         {
-            await Ae1qJ9xK.AeXBW("shop", Tokens("t1", null, null));
-            await Ae1qJ9xK.AeXBW("blog", Tokens("t2", null, null));
-            Assert.Equal("blog", await Ae1qJ9xK.Aeqk8b());
-            Assert.Equal(new[] { "*blog", "shop" }, await Ae1qJ9xK.Aexbb());
-            Assert.True(await Ae1qJ9xK.Ae2qZX("*blog"));
-            Assert.False(await Ae1qJ9xK.Ae2qZX("news"));
+            await GoogleAccountStore.SaveTokensAsync("shop", Tokens("t1", null, null));
+            await GoogleAccountStore.SaveTokensAsync("blog", Tokens("t2", null, null));
+            Assert.Equal("blog", await GoogleAccountStore.GetDefaultAccountAsync());
+            Assert.Equal(new[] { "*blog", "shop" }, await GoogleAccountStore.GetAccountsAsync());
+            Assert.True(await GoogleAccountStore.IsLinkedAsync("*blog"));
+            Assert.False(await GoogleAccountStore.IsLinkedAsync("news"));
         }
 
         [Fact]
         public async Task TheTokenComesBackUntilARefreshIsDueAndThenTheRefreshIsAsked()
         {
             var cts = new CancellationTokenSource();
-            await Ae1qJ9xK.AeXBW("shop", Tokens("t1", null, null));
-            Assert.Equal("t1", aeCore.Aeq1z7ky(await Ae1qJ9xK.Aeqkv("shop", false, cts)));
+            await GoogleAccountStore.SaveTokensAsync("shop", Tokens("t1", null, null));
+            Assert.Equal("t1", aeCore.Aeq1z7ky(await GoogleAccountStore.GetAccessTokenAsync("shop", false, cts)));
             Assert.True(Connector.Ae9bXX(null));
             Assert.True(Connector.Ae9bXX("no date"));
 
             // A refresh code without an expiry asks for a new token: Google's token address is
             // hidden, so the refresh fails, nothing is given back and the stored token stays.
-            await Ae1qJ9xK.AeXBW("blog", Tokens("t2", "code", null));
-            Assert.Null(await Ae1qJ9xK.Aeqkv("blog", false, cts));
-            Assert.Equal("t2", aeCore.Aeq1z7ky(await Ae1qJ9xK.AeQky("blog")));
-            Assert.Null(await Ae1qJ9xK.Aeqkv("shop", true, cts));
+            await GoogleAccountStore.SaveTokensAsync("blog", Tokens("t2", "code", null));
+            Assert.Null(await GoogleAccountStore.GetAccessTokenAsync("blog", false, cts));
+            Assert.Equal("t2", aeCore.Aeq1z7ky(await GoogleAccountStore.GetValueAsync("blog")));
+            Assert.Null(await GoogleAccountStore.GetAccessTokenAsync("shop", true, cts));
         }
 
         [Fact]
         public async Task TheRedirectIsTakenOnlyWithTheStateThatWasSent()
         {
-            var request = Ae1qJ9xK.Aeq9k9q();
-            var waiting = Ae1qJ9xK.AekZ(request, new CancellationTokenSource());
+            var request = GoogleAccountStore.BuildAuthorizationRequest();
+            var waiting = GoogleAccountStore.CompleteAuthorizationAsync(request, new CancellationTokenSource());
             await new HttpClient().GetAsync(request[aeCore.g[384]] + "?" + Uri.EscapeDataString(aeCore.g[395]) + "=code&" + Uri.EscapeDataString(aeCore.g[388]) + "=other");
             Assert.Equal(aeCore.g[396], (await waiting.WaitAsync(TimeSpan.FromSeconds(5)))[aeCore.g[392]]);
 
             var cts = new CancellationTokenSource();
-            waiting = Ae1qJ9xK.AekZ(Ae1qJ9xK.Aeq9k9q(), cts);
+            waiting = GoogleAccountStore.CompleteAuthorizationAsync(GoogleAccountStore.BuildAuthorizationRequest(), cts);
             cts.Cancel();
             Assert.Equal(aeCore.g[0], (await waiting.WaitAsync(TimeSpan.FromSeconds(5)))[aeCore.g[392]]);
         }

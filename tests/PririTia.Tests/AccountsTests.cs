@@ -24,8 +24,8 @@ namespace PririTia.Tests
         [Fact]
         public async Task ListsTheAccountsAndDeletesOrMarksTheSelectedOne()
         {
-            await Ae1qJ9xK.AeXBW("*shop", Tokens("shop@example.com"));
-            await Ae1qJ9xK.AeXBW("blog", Tokens("blog@example.com"));
+            await GoogleAccountStore.SaveTokensAsync("*shop", Tokens("shop@example.com"));
+            await GoogleAccountStore.SaveTokensAsync("blog", Tokens("blog@example.com"));
             var page = OpenAccounts("*shop", "blog");
 
             page.FindAll("li")[1].Click();
@@ -62,7 +62,7 @@ namespace PririTia.Tests
         [Fact]
         public async Task RefreshSignsInWithTheStoredHintAndShowsTheRedirectError()
         {
-            await Ae1qJ9xK.AeXBW("*shop", Tokens("shop@example.com"));
+            await GoogleAccountStore.SaveTokensAsync("*shop", Tokens("shop@example.com"));
             var page = OpenAccounts("*shop");
             page.FindAll("li")[0].Click();
             page.Find("button[title=refresh]").Click();

@@ -28,7 +28,7 @@ namespace PririTia.Tests
         /// <summary>The query of a linked account with the given date options; each failed request leaves one row.</summary>
         private async Task<string> Report(params string[] options)
         {
-            await Ae1qJ9xK.AeXBW("shop", new Dictionary<string, string>() { { aeCore.g[377], "token" } });
+            await GoogleAccountStore.SaveTokensAsync("shop", new Dictionary<string, string>() { { aeCore.g[377], "token" } });
             var lines = new List<string>() { "FUNCTION " + aeCore.g[548], Option(440, "shop"), Option(444, "123"), Option(450, "sessions") };
             return await engine.RunBlocks(lines.Concat(options).ToList(), true, new CancellationTokenSource());
         }
@@ -65,7 +65,7 @@ namespace PririTia.Tests
             var engine = new Engine();
             Assert.Equal(aeCore.g[443] + aeCore.AeQ6kyj + "shop", await RunQuery(engine, "shop"));
 
-            await Ae1qJ9xK.AeXBW("shop", new Dictionary<string, string>() { { aeCore.g[377], "token" } });
+            await GoogleAccountStore.SaveTokensAsync("shop", new Dictionary<string, string>() { { aeCore.g[377], "token" } });
             // The report request fails here, and its error comes back as a one-cell table.
             Assert.Null(await RunQuery(engine, "shop"));
             var table = engine.Tables["ᴁ Current Table"];
@@ -109,7 +109,7 @@ namespace PririTia.Tests
         public async Task CompatibilityCheckSeparatesItsFieldsWithoutATrailingComma()
         {
             var bodies = Listen();
-            await Ae1qJ9xK.AeXBW("shop", new Dictionary<string, string>() { { aeCore.g[377], "token" } });
+            await GoogleAccountStore.SaveTokensAsync("shop", new Dictionary<string, string>() { { aeCore.g[377], "token" } });
             await Connector.Ae1qg7b6z.CheckCompatibility("shop", "123", new List<string>() { "date", "country" }, new List<string>() { "sessions" }, null, null, new CancellationTokenSource());
             Assert.Contains("[{\"name\":\"date\"},{\"name\":\"country\"}" + aeCore.g[595] + "\"metrics\":[{\"name\":\"sessions\"}" + aeCore.g[595], bodies.Single());
         }

@@ -47,7 +47,7 @@ namespace PririTia.Tests
         /// <summary>A saved login account, and the fields of a property as if its metadata were loaded.</summary>
         private static async Task WithAccountAndFields()
         {
-            await Ae1qJ9xK.AeXBW("*shop", new Dictionary<string, string>() { { aeCore.g[377], "token" }, { aeCore.g[8], "shop@example.com" } });
+            await GoogleAccountStore.SaveTokensAsync("*shop", new Dictionary<string, string>() { { aeCore.g[377], "token" }, { aeCore.g[8], "shop@example.com" } });
             Connector.Metadata.Add("country", new AeGQ4v("country", "Country", null, aeCore.g[580], "Geo", null));
             Connector.Metadata.Add("city", new AeGQ4v("city", "City", null, aeCore.g[580], "Geo", null));
             Connector.Metadata.Add("sessions", new AeGQ4v("sessions", "Sessions", null, "metric", "Traffic", null));
@@ -130,7 +130,7 @@ namespace PririTia.Tests
         [Fact]
         public async Task OpeningWithNoScriptSetsTheDefaults()
         {
-            await Ae1qJ9xK.AeXBW("*shop", new Dictionary<string, string>() { { aeCore.g[377], "token" } });
+            await GoogleAccountStore.SaveTokensAsync("*shop", new Dictionary<string, string>() { { aeCore.g[377], "token" } });
             Open();
 
             Assert.Equal("true", page.Find(".e-acrdn-header").GetAttribute("aria-expanded"));
@@ -159,7 +159,7 @@ namespace PririTia.Tests
             await adding.WaitAsync(TimeSpan.FromSeconds(5));
             Assert.Equal(aeCore.g[0], Status());
             Assert.Equal(3, page.FindAll(".aewiz-footer button").Count);
-            Assert.Empty(await Ae1qJ9xK.Aexbb());
+            Assert.Empty(await GoogleAccountStore.GetAccountsAsync());
         }
 
         [Fact]
@@ -182,7 +182,7 @@ namespace PririTia.Tests
         {
             await WithAccountAndFields();
             // An expired token with no code to refresh it: no token to ask Google with.
-            await Ae1qJ9xK.AeXBW("blog", new Dictionary<string, string>() { { aeCore.g[377], "token" }, { aeCore.g[378], "expired" } });
+            await GoogleAccountStore.SaveTokensAsync("blog", new Dictionary<string, string>() { { aeCore.g[377], "token" }, { aeCore.g[378], "expired" } });
             Open();
             Assert.Equal(new[] { "*shop", "blog" }, Pane(0).QuerySelectorAll("select")[0].QuerySelectorAll("option:not([disabled])").Select(option => option.TextContent));
 
@@ -191,7 +191,7 @@ namespace PririTia.Tests
 
             await Press(0, "delete");
             page.WaitForAssertion(() => Assert.Single(Pane(0).QuerySelectorAll("select")[0].QuerySelectorAll("option:not([disabled])")));
-            Assert.Equal(new[] { "*shop" }, await Ae1qJ9xK.Aexbb());
+            Assert.Equal(new[] { "*shop" }, await GoogleAccountStore.GetAccountsAsync());
         }
 
         [Fact]

@@ -28,7 +28,7 @@ namespace PririTia.Tests
 
             Click(page, "Cancel Login");
             Assert.Equal(new[] { aeCore.g[0] }, await opened.WaitAsync(TimeSpan.FromSeconds(5)));
-            Assert.Empty(await Ae1qJ9xK.Aexbb());
+            Assert.Empty(await GoogleAccountStore.GetAccountsAsync());
         }
 
         [Fact]
@@ -43,7 +43,7 @@ namespace PririTia.Tests
             // Google's token address is hidden: the exchange ends in the request's '!' reply.
             var result = await opened.WaitAsync(TimeSpan.FromSeconds(5));
             Assert.StartsWith("!Exception", Assert.Single(result));
-            Assert.Empty(await Ae1qJ9xK.Aexbb());
+            Assert.Empty(await GoogleAccountStore.GetAccountsAsync());
         }
     }
 }
