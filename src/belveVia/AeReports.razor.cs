@@ -96,7 +96,7 @@ namespace PririTia.belveVia {
                             sb.Append(g[475]);
                             sb.AppendLine(g[529]);
 
-                            foreach (Ae9qZ5qK original in Connector.Ae1qg7b6z.AeVXq) {
+                            foreach (Ae9qZ5qK original in Connector.Current.accounts) {
                                 foreach (AeGqY calc in original.AeBKJ) {
                                     sb.Append(original.Ae0qbBW);
                                     sb.Append(g[475]);
@@ -142,18 +142,18 @@ namespace PririTia.belveVia {
                 try {
                     using (CancellationScope x = new CancellationScope(AeqWZ6y.Ae5j2z8g8j)) {
                         if ((string)tag == g[1144]) {
-                            // Connector.Aegzj is rebuilt from the full list and the new entry,
+                            // Connector.Mappings is rebuilt from the full list and the new entry,
                             // which goes into the list only once the rebuild took it. A key that
                             // is already there makes Add throw on that last entry, which ends in
                             // the catch with the list and the settings as they were.
                             string added = Ae5j0qV + aeCore.AeQ6kyj + AeQx7v;
-                            Connector.Aegzj.Clear();
+                            Connector.Mappings.Clear();
                             foreach (string raw in Ae7jG8j.Append(added)) {
                                 string[] s = raw.Split(aeCore.AeQ6kyj, StringSplitOptions.None);
-                                Connector.Aegzj.Add(s[0], s[1]);
+                                Connector.Mappings.Add(s[0], s[1]);
                             }
                             Ae7jG8j.Add(added);
-                            Connector.Ae1qg7b6z.Ae2vgY();
+                            Connector.Current.SaveMappings();
                         } else if ((string)tag == g[1145]) {
                             // Nothing is selected, so nothing is removed and the settings stay as
                             // they were.
@@ -164,12 +164,12 @@ namespace PririTia.belveVia {
                                     Ae7jG8j.Remove(r);
                                 }
                             }
-                            Connector.Aegzj.Clear();
+                            Connector.Mappings.Clear();
                             foreach (string a2r in Ae7jG8j) {
                                 string[] s = a2r.Split(aeCore.AeQ6kyj, StringSplitOptions.None);
-                                Connector.Aegzj.Add(s[0], s[1]);
+                                Connector.Mappings.Add(s[0], s[1]);
                             }
-                            Connector.Ae1qg7b6z.Ae2vgY();
+                            Connector.Current.SaveMappings();
                         }
                     }
                 } catch (Exception ex1) {

@@ -341,9 +341,9 @@ namespace PririTia.belveVia
                             // A name found in the connector's field map takes that field's id,
                             // display name and third value. Any other name falls back to using the
                             // name itself as both id and label.
-                            if (Connector.Ae7qz9zJ.ContainsKey(i))
+                            if (Connector.Metadata.ContainsKey(i))
                             {
-                                var field = Connector.Ae7qz9zJ[i];
+                                var field = Connector.Metadata[i];
                                 found = true;
                                 dimensionItems.Add(new AeqxJZ(field.Aeq4bYK, field.AeQg1kW, field.AeQ1vJw));
                                 field = null;
@@ -394,9 +394,9 @@ namespace PririTia.belveVia
                             else
                             {
                                 var found = false;
-                                if (Connector.Ae7qz9zJ.ContainsKey(i))
+                                if (Connector.Metadata.ContainsKey(i))
                                 {
-                                    var field = Connector.Ae7qz9zJ[i];
+                                    var field = Connector.Metadata[i];
                                     found = true;
                                     metricItems.Add(new AeqxJZ(field.Aeq4bYK, field.AeQg1kW, field.AeQ1vJw));
                                     field = null;

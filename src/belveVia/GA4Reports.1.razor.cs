@@ -56,10 +56,10 @@ namespace PririTia.belveVia
                     AeY9x7v = new int[1];
                     await AeJ1y1j();
 
-                    if (Connector.Aegzj.Count == 0)
+                    if (Connector.Mappings.Count == 0)
                     {
                         {
-                            Connector.Ae1qg7b6z.AeB0kw();
+                            Connector.Current.LoadMappings();
                         }
                     }
 
@@ -89,7 +89,7 @@ namespace PririTia.belveVia
 
                         string response;
                         {
-                            response = await Connector.Ae1qg7b6z.Ae9kgW(AeQVZ9y, AegZ1x, scope.Ae5j2z8g8j);
+                            response = await Connector.Current.LoadMetadata(AeQVZ9y, AegZ1x, scope.Ae5j2z8g8j);
                         }
                         string result;
                         result = response;

@@ -115,7 +115,7 @@ namespace PririTia.belveVia
             // Only the first group holding the report id wins; if no group matches, report and
             // group are both cleared so no stale value is kept.
             bool found = false;
-            foreach (Ae9qZ5qK group in Connector.Ae1qg7b6z.AeVXq)
+            foreach (Ae9qZ5qK group in Connector.Current.accounts)
             {
                 foreach (AeGqY report in group.AeBKJ)
                 {
@@ -140,7 +140,7 @@ namespace PririTia.belveVia
 
             // Only a result starting with '!' is treated as an error; any other result is ignored
             // here.
-            string err = await Connector.Ae1qg7b6z.Ae9kgW(AeQVZ9y, AegZ1x, cts);
+            string err = await Connector.Current.LoadMetadata(AeQVZ9y, AegZ1x, cts);
             if (err != null && err.StartsWith('!')) // if error, show message
             {
                 Ae5y6kz = err;
@@ -170,9 +170,9 @@ namespace PririTia.belveVia
                     // An obsolete field id is swapped for its replacement and the user is told;
                     // the busy overlay is hidden during the alert so the dialog is reachable, then
                     // shown again.
-                    if (Connector.Ae2xjB.ContainsKey(fld))
+                    if (Connector.FieldCategories.ContainsKey(fld))
                     {
-                        fieldId = Connector.Ae2xjB[fld];
+                        fieldId = Connector.FieldCategories[fld];
                         IsBusy = false;
                         StateHasChanged();
                         await DialogService.AlertAsync(aeCore.g[992] + fld + aeCore.g[525] + fieldId, null, null);
@@ -180,9 +180,9 @@ namespace PririTia.belveVia
                         StateHasChanged();
                     }
                     var item = new AeqxJZ(fieldId, fieldId, aeCore.g[993]);
-                    if (Connector.Ae7qz9zJ.ContainsKey(fieldId))
+                    if (Connector.Metadata.ContainsKey(fieldId))
                     {
-                        AeGQ4v metric = Connector.Ae7qz9zJ[fieldId];
+                        AeGQ4v metric = Connector.Metadata[fieldId];
                         // Only catalogue entries of the metric kind take their name and category
                         // here; the dimension loop uses the opposite test.
                         if (metric.Aej0j9xk.StartsWith(aeCore.g[994]))
@@ -225,9 +225,9 @@ namespace PririTia.belveVia
                     // tests the original id.
                     if (fieldId == aeCore.g[996]) fieldId = aeCore.g[997];  // deal with the "hack" called account
                     if (fieldId == aeCore.g[998]) fieldId = aeCore.g[999];
-                    if (Connector.Ae2xjB.ContainsKey(fld))
+                    if (Connector.FieldCategories.ContainsKey(fld))
                     {
-                        fieldId = Connector.Ae2xjB[fld];
+                        fieldId = Connector.FieldCategories[fld];
                         IsBusy = false;
                         StateHasChanged();
                         await DialogService.AlertAsync(aeCore.g[992] + fld + aeCore.g[525] + fieldId, null, null);
@@ -235,18 +235,18 @@ namespace PririTia.belveVia
                         StateHasChanged();
                     }
                     var item = new AeqxJZ(fieldId, fieldId, aeCore.g[993]);
-                    if (Connector.Ae7qz9zJ.ContainsKey(fieldId))
+                    if (Connector.Metadata.ContainsKey(fieldId))
                     {
-                        AeGQ4v metric = Connector.Ae7qz9zJ[fieldId];
+                        AeGQ4v metric = Connector.Metadata[fieldId];
                         if (!metric.Aej0j9xk.StartsWith(aeCore.g[994]))
                         {
                             item.Name = metric.AeQg1kW;
                             item.Category = metric.AeQ1vJw;
                         }
                     }
-                    else if (Connector.Aegzj.ContainsValue(fieldId))  // channel grouping
+                    else if (Connector.Mappings.ContainsValue(fieldId))  // channel grouping
                     {
-                        item.Name = Connector.Aegzj.FirstOrDefault(x => x.Value == fieldId).Key;
+                        item.Name = Connector.Mappings.FirstOrDefault(x => x.Value == fieldId).Key;
                         channelGroupingUsed = true;
                     }
                     else
@@ -408,16 +408,16 @@ namespace PririTia.belveVia
             foreach (var s1 in segmentIncludes)
             {
                 var s = s1;
-                foreach (string key in Connector.Ae2xjB.Keys)
+                foreach (string key in Connector.FieldCategories.Keys)
                 {
                     // Only "key " with a trailing space is replaced, so an id that is merely the
                     // start of a longer id is left alone.
                     if (s.Contains(key + " "))
                     {
-                        s = s.Replace(key + " ", Connector.Ae2xjB[key] + " ");
+                        s = s.Replace(key + " ", Connector.FieldCategories[key] + " ");
                         IsBusy = false;
                         StateHasChanged();
-                        await DialogService.AlertAsync(aeCore.g[1001] + key + aeCore.g[525] + Connector.Ae2xjB[key], null, null);
+                        await DialogService.AlertAsync(aeCore.g[1001] + key + aeCore.g[525] + Connector.FieldCategories[key], null, null);
                         IsBusy = true;
                         StateHasChanged();
                     }
@@ -435,14 +435,14 @@ namespace PririTia.belveVia
             foreach (var s1 in cohortSegments)
             {
                 var s = s1;
-                foreach (string key in Connector.Ae2xjB.Keys)
+                foreach (string key in Connector.FieldCategories.Keys)
                 {
                     if (s.Contains(key + " "))
                     {
-                        s = s.Replace(key + " ", Connector.Ae2xjB[key] + " ");
+                        s = s.Replace(key + " ", Connector.FieldCategories[key] + " ");
                         IsBusy = false;
                         StateHasChanged();
-                        await DialogService.AlertAsync(aeCore.g[1001] + key + aeCore.g[525] + Connector.Ae2xjB[key], null, null);
+                        await DialogService.AlertAsync(aeCore.g[1001] + key + aeCore.g[525] + Connector.FieldCategories[key], null, null);
                         IsBusy = true;
                         StateHasChanged();
                     }
@@ -455,14 +455,14 @@ namespace PririTia.belveVia
             }
             Ae7xqw = AeYz6y(aeCore.g[284]);
             if (!string.IsNullOrEmpty(Ae7xqw))
-                foreach (var key in Connector.Ae2xjB.Keys)
+                foreach (var key in Connector.FieldCategories.Keys)
                 {
                     if (Ae7xqw.Contains(key + " "))
                     {
-                        Ae7xqw = Ae7xqw.Replace(key + " ", Connector.Ae2xjB[key] + " ");
+                        Ae7xqw = Ae7xqw.Replace(key + " ", Connector.FieldCategories[key] + " ");
                         IsBusy = false;
                         StateHasChanged();
-                        await DialogService.AlertAsync(aeCore.g[1001] + key + aeCore.g[525] + Connector.Ae2xjB[key], null, null);
+                        await DialogService.AlertAsync(aeCore.g[1001] + key + aeCore.g[525] + Connector.FieldCategories[key], null, null);
                         IsBusy = true;
                         StateHasChanged();
                     }
@@ -471,14 +471,14 @@ namespace PririTia.belveVia
             foreach (var s1 in filterOut)
             {
                 var s = s1;
-                foreach (string key in Connector.Ae2xjB.Keys)
+                foreach (string key in Connector.FieldCategories.Keys)
                 {
                     if (s.Contains(key + " "))
                     {
-                        s = s.Replace(key + " ", Connector.Ae2xjB[key] + " ");
+                        s = s.Replace(key + " ", Connector.FieldCategories[key] + " ");
                         IsBusy = false;
                         StateHasChanged();
-                        await DialogService.AlertAsync(aeCore.g[1002] + key + aeCore.g[525] + Connector.Ae2xjB[key], null, null);
+                        await DialogService.AlertAsync(aeCore.g[1002] + key + aeCore.g[525] + Connector.FieldCategories[key], null, null);
                         IsBusy = true;
                         StateHasChanged();
                     }
@@ -548,10 +548,10 @@ namespace PririTia.belveVia
             foreach (var item in dimensions)
             {
                 bool found = false;
-                if (Connector.Ae7qz9zJ.ContainsKey(item.Id))
+                if (Connector.Metadata.ContainsKey(item.Id))
                 {
                     found = true;
-                    var metric = Connector.Ae7qz9zJ[item.Id];
+                    var metric = Connector.Metadata[item.Id];
                     // Fields are joined with the same separator used in the lookup entries, e.g.
                     // "a" and "b" become "a" + separator + "b".
                     if (sbD.Length > 0) sbD.Append(aeCore.g[475]);
@@ -593,15 +593,15 @@ namespace PririTia.belveVia
             foreach (var item in metrics)
             {
                 bool found = false;
-                if (Connector.Ae7qz9zJ.ContainsKey(item.Id))
+                if (Connector.Metadata.ContainsKey(item.Id))
                 {
                     found = true;
-                    var metric = Connector.Ae7qz9zJ[item.Id];
+                    var metric = Connector.Metadata[item.Id];
                     if (sbM.Length > 0) sbM.Append(aeCore.g[475]);
                     sbM.Append(metric.Aeq4bYK);
                     Ae8qXVG.Add(aeCore.g[1011] + metric.Aeq4bYK + aeCore.g[475] + metric.AeQg1kW);
                 }
-                else if (Connector.Aegzj.ContainsValue(item.Id)) // Channel Grouping
+                else if (Connector.Mappings.ContainsValue(item.Id)) // Channel Grouping
                     Ae8qXVG.Add(aeCore.g[1011] + item.Id + aeCore.g[475] + item.Name);
                 else
                     foreach (var s in customFieldLookup)

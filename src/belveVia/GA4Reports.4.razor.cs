@@ -58,10 +58,10 @@ namespace PririTia.belveVia
             this.AeY2zv.Clear();
             if (!String.IsNullOrEmpty(this.AeQVZ9y))
             {
-                string? err = await Connector.Ae1qg7b6z.AejJV(this.AeQVZ9y, cts);
+                string? err = await Connector.Current.LoadAccounts(this.AeQVZ9y, cts);
                 if (String.IsNullOrEmpty(err))
                 {
-                    foreach (Ae9qZ5qK account in Connector.Ae1qg7b6z.AeVXq)
+                    foreach (Ae9qZ5qK account in Connector.Current.accounts)
                     {
 
                         // Display text is name then id, e.g. "Shop 123" for id "123" and name
@@ -98,7 +98,7 @@ namespace PririTia.belveVia
         {
             this.AeY2zv.Clear();
 
-            foreach (Ae9qZ5qK reportAccount in Connector.Ae1qg7b6z.AeVXq)
+            foreach (Ae9qZ5qK reportAccount in Connector.Current.accounts)
             {
                 if (reportAccount.Ae0qbBW == Aeqz8zX)
                 {
@@ -137,17 +137,17 @@ namespace PririTia.belveVia
         }
 
         /// <summary>
-        /// Rebuilds Ae7jG8j from Connector.Aegzj as key, separator, value strings, in the
+        /// Rebuilds Ae7jG8j from Connector.Mappings as key, separator, value strings, in the
         /// dictionary's key order.
         /// </summary>
         private void Ae7wv()
         {
-            Connector.Ae1qg7b6z.AeB0kw();
+            Connector.Current.LoadMappings();
 
             this.Ae7jG8j.Clear();
-            foreach (string key in Connector.Aegzj.Keys)
+            foreach (string key in Connector.Mappings.Keys)
             {
-                this.Ae7jG8j.Add(key + aeCore.AeQ6kyj + Connector.Aegzj[key]);
+                this.Ae7jG8j.Add(key + aeCore.AeQ6kyj + Connector.Mappings[key]);
             }
         }
 
@@ -603,9 +603,9 @@ namespace PririTia.belveVia
                     if (value != null)
                     {
                         string fieldId = value.Replace(Ae4qzvW, string.Empty);
-                        if (Connector.Ae7qz9zJ.ContainsKey(fieldId))
+                        if (Connector.Metadata.ContainsKey(fieldId))
                         {
-                            AeGQ4v selectedField = Connector.Ae7qz9zJ[fieldId];
+                            AeGQ4v selectedField = Connector.Metadata[fieldId];
                             if (selectedField.Aej0j9xk == aeCore.g[580])
                             {
                                 this.AeJQg.Clear();
@@ -706,7 +706,7 @@ namespace PririTia.belveVia
         }
 
         /// <summary>
-        /// Rebuilds the three field lists from Connector.Ae7qz9zJ. The SortedDictionary gives
+        /// Rebuilds the three field lists from Connector.Metadata. The SortedDictionary gives
         /// alphabetical order by key; AeJvq receives every field, the other two lists split it by
         /// type.
         /// </summary>
@@ -716,7 +716,7 @@ namespace PririTia.belveVia
             this.Aeqb0k.Clear();
             this.AeJvq.Clear();
             SortedDictionary<string, AeGQ4v> sortedFields = new SortedDictionary<string, AeGQ4v>();
-            foreach (AeGQ4v item in Connector.Ae7qz9zJ.Values)
+            foreach (AeGQ4v item in Connector.Metadata.Values)
             {
                 // On a repeated category and name both fields are re-added under composite keys
                 // that include Aeq4bYK, so each stays distinct, and the plain key is removed.
@@ -740,13 +740,13 @@ namespace PririTia.belveVia
             // is kept rather than replaced.
             if (AeVx)
             {
-                foreach (string key in Connector.Aegzj.Keys)
+                foreach (string key in Connector.Mappings.Keys)
                 {
                     if (!sortedFields.ContainsKey(key))
                     {
                         AeGQ4v customField = new AeGQ4v();
                         customField.AeQg1kW = key;
-                        customField.Aeq4bYK = Connector.Aegzj[key];
+                        customField.Aeq4bYK = Connector.Mappings[key];
                         customField.description = aeCore.g[116];
                         customField.Aej0j9xk = aeCore.g[1139];
                         customField.AeQ1vJw = aeCore.g[1140];

@@ -19,7 +19,7 @@ namespace PririTia.belveVia
 
             this.ReportResult = null;
 
-            var endpointProperty = await Connector.Ae1qg7b6z.Ae9kgW(this.ConnectorToken, this.ConnectorAccount, cts);
+            var endpointProperty = await Connector.Current.LoadMetadata(this.ConnectorToken, this.ConnectorAccount, cts);
 
             // A reply starting with '!' is an error and is kept for display. The run still
             // continues.
@@ -438,7 +438,7 @@ namespace PririTia.belveVia
 
             }
 
-            string result = await Connector.Ae1qg7b6z.CheckCompatibility(this.ConnectorToken, this.ConnectorAccount, ga4Properties, dimensions, dimensionFilters, metricFilters, cts);
+            string result = await Connector.Current.CheckCompatibility(this.ConnectorToken, this.ConnectorAccount, ga4Properties, dimensions, dimensionFilters, metricFilters, cts);
 
             if (!string.IsNullOrEmpty(result) && !result.StartsWith('!'))
             {

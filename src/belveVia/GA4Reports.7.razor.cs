@@ -179,8 +179,8 @@ namespace PririTia.belveVia
             if (AeG9y.Count == 0)
             {
                 using var scope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
-                Connector.Ae9xJ0y = aeCore.g[258];
-                await Connector.Ae1qg7b6z.Ae9kgW(AeQVZ9y, AegZ1x, scope.Ae5j2z8g8j);
+                Connector.LoadedProperty = aeCore.g[258];
+                await Connector.Current.LoadMetadata(AeQVZ9y, AegZ1x, scope.Ae5j2z8g8j);
                 AeQK3x();
             }
 

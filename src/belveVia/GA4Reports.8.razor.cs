@@ -60,9 +60,9 @@ namespace PririTia.belveVia
 
                             // An unknown key adds nothing, but the settings are still passed to
                             // Ae3bbq and the view is refreshed.
-                            if (Connector.Ae7qz9zJ.ContainsKey(reportKey))
+                            if (Connector.Metadata.ContainsKey(reportKey))
                             {
-                                AeGQ4v request = Connector.Ae7qz9zJ[reportKey];
+                                AeGQ4v request = Connector.Metadata[reportKey];
 
                                 // Requests whose Aej0j9xk equals aeCore.g[580] go to the AejZY
                                 // list and are named through Ae8b0qg. All others go to AeJZ8w and
@@ -161,9 +161,9 @@ namespace PririTia.belveVia
                                 return;
                             }
 
-                            if (Connector.Ae7qz9zJ.ContainsKey(reportKey))
+                            if (Connector.Metadata.ContainsKey(reportKey))
                             {
-                                AeGQ4v request = Connector.Ae7qz9zJ[reportKey];
+                                AeGQ4v request = Connector.Metadata[reportKey];
 
                                 if (request.Aej0j9xk == aeCore.g[580])
                                 {

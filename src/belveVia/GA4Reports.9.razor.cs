@@ -46,7 +46,7 @@ namespace PririTia.belveVia
                     Ae9jXV = fullQuery;
                     AegZ1x = fullQuery;
 
-                    var ret = await Connector.Ae1qg7b6z.Ae9kgW(AeQVZ9y, AegZ1x, params0.Ae5j2z8g8j);
+                    var ret = await Connector.Current.LoadMetadata(AeQVZ9y, AegZ1x, params0.Ae5j2z8g8j);
                     // Only a reply that starts with "!" replaces the status text. A null reply, or
                     // one without the marker, leaves the description shown.
                     if (ret != null && ret.StartsWith('!'))
@@ -137,12 +137,12 @@ namespace PririTia.belveVia
                 // before the catch can see it.
                 if ((string)tag == aeCore.g[1193])
                 {   // Report Drop-down
-                    if (Connector.Ae7qz9zJ.ContainsKey(AeJq))
+                    if (Connector.Metadata.ContainsKey(AeJq))
                     {
                         // The prefix is built from two g entries: one for the tag and one for the
                         // report kind. When Aej0j9xk matches g[580], the Ae3q8bw value picks among
                         // three suffixes; otherwise the suffix is always g[599].
-                        var cipherRept = Connector.Ae7qz9zJ[AeJq];
+                        var cipherRept = Connector.Metadata[AeJq];
                         var prefix = new StringBuilder();
                         prefix.Append(aeCore.g[597]);
                         if (cipherRept.Aej0j9xk == aeCore.g[580])
@@ -175,9 +175,9 @@ namespace PririTia.belveVia
                 {   // Report Drop-down
                     // This branch is the same as the one above except for the leading g entry,
                     // g[1197] instead of g[597].
-                    if (Connector.Ae7qz9zJ.ContainsKey(AeJq))
+                    if (Connector.Metadata.ContainsKey(AeJq))
                     {
-                        var cipherRept = Connector.Ae7qz9zJ[AeJq];
+                        var cipherRept = Connector.Metadata[AeJq];
                         var prefix = new StringBuilder();
                         prefix.Append(aeCore.g[1197]);
                         if (cipherRept.Aej0j9xk == aeCore.g[580])

@@ -134,8 +134,8 @@ namespace PririTia.belveVia
             {
                 using (CancellationScope aeConnection = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
                 {
-                    Connector.Ae9xJ0y = aeCore.g[258];
-                    string aeIdStr = await Connector.Ae1qg7b6z.Ae9kgW(AeQVZ9y, AegZ1x, aeConnection.Ae5j2z8g8j);
+                    Connector.LoadedProperty = aeCore.g[258];
+                    string aeIdStr = await Connector.Current.LoadMetadata(AeQVZ9y, AegZ1x, aeConnection.Ae5j2z8g8j);
                     AeQK3x();
                 }
             }

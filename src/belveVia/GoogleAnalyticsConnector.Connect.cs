@@ -13,6 +13,8 @@ namespace PririTia.belveVia
     internal partial class Connector {
 
         internal static Connector Instance;
+        /// <summary>The last connector made, or a new one when there is none yet.</summary>
+        internal static Connector Current => Instance ??= new Connector();
 
         #region Sorting
 

@@ -110,7 +110,7 @@ namespace PririTia.Tests
         {
             var bodies = Listen();
             await GoogleAccountStore.SaveTokensAsync("shop", new Dictionary<string, string>() { { aeCore.g[377], "token" } });
-            await Connector.Ae1qg7b6z.CheckCompatibility("shop", "123", new List<string>() { "date", "country" }, new List<string>() { "sessions" }, null, null, new CancellationTokenSource());
+            await Connector.Current.CheckCompatibility("shop", "123", new List<string>() { "date", "country" }, new List<string>() { "sessions" }, null, null, new CancellationTokenSource());
             Assert.Contains("[{\"name\":\"date\"},{\"name\":\"country\"}" + aeCore.g[595] + "\"metrics\":[{\"name\":\"sessions\"}" + aeCore.g[595], bodies.Single());
         }
 

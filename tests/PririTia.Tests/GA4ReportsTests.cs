@@ -20,7 +20,7 @@ namespace PririTia.Tests
             Connector.Metadata.Clear();
             Connector.LoadedProperty = null;
             Connector.AccountCache.Clear();
-            Connector.Ae1qg7b6z.accounts.Clear();
+            Connector.Current.accounts.Clear();
         }
 
         protected override void Dispose(bool disposing)
@@ -249,13 +249,13 @@ namespace PririTia.Tests
             await Choose(8, 0, "sessions");
             await Press(8, "Add");
             Idle();
-            Assert.Equal("sessions/sessions", Connector.Aegzj["per user"]);
+            Assert.Equal("sessions/sessions", Connector.Mappings["per user"]);
             Assert.Contains("per user" + aeCore.AeQ6kyj + "sessions/sessions", Items(Pane(8)));
 
             await Pick(8, 0, "per user" + aeCore.AeQ6kyj + "sessions/sessions");
             await Press(8, "delete");
             Idle();
-            Assert.False(Connector.Aegzj.ContainsKey("per user"));
+            Assert.False(Connector.Mappings.ContainsKey("per user"));
             Assert.Equal(6, Items(Pane(8)).Length);
         }
 
@@ -272,7 +272,7 @@ namespace PririTia.Tests
             }
             Idle();
             Assert.DoesNotContain("per user" + aeCore.AeQ6kyj + "sessions/3", Items(Pane(8)));
-            Assert.Equal("sessions/4", Connector.Aegzj["other"]);
+            Assert.Equal("sessions/4", Connector.Mappings["other"]);
         }
 
         [Fact]
