@@ -96,15 +96,15 @@ namespace PririTia.belveVia {
                             sb.Append(g[475]);
                             sb.AppendLine(g[529]);
 
-                            foreach (Ae9qZ5qK original in Connector.Current.accounts) {
-                                foreach (AeGqY calc in original.AeBKJ) {
-                                    sb.Append(original.Ae0qbBW);
+                            foreach (AnalyticsAccount original in Connector.Current.accounts) {
+                                foreach (AnalyticsProperty calc in original.Properties) {
+                                    sb.Append(original.Id);
                                     sb.Append(g[475]);
-                                    sb.Append(original.AeqQv5y);
+                                    sb.Append(original.Name);
                                     sb.Append(g[475]);
-                                    sb.Append(calc.AeQ3b8q5v);
+                                    sb.Append(calc.Id);
                                     sb.Append(g[475]);
-                                    sb.AppendLine(calc.AeqQv5y);
+                                    sb.AppendLine(calc.Name);
                                 }
                             }
                             await aeCore.Ae3xkZ(sb.ToString(), x.Ae5j2z8g8j);

@@ -345,7 +345,7 @@ namespace PririTia.belveVia
                             {
                                 var field = Connector.Metadata[i];
                                 found = true;
-                                dimensionItems.Add(new AeqxJZ(field.Aeq4bYK, field.AeQg1kW, field.AeQ1vJw));
+                                dimensionItems.Add(new AeqxJZ(field.ApiName, field.DisplayName, field.Category));
                                 field = null;
                             }
 
@@ -398,7 +398,7 @@ namespace PririTia.belveVia
                                 {
                                     var field = Connector.Metadata[i];
                                     found = true;
-                                    metricItems.Add(new AeqxJZ(field.Aeq4bYK, field.AeQg1kW, field.AeQ1vJw));
+                                    metricItems.Add(new AeqxJZ(field.ApiName, field.DisplayName, field.Category));
                                     field = null;
                                 }
 

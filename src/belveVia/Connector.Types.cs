@@ -5,83 +5,78 @@ using System.Text.Json.Serialization;
 namespace PririTia.belveVia
 {
     /// <summary>A Google Analytics account with its properties.</summary>
-    public class Ae9qZ5qK
+    public class AnalyticsAccount
     {
-        public string Ae0qbBW;
-        public string AeqQv5y;
-        public List<AeGqY> AeBKJ;
+        public string Id;
+        public string Name;
+        public List<AnalyticsProperty> Properties;
     }
 
     /// <summary>A GA4 property.</summary>
-    public class AeGqY
+    public class AnalyticsProperty
     {
-        public string AeQ3b8q5v;
-        public string AeqQv5y;
+        public string Id;
+        public string Name;
     }
 
     /// <summary>A dimension or metric of a property's metadata.</summary>
-    public class AeGQ4v
+    public class MetadataField
     {
-        public string Aeq4bYK;
-        public string AeQg1kW;
+        public string ApiName;
+        public string DisplayName;
         public string description;
-        public string Aej0j9xk;
-        public string AeQ1vJw;
+        public string Type;
+        public string Category;
         public string AeBgq;
         public string Aevv6j;
 
-        public AeGQ4v()
+        public MetadataField()
         {
         }
 
-        public AeGQ4v(string apiName, string displayName, string description, string type, string category, string field)
+        public MetadataField(string apiName, string displayName, string description, string type, string category, string field)
         {
-            Aeq4bYK = apiName;
-            AeQg1kW = displayName;
+            ApiName = apiName;
+            DisplayName = displayName;
             this.description = description;
-            Aej0j9xk = type;
-            AeQ1vJw = category;
+            Type = type;
+            Category = category;
             AeBgq = field;
         }
     }
 
     /// <summary>A reporting data annotation, as the admin API writes it.</summary>
-    public class Aex3q8b
+    public class Annotation
     {
         public string title { get; set; }
         public string description { get; set; }
         public string color { get; set; }
-        public AeAnnotationDate annotationDate { get; set; }
-        public AeAnnotationDateRange annotationDateRange { get; set; }
+        public AnnotationDate annotationDate { get; set; }
+        public AnnotationDateRange annotationDateRange { get; set; }
 
         [JsonPropertyName("systemGenerated")]
-        public bool Aew1jZ { get; set; }
+        public bool SystemGenerated { get; set; }
     }
 
     /// <summary>A date of an annotation; a zero part matches any.</summary>
-    public class AeAnnotationDate
+    public class AnnotationDate
     {
         public int year { get; set; }
         public int month { get; set; }
         public int day { get; set; }
     }
 
-    public class AeAnnotationDateRange
+    public class AnnotationDateRange
     {
-        public AeAnnotationDate startDate { get; set; }
-        public AeAnnotationDate endDate { get; set; }
+        public AnnotationDate startDate { get; set; }
+        public AnnotationDate endDate { get; set; }
     }
 
     /// <summary>A page of annotations.</summary>
-    public class Aej6y3v
+    public class AnnotationPage
     {
         public string nextPageToken { get; set; }
-        public List<Aex3q8b> reportingDataAnnotations { get; set; }
-    }
-
-    /// <summary>The dictionary a decoded JSON object is read into.</summary>
-    public class AekyX<TKey, TValue> : Dictionary<TKey, TValue>
-    {
+        public List<Annotation> reportingDataAnnotations { get; set; }
     }
 
     /// <summary>Reads JSON into Hashtable (objects), ArrayList (arrays), double, string, bool and null.</summary>

@@ -790,7 +790,7 @@ namespace PririTia.belveVia
         /// the first matching key, or null.
         /// </summary>
         internal static string GetJsonValue(string key, string json) {
-            AeqwqY decoder = new AeqwqY();
+            JsonDecoder decoder = new JsonDecoder();
             object[,] values = decoder.JsonDecode(json, string.Empty, key);
             if (values != null && values.GetLength(0) == 2) {
                 for (int i = 0; i < values.GetLength(1); i++) {
@@ -805,7 +805,7 @@ namespace PririTia.belveVia
         /// starts at 0. Needs at least two rows, otherwise null.
         /// </summary>
         internal static List<string> GetColumn(string key, string json) {
-            AeqwqY decoder = new AeqwqY();
+            JsonDecoder decoder = new JsonDecoder();
             object[,] values = decoder.JsonDecode(json, key);
             List<string> column = new List<string>();
             if (values != null && values.GetLength(0) > 1) {

@@ -115,13 +115,13 @@ namespace PririTia.belveVia
             // Only the first group holding the report id wins; if no group matches, report and
             // group are both cleared so no stale value is kept.
             bool found = false;
-            foreach (Ae9qZ5qK group in Connector.Current.accounts)
+            foreach (AnalyticsAccount group in Connector.Current.accounts)
             {
-                foreach (AeGqY report in group.AeBKJ)
+                foreach (AnalyticsProperty report in group.Properties)
                 {
-                    if (AegZ1x == report.AeQ3b8q5v)
+                    if (AegZ1x == report.Id)
                     {
-                        Aeqz8zX = group.Ae0qbBW;
+                        Aeqz8zX = group.Id;
                         Aexk8w = Aeqz8zX;
                         Aej0yk();
                         Ae0jgG = AegZ1x;
@@ -182,13 +182,13 @@ namespace PririTia.belveVia
                     var item = new AeqxJZ(fieldId, fieldId, aeCore.g[993]);
                     if (Connector.Metadata.ContainsKey(fieldId))
                     {
-                        AeGQ4v metric = Connector.Metadata[fieldId];
+                        MetadataField metric = Connector.Metadata[fieldId];
                         // Only catalogue entries of the metric kind take their name and category
                         // here; the dimension loop uses the opposite test.
-                        if (metric.Aej0j9xk.StartsWith(aeCore.g[994]))
+                        if (metric.Type.StartsWith(aeCore.g[994]))
                         {
-                            item.Name = metric.AeQg1kW;
-                            item.Category = metric.AeQ1vJw;
+                            item.Name = metric.DisplayName;
+                            item.Category = metric.Category;
                         }
                     }
                     else
@@ -237,11 +237,11 @@ namespace PririTia.belveVia
                     var item = new AeqxJZ(fieldId, fieldId, aeCore.g[993]);
                     if (Connector.Metadata.ContainsKey(fieldId))
                     {
-                        AeGQ4v metric = Connector.Metadata[fieldId];
-                        if (!metric.Aej0j9xk.StartsWith(aeCore.g[994]))
+                        MetadataField metric = Connector.Metadata[fieldId];
+                        if (!metric.Type.StartsWith(aeCore.g[994]))
                         {
-                            item.Name = metric.AeQg1kW;
-                            item.Category = metric.AeQ1vJw;
+                            item.Name = metric.DisplayName;
+                            item.Category = metric.Category;
                         }
                     }
                     else if (Connector.Mappings.ContainsValue(fieldId))  // channel grouping
@@ -555,8 +555,8 @@ namespace PririTia.belveVia
                     // Fields are joined with the same separator used in the lookup entries, e.g.
                     // "a" and "b" become "a" + separator + "b".
                     if (sbD.Length > 0) sbD.Append(aeCore.g[475]);
-                    sbD.Append(metric.Aeq4bYK);
-                    Ae8qXVG.Add(aeCore.g[1011] + metric.Aeq4bYK + aeCore.g[475] + metric.AeQg1kW);
+                    sbD.Append(metric.ApiName);
+                    Ae8qXVG.Add(aeCore.g[1011] + metric.ApiName + aeCore.g[475] + metric.DisplayName);
                 }
                 else
                     foreach (var s in customFieldLookup)
@@ -598,8 +598,8 @@ namespace PririTia.belveVia
                     found = true;
                     var metric = Connector.Metadata[item.Id];
                     if (sbM.Length > 0) sbM.Append(aeCore.g[475]);
-                    sbM.Append(metric.Aeq4bYK);
-                    Ae8qXVG.Add(aeCore.g[1011] + metric.Aeq4bYK + aeCore.g[475] + metric.AeQg1kW);
+                    sbM.Append(metric.ApiName);
+                    Ae8qXVG.Add(aeCore.g[1011] + metric.ApiName + aeCore.g[475] + metric.DisplayName);
                 }
                 else if (Connector.Mappings.ContainsValue(item.Id)) // Channel Grouping
                     Ae8qXVG.Add(aeCore.g[1011] + item.Id + aeCore.g[475] + item.Name);

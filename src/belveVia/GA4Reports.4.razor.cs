@@ -61,12 +61,12 @@ namespace PririTia.belveVia
                 string? err = await Connector.Current.LoadAccounts(this.AeQVZ9y, cts);
                 if (String.IsNullOrEmpty(err))
                 {
-                    foreach (Ae9qZ5qK account in Connector.Current.accounts)
+                    foreach (AnalyticsAccount account in Connector.Current.accounts)
                     {
 
                         // Display text is name then id, e.g. "Shop 123" for id "123" and name
                         // "Shop".
-                        this.Aey9wk.Add(new(account.Ae0qbBW, account.AeqQv5y + " " + account.Ae0qbBW));
+                        this.Aey9wk.Add(new(account.Id, account.Name + " " + account.Id));
                     }
                 }
                 else this.Ae5y6kz = err;
@@ -98,13 +98,13 @@ namespace PririTia.belveVia
         {
             this.AeY2zv.Clear();
 
-            foreach (Ae9qZ5qK reportAccount in Connector.Current.accounts)
+            foreach (AnalyticsAccount reportAccount in Connector.Current.accounts)
             {
-                if (reportAccount.Ae0qbBW == Aeqz8zX)
+                if (reportAccount.Id == Aeqz8zX)
                 {
-                    foreach (AeGqY profile in reportAccount.AeBKJ)
+                    foreach (AnalyticsProperty profile in reportAccount.Properties)
                     {
-                        this.AeY2zv.Add(new Item(profile.AeQ3b8q5v, profile.AeqQv5y + " " + profile.AeQ3b8q5v));
+                        this.AeY2zv.Add(new Item(profile.Id, profile.Name + " " + profile.Id));
                     }
                     break;
                 }
@@ -605,8 +605,8 @@ namespace PririTia.belveVia
                         string fieldId = value.Replace(Ae4qzvW, string.Empty);
                         if (Connector.Metadata.ContainsKey(fieldId))
                         {
-                            AeGQ4v selectedField = Connector.Metadata[fieldId];
-                            if (selectedField.Aej0j9xk == aeCore.g[580])
+                            MetadataField selectedField = Connector.Metadata[fieldId];
+                            if (selectedField.Type == aeCore.g[580])
                             {
                                 this.AeJQg.Clear();
                                 foreach (string key in this.Ae8b0qg.Keys) this.AeJQg.Add(key);
@@ -715,25 +715,25 @@ namespace PririTia.belveVia
             this.AeG9y.Clear();
             this.Aeqb0k.Clear();
             this.AeJvq.Clear();
-            SortedDictionary<string, AeGQ4v> sortedFields = new SortedDictionary<string, AeGQ4v>();
-            foreach (AeGQ4v item in Connector.Metadata.Values)
+            SortedDictionary<string, MetadataField> sortedFields = new SortedDictionary<string, MetadataField>();
+            foreach (MetadataField item in Connector.Metadata.Values)
             {
                 // On a repeated category and name both fields are re-added under composite keys
-                // that include Aeq4bYK, so each stays distinct, and the plain key is removed.
-                if (sortedFields.ContainsKey(item.AeQ1vJw + item.AeQg1kW))
+                // that include ApiName, so each stays distinct, and the plain key is removed.
+                if (sortedFields.ContainsKey(item.Category + item.DisplayName))
                 {
-                    AeGQ4v existing = sortedFields[item.AeQ1vJw + item.AeQg1kW];
-                    string existingKey = existing.AeQ1vJw + existing.AeQg1kW + aeCore.g[1138] + existing.Aeq4bYK;
+                    MetadataField existing = sortedFields[item.Category + item.DisplayName];
+                    string existingKey = existing.Category + existing.DisplayName + aeCore.g[1138] + existing.ApiName;
                     if (!sortedFields.ContainsKey(existingKey))
                     {
                         sortedFields.Add(existingKey, existing);
-                        sortedFields.Add(item.AeQ1vJw + item.AeQg1kW + aeCore.g[1138] + item.Aeq4bYK, item);
-                        sortedFields.Remove(item.AeQ1vJw + item.AeQg1kW);
+                        sortedFields.Add(item.Category + item.DisplayName + aeCore.g[1138] + item.ApiName, item);
+                        sortedFields.Remove(item.Category + item.DisplayName);
                     }
                 }
                 else
                 {
-                    sortedFields.Add(item.AeQ1vJw + item.AeQg1kW, item);
+                    sortedFields.Add(item.Category + item.DisplayName, item);
                 }
             }
             // Custom calculated fields are added only when AeVx is on, and a key already present
@@ -744,12 +744,12 @@ namespace PririTia.belveVia
                 {
                     if (!sortedFields.ContainsKey(key))
                     {
-                        AeGQ4v customField = new AeGQ4v();
-                        customField.AeQg1kW = key;
-                        customField.Aeq4bYK = Connector.Mappings[key];
+                        MetadataField customField = new MetadataField();
+                        customField.DisplayName = key;
+                        customField.ApiName = Connector.Mappings[key];
                         customField.description = aeCore.g[116];
-                        customField.Aej0j9xk = aeCore.g[1139];
-                        customField.AeQ1vJw = aeCore.g[1140];
+                        customField.Type = aeCore.g[1139];
+                        customField.Category = aeCore.g[1140];
                         customField.Aevv6j = null;
                         sortedFields.Add(key, customField);
                     }
@@ -757,18 +757,18 @@ namespace PririTia.belveVia
             }
             foreach (string key in sortedFields.Keys)
             {
-                AeGQ4v item = sortedFields[key];
-                // The warning is appended to the display text only, never to the value Aeq4bYK.
-                string warning = this.Ae5q5zb9x(item.Aeq4bYK);
-                if (item.Aej0j9xk == aeCore.g[580])
+                MetadataField item = sortedFields[key];
+                // The warning is appended to the display text only, never to the value ApiName.
+                string warning = this.Ae5q5zb9x(item.ApiName);
+                if (item.Type == aeCore.g[580])
                 {
-                    this.AeG9y.Add(new AeqxJZ(item.Aeq4bYK, item.AeQg1kW + warning, item.AeQ1vJw));
+                    this.AeG9y.Add(new AeqxJZ(item.ApiName, item.DisplayName + warning, item.Category));
                 }
                 else
                 {
-                    this.Aeqb0k.Add(new AeqxJZ(item.Aeq4bYK, item.AeQg1kW + warning, item.AeQ1vJw));
+                    this.Aeqb0k.Add(new AeqxJZ(item.ApiName, item.DisplayName + warning, item.Category));
                 }
-                this.AeJvq.Add(new AeqxJZ(item.Aeq4bYK, item.AeQg1kW + warning, item.AeQ1vJw));
+                this.AeJvq.Add(new AeqxJZ(item.ApiName, item.DisplayName + warning, item.Category));
             }
         }
 

@@ -62,14 +62,14 @@ namespace PririTia.belveVia
                             // Ae3bbq and the view is refreshed.
                             if (Connector.Metadata.ContainsKey(reportKey))
                             {
-                                AeGQ4v request = Connector.Metadata[reportKey];
+                                MetadataField request = Connector.Metadata[reportKey];
 
-                                // Requests whose Aej0j9xk equals aeCore.g[580] go to the AejZY
+                                // Requests whose Type equals aeCore.g[580] go to the AejZY
                                 // list and are named through Ae8b0qg. All others go to AeJZ8w and
                                 // are named through AeWyy.
-                                if (request.Aej0j9xk == aeCore.g[580])
+                                if (request.Type == aeCore.g[580])
                                 {
-                                    string ToName = request.Aeq4bYK + " " + Ae8b0qg[AevB] + " " + AeK6vG;
+                                    string ToName = request.ApiName + " " + Ae8b0qg[AevB] + " " + AeK6vG;
                                     List<string> targets = await AeVG();
                                     // Appends " †" until the name is not already in the list, bare
                                     // or with the prefix that later entries carry. For example, if
@@ -114,7 +114,7 @@ namespace PririTia.belveVia
                                 {
                                     // Same naming rule as above, with AeWyy as the lookup and Aebz
                                     // as the list source.
-                                    string ToName = request.Aeq4bYK + " " + AeWyy[AevB] + " " + AeK6vG;
+                                    string ToName = request.ApiName + " " + AeWyy[AevB] + " " + AeK6vG;
 
                                     List<string> targets = await Aebz();
                                     while (targets.Contains(ToName) || targets.Contains("» " + AND + ToName))
@@ -163,11 +163,11 @@ namespace PririTia.belveVia
 
                             if (Connector.Metadata.ContainsKey(reportKey))
                             {
-                                AeGQ4v request = Connector.Metadata[reportKey];
+                                MetadataField request = Connector.Metadata[reportKey];
 
-                                if (request.Aej0j9xk == aeCore.g[580])
+                                if (request.Type == aeCore.g[580])
                                 {
-                                    string ToName = request.Aeq4bYK + " " + Ae8b0qg[AevB] + " " + AeK6vG;
+                                    string ToName = request.ApiName + " " + Ae8b0qg[AevB] + " " + AeK6vG;
                                     List<string> targets = await AeVG();
                                     while (targets.Contains(ToName) || targets.Contains(OR2 + ToName))
                                     {
@@ -204,7 +204,7 @@ namespace PririTia.belveVia
                                 }
                                 else
                                 {
-                                    string ToName = request.Aeq4bYK + " " + AeWyy[AevB] + " " + AeK6vG;
+                                    string ToName = request.ApiName + " " + AeWyy[AevB] + " " + AeK6vG;
 
                                     List<string> targets = await Aebz();
                                     while (targets.Contains(ToName) || targets.Contains(OR2 + ToName))

@@ -140,12 +140,12 @@ namespace PririTia.belveVia
                     if (Connector.Metadata.ContainsKey(AeJq))
                     {
                         // The prefix is built from two g entries: one for the tag and one for the
-                        // report kind. When Aej0j9xk matches g[580], the Ae3q8bw value picks among
+                        // report kind. When Type matches g[580], the Ae3q8bw value picks among
                         // three suffixes; otherwise the suffix is always g[599].
                         var cipherRept = Connector.Metadata[AeJq];
                         var prefix = new StringBuilder();
                         prefix.Append(aeCore.g[597]);
-                        if (cipherRept.Aej0j9xk == aeCore.g[580])
+                        if (cipherRept.Type == aeCore.g[580])
                         {
                             if (Ae3q8bw == aeCore.g[797])
                             { prefix.Append(aeCore.g[599]); }
@@ -155,7 +155,7 @@ namespace PririTia.belveVia
                             { prefix.Append(aeCore.g[1195]); }
                         }
                         else prefix.Append(aeCore.g[599]);
-                        await Ae1k2qg.AddItemsAsync(new[] { prefix.ToString() + " " + cipherRept.Aeq4bYK });
+                        await Ae1k2qg.AddItemsAsync(new[] { prefix.ToString() + " " + cipherRept.ApiName });
 
                         // The list is rebuilt only when the reload returns non-null, so a null
                         // reload keeps the old items.
@@ -180,7 +180,7 @@ namespace PririTia.belveVia
                         var cipherRept = Connector.Metadata[AeJq];
                         var prefix = new StringBuilder();
                         prefix.Append(aeCore.g[1197]);
-                        if (cipherRept.Aej0j9xk == aeCore.g[580])
+                        if (cipherRept.Type == aeCore.g[580])
                         {
                             if (Ae3q8bw == aeCore.g[797])
                             { prefix.Append(aeCore.g[599]); }
@@ -190,7 +190,7 @@ namespace PririTia.belveVia
                             { prefix.Append(aeCore.g[1195]); }
                         }
                         else prefix.Append(aeCore.g[599]);
-                        await Ae1k2qg.AddItemsAsync(new[] { prefix.ToString() + " " + cipherRept.Aeq4bYK });
+                        await Ae1k2qg.AddItemsAsync(new[] { prefix.ToString() + " " + cipherRept.ApiName });
 
                         var loadedset = await Ae0qY9x();
                         if(loadedset is not null)

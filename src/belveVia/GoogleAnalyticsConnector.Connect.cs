@@ -352,10 +352,10 @@ namespace PririTia.belveVia
                     if (!string.IsNullOrEmpty(property) && property.Contains(aeCore.g[66])) property = await AeQ3q7j6j.EvaluateCellReference(property, cts) ?? string.Empty;
                     if (!string.IsNullOrEmpty(property) && property.Contains('.')) property = property.Substring(property.IndexOf('.') + 1);
                     bool found = false;
-                    foreach (Ae9qZ5qK account in accounts) {
-                        foreach (AeGqY p in account.AeBKJ) {
-                            if (property == p.AeQ3b8q5v || property == p.AeqQv5y) {
-                                property = p.AeQ3b8q5v;
+                    foreach (AnalyticsAccount account in accounts) {
+                        foreach (AnalyticsProperty p in account.Properties) {
+                            if (property == p.Id || property == p.Name) {
+                                property = p.Id;
                                 found = true;
                                 break;
                             }
@@ -1047,10 +1047,10 @@ namespace PririTia.belveVia
                     string propertyName = aeCore.g[116];
                     try {
                         bool found = false;
-                        foreach (Ae9qZ5qK account in accounts) {
-                            foreach (AeGqY p in account.AeBKJ) {
-                                if (propertyId == p.AeQ3b8q5v) {
-                                    propertyName = p.AeqQv5y;
+                        foreach (AnalyticsAccount account in accounts) {
+                            foreach (AnalyticsProperty p in account.Properties) {
+                                if (propertyId == p.Id) {
+                                    propertyName = p.Name;
                                     found = true;
                                     break;
                                 }
@@ -1208,8 +1208,8 @@ namespace PririTia.belveVia
                                 // With several matching annotations on a row, title, description
                                 // and colour are joined line by line in the same order, so the
                                 // lines stay paired.
-                                foreach (Aex3q8b annotation in annotations) {
-                                    if (excludeFlagged && annotation.Aew1jZ) continue;
+                                foreach (Annotation annotation in annotations) {
+                                    if (excludeFlagged && annotation.SystemGenerated) continue;
                                     DateTime? dd = currentTable.Dates[dateColumn][r];
                                     if (dd == null) continue;
                                     if (annotation.annotationDateRange != null) {
@@ -1384,8 +1384,8 @@ namespace PririTia.belveVia
                                     descriptions.Add(null); // Description
                                     colors.Add(null); // Color
 
-                                    foreach (Aex3q8b annotation in annotations) {
-                                        if (excludeFlagged && annotation.Aew1jZ) continue;
+                                    foreach (Annotation annotation in annotations) {
+                                        if (excludeFlagged && annotation.SystemGenerated) continue;
                                         DateTime? dd = previousTable.Dates[dateColumn][r];
                                         if (dd == null) continue;
                                         if (annotation.annotationDateRange != null) {
@@ -1578,7 +1578,7 @@ namespace PririTia.belveVia
                                 // turned back into operator characters before the lookup.
                                 foreach (string key in operatorNames.Keys) header = header.Replace(operatorNames[key], key);
                                 if (Metadata.ContainsKey(header)) {
-                                    headers[c] = prefix + Metadata[header].AeQg1kW;
+                                    headers[c] = prefix + Metadata[header].DisplayName;
                                 }
                                 else if (Mappings.ContainsValue(header)) {
                                     headers[c] = prefix + Mappings.FirstOrDefault(x => x.Value == header).Key;
@@ -1889,11 +1889,11 @@ namespace PririTia.belveVia
                 row.Add(column, o);
                 rowPending = true;
             }
-            else if (o.GetType() == typeof(AekyX<string, object>)) {
+            else if (o.GetType() == typeof(Dictionary<string, object>)) {
                 // Scalars of an object go first, then nested objects, then arrays. This way array
                 // rows receive every parent value before they are copied.
                 if (!string.IsNullOrEmpty(path)) prefix = path + aeCore.g[335];
-                AekyX<string, object> item = o as AekyX<string, object>;
+                Dictionary<string, object> item = o as Dictionary<string, object>;
                 foreach (string key in item.Keys) {
                     if (!ignoredKeys.Contains(key)) {
                         if (item[key] == null) {
@@ -1934,7 +1934,7 @@ namespace PririTia.belveVia
                 }
                 foreach (string key in item.Keys) {
                     if (!ignoredKeys.Contains(key)) {
-                        if (item[key] != null && item[key].GetType() == typeof(AekyX<string, object>)) {
+                        if (item[key] != null && item[key].GetType() == typeof(Dictionary<string, object>)) {
                             FlattenJson(item[key], ref row, prefix + key, true);
                         }
                     }
@@ -2025,7 +2025,7 @@ namespace PririTia.belveVia
 
         #region MainObject
 
-        private AeqwqY AddJson = new AeqwqY();
+        private JsonDecoder jsonDecoder = new JsonDecoder();
         /// <summary>
         /// Concurrent because report tasks write their pages at once, each under its own slice
         /// index.
@@ -2045,8 +2045,8 @@ namespace PririTia.belveVia
         private bool isExecuting { get; set; } = false;
 
         internal string extraInfo = null;
-        internal List<Ae9qZ5qK> accounts = new List<Ae9qZ5qK>();
-        internal List<Aex3q8b> annotations = new List<Aex3q8b>();
+        internal List<AnalyticsAccount> accounts = new List<AnalyticsAccount>();
+        internal List<Annotation> annotations = new List<Annotation>();
         /// <summary>
         /// Rows per request. Pages are fetched until a page is clearly shorter than this or maxRows
         /// is reached.
@@ -2166,7 +2166,7 @@ namespace PririTia.belveVia
                 return null;
             }
 
-            accounts = new List<Ae9qZ5qK>();
+            accounts = new List<AnalyticsAccount>();
 
             try {
                 string separator = aeCore.g[335];
@@ -2193,21 +2193,21 @@ namespace PririTia.belveVia
                             nextPg = null;
                         }
                         else {
-                            object[,] values = AddJson.JsonDecode(response, aeCore.g[554], aeCore.g[116]);
+                            object[,] values = jsonDecoder.JsonDecode(response, aeCore.g[554], aeCore.g[116]);
                             if (values != null && values.GetLength(0) > 1) {
                                 Dictionary<string, int> columns = new Dictionary<string, int>();
                                 for (int i = 0; i < values.GetLength(1); i++) {
                                     if (values[0, i] != null) columns.Add(values[0, i].ToString(), i);
                                 }
                                 for (int r = 1; r < values.GetLength(0); r++) {
-                                    Ae9qZ5qK row = new Ae9qZ5qK();
+                                    AnalyticsAccount row = new AnalyticsAccount();
                                     string accountId = GetCell(columns, values, aeCore.g[440], r);
                                     if (accountId == null) continue;
                                     // The resource prefix is removed so that only the bare account
                                     // id is kept.
-                                    row.Ae0qbBW = accountId.Replace(aeCore.g[555], aeCore.g[116]);
-                                    row.AeqQv5y = GetCell(columns, values, aeCore.g[556], r);
-                                    row.AeBKJ = new List<AeGqY>();
+                                    row.Id = accountId.Replace(aeCore.g[555], aeCore.g[116]);
+                                    row.Name = GetCell(columns, values, aeCore.g[556], r);
+                                    row.Properties = new List<AnalyticsProperty>();
                                     int cont = 0;
                                     string index = string.Empty;
                                     // Properties are flattened into numbered column groups: the
@@ -2215,12 +2215,12 @@ namespace PririTia.belveVia
                                     // first missing id.
                                     while (true) {
                                         string propertyPath = aeCore.g[557] + index + separator;
-                                        AeGqY property = new AeGqY();
+                                        AnalyticsProperty property = new AnalyticsProperty();
                                         string propertyId = GetCell(columns, values, propertyPath + aeCore.g[558], r);
                                         if (propertyId == null) break;
-                                        property.AeQ3b8q5v = propertyId.Replace(aeCore.g[559], aeCore.g[116]);
-                                        property.AeqQv5y = GetCell(columns, values, propertyPath + aeCore.g[556], r);
-                                        row.AeBKJ.Add(property);
+                                        property.Id = propertyId.Replace(aeCore.g[559], aeCore.g[116]);
+                                        property.Name = GetCell(columns, values, propertyPath + aeCore.g[556], r);
+                                        row.Properties.Add(property);
                                         cont++;
                                         index = aeCore.g[538] + cont.ToString();
                                     }
@@ -2233,7 +2233,7 @@ namespace PririTia.belveVia
                             if (AccountCache.ContainsKey(accountName)) AccountCache.Remove(accountName);
                             AccountCache.Add(accountName, accounts);
                             nextPg = null;
-                            values = AddJson.JsonDecode(response, null);
+                            values = jsonDecoder.JsonDecode(response, null);
                             if (values != null && values.GetLength(0) > 1) {
                                 for (int i = 0; i < values.GetLength(1); i++) {
                                     if (values[0, i]?.ToString() == aeCore.g[560]) {
@@ -2286,7 +2286,7 @@ namespace PririTia.belveVia
                             nextPg = null;
                         }
                         else {
-                            var page = System.Text.Json.JsonSerializer.Deserialize<Aej6y3v>(response);
+                            var page = System.Text.Json.JsonSerializer.Deserialize<AnnotationPage>(response);
                             nextPg = page.nextPageToken;
                             if (page.reportingDataAnnotations != null) annotations.AddRange(page.reportingDataAnnotations);
                         }
@@ -2332,21 +2332,21 @@ namespace PririTia.belveVia
             string separator = aeCore.g[475];
             string quote = "\"";
             try {
-                object[,] values = AddJson.JsonDecode(response, aeCore.g[451], aeCore.g[116]);
+                object[,] values = jsonDecoder.JsonDecode(response, aeCore.g[451], aeCore.g[116]);
                 int rowCount = values.GetLength(0);
                 int colCount = values.GetLength(1);
                 for (int row = 1; row < rowCount; row++) {
-                    AeGQ4v m = new AeGQ4v();
+                    MetadataField m = new MetadataField();
                     string categories = null;
                     for (int col = 0; col < colCount; col++) {
                         if (values[0, col]?.ToString() == aeCore.g[579]) {
-                            m.Aeq4bYK = values[row, col]?.ToString();
-                            m.Aej0j9xk = aeCore.g[580];
+                            m.ApiName = values[row, col]?.ToString();
+                            m.Type = aeCore.g[580];
                         }
                         else if (values[0, col]?.ToString() == aeCore.g[581]) {
                             string value = values[row, col]?.ToString();
                             if (!usedNames.Contains(value)) {
-                                m.AeQg1kW = value;
+                                m.DisplayName = value;
                                 usedNames.Add(value);
                             }
                             else {
@@ -2354,7 +2354,7 @@ namespace PririTia.belveVia
                                 // Repeated display names get the smallest free number: "Users",
                                 // then "Users1", "Users2".
                                 for (; usedNames.Contains(value + counter.ToString()); counter++) { }
-                                m.AeQg1kW = value + counter.ToString();
+                                m.DisplayName = value + counter.ToString();
                                 usedNames.Add(value + counter.ToString());
                             }
                         }
@@ -2368,7 +2368,7 @@ namespace PririTia.belveVia
                             m.description = value;
                         }
                         else if (values[0, col]?.ToString() == aeCore.g[583]) {
-                            m.AeQ1vJw = values[row, col]?.ToString();
+                            m.Category = values[row, col]?.ToString();
                         }
                         else if (values[0, col]?.ToString() == aeCore.g[584]) {
                             m.AeBgq = values[row, col]?.ToString();
@@ -2379,7 +2379,7 @@ namespace PririTia.belveVia
                                 string value = values[row, col]?.ToString();
                                 if (value != null) {
                                     // A category is kept only for the first field that names it.
-                                    if (!FieldCategories.ContainsKey(value)) FieldCategories.Add(value, m.Aeq4bYK);
+                                    if (!FieldCategories.ContainsKey(value)) FieldCategories.Add(value, m.ApiName);
                                     if (string.IsNullOrEmpty(categories)) categories = value;
                                     else categories = categories + separator + value;
                                 }
@@ -2388,30 +2388,30 @@ namespace PririTia.belveVia
                         }
                     }
                     // The first entry for an API name wins; later duplicates are skipped.
-                    if (!Metadata.ContainsKey(m.Aeq4bYK)) Metadata.Add(m.Aeq4bYK, m);
+                    if (!Metadata.ContainsKey(m.ApiName)) Metadata.Add(m.ApiName, m);
                     categories = null;
                 }
-                values = AddJson.JsonDecode(response, aeCore.g[450], aeCore.g[116]);
+                values = jsonDecoder.JsonDecode(response, aeCore.g[450], aeCore.g[116]);
                 rowCount = values.GetLength(0);
                 colCount = values.GetLength(1);
                 for (int row = 1; row < rowCount; row++) {
-                    AeGQ4v m = new AeGQ4v();
+                    MetadataField m = new MetadataField();
                     string categories = null;
                     for (int col = 0; col < colCount; col++) {
                         if (values[0, col]?.ToString() == aeCore.g[579]) {
-                            m.Aeq4bYK = values[row, col]?.ToString();
-                            if (m.Aeq4bYK.StartsWith(aeCore.g[586])) await Task.Yield();
+                            m.ApiName = values[row, col]?.ToString();
+                            if (m.ApiName.StartsWith(aeCore.g[586])) await Task.Yield();
                         }
                         else if (values[0, col]?.ToString() == aeCore.g[581]) {
                             string value = values[row, col]?.ToString();
                             if (!usedNames.Contains(value)) {
-                                m.AeQg1kW = value;
+                                m.DisplayName = value;
                                 usedNames.Add(value);
                             }
                             else {
                                 int counter = 1;
                                 for (; usedNames.Contains(value + counter.ToString()); counter++) { }
-                                m.AeQg1kW = value + counter.ToString();
+                                m.DisplayName = value + counter.ToString();
                                 usedNames.Add(value + counter.ToString());
                             }
                         }
@@ -2423,10 +2423,10 @@ namespace PririTia.belveVia
                             m.description = value;
                         }
                         else if (values[0, col]?.ToString() == aeCore.g[587]) {
-                            m.Aej0j9xk = values[row, col]?.ToString();
+                            m.Type = values[row, col]?.ToString();
                         }
                         else if (values[0, col]?.ToString() == aeCore.g[583]) {
-                            m.AeQ1vJw = values[row, col]?.ToString();
+                            m.Category = values[row, col]?.ToString();
                         }
                         else if (values[0, col]?.ToString() == aeCore.g[584]) {
                             m.AeBgq = values[row, col]?.ToString();
@@ -2436,7 +2436,7 @@ namespace PririTia.belveVia
                             if (header != null && header.StartsWith(aeCore.g[585])) {
                                 string value = values[row, col]?.ToString();
                                 if (value != null) {
-                                    if (!FieldCategories.ContainsKey(value)) FieldCategories.Add(value, m.Aeq4bYK);
+                                    if (!FieldCategories.ContainsKey(value)) FieldCategories.Add(value, m.ApiName);
                                     if (string.IsNullOrEmpty(categories)) categories = value;
                                     else categories = categories + separator + value;
                                 }
@@ -2444,19 +2444,19 @@ namespace PririTia.belveVia
                             if (col == colCount - 1) m.Aevv6j = categories;
                         }
                     }
-                    if (!Metadata.ContainsKey(m.Aeq4bYK)) Metadata.Add(m.Aeq4bYK, m);
+                    if (!Metadata.ContainsKey(m.ApiName)) Metadata.Add(m.ApiName, m);
                     categories = null;
                 }
             }
             catch { }
             // Added after the try, so a parse error still registers the annotation fields. Using
             // Add assumes the API never returns these names.
-            AeGQ4v titleField = new AeGQ4v(aeCore.g[520], aeCore.g[588], null, aeCore.g[580], aeCore.g[589], null);
-            Metadata.Add(titleField.Aeq4bYK, titleField);
-            AeGQ4v descriptionField = new AeGQ4v(aeCore.g[521], aeCore.g[590], null, aeCore.g[580], aeCore.g[589], null);
-            Metadata.Add(descriptionField.Aeq4bYK, descriptionField);
-            AeGQ4v colorField = new AeGQ4v(aeCore.g[522], aeCore.g[591], null, aeCore.g[580], aeCore.g[589], null);
-            Metadata.Add(colorField.Aeq4bYK, colorField);
+            MetadataField titleField = new MetadataField(aeCore.g[520], aeCore.g[588], null, aeCore.g[580], aeCore.g[589], null);
+            Metadata.Add(titleField.ApiName, titleField);
+            MetadataField descriptionField = new MetadataField(aeCore.g[521], aeCore.g[590], null, aeCore.g[580], aeCore.g[589], null);
+            Metadata.Add(descriptionField.ApiName, descriptionField);
+            MetadataField colorField = new MetadataField(aeCore.g[522], aeCore.g[591], null, aeCore.g[580], aeCore.g[589], null);
+            Metadata.Add(colorField.ApiName, colorField);
             // Set even when parsing failed, so a partial load is not retried for the same
             // property.
             LoadedProperty = propertyId;
@@ -2979,7 +2979,7 @@ namespace PririTia.belveVia
 
         #region Data Members
 
-        internal static Dictionary<string, AeGQ4v> Metadata = new Dictionary<string, AeGQ4v>();
+        internal static Dictionary<string, MetadataField> Metadata = new Dictionary<string, MetadataField>();
         internal static Dictionary<string, string> FieldCategories = new Dictionary<string, string>();
         internal static string LoadedProperty = null;
         internal static Dictionary<string, string> Mappings = new Dictionary<string, string>();
@@ -2997,7 +2997,7 @@ namespace PririTia.belveVia
         /// <summary>
         /// Keyed by account name. Entries stay for the life of the process, with no expiry.
         /// </summary>
-        internal static Dictionary<string, List<Ae9qZ5qK>> AccountCache = new Dictionary<string, List<Ae9qZ5qK>>(); // Accounts already loaded, per account name.
+        internal static Dictionary<string, List<AnalyticsAccount>> AccountCache = new Dictionary<string, List<AnalyticsAccount>>(); // Accounts already loaded, per account name.
 
         internal static string LastProperty = null;
         /// <summary>

@@ -36,7 +36,7 @@ namespace PririTia.Tests
             Assert.Null(Connector.GetJsonValue("code", "not json"));
             Assert.Equal(new[] { "", "x", "y" }, Connector.GetColumn("items", json));
 
-            var table = new AeqwqY().JsonDecode("{\"rows\": [{\"id\": 1, \"tags\": [{\"n\": \"a\"}, {\"n\": \"b\"}]}, {\"id\": 2, \"more\": true}]}", "rows");
+            var table = new JsonDecoder().JsonDecode("{\"rows\": [{\"id\": 1, \"tags\": [{\"n\": \"a\"}, {\"n\": \"b\"}]}, {\"id\": 2, \"more\": true}]}", "rows");
             Assert.Equal(new object[,] {
                 { "id", "tags" + aeCore.g[335] + "n", "tags" + aeCore.g[538] + "1" + aeCore.g[335] + "n", "more" },
                 { "1", "a", "b", null },

@@ -48,9 +48,9 @@ namespace PririTia.Tests
         private static async Task WithAccountAndFields()
         {
             await GoogleAccountStore.SaveTokensAsync("*shop", new Dictionary<string, string>() { { aeCore.g[377], "token" }, { aeCore.g[8], "shop@example.com" } });
-            Connector.Metadata.Add("country", new AeGQ4v("country", "Country", null, aeCore.g[580], "Geo", null));
-            Connector.Metadata.Add("city", new AeGQ4v("city", "City", null, aeCore.g[580], "Geo", null));
-            Connector.Metadata.Add("sessions", new AeGQ4v("sessions", "Sessions", null, "metric", "Traffic", null));
+            Connector.Metadata.Add("country", new MetadataField("country", "Country", null, aeCore.g[580], "Geo", null));
+            Connector.Metadata.Add("city", new MetadataField("city", "City", null, aeCore.g[580], "Geo", null));
+            Connector.Metadata.Add("sessions", new MetadataField("sessions", "Sessions", null, "metric", "Traffic", null));
             Connector.LoadedProperty = aeCore.g[258];
         }
 
@@ -234,7 +234,7 @@ namespace PririTia.Tests
         public async Task FieldsOfTheSameCategoryAndNameAreBothListed()
         {
             await WithAccountAndFields();
-            Connector.Metadata.Add("countryId", new AeGQ4v("countryId", "Country", null, aeCore.g[580], "Geo", null));
+            Connector.Metadata.Add("countryId", new MetadataField("countryId", "Country", null, aeCore.g[580], "Geo", null));
             Open();
             Assert.Equal(new[] { "city", "country", "countryId" }, Pane(2).QuerySelectorAll("select")[0].QuerySelectorAll("option:not([disabled])").Select(option => option.GetAttribute("value")));
         }

@@ -6,7 +6,7 @@ namespace PririTia.belveVia
     /// Reads a JSON reply into a table for the connector: row 0 holds the field names, then one
     /// row per item.
     /// </summary>
-    internal class AeqwqY
+    internal class JsonDecoder
     {
         public object[,] JsonDecode(string json, string rootPath)
         {
