@@ -108,7 +108,7 @@ namespace PririTia
             string name = block[0].Substring("FUNCTION ".Length).Trim();
             if (name.StartsWith(aeCore.g[825])) return WriteTextFile(block);
             string action = name.Split(' ')[0];
-            object response = await new Connector(this).Aej0x0x(action, string.Join(Environment.NewLine, block), cts);
+            object response = await new Connector(this).Execute(action, string.Join(Environment.NewLine, block), cts);
             if (cts.IsCancellationRequested) return aeCore.g[0];
             if (response is string message) return message;
             if (response is object[] rows)

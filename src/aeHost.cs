@@ -62,7 +62,7 @@ namespace PririTia
         }
 
         /// <summary>The kinds of query, each with the route of its wizard; the first is the GA4 report.</summary>
-        public List<aeQueryKind> Ae1v7kY { get; } = new List<aeQueryKind>() { new aeQueryKind() { Text = Connector.AexYQ, Id = "/googleanalytics/ga4reports" } };
+        public List<aeQueryKind> Ae1v7kY { get; } = new List<aeQueryKind>() { new aeQueryKind() { Text = Connector.DisplayName, Id = "/googleanalytics/ga4reports" } };
     }
 
     public class aeQueryKind

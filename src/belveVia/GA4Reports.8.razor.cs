@@ -308,7 +308,7 @@ namespace PririTia.belveVia
 
                             // Both cleaned name lists are combined into one Settings object and
                             // saved with the session value.
-                            string settingsToSave = Connector.Aeq5y5z(reportNames, indicatorNames);
+                            string settingsToSave = Connector.BuildFilters(reportNames, indicatorNames);
 
                             await aeCore.Ae3xkZ(settingsToSave, session.Ae5j2z8g8j);
                         }

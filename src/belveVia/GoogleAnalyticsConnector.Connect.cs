@@ -296,10 +296,10 @@ namespace PririTia.belveVia
         /// with '*'. It then runs the account step and waits for the core to finish initialising
         /// before building the response.
         /// </summary>
-        public async Task<object> AeJ2y0w(string request, CancellationTokenSource cts) {
+        public async Task<object> SetDefaultAccount(string request, CancellationTokenSource cts) {
             if (cts.IsCancellationRequested) return null;
 
-            string accountName = Connector.AeQ3q7j6j.GetOption(aeCore.g[440]);
+            string accountName = Connector.Engine.GetOption(aeCore.g[440]);
             if (string.IsNullOrEmpty(accountName) || accountName.StartsWith('*')) {
                 accountName = await GoogleAccountStore.GetDefaultAccountAsync();
             }
@@ -316,21 +316,21 @@ namespace PririTia.belveVia
         /// property, merges them, renames headers and concatenates all properties into one table.
         /// Errors come back as an error object rather than being thrown.
         /// </summary>
-        public async Task<object> AeJ9zX(string request, CancellationTokenSource cts) {
+        public async Task<object> RunQuery(string request, CancellationTokenSource cts) {
 
             if (cts.IsCancellationRequested) return null;
 
             Aeq1qXK result = new Aeq1qXK();
             string accountName = null;
-            if (Connector.AeQ3q7j6j.GetBoolValue(aeCore.g[442])) {
-                accountName = Connector.AeQ3q7j6j.GetOption(aeCore.g[440]);
+            if (Connector.Engine.GetBoolValue(aeCore.g[442])) {
+                accountName = Connector.Engine.GetOption(aeCore.g[440]);
                 // The account setting may be a formula; it is evaluated first, and a failed
                 // evaluation becomes an empty name.
                 if (!string.IsNullOrEmpty(accountName) && accountName.Contains(aeCore.g[66])) {
-                    string s = await Connector.AeQ3q7j6j.EvaluateCellReference(accountName, cts);
+                    string s = await Connector.Engine.EvaluateCellReference(accountName, cts);
                     accountName = s ?? string.Empty;
                 }
-            } else accountName = Connector.AeQ3q7j6j.GetOption(aeCore.g[440]);
+            } else accountName = Connector.Engine.GetOption(aeCore.g[440]);
 
             if (string.IsNullOrEmpty(accountName) || accountName.StartsWith('*')) {
                 string defaultAccount = await GoogleAccountStore.GetDefaultAccountAsync();
@@ -341,15 +341,15 @@ namespace PririTia.belveVia
                 return aeCore.Ae4yGZ(aeCore.g[443] + aeCore.AeQ6kyj + accountName);
             }
 
-            List<string> properties = Connector.AeQ3q7j6j.GetOptions(aeCore.g[444]);
+            List<string> properties = Connector.Engine.GetOptions(aeCore.g[444]);
             if (properties.Count > 0) {
-                if (Connector.AeQ3q7j6j.GetBoolValue(aeCore.g[445])) {
+                if (Connector.Engine.GetBoolValue(aeCore.g[445])) {
                     await LoadAccounts(accountName, cts);
                     // A single property given by name or id is turned into its id by searching the
                     // loaded accounts. Any prefix up to the first '.' is removed first. If nothing
                     // matches, the text is kept as it is.
                     string property = properties[0] ?? string.Empty;
-                    if (!string.IsNullOrEmpty(property) && property.Contains(aeCore.g[66])) property = await AeQ3q7j6j.EvaluateCellReference(property, cts) ?? string.Empty;
+                    if (!string.IsNullOrEmpty(property) && property.Contains(aeCore.g[66])) property = await Engine.EvaluateCellReference(property, cts) ?? string.Empty;
                     if (!string.IsNullOrEmpty(property) && property.Contains('.')) property = property.Substring(property.IndexOf('.') + 1);
                     bool found = false;
                     foreach (AnalyticsAccount account in accounts) {
@@ -397,13 +397,13 @@ namespace PririTia.belveVia
                 return aeCore.Ae4yGZ(aeCore.g[448]);
             }
 
-            string dateGrouping = Connector.AeQ3q7j6j.GetOption(aeCore.g[449]);
-            string metricsText = Connector.AeQ3q7j6j.GetOption(aeCore.g[450]);
+            string dateGrouping = Connector.Engine.GetOption(aeCore.g[449]);
+            string metricsText = Connector.Engine.GetOption(aeCore.g[450]);
             List<string> metrics = new List<string>();
             if (!string.IsNullOrEmpty(metricsText))
                 metrics = metricsText.Split(',', StringSplitOptions.RemoveEmptyEntries).ToList();
 
-            string dimensionsText = Connector.AeQ3q7j6j.GetOption(aeCore.g[451]);
+            string dimensionsText = Connector.Engine.GetOption(aeCore.g[451]);
             List<string> dimensions = new List<string>();
             if (!string.IsNullOrEmpty(dimensionsText))
                 dimensions = dimensionsText.Split(',', StringSplitOptions.RemoveEmptyEntries).ToList();
@@ -411,7 +411,7 @@ namespace PririTia.belveVia
             // Load main data map
             await LoadMetadata(accountName, properties[0], cts);
 
-            List<string> categoryMappings = Connector.AeQ3q7j6j.GetOptions(aeCore.g[452]);
+            List<string> categoryMappings = Connector.Engine.GetOptions(aeCore.g[452]);
 
             if (cts.IsCancellationRequested) {
                 return aeCore.Ae4yGZ(aeCore.g[0]);
@@ -430,7 +430,7 @@ namespace PririTia.belveVia
                 }
             }
 
-            string filters = Connector.AeQ3q7j6j.GetOption(aeCore.g[284]);
+            string filters = Connector.Engine.GetOption(aeCore.g[284]);
             if (!string.IsNullOrEmpty(filters)) {
                 foreach (string key in FieldCategories.Keys) {
                     // Field detection in free-text filters relies on the field name being followed
@@ -439,11 +439,11 @@ namespace PririTia.belveVia
                         aeCore.Ae0q6bv5g.Ae6yv2w(aeCore.g[455] + key);
                     }
                 }
-                filters = await AeQ3q7j6j.EvaluateCellReference(filters, cts);
+                filters = await Engine.EvaluateCellReference(filters, cts);
             }
-            List<string> dimensionFilters = Connector.AeQ3q7j6j.GetOptions(aeCore.g[456]);
-            List<string> metricFilters = Connector.AeQ3q7j6j.GetOptions(aeCore.g[457]);
-            List<string> sortList = Connector.AeQ3q7j6j.GetOptions(aeCore.g[458]);
+            List<string> dimensionFilters = Connector.Engine.GetOptions(aeCore.g[456]);
+            List<string> metricFilters = Connector.Engine.GetOptions(aeCore.g[457]);
+            List<string> sortList = Connector.Engine.GetOptions(aeCore.g[458]);
             List<string> sorts = new List<string>();
             foreach (string sortItem in sortList) {
                 string sort = sortItem;
@@ -455,20 +455,20 @@ namespace PririTia.belveVia
                 sorts.Add(sort);
             }
 
-            string maxRowsText = Connector.AeQ3q7j6j.GetOption(aeCore.g[460]);
+            string maxRowsText = Connector.Engine.GetOption(aeCore.g[460]);
             int maxRows = 0;
             if (!int.TryParse(maxRowsText, out maxRows)) maxRows = 0;
-            bool rawDates = Connector.AeQ3q7j6j.GetBoolValue(aeCore.g[461]);
-            bool durationAsDays = Connector.AeQ3q7j6j.GetBoolValue(aeCore.g[462]);
-            bool excludeFlagged = Connector.AeQ3q7j6j.GetBoolValue(aeCore.g[463]);
-            string period = Connector.AeQ3q7j6j.GetOption(aeCore.g[464]);
+            bool rawDates = Connector.Engine.GetBoolValue(aeCore.g[461]);
+            bool durationAsDays = Connector.Engine.GetBoolValue(aeCore.g[462]);
+            bool excludeFlagged = Connector.Engine.GetBoolValue(aeCore.g[463]);
+            string period = Connector.Engine.GetOption(aeCore.g[464]);
             if (!string.IsNullOrEmpty(period)) {
                 // Period keywords are normalised to upper case with underscores before being
                 // compared to the keyword list.
                 period = period.ToUpper().Replace(' ', '_');
             }
-            bool previousPeriod = Connector.AeQ3q7j6j.GetBoolValue(aeCore.g[465]);
-            bool lastYear = Connector.AeQ3q7j6j.GetBoolValue(aeCore.g[466]);
+            bool previousPeriod = Connector.Engine.GetBoolValue(aeCore.g[465]);
+            bool lastYear = Connector.Engine.GetBoolValue(aeCore.g[466]);
 
             // A report needs at least one metric, so the query stops here before any request is
             // made.
@@ -731,16 +731,16 @@ namespace PririTia.belveVia
             // With no preset period, the range comes from the start and end settings, which may be
             // formulas, and is then shifted by the year and move settings.
             if (string.IsNullOrEmpty(period)) {
-                string startText = AffectTodayIfEmpty(AeQ3q7j6j.Options, "yyyy-MM-dd");
+                string startText = AffectTodayIfEmpty(Engine.Options, "yyyy-MM-dd");
                 if (startText.Contains(aeCore.g[66])) {
-                    startText = await AeQ3q7j6j.EvaluateCellReference(startText, "yyyy-MM-dd", cts);
+                    startText = await Engine.EvaluateCellReference(startText, "yyyy-MM-dd", cts);
                 }
-                string endText = AffectTodayIfEmptyEnd(AeQ3q7j6j.Options, "yyyy-MM-dd");
+                string endText = AffectTodayIfEmptyEnd(Engine.Options, "yyyy-MM-dd");
                 if (endText.Contains(aeCore.g[66])) {
-                    endText = await AeQ3q7j6j.EvaluateCellReference(endText, "yyyy-MM-dd", cts);
+                    endText = await Engine.EvaluateCellReference(endText, "yyyy-MM-dd", cts);
                 }
-                string moveCount = AeQ3q7j6j.GetOption(aeCore.g[124]);
-                string moveUnit = AeQ3q7j6j.GetOption(aeCore.g[125]);
+                string moveCount = Engine.GetOption(aeCore.g[124]);
+                string moveUnit = Engine.GetOption(aeCore.g[125]);
                 MoveDateRange(ref startText, ref endText, lastYear, moveCount, moveUnit);
 
                 bool ok1 = DateTime.TryParseExact(startText, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out startDate);
@@ -868,11 +868,11 @@ namespace PririTia.belveVia
             DateTime compareStart = startDate;
             DateTime compareEnd = endDate;
 
-            bool comparePrevious = AeQ3q7j6j.OptionExists(aeCore.g[499]);
-            bool compareYear = AeQ3q7j6j.OptionExists(aeCore.g[500]);
-            bool compareCustom = AeQ3q7j6j.OptionExists(aeCore.g[501]);
-            bool addDifference = AeQ3q7j6j.OptionExists(aeCore.g[502]);
-            bool addPercentChange = AeQ3q7j6j.OptionExists(aeCore.g[503]);
+            bool comparePrevious = Engine.OptionExists(aeCore.g[499]);
+            bool compareYear = Engine.OptionExists(aeCore.g[500]);
+            bool compareCustom = Engine.OptionExists(aeCore.g[501]);
+            bool addDifference = Engine.OptionExists(aeCore.g[502]);
+            bool addPercentChange = Engine.OptionExists(aeCore.g[503]);
 
             // Compare-previous puts the comparison window directly before the main range, ending
             // the day before it starts, with each preset's own length. Presets without a branch
@@ -923,12 +923,12 @@ namespace PririTia.belveVia
                         compareStart = compareStart.AddMonths(-12);
                     }
                 }
-                else if (!string.IsNullOrEmpty(AeQ3q7j6j.GetOption(aeCore.g[125]))) {
+                else if (!string.IsNullOrEmpty(Engine.GetOption(aeCore.g[125]))) {
                     // Custom move ranges: the comparison ends the day before the main start, and
                     // its start is derived by moving back from that end.
                     string startText = aeCore.g[116];
                     string endText = compareStart.AddDays(-1).ToString("yyyy-MM-dd");
-                    AeQ3q7j6j.MoveDateRange(ref startText, ref endText, "yyyy-MM-dd");
+                    Engine.MoveDateRange(ref startText, ref endText, "yyyy-MM-dd");
                     bool ok1 = DateTime.TryParseExact(startText, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out compareStart);
                     bool ok2 = DateTime.TryParseExact(endText, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out compareEnd);
                     if (!ok1 || !ok2) {
@@ -950,16 +950,16 @@ namespace PririTia.belveVia
             else if (compareCustom) {
                 // A literal custom date takes priority over its formula. A date that does not
                 // parse leaves DateTime.MinValue in compareStart or compareEnd.
-                string startText = AeQ3q7j6j.GetOption(aeCore.g[505], "yyyy-MM-dd");
-                string startFormula = await AeQ3q7j6j.EvaluateCellReference(AeQ3q7j6j.GetOption(aeCore.g[506]), "yyyy-MM-dd", cts);
+                string startText = Engine.GetOption(aeCore.g[505], "yyyy-MM-dd");
+                string startFormula = await Engine.EvaluateCellReference(Engine.GetOption(aeCore.g[506]), "yyyy-MM-dd", cts);
                 if (!string.IsNullOrEmpty(startText)) {
                     DateTime.TryParseExact(startText, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out compareStart);
                 }
                 else if (!string.IsNullOrEmpty(startFormula)) {
                     DateTime.TryParseExact(startFormula, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out compareStart);
                 }
-                string endText = AeQ3q7j6j.GetOption(aeCore.g[507], "yyyy-MM-dd");
-                string endFormula = await AeQ3q7j6j.EvaluateCellReference(AeQ3q7j6j.GetOption(aeCore.g[508]), "yyyy-MM-dd", cts);
+                string endText = Engine.GetOption(aeCore.g[507], "yyyy-MM-dd");
+                string endFormula = await Engine.EvaluateCellReference(Engine.GetOption(aeCore.g[508]), "yyyy-MM-dd", cts);
                 if (!string.IsNullOrEmpty(endText)) {
                     DateTime.TryParseExact(endText, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out compareEnd);
                 }
@@ -998,11 +998,11 @@ namespace PririTia.belveVia
                             startDate = startDate.AddMonths(-12);
                         }
                     }
-                    else if (!string.IsNullOrEmpty(AeQ3q7j6j.GetOption(aeCore.g[125]))) {
+                    else if (!string.IsNullOrEmpty(Engine.GetOption(aeCore.g[125]))) {
                         string startText = aeCore.g[116];
                         string endText = startDate.AddDays(-1).ToString("yyyy-MM-dd");
-                        string moveCount = AeQ3q7j6j.GetOption(aeCore.g[124]);
-                        string moveUnit = AeQ3q7j6j.GetOption(aeCore.g[125]);
+                        string moveCount = Engine.GetOption(aeCore.g[124]);
+                        string moveUnit = Engine.GetOption(aeCore.g[125]);
                         // Goes through the year-aware mover with an empty start, so the new range
                         // ends the day before the old start. That start already carries lastYear,
                         // so the year is not taken off again.
@@ -1639,7 +1639,7 @@ namespace PririTia.belveVia
         /// second OR prefix and no emptyFilter case. Errors come back as a string starting with
         /// "!Exception".
         /// </summary>
-        public static string Aeq5y5z(List<string> dimensionFilters, List<string> metricFilters) {
+        public static string BuildFilters(List<string> dimensionFilters, List<string> metricFilters) {
             string AND = aeCore.g[347];
             string OR = aeCore.g[468];
             string NOT = aeCore.g[469];
@@ -2075,15 +2075,15 @@ namespace PririTia.belveVia
             // The last connector created becomes the static instance, and its settings are shared
             // through the static property.
             Instance = this;
-            AeQ3q7j6j = settings;
+            Engine = settings;
         }
 
-        public string Aeg4xv() {
-            return AeWxz;
+        public string GetId() {
+            return Id;
         }
 
-        public string Aek8xb() {
-            return AexYQ;
+        public string GetDisplayName() {
+            return DisplayName;
         }
 
         public System.Collections.Specialized.NameValueCollection Aevk4w() {
@@ -2094,7 +2094,7 @@ namespace PririTia.belveVia
         /// Resolves values for the two supported lists after core initialisation. On cancellation,
         /// an error or an unknown list name the input values are returned unchanged.
         /// </summary>
-        public async Task<List<string>> AexQ7y(string listName, List<string> values, CancellationTokenSource cts) {
+        public async Task<List<string>> GetListValues(string listName, List<string> values, CancellationTokenSource cts) {
             if (cts.IsCancellationRequested) {
                 return values;
             }
@@ -2107,11 +2107,11 @@ namespace PririTia.belveVia
 
                 if (listName == aeCore.g[543]) {
                     string settingKey = aeCore.g[544];
-                    ListValues = await Connector.AeQ3q7j6j.AeKjy(settingKey, values, 700, 800, cts);
+                    ListValues = await Connector.Engine.AeKjy(settingKey, values, 700, 800, cts);
                 }
                 else if (listName == aeCore.g[545]) {
                     string settingKey = aeCore.g[546];
-                    ListValues = await Connector.AeQ3q7j6j.AeKjy(settingKey, values, 700, 800, cts);
+                    ListValues = await Connector.Engine.AeKjy(settingKey, values, 700, 800, cts);
                 }
                 return ListValues;
             }
@@ -2121,18 +2121,18 @@ namespace PririTia.belveVia
             return values;
         }
 
-        public async Task<object> Aej0x0x(string action, string request, CancellationTokenSource cts) {
+        public async Task<object> Execute(string action, string request, CancellationTokenSource cts) {
 
             if (cts.IsCancellationRequested) return null;
 
             isExecuting = true;
             object response = null;
-            if (action == aeCore.g[547]) response = await AeJ2y0w(request, cts);
-            else if (action == aeCore.g[548]) response = await AeJ9zX(request, cts);
+            if (action == aeCore.g[547]) response = await SetDefaultAccount(request, cts);
+            else if (action == aeCore.g[548]) response = await RunQuery(request, cts);
             return response;
         }
 
-        public static string AeWxz {
+        public static string Id {
             get {
                 Type t = typeof(Connector);
                 string space = t.Namespace;
@@ -2171,7 +2171,7 @@ namespace PririTia.belveVia
             try {
                 string separator = aeCore.g[335];
                 string url = AdminApiBeta + aeCore.g[551];
-                if (!string.IsNullOrEmpty(AeQ3q7j6j.Ae5b3yX)) url = url + aeCore.g[552] + AeQ3q7j6j.Ae5b3yX;
+                if (!string.IsNullOrEmpty(Engine.Ae5b3yX)) url = url + aeCore.g[552] + Engine.Ae5b3yX;
                 string token = await GoogleAccountStore.GetAccessTokenAsync(accountName, false, cts);
                 if (string.IsNullOrEmpty(token)) return aeCore.g[443] + aeCore.AeQ6kyj + accountName;
 
@@ -2984,11 +2984,11 @@ namespace PririTia.belveVia
         internal static string LoadedProperty = null;
         internal static Dictionary<string, string> Mappings = new Dictionary<string, string>();
 
-        public static Engine AeQ3q7j6j { get; set; } = null;
+        public static Engine Engine { get; set; } = null;
 
         internal static List<string> ListValues { get; set; } = new List<string>();
 
-        public static string AexYQ { get; } = "Google Analytics";
+        public static string DisplayName { get; } = "Google Analytics";
 
         internal static string AdminApiAlpha = "https://analyticsadmin.googleapis.com/v1alpha";
 
