@@ -25,7 +25,7 @@ public class GoogleAnalyticsLogin : ComponentBase
     private List<string> extraItems = new();
     private PopupWindow? popup;
     private int progressValue = 0;
-    public string Ae5y6kz { get; set; } = description;
+    public string Status { get; set; } = description;
     private CancellationTokenSource? loginCancellation;
     private string loginStepColor { get; set; } = g[979];
     private string? loginUrl { get; set; } = null;
@@ -39,7 +39,7 @@ public class GoogleAnalyticsLogin : ComponentBase
     /// Starts at 0 with a maximum of 1, so a single OK click releases exactly one waiter.
     /// </summary>
     private SemaphoreSlim referenceNameSignal = new(0, 1);
-    internal Dictionary<string, string> Ae5jkZ { get; set; } = new();
+    internal Dictionary<string, string> LoginResult { get; set; } = new();
     /// <summary>
     /// Setting Progress raises PropertyChanged with the name "Progress".
     /// </summary>
@@ -70,8 +70,8 @@ public class GoogleAnalyticsLogin : ComponentBase
         builder.AddAttribute(3, "class", "aewiz-header");
         builder.AddMarkupContent(4, "<div style=\"align-self:center;\"><b>Google Analytics Account</b></div>");
         builder.OpenElement(5, "div");
-        builder.AddAttribute(6, "style", "align-self:center; " + AeQXK5j);
-        builder.AddContent(7, Ae5y6kz);
+        builder.AddAttribute(6, "style", "align-self:center; " + StatusStyle);
+        builder.AddContent(7, Status);
         builder.CloseElement();
         builder.CloseElement();
 
@@ -149,7 +149,7 @@ public class GoogleAnalyticsLogin : ComponentBase
         builder.OpenElement(66, "button");
         builder.AddAttribute(67, "class", "btn btn-secondary");
         // Help opens a topic address built from g[1201] and AeqbVb.
-        builder.AddAttribute(68, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Ae8wvV("Help")));
+        builder.AddAttribute(68, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnFooterButtonClick("Help")));
         builder.AddContent(69, "Help");
         builder.CloseElement();
         builder.AddMarkupContent(70, "<div></div>");
@@ -180,14 +180,14 @@ public class GoogleAnalyticsLogin : ComponentBase
             IsBusy = true;
             try
             {
-                using CancellationScope aewiz = new CancellationScope(popup!.Ae5j2z8g8j);
-                await Initialize(aewiz.Ae5j2z8g8j);
+                using CancellationScope cancellation = new CancellationScope(popup!.Ae5j2z8g8j);
+                await Initialize(cancellation.Ae5j2z8g8j);
             }
             catch (Exception ex)
             {
-                // The exception text replaces the header message, and AeQXK5j then picks the style
+                // The exception text replaces the header message, and StatusStyle then picks the style
                 // for a non-default message.
-                if (Ae5y6kz != null) Ae5y6kz = "!Exception " + ex.Message;
+                if (Status != null) Status = "!Exception " + ex.Message;
             }
             finally
             {
@@ -225,8 +225,8 @@ public class GoogleAnalyticsLogin : ComponentBase
         }
         else if (string.IsNullOrEmpty(accountKey))
         {
-            Ae5y6kz = g[974];
-            popup!.Result = new List<string>() { g[865] + Ae5y6kz };
+            Status = g[974];
+            popup!.Result = new List<string>() { g[865] + Status };
             if (popup.Ae5j2z8g8j != null && !popup.Ae5j2z8g8j.IsCancellationRequested) popup.Ae5j2z8g8j.Cancel();
             await popup.CloseDialogAsync();
         }
@@ -240,7 +240,7 @@ public class GoogleAnalyticsLogin : ComponentBase
         }
     }
 
-    public async Task Ae8wvV(object tag)
+    public async Task OnFooterButtonClick(object tag)
     {
         if (tag.Equals("Help"))
         {
@@ -251,27 +251,27 @@ public class GoogleAnalyticsLogin : ComponentBase
         await Task.Yield();
     }
 
-    public string AeQXK5j
+    public string StatusStyle
     {
         get
         {
             // The header style follows the message shown: the default description, the waiting
             // text, or anything else such as an exception message.
-            if (Ae5y6kz == description) return g[647];
-            else if (Ae5y6kz == "...WAITING FOR MAIN WINDOW ACTION...") return g[648];
+            if (Status == description) return g[647];
+            else if (Status == "...WAITING FOR MAIN WINDOW ACTION...") return g[648];
             else return g[649];
         }
     }
 
     private async Task OnButtonClick(object tag)
     {
-        Ae5y6kz = description;
+        Status = description;
         // Cancel records a g[392] entry first, then cancels the login token and the popup token,
         // so both the waiting login and the popup unwind: Initialize then closes the popup with
         // the cancel result.
         if (tag.Equals(g[984]))
         {
-            Ae5jkZ[g[392]] = g[0];
+            LoginResult[g[392]] = g[0];
             if (loginCancellation != null && !loginCancellation.IsCancellationRequested) loginCancellation.Cancel();
             if (popup!.Ae5j2z8g8j != null && !popup.Ae5j2z8g8j.IsCancellationRequested) popup.Ae5j2z8g8j.Cancel();
             return;
@@ -280,9 +280,9 @@ public class GoogleAnalyticsLogin : ComponentBase
         {
             // The wrapper is disposed right after the URL is handled, so it lives only for this
             // call.
-            using (CancellationScope aewiz = new CancellationScope(popup!.Ae5j2z8g8j))
+            using (CancellationScope cancellation = new CancellationScope(popup!.Ae5j2z8g8j))
             {
-                await aeCore.Ae3xkZ(loginUrl, aewiz.Ae5j2z8g8j);
+                await aeCore.Ae3xkZ(loginUrl, cancellation.Ae5j2z8g8j);
             }
         }
         // Clicks other than Cancel are handled only while RunLoginAsync is waiting for a reference
@@ -295,7 +295,7 @@ public class GoogleAnalyticsLogin : ComponentBase
                 // something before OK takes effect.
                 if (!string.IsNullOrEmpty(referenceName))
                 {
-                    Ae5jkZ[g[440]] = referenceName;
+                    LoginResult[g[440]] = referenceName;
                     // The semaphore's maximum count is 1. Releasing only when the count is 0
                     // avoids SemaphoreFullException on repeated OK clicks.
                     if (referenceNameSignal != null && referenceNameSignal.CurrentCount == 0)
@@ -310,17 +310,17 @@ public class GoogleAnalyticsLogin : ComponentBase
 
     private async Task<Dictionary<string, string>> LoginAsync(string? requestedName, string? accountName, CancellationTokenSource cts)
     {
-        Ae5jkZ.Clear();
+        LoginResult.Clear();
         // A missing or already cancelled token returns the cleared, empty dictionary without the
         // g[392] entry that is added further down.
-        if (cts == null || cts.IsCancellationRequested) return Ae5jkZ;
+        if (cts == null || cts.IsCancellationRequested) return LoginResult;
         loginCancellation = cts;
         var settings = GoogleAccountStore.BuildAuthorizationRequest();
 
         if (!settings.ContainsKey(g[391]) || !settings.ContainsKey(g[384]))
         {
-            Ae5jkZ.Add(g[392], g[980]);
-            return Ae5jkZ;
+            LoginResult.Add(g[392], g[980]);
+            return LoginResult;
         }
 
         // A leading '*' on the requested name is dropped. For example, "*Shop" becomes "Shop".
@@ -338,16 +338,16 @@ public class GoogleAnalyticsLogin : ComponentBase
         catch (Exception e)
         {
             // Any partial result is discarded, so the caller sees only the error entry.
-            Ae5jkZ.Clear();
-            Ae5jkZ.Add(g[392], "!Exception " + g[982] + AeQ6kyj + e?.Message);
+            LoginResult.Clear();
+            LoginResult.Add(g[392], "!Exception " + g[982] + AeQ6kyj + e?.Message);
         }
         // An empty result is turned into a g[392] entry, so Initialize treats it like any other
         // result carrying that key.
-        if (Ae5jkZ.Count == 0)
+        if (LoginResult.Count == 0)
         {
-            Ae5jkZ.Add(g[392], g[0]);
+            LoginResult.Add(g[392], g[0]);
         }
-        return Ae5jkZ;
+        return LoginResult;
     }
 
     private async Task RunLoginAsync(Dictionary<string, string> settings, string? requestedName, string? accountName, CancellationTokenSource cts)
@@ -377,10 +377,10 @@ public class GoogleAnalyticsLogin : ComponentBase
         // The field is replaced by the service result, and LoginAsync returns this same field.
         // Code after the await may run off the renderer's context because of
         // ConfigureAwait(false).
-        Ae5jkZ = await GoogleAccountStore.CompleteAuthorizationAsync(settings, cts).ConfigureAwait(false);
+        LoginResult = await GoogleAccountStore.CompleteAuthorizationAsync(settings, cts).ConfigureAwait(false);
         // Step 1 is marked done and step 2 is enabled only when the result carries no g[392]
         // entry.
-        if (!Ae5jkZ.ContainsKey(g[392]))
+        if (!LoginResult.ContainsKey(g[392]))
         {
             loginStepColor = g[754];
             isUrlEnabled = false;
@@ -391,10 +391,10 @@ public class GoogleAnalyticsLogin : ComponentBase
             // A name passed in by the caller is used as is, and no prompt is shown for it.
             if (!string.IsNullOrEmpty(requestedName))
             {
-                if (Ae5jkZ.ContainsKey(g[440])) (Ae5jkZ[g[440]]) = requestedName; else Ae5jkZ.Add(g[440], requestedName);
+                if (LoginResult.ContainsKey(g[440])) (LoginResult[g[440]]) = requestedName; else LoginResult.Add(g[440], requestedName);
                 if (!string.IsNullOrEmpty(accountName))
                 {
-                    if (Ae5jkZ.ContainsKey(g[8])) (Ae5jkZ[g[8]]) = accountName; else Ae5jkZ.Add(g[8], accountName);
+                    if (LoginResult.ContainsKey(g[8])) (LoginResult[g[8]]) = accountName; else LoginResult.Add(g[8], accountName);
                 }
                 return;
             }
@@ -402,10 +402,10 @@ public class GoogleAnalyticsLogin : ComponentBase
             {
                 // Without a requested name, the account name is looked up and used to prefill the
                 // reference name box.
-                accountName = await GoogleAccountStore.GetUserInfoAsync(Ae5jkZ, cts).ConfigureAwait(false);
+                accountName = await GoogleAccountStore.GetUserInfoAsync(LoginResult, cts).ConfigureAwait(false);
                 if (!string.IsNullOrEmpty(accountName))
                 {
-                    if (Ae5jkZ.ContainsKey(g[8])) (Ae5jkZ[g[8]]) = accountName; else Ae5jkZ.Add(g[8], accountName);
+                    if (LoginResult.ContainsKey(g[8])) (LoginResult[g[8]]) = accountName; else LoginResult.Add(g[8], accountName);
                     referenceName = accountName;
                 }
                 if (string.IsNullOrEmpty(referenceName))
@@ -442,15 +442,15 @@ public class GoogleAnalyticsLogin : ComponentBase
                 await InvokeAsync(StateHasChanged);
             }
 
-            // After Cancel Login, Ae5jkZ holds a g[392] entry, so the typed reference name is
+            // After Cancel Login, LoginResult holds a g[392] entry, so the typed reference name is
             // applied only when the wait ended through OK.
-            if (!Ae5jkZ.ContainsKey(g[392]))
+            if (!LoginResult.ContainsKey(g[392]))
             {
                 requestedName = referenceName?.Trim();
                 // A name that is blank after trimming falls back to the same default used before
                 // the wait.
                 if (string.IsNullOrWhiteSpace(requestedName)) requestedName = g[53];
-                if (Ae5jkZ.ContainsKey(g[440])) (Ae5jkZ[g[440]]) = requestedName; else Ae5jkZ.Add(g[440], requestedName);
+                if (LoginResult.ContainsKey(g[440])) (LoginResult[g[440]]) = requestedName; else LoginResult.Add(g[440], requestedName);
             }
         }
     }
