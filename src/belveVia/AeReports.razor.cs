@@ -17,7 +17,7 @@ namespace PririTia.belveVia {
         /// Dispatches one button press by its tag string; only one action runs at a time, and a
         /// press that arrives while IsBusy is set is dropped rather than queued.
         /// </summary>
-        async Task AeBtnGroupClick(object tag, object e) {
+        async Task OnAccountsButton(object tag, object e = null) {
             if (IsBusy == true) return;
             Ae5y6kz = description;
             IsBusy = true;
@@ -47,7 +47,7 @@ namespace PririTia.belveVia {
                                     // id as current, so AeX5y5w only names a definition that was
                                     // stored.
                                     await GoogleAccountStore.SaveTokensAsync(AeQVZ9y, row);
-                                    await AeJ1y1j();
+                                    await LoadAccountsAsync();
                                     AeX5y5w = AeQVZ9y;
                                     await AeJ8zq(x.Ae5j2z8g8j);
                                 }
@@ -69,7 +69,7 @@ namespace PririTia.belveVia {
                                         Ae5y6kz = g[974];
                                     } else {
                                         await GoogleAccountStore.SaveTokensAsync(AeQVZ9y, dic);
-                                        await AeJ1y1j();
+                                        await LoadAccountsAsync();
                                         AeX5y5w = AeQVZ9y;
                                         await AeJ8zq(x.Ae5j2z8g8j);
                                     }
@@ -82,7 +82,7 @@ namespace PririTia.belveVia {
                                 return;
                             } else {
                                 await GoogleAccountStore.DeleteAccountAsync(AeX5y5w);
-                                AeQVZ9y = await AeJ1y1j();
+                                AeQVZ9y = await LoadAccountsAsync();
                                 AeX5y5w = AeQVZ9y;
                                 await AeJ8zq(x.Ae5j2z8g8j);
                             }
@@ -130,7 +130,7 @@ namespace PririTia.belveVia {
         /// Adds or removes extra query settings. Each entry is stored as a key and value joined by
         /// aeCore.AeQ6kyj and split back the same way.
         /// </summary>
-        async Task AeBtnGroupClick2(object tag, object e) {
+        async Task OnCalculatedMetricsButton(object tag, object e = null) {
             if (IsBusy == true) return;
             Ae5y6kz = description;
             IsBusy = true;
@@ -187,7 +187,7 @@ namespace PririTia.belveVia {
         /// Uses the grid's current list when a grid exists, and otherwise a copy of Ae4jbb. A grid
         /// that returns null gives an empty list, not the fallback.
         /// </summary>
-        async Task<List<string>> GetTableData() {
+        async Task<List<string>> GetMetricFilters() {
             if (!aeCore.IsOnUiContext) await aeCore.UiContext;
             List<string> result = Ae4jbb.ToList();
             if (AeJZ8w != null) {

@@ -453,7 +453,7 @@ namespace PririTia.belveVia
 
                         // The selection is replaced only when the read-back returns a list. On
                         // null, the earlier selection stays as it was.
-                        var facetValues = await Ae0qY9x(); if (facetValues != null)
+                        var facetValues = await GetSortRules(); if (facetValues != null)
                         {
                             AevZY.Clear();
                             foreach (var i in facetValues)
@@ -477,7 +477,7 @@ namespace PririTia.belveVia
                         var existing = AejZY.GetDataList(); if (existing != null) await AejZY.RemoveItemAsync(existing);
                         await AejZY.AddItemsAsync(segmentFilters);
 
-                        var segmentValues = await AeVG(); if (segmentValues != null)
+                        var segmentValues = await GetDimensionFilters(); if (segmentValues != null)
                         {
                             AejbV.Clear();
                             foreach (var i in segmentValues)
@@ -501,7 +501,7 @@ namespace PririTia.belveVia
                         var existing = AeJZ8w.GetDataList(); if (existing != null) await AeJZ8w.RemoveItemAsync(existing);
                         await AeJZ8w.AddItemsAsync(metricFilters);
 
-                        var metricFilterValues = await Aebz(); if (metricFilterValues != null)
+                        var metricFilterValues = await GetMetricFilters(); if (metricFilterValues != null)
                         {
                             Ae4jbb.Clear();
                             foreach (var i in metricFilterValues)
@@ -513,7 +513,7 @@ namespace PririTia.belveVia
 
                     // The data is summarised only after every list and filter selection is set, so
                     // the summary uses this report's choices.
-                    await Ae3bbq(reportScope.Ae5j2z8g8j);
+                    await CheckCompatibilityAsync(reportScope.Ae5j2z8g8j);
 
                     // This setting is reached only when the summary finishes without throwing.
                     AeY9x7v = [2];

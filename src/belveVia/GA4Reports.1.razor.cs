@@ -5,7 +5,7 @@ namespace PririTia.belveVia
 {
     public partial class GA4Reports : ComponentBase
     {
-        private async Task<List<AeqxJZ>> Aeyw()
+        private async Task<List<AeqxJZ>> GetReportMetrics()
         {
             if (!aeCore.IsOnUiContext) await aeCore.UiContext;
             var reports = new List<AeqxJZ>(AeX3zv);
@@ -21,7 +21,7 @@ namespace PririTia.belveVia
             return reports;
         }
 
-        private async Task AeXxBy(string args)
+        private async Task OnLoginAccountValueChanged(string args)
         {
             try
             {
@@ -54,7 +54,7 @@ namespace PririTia.belveVia
                 using (CancellationScope scope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
                 {
                     AeY9x7v = new int[1];
-                    await AeJ1y1j();
+                    await LoadAccountsAsync();
 
                     if (Connector.Mappings.Count == 0)
                     {
@@ -65,8 +65,8 @@ namespace PririTia.belveVia
 
                     if (Ae8qXVG.Count > 0)
                     {
-                        await AekvQ(Ae8qXVG, scope.Ae5j2z8g8j);
-                        await Ae3bbq(scope.Ae5j2z8g8j);
+                        await ApplyScriptChoicesAsync(Ae8qXVG, scope.Ae5j2z8g8j);
+                        await CheckCompatibilityAsync(scope.Ae5j2z8g8j);
                     }
                     else if (Aew2xB.Count > 0)
                     {
@@ -95,7 +95,7 @@ namespace PririTia.belveVia
                         result = response;
                         response = null;
                         if (result != null && result.StartsWith('!')) { Ae5y6kz=result; }
-                        AeQK3x();
+                        RebuildFieldChoices();
                         result = null;
                     }
                     Ae7wv();

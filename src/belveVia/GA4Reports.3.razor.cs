@@ -62,8 +62,8 @@ namespace PririTia.belveVia
                 Ae8qXVG = new List<string>();
             else
                 Ae8qXVG = lines;
-            Aeg4gx = AeYz6y(aeCore.g[959]);
-            AeQVZ9y = AeYz6y(aeCore.g[440]);
+            Aeg4gx = GetConfigSetting(aeCore.g[959]);
+            AeQVZ9y = GetConfigSetting(aeCore.g[440]);
             // The account value decides which lookup path runs: '*' means the first account, then
             // an explicit flag, then an exact match in the account list, then a match with a '*'
             // title prefix; otherwise it is kept as a name without an id.
@@ -97,7 +97,7 @@ namespace PririTia.belveVia
                     AeXJX = null;
                     AewjW = AeQVZ9y;
                 }
-            AegZ1x = AeYz6y(aeCore.g[444]);
+            AegZ1x = GetConfigSetting(aeCore.g[444]);
             if (AeyGX(aeCore.g[445]) && (!string.IsNullOrEmpty(AegZ1x)))
             {
                 // Braces are stored as brackets in the form; BuildScriptAsync turns them back into
@@ -146,7 +146,7 @@ namespace PririTia.belveVia
                 Ae5y6kz = err;
             }
 
-            string cohortsOneYear = AeYz6y(aeCore.g[449]);
+            string cohortsOneYear = GetConfigSetting(aeCore.g[449]);
             if (!string.IsNullOrEmpty(cohortsOneYear))
             {
                 Ae5q0j2j = cohortsOneYear;
@@ -154,15 +154,15 @@ namespace PririTia.belveVia
 
             // Custom lookup entries are "id" + separator + "name", and the name is everything
             // after the first separator.
-            customFieldLookup = AeY2gJ(aeCore.g[452]);
+            customFieldLookup = GetConfigSettings(aeCore.g[452]);
             // Both lists are cleared before refilling, so reloading a script does not append
             // duplicates.
             AeQGB.Clear();
             AeQ5b2y.Clear();
 
-            if (!string.IsNullOrEmpty(AeYz6y(aeCore.g[451])))
+            if (!string.IsNullOrEmpty(GetConfigSetting(aeCore.g[451])))
             {
-                var metricFields = AeYz6y(aeCore.g[451]).Split(',', StringSplitOptions.RemoveEmptyEntries);
+                var metricFields = GetConfigSetting(aeCore.g[451]).Split(',', StringSplitOptions.RemoveEmptyEntries);
                 var pending = new List<AeqxJZ>();
                 foreach (var fld in metricFields)
                 {
@@ -212,10 +212,10 @@ namespace PririTia.belveVia
                 }
             }
             AeX3zv.Clear();
-            if (!string.IsNullOrEmpty(AeYz6y(aeCore.g[450])))
+            if (!string.IsNullOrEmpty(GetConfigSetting(aeCore.g[450])))
             {
                 bool channelGroupingUsed = false;
-                var dimensionFields = AeYz6y(aeCore.g[450]).Split(',', StringSplitOptions.RemoveEmptyEntries);
+                var dimensionFields = GetConfigSetting(aeCore.g[450]).Split(',', StringSplitOptions.RemoveEmptyEntries);
                 var pending = new List<AeqxJZ>();
                 foreach (var fld in dimensionFields)
                 {
@@ -269,9 +269,9 @@ namespace PririTia.belveVia
                 // for the whole report.
                 if (channelGroupingUsed) // channel grouping was used
                 { AeVx = true; }
-                AeQK3x();
+                RebuildFieldChoices();
             }
-            string activityMetric = AeYz6y(aeCore.g[464]); // Activity metric
+            string activityMetric = GetConfigSetting(aeCore.g[464]); // Activity metric
             if (!string.IsNullOrEmpty(activityMetric))
             {
                 // A value of 0 selects activity-metric mode and 1 selects date mode; the two are
@@ -288,24 +288,24 @@ namespace PririTia.belveVia
             else
             {
                 AekQ2q = 1;
-                if (!string.IsNullOrEmpty(AeYz6y(aeCore.g[99])))
+                if (!string.IsNullOrEmpty(GetConfigSetting(aeCore.g[99])))
                 {
                     AeQW9b = true;
                     Ae9y2jY = aeCore.g[99];
-                    DateTime dateTime = Aeyg5q(aeCore.g[99]);
+                    DateTime dateTime = GetConfigDate(aeCore.g[99]);
                     AeQ2gG = dateTime;
                 }
-                if (!string.IsNullOrEmpty(AeYz6y(aeCore.g[100])))
+                if (!string.IsNullOrEmpty(GetConfigSetting(aeCore.g[100])))
                 {
                     AeQW9b = true;
                     Ae9y2jY = aeCore.g[100];
-                    var dateRange = AeYz6y(aeCore.g[100]);
+                    var dateRange = GetConfigSetting(aeCore.g[100]);
                     if (Aejvz.Contains(dateRange))
                         Aeyv = dateRange;
                 }
                 // The second date key is only a fallback, used when the first is empty.
-                string dateValue = AeYz6y(aeCore.g[101]);
-                if (string.IsNullOrEmpty(dateValue)) dateValue = AeYz6y(aeCore.g[102]);
+                string dateValue = GetConfigSetting(aeCore.g[101]);
+                if (string.IsNullOrEmpty(dateValue)) dateValue = GetConfigSetting(aeCore.g[102]);
                 if (!string.IsNullOrEmpty(dateValue))
                 {
                     AeQW9b = true;
@@ -313,31 +313,31 @@ namespace PririTia.belveVia
                     Aexwb = dateValue;
                 }
                 // The comparison range is kept only when it is one of the allowed values.
-                if (!string.IsNullOrEmpty(AeYz6y(aeCore.g[124])))
+                if (!string.IsNullOrEmpty(GetConfigSetting(aeCore.g[124])))
                 {
                     AeQQ6q = true;
-                    Ae7qKK = AeYz6y(aeCore.g[124]);
-                    var compareRange = AeYz6y(aeCore.g[125]);
+                    Ae7qKK = GetConfigSetting(aeCore.g[124]);
+                    var compareRange = GetConfigSetting(aeCore.g[125]);
                     if (AejQW.Contains(compareRange))
                         AeVV = compareRange;
                 }
-                if (!string.IsNullOrEmpty(AeYz6y(aeCore.g[117])))
+                if (!string.IsNullOrEmpty(GetConfigSetting(aeCore.g[117])))
                 {
                     AeJKB = true;
                     AeWwK = aeCore.g[117];
-                    DateTime dateTime = Aeyg5q(aeCore.g[117]);
+                    DateTime dateTime = GetConfigDate(aeCore.g[117]);
                     AejY2q = dateTime;
                 }
-                if (!string.IsNullOrEmpty(AeYz6y(aeCore.g[118])))
+                if (!string.IsNullOrEmpty(GetConfigSetting(aeCore.g[118])))
                 {
                     AeJKB = true;
                     AeWwK = aeCore.g[118];
-                    var dateRange2 = AeYz6y(aeCore.g[118]);
+                    var dateRange2 = GetConfigSetting(aeCore.g[118]);
                     if (Ae1xK9q.Contains(dateRange2))
                         Ae8q6qx = dateRange2;
                 }
-                string dateValue2 = AeYz6y(aeCore.g[119]);
-                if (string.IsNullOrEmpty(dateValue2)) dateValue2 = AeYz6y(aeCore.g[120]);
+                string dateValue2 = GetConfigSetting(aeCore.g[119]);
+                if (string.IsNullOrEmpty(dateValue2)) dateValue2 = GetConfigSetting(aeCore.g[120]);
                 if (!string.IsNullOrEmpty(dateValue2))
                 {
                     AeJKB = true;
@@ -385,26 +385,26 @@ namespace PririTia.belveVia
                 if (AebJg(aeCore.g[505]))
                 {
                     Ae6x6qx = aeCore.g[272];
-                    Ae3k3q = Aeyg5q(aeCore.g[505]);
+                    Ae3k3q = GetConfigDate(aeCore.g[505]);
                 }
                 if (AebJg(aeCore.g[506]))
                 {
                     Ae6x6qx = aeCore.g[83];
-                    Ae2bW = AeYz6y(aeCore.g[506]);
+                    Ae2bW = GetConfigSetting(aeCore.g[506]);
                 }
                 if (AebJg(aeCore.g[507]))
                 {
                     AeKz1y = aeCore.g[272];
-                    AeW6k = Aeyg5q(aeCore.g[507]);
+                    AeW6k = GetConfigDate(aeCore.g[507]);
                 }
                 if (AebJg(aeCore.g[508]))
                 {
                     AeKz1y = aeCore.g[83];
-                    Ae1qzJ = AeYz6y(aeCore.g[508]);
+                    Ae1qzJ = GetConfigSetting(aeCore.g[508]);
                 }
             }
 
-            var segmentIncludes = AeY2gJ(aeCore.g[456]);
+            var segmentIncludes = GetConfigSettings(aeCore.g[456]);
             foreach (var s1 in segmentIncludes)
             {
                 var s = s1;
@@ -431,7 +431,7 @@ namespace PririTia.belveVia
                 AejbV.Add(s);
             }
 
-            var cohortSegments = AeY2gJ(aeCore.g[457]);
+            var cohortSegments = GetConfigSettings(aeCore.g[457]);
             foreach (var s1 in cohortSegments)
             {
                 var s = s1;
@@ -453,7 +453,7 @@ namespace PririTia.belveVia
                     s += " †";
                 Ae4jbb.Add(s);
             }
-            Ae7xqw = AeYz6y(aeCore.g[284]);
+            Ae7xqw = GetConfigSetting(aeCore.g[284]);
             if (!string.IsNullOrEmpty(Ae7xqw))
                 foreach (var key in Connector.FieldCategories.Keys)
                 {
@@ -467,7 +467,7 @@ namespace PririTia.belveVia
                         StateHasChanged();
                     }
                 }
-            var filterOut = AeY2gJ(aeCore.g[458]);
+            var filterOut = GetConfigSettings(aeCore.g[458]);
             foreach (var s1 in filterOut)
             {
                 var s = s1;
@@ -485,7 +485,7 @@ namespace PririTia.belveVia
                 }
                 AevZY.Add(s);
             }
-            AeKqx = AeYz6y(aeCore.g[460]);
+            AeKqx = GetConfigSetting(aeCore.g[460]);
             if (AeyGX(aeCore.g[461])) Ae7bky = aeCore.g[1003];
             if (AeyGX(aeCore.g[462])) Aeyjw = aeCore.g[126];
             if (AeyGX(aeCore.g[463])) AexQK = aeCore.g[1004];
@@ -544,7 +544,7 @@ namespace PririTia.belveVia
             // dimensions selection
             var sbD = new StringBuilder();
             var dimensions = new List<AeqxJZ>();
-            dimensions = await AeJ2x();
+            dimensions = await GetReportDimensions();
             foreach (var item in dimensions)
             {
                 bool found = false;
@@ -589,7 +589,7 @@ namespace PririTia.belveVia
             // metrics selection              
             var sbM = new StringBuilder();
             var metrics = new List<AeqxJZ>();
-            metrics = await Aeyw();
+            metrics = await GetReportMetrics();
             foreach (var item in metrics)
             {
                 bool found = false;
@@ -713,16 +713,16 @@ namespace PririTia.belveVia
             else
             {
                 var segments = new List<string>(); // mdrip segment
-                segments = await AeVG();
+                segments = await GetDimensionFilters();
                 foreach (var s in segments)
                     Ae8qXVG.Add(aeCore.g[1035] + s.Replace("» ", aeCore.g[116]).Replace(" †", aeCore.g[116]));
                 var cohortSegments = new List<string>(); // cohort segment
-                cohortSegments = await Aebz();
+                cohortSegments = await GetMetricFilters();
                 foreach (var s in cohortSegments)
                     Ae8qXVG.Add(aeCore.g[1036] + s.Replace("» ", aeCore.g[116]).Replace(" †", aeCore.g[116]));
             }
             var filterMetrics = new List<string>(); // Filter Metric
-            filterMetrics = await Ae0qY9x();
+            filterMetrics = await GetSortRules();
             foreach (var s in filterMetrics)
                 Ae8qXVG.Add(aeCore.g[1037] + s);
             // The limit is written only when it is set and not equal to its default.

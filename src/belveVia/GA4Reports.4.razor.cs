@@ -480,7 +480,7 @@ namespace PririTia.belveVia
             try
             {
                 Ae7xxJ = true;
-                await this.Ae4xy1y(settings, accountName, loginHint, cts);
+                await this.AuthorizeAsync(settings, accountName, loginHint, cts);
 
             }
             catch (Exception e)
@@ -586,7 +586,7 @@ namespace PririTia.belveVia
         }
 
         /// <summary>
-        /// The display text may carry the Ae4qzvW marker appended by AeQK3x, so it is removed
+        /// The display text may carry the Ae4qzvW marker appended by RebuildFieldChoices, so it is removed
         /// before looking up the field. The list offered next depends on the field's type; an
         /// unknown id or null leaves the list untouched.
         /// </summary>
@@ -634,7 +634,7 @@ namespace PririTia.belveVia
             }
         }
 
-        private void Ae3w(SelectEventArgs<AeqxJZ> args)
+        private void OnDimensionSelect(SelectEventArgs<AeqxJZ> args)
         {
             if (args == null) return;
             AeK = args.ItemData;
@@ -642,7 +642,7 @@ namespace PririTia.belveVia
 
         public string[] Ae4jv { get; set; }
 
-        private void AeQy(SelectEventArgs<AeqxJZ> args)
+        private void OnMetricSelect(SelectEventArgs<AeqxJZ> args)
         {
             if (args == null) return;
             AeQ2z = args.ItemData;
@@ -661,7 +661,7 @@ namespace PririTia.belveVia
                 {
                     Ae0x5q = value;
                     this.OnPropertyChanged("AeVx");
-                    this.AeQK3x();
+                    this.RebuildFieldChoices();
                     this.StateHasChanged();
                 }
             }
@@ -675,8 +675,8 @@ namespace PririTia.belveVia
         /// </summary>
         private async Task AexBq()
         {
-            List<AeqxJZ> firstItems = await this.AeJ2x();
-            List<AeqxJZ> secondItems = await this.Aeyw();
+            List<AeqxJZ> firstItems = await this.GetReportDimensions();
+            List<AeqxJZ> secondItems = await this.GetReportMetrics();
             this.AeQ5b2y.Clear();
             foreach (AeqxJZ item in firstItems)
             {
@@ -710,7 +710,7 @@ namespace PririTia.belveVia
         /// alphabetical order by key; AeJvq receives every field, the other two lists split it by
         /// type.
         /// </summary>
-        private void AeQK3x()
+        private void RebuildFieldChoices()
         {
             this.AeG9y.Clear();
             this.Aeqb0k.Clear();

@@ -372,7 +372,7 @@ namespace PririTia.belveVia
 
         #region UI events
 
-        private async Task OnRequestDimensionMetricTypeSelectChange(SelectEventArgs<string> args)
+        private async Task OnLoginAccountSelect(SelectEventArgs<string> args)
 		{
 			// A null argument does nothing: the busy flag and Description stay as they were.
 			if (args != null)
@@ -424,7 +424,7 @@ namespace PririTia.belveVia
         /// Builds the candidate dimension and metric names. When Ae1k2qg is set, its data list
         /// replaces the in-memory collection entirely, and a null list gives an empty result.
         /// </summary>
-        private async Task<List<string>> GA4_MetricName_DimensionSearchSelectionOrSearch()
+        private async Task<List<string>> GetSortRules()
         {
             // Waits on aeCore.UiContext the same way the selection handler does, before any candidate
             // is read.

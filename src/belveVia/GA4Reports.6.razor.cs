@@ -13,7 +13,7 @@ namespace PririTia.belveVia
         /// the result only when the service returns a non-empty reply that does not start with '!'.
         /// Nothing is shown for an error reply, but ReportResult has already been cleared.
         /// </summary>
-        private async Task ReceiveRequest(CancellationTokenSource cts)
+        private async Task CheckCompatibilityAsync(CancellationTokenSource cts)
         {
             if (cts.IsCancellationRequested) return;
 
@@ -32,10 +32,10 @@ namespace PririTia.belveVia
             var ga4Properties = new List<string>();
 
             // The SelectedProperty value is skipped when it equals that entry in aeCore.Strings.
-            // The properties returned by GetSelectedProperties are always added after it.
+            // The properties returned by GetReportDimensions are always added after it.
             if (this.SelectedProperty != aeCore.Strings[787]) ga4Properties.Add(this.SelectedProperty);
 
-            var ga4Accounts = await this.GetSelectedProperties();
+            var ga4Accounts = await this.GetReportDimensions();
 
             foreach (var ga4Account in ga4Accounts)
             {
@@ -46,7 +46,7 @@ namespace PririTia.belveVia
 
             var dimSplit = new char[] { '/', '-', '*', '+' };
 
-            var ga4Dimensions = await this.GetSelectedDimensions();
+            var ga4Dimensions = await this.GetReportMetrics();
 
             foreach (var ga4Dimension in ga4Dimensions)
             {
@@ -443,7 +443,7 @@ namespace PririTia.belveVia
             if (!string.IsNullOrEmpty(result) && !result.StartsWith('!'))
             {
                 this.ReportResult = result;
-                this.ShowReportResult();
+                this.RebuildFieldChoices();
             }
         }
     }

@@ -14,7 +14,7 @@ namespace PririTia.belveVia
         /// then waits for the connection and writes the final choice into parameters. It does
         /// nothing if cts is null or already cancelled.
         /// </summary>
-        public async Task Ae5vY6v(Dictionary<string, string> settings, string propertyIdFromQuery, string serviceAccountFilePath, CancellationTokenSource cts)
+        public async Task AuthorizeAsync(Dictionary<string, string> settings, string propertyIdFromQuery, string serviceAccountFilePath, CancellationTokenSource cts)
         {
             if (cts != null && !cts.IsCancellationRequested)
             {
@@ -167,7 +167,7 @@ namespace PririTia.belveVia
         /// When the picker closes, this loads the items if the list is still empty. It then makes
         /// sure the selected entry, plus a default entry when needed, is in the stored list.
         /// </summary>
-        public async Task Ae0pk1t(ClosedEventArgs args)
+        public async Task OnDimensionDropDownClosed(ClosedEventArgs args)
         {
             IsBusy = true;
             await InvokeAsync(StateHasChanged);
@@ -181,7 +181,7 @@ namespace PririTia.belveVia
                 using var scope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
                 Connector.LoadedProperty = aeCore.g[258];
                 await Connector.Current.LoadMetadata(AeQVZ9y, AegZ1x, scope.Ae5j2z8g8j);
-                AeQK3x();
+                RebuildFieldChoices();
             }
 
             if (!aeCore.IsOnUiContext)
@@ -199,7 +199,7 @@ namespace PririTia.belveVia
                         bool addDefault = selected.Id.StartsWith(aeCore.g[594]);
                         using var itemScope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
 
-                        var existingItems = await AeJ2x();
+                        var existingItems = await GetReportDimensions();
                         bool found = false;
                         foreach (var existing in existingItems)
                         {
@@ -222,7 +222,7 @@ namespace PririTia.belveVia
 
                             await Ae5qVK.AddItemsAsync(new AeqxJZ[] { selected });
 
-                            var refreshedItems = await AeJ2x();
+                            var refreshedItems = await GetReportDimensions();
                             if (refreshedItems != null)
                             {
                                 AeQGB.Clear();
@@ -231,7 +231,7 @@ namespace PririTia.belveVia
                             }
                         }
 
-                        await Ae3bbq(itemScope.Ae5j2z8g8j);
+                        await CheckCompatibilityAsync(itemScope.Ae5j2z8g8j);
                         await AexBq();
 
                         if (Ae7y9z != null)
@@ -261,7 +261,7 @@ namespace PririTia.belveVia
         /// This stores the picked item's key in both fields and runs the follow-up step. A null
         /// ItemData stores null.
         /// </summary>
-        public async Task Ae11tmva(SelectEventArgs<Item> args)
+        public async Task OnGaAccountSelect(SelectEventArgs<Item> args)
         {
             if (args != null)
             {

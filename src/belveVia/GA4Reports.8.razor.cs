@@ -15,7 +15,7 @@ namespace PririTia.belveVia
         /// <summary>
         /// Private Methods
         /// </summary>
-        private async Task clickIndicators(object tag)
+        private async Task OnFiltersButton(object tag)
         {
             // Reentry guard: a second toolbar click while a run is in progress is ignored, so two
             // runs never edit the same lists at once.
@@ -59,7 +59,7 @@ namespace PririTia.belveVia
                             }
 
                             // An unknown key adds nothing, but the settings are still passed to
-                            // Ae3bbq and the view is refreshed.
+                            // CheckCompatibilityAsync and the view is refreshed.
                             if (Connector.Metadata.ContainsKey(reportKey))
                             {
                                 MetadataField request = Connector.Metadata[reportKey];
@@ -70,7 +70,7 @@ namespace PririTia.belveVia
                                 if (request.Type == aeCore.g[580])
                                 {
                                     string ToName = request.ApiName + " " + Ae8b0qg[AevB] + " " + AeK6vG;
-                                    List<string> targets = await AeVG();
+                                    List<string> targets = await GetDimensionFilters();
                                     // Appends " †" until the name is not already in the list, bare
                                     // or with the prefix that later entries carry. For example, if
                                     // "A" and "» " + AND + "A †" are both present, the result is "A
@@ -86,7 +86,7 @@ namespace PririTia.belveVia
                                         await AejZY.AddItemsAsync(new[] { "» " + AND + ToName });
                                         // The list is reloaded after the add and its items are
                                         // copied into AejbV. A null result leaves AejbV as it was.
-                                        List<string> items = await AeVG();
+                                        List<string> items = await GetDimensionFilters();
                                         if (items != null)
                                         {
                                             AejbV.Clear();
@@ -99,7 +99,7 @@ namespace PririTia.belveVia
                                     else
                                     {
                                         await AejZY.AddItemsAsync(new[] { ToName });
-                                        List<string> items = await AeVG();
+                                        List<string> items = await GetDimensionFilters();
                                         if (items != null)
                                         {
                                             AejbV.Clear();
@@ -112,11 +112,11 @@ namespace PririTia.belveVia
                                 }
                                 else
                                 {
-                                    // Same naming rule as above, with AeWyy as the lookup and Aebz
+                                    // Same naming rule as above, with AeWyy as the lookup and GetMetricFilters
                                     // as the list source.
                                     string ToName = request.ApiName + " " + AeWyy[AevB] + " " + AeK6vG;
 
-                                    List<string> targets = await Aebz();
+                                    List<string> targets = await GetMetricFilters();
                                     while (targets.Contains(ToName) || targets.Contains("» " + AND + ToName))
                                     {
                                         ToName = ToName + " †";
@@ -124,7 +124,7 @@ namespace PririTia.belveVia
                                     if (targets.Count > 0)
                                     {
                                         await AeJZ8w.AddItemsAsync(new[] { "» " + AND + ToName });
-                                        List<string> items = await Aebz();
+                                        List<string> items = await GetMetricFilters();
                                         if (items != null)
                                         {
                                             Ae4jbb.Clear();
@@ -137,7 +137,7 @@ namespace PririTia.belveVia
                                     else
                                     {
                                         await AeJZ8w.AddItemsAsync(new[] { ToName });
-                                        List<string> items = await Aebz();
+                                        List<string> items = await GetMetricFilters();
                                         if (items != null)
                                         {
                                             Ae4jbb.Clear();
@@ -151,7 +151,7 @@ namespace PririTia.belveVia
                             }
 
                             // Runs after every add attempt, whether or not an item was added.
-                            await Ae3bbq(session.Ae5j2z8g8j);
+                            await CheckCompatibilityAsync(session.Ae5j2z8g8j);
                             await InvokeAsync(StateHasChanged);
                         }
                         else if (tag.Equals(aeCore.g[1187]))
@@ -168,7 +168,7 @@ namespace PririTia.belveVia
                                 if (request.Type == aeCore.g[580])
                                 {
                                     string ToName = request.ApiName + " " + Ae8b0qg[AevB] + " " + AeK6vG;
-                                    List<string> targets = await AeVG();
+                                    List<string> targets = await GetDimensionFilters();
                                     while (targets.Contains(ToName) || targets.Contains(OR2 + ToName))
                                     {
                                         ToName = ToName + " †";
@@ -178,7 +178,7 @@ namespace PririTia.belveVia
                                         // The OR2 prefix marks later entries here, in place of "»
                                         // " + AND.
                                         await AejZY.AddItemsAsync(new[] { OR2 + ToName });
-                                        List<string> items = await AeVG();
+                                        List<string> items = await GetDimensionFilters();
                                         if (items != null)
                                         {
                                             AejbV.Clear();
@@ -191,7 +191,7 @@ namespace PririTia.belveVia
                                     else
                                     {
                                         await AejZY.AddItemsAsync(new[] { ToName });
-                                        List<string> items = await AeVG();
+                                        List<string> items = await GetDimensionFilters();
                                         if (items != null)
                                         {
                                             AejbV.Clear();
@@ -206,7 +206,7 @@ namespace PririTia.belveVia
                                 {
                                     string ToName = request.ApiName + " " + AeWyy[AevB] + " " + AeK6vG;
 
-                                    List<string> targets = await Aebz();
+                                    List<string> targets = await GetMetricFilters();
                                     while (targets.Contains(ToName) || targets.Contains(OR2 + ToName))
                                     {
                                         ToName = ToName + " †";
@@ -214,7 +214,7 @@ namespace PririTia.belveVia
                                     if (targets.Count > 0)
                                     {
                                         await AeJZ8w.AddItemsAsync(new[] { OR2 + ToName });
-                                        List<string> items = await Aebz();
+                                        List<string> items = await GetMetricFilters();
                                         if (items != null)
                                         {
                                             Ae4jbb.Clear();
@@ -227,7 +227,7 @@ namespace PririTia.belveVia
                                     else
                                     {
                                         await AeJZ8w.AddItemsAsync(new[] { ToName });
-                                        List<string> items = await Aebz();
+                                        List<string> items = await GetMetricFilters();
                                         if (items != null)
                                         {
                                             Ae4jbb.Clear();
@@ -240,7 +240,7 @@ namespace PririTia.belveVia
                                 }
                             }
 
-                            await Ae3bbq(session.Ae5j2z8g8j);
+                            await CheckCompatibilityAsync(session.Ae5j2z8g8j);
                             await InvokeAsync(StateHasChanged);
                         }
                         else if ((string)tag == aeCore.g[1188]) //remove reports
@@ -253,7 +253,7 @@ namespace PririTia.belveVia
                             // removal does not read from the live selection.
                             List<string> targets = Ae2bJ.ToList();
                             await AejZY.RemoveItemAsync(targets);
-                            List<string> items = await AeVG();
+                            List<string> items = await GetDimensionFilters();
                             if (items != null)
                             {
                                 AejbV.Clear();
@@ -262,7 +262,7 @@ namespace PririTia.belveVia
                                     AejbV.Add(item);
                                 }
                             }
-                            await Ae3bbq(session.Ae5j2z8g8j);
+                            await CheckCompatibilityAsync(session.Ae5j2z8g8j);
                             await InvokeAsync(StateHasChanged);
                         }
                         else if ((string)tag == aeCore.g[1189]) //remove inds
@@ -273,7 +273,7 @@ namespace PririTia.belveVia
                             // and list.
                             List<string> targets = Ae5b6x.ToList();
                             await AeJZ8w.RemoveItemAsync(targets);
-                            List<string> items = await Aebz();
+                            List<string> items = await GetMetricFilters();
                             if (items != null)
                             {
                                 Ae4jbb.Clear();
@@ -282,15 +282,15 @@ namespace PririTia.belveVia
                                     Ae4jbb.Add(item);
                                 }
                             }
-                            await Ae3bbq(session.Ae5j2z8g8j);
+                            await CheckCompatibilityAsync(session.Ae5j2z8g8j);
                             await InvokeAsync(StateHasChanged);
                         }
                         else if (tag.Equals(aeCore.g[1190]))
                         {
                             // Both lists are read fresh from their sources, not from AejbV or
                             // Ae4jbb.
-                            List<string> reports = await AeVG();
-                            List<string> indicators = await Aebz();
+                            List<string> reports = await GetDimensionFilters();
+                            List<string> indicators = await GetMetricFilters();
                             List<string> reportNames = new List<string>();
                             List<string> indicatorNames = new List<string>();
 

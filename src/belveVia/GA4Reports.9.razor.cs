@@ -18,7 +18,7 @@ namespace PririTia.belveVia
         /// </summary>
         /// <param Name="args"></param>
         /// <returns></returns>
-        private async Task AeMS0w(SelectEventArgs<Item> args)
+        private async Task OnGaPropertySelect(SelectEventArgs<Item> args)
         {
             // Only run this (expensive) logic on a new Selection
             if (args != null && string.IsNullOrEmpty(AeYW1b))
@@ -52,7 +52,7 @@ namespace PririTia.belveVia
                     if (ret != null && ret.StartsWith('!'))
                     { Ae5y6kz = ret; }
 
-                    AeQK3x();
+                    RebuildFieldChoices();
 
                     // Clearing the locals here has no effect on the result.
                     fullQuery = null;
@@ -86,7 +86,7 @@ namespace PririTia.belveVia
         /// Get the item filter list
         /// </summary>
         /// <returns></returns>
-        public async Task<List<string>> AeS0z3()
+        public async Task<List<string>> GetDimensionFilters()
         {
             // Waits the same way as the handlers before reading the lists.
             if (aeCore.IsOnUiContext == false)
@@ -112,7 +112,7 @@ namespace PririTia.belveVia
         /// </summary>
         /// <param Name="tag"></param>
         /// <returns></returns>
-        private async Task AeQ6y8y(object tag)
+        private async Task OnSortButton(object tag)
         {
             // Re-entry guard. A second tag arriving while a load runs is dropped, not queued.
             if (IsBusy) return;
@@ -159,7 +159,7 @@ namespace PririTia.belveVia
 
                         // The list is rebuilt only when the reload returns non-null, so a null
                         // reload keeps the old items.
-                        var loadedset = await Ae0qY9x();
+                        var loadedset = await GetSortRules();
                         if(loadedset is not null)
                         {
                             AevZY.Clear();
@@ -192,7 +192,7 @@ namespace PririTia.belveVia
                         else prefix.Append(aeCore.g[599]);
                         await Ae1k2qg.AddItemsAsync(new[] { prefix.ToString() + " " + cipherRept.ApiName });
 
-                        var loadedset = await Ae0qY9x();
+                        var loadedset = await GetSortRules();
                         if(loadedset is not null)
                         {
                             AevZY.Clear();
@@ -218,7 +218,7 @@ namespace PririTia.belveVia
 
                         // All selected items are removed in one call before the reload.
                         await Ae1k2qg.RemoveItemAsync(dtbItemList);
-                        var loadedset = await Ae0qY9x();
+                        var loadedset = await GetSortRules();
 
                         if (loadedset is not null)
                         {

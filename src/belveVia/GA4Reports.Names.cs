@@ -46,7 +46,7 @@ namespace PririTia.belveVia
         private string Aeb5zq { get => GA4_MetricName_Dimension_ScopeUrl; set => GA4_MetricName_Dimension_ScopeUrl = value; }
         private string AeJx1w { get => GA4_MetricName_Dimension_CategoryUrl; set => GA4_MetricName_Dimension_CategoryUrl = value; }
 
-        // The sign-in panel as Ae5vY6v sets it.
+        // The sign-in panel as AuthorizeAsync sets it.
         private string LaunchPage { get => AeYJ; set => AeYJ = value; }
         private string LocalFileName { get => Ae4y; set => Ae4y = value; }
         private string LaunchButtonText { get => AeB; set => AeB = value; }
@@ -56,16 +56,6 @@ namespace PririTia.belveVia
         private Dictionary<string, string> parameters { get => Ae5jkZ; set => Ae5jkZ = value; }
 
         // Methods called by another name than the one they were written under.
-        private Task<string> AeJ1y1j() => LoadAccountsAsync();
-        private Task AekvQ(List<string> lines, CancellationTokenSource cts) => ApplyScriptChoicesAsync(lines, cts);
-        private Task Ae4xy1y(Dictionary<string, string> settings, string accountName, string loginHint, CancellationTokenSource cts) => Ae5vY6v(settings, accountName, loginHint, cts);
-        private Task Ae3bbq(CancellationTokenSource cts) => ReceiveRequest(cts);
-        private Task<List<string>> AeVG() => AeS0z3();
-        private Task<List<string>> Aebz() => GetTableData();
-        private Task<List<string>> Ae0qY9x() => GA4_MetricName_DimensionSearchSelectionOrSearch();
-        private string AeYz6y(string name) => GetConfigSetting(name);
-        private List<string> AeY2gJ(string name) => GetConfigSettings(name);
-        private DateTime Aeyg5q(string name) => GetConfigDate(name);
         #endregion
 
         #region readable twins in the compatibility check (.6) and the footer and sign-in buttons (aeGA4Reports)
@@ -75,11 +65,6 @@ namespace PririTia.belveVia
         private string ConnectorAccount => AegZ1x;
         private string SelectedProperty => Ae5q0j2j;
         private string CaseSensitiveSuffix => extraOperator;
-        private void ShowReportResult() => AeQK3x();
-        private Task<List<AeqxJZ>> GetSelectedProperties() => AeJ2x();
-        private Task<List<AeqxJZ>> GetSelectedDimensions() => Aeyw();
-        private Task<List<string>> GetDimensionFilters() => AeVG();
-        private Task<List<string>> GetMetricFilters() => Aebz();
 
         private PopupWindow galneLor => AeqWZ6y;
         private Dictionary<string, string> Overrides => Ae5jkZ;
@@ -91,7 +76,6 @@ namespace PririTia.belveVia
         private List<string> aeProperty => Ae8qXVG;
         private IEnumerable<AeqxJZ> aeItems => AeX3zv;
         private SfListBox<string[], AeqxJZ> aeGrid => Ae5jXb;
-        private Task<bool> OK() => BuildScriptAsync();
         #endregion
 
         #region names of the render tree (.2)
@@ -114,12 +98,6 @@ namespace PririTia.belveVia
         private IEnumerable<Item> gaProperties => AeY2zv;
         private string selectedGaProperty { get => Ae0jgG; set => Ae0jgG = value; }
         private string propertyValue => AeYW1b;
-        private Task OnAccountsButton(string tag) => AeBtnGroupClick(tag, null);
-        private Task OnLoginAccountSelect(SelectEventArgs<string> args) => OnRequestDimensionMetricTypeSelectChange(args);
-        private Task OnLoginAccountValueChanged(string value) => AeXxBy(value);
-        private Task OnGaAccountSelect(SelectEventArgs<Item> args) => Ae11tmva(args);
-        private Task OnGaPropertySelect(SelectEventArgs<Item> args) => AeMS0w(args);
-        private Task OnLoginButton(string tag) => OnEditButtonClick(tag);
 
         private IEnumerable<FieldItem> presetReports => MonthNames;
         private string selectedPresetReport { get => AeQ7bX9k; set => AeQ7bX9k = value; }
@@ -135,11 +113,6 @@ namespace PririTia.belveVia
         private IEnumerable<FieldItem> reportMetrics => AeX3zv;
         private string[] highlightedMetrics { get => Ae4wz; set => Ae4wz = value; }
         private SfListBox<string[], FieldItem> metricListBox { get => Ae5jXb; set => Ae5jXb = value; }
-        private void OnDimensionSelect(SelectEventArgs<FieldItem> args) => Ae3w(args);
-        private Task OnDimensionDropDownClosed(ClosedEventArgs args) => Ae0pk1t(args);
-        private void OnMetricSelect(SelectEventArgs<FieldItem> args) => AeQy(args);
-        private Task OnMetricDropDownClosed(ClosedEventArgs args) => OnAccountPopupClosed(args);
-        private Task OnFieldsButton(string tag) => OnActionClick(tag);
 
         private int dateTabIndex { get => AekQ2q; set => AekQ2q = value; }
         private IEnumerable<string> datePresets => Aej8g7k;
@@ -184,7 +157,6 @@ namespace PririTia.belveVia
         private string[] highlightedMetricFilters { get => Ae5b6x; set => Ae5b6x = value; }
         private SfListBox<string[], string> metricFilterListBox { get => AeJZ8w; set => AeJZ8w = value; }
         private string filterRawValue { get => Ae7xqw; set => Ae7xqw = value; }
-        private Task OnFiltersButton(string tag) => clickIndicators(tag);
 
         private IEnumerable<FieldItem> sortFields => AeQ5b2y;
         private string selectedSortField { get => AeJq; set => AeJq = value; }
@@ -194,7 +166,6 @@ namespace PririTia.belveVia
         private string[] highlightedSortRules { get => Ae8q3yv; set => Ae8q3yv = value; }
         private SfListBox<string[], string> sortRuleListBox { get => Ae1k2qg; set => Ae1k2qg = value; }
         private string maxRows { get => AeKqx; set => AeKqx = value; }
-        private Task OnSortButton(string tag) => AeQ6y8y(tag);
 
         private string dateOutputFormat { get => Ae7bky; set => Ae7bky = value; }
         private string timeMetricUnit { get => Aeyjw; set => Aeyjw = value; }
@@ -207,10 +178,8 @@ namespace PririTia.belveVia
         private string lookupFieldName { get => AeQq; set => AeQq = value; }
         private IEnumerable<string> calculatedMetrics => Ae7jG8j;
         private string[] highlightedCalculatedMetrics { get => AeyX; set => AeyX = value; }
-        private Task OnCalculatedMetricsButton(string tag) => AeBtnGroupClick2(tag, null);
 
         private string notes { get => Aeg4gx; set => Aeg4gx = value; }
-        private Task OnFooterButton(string tag) => OnDialogButtonClick(tag);
         #endregion
     }
 }

@@ -111,7 +111,7 @@ namespace PririTia.belveVia
         private string Ae4gqj;
 
         /// <summary>The chosen dimensions: the list box's items once it is shown, else a copy of AeQGB.</summary>
-        private async Task<List<AeqxJZ>> AeJ2x()
+        private async Task<List<AeqxJZ>> GetReportDimensions()
         {
             if (!aeCore.IsOnUiContext) await aeCore.UiContext;
             var dimensions = new List<AeqxJZ>(AeQGB);

@@ -6,7 +6,7 @@ namespace PririTia.belveVia
 {
     public partial class GA4Reports
     {
-        async Task OnActionClick(object tag)
+        async Task OnFieldsButton(object tag)
         {
             // Re-entry guard. This return happens before the try, so the finally block does not
             // run and IsBusy stays set by the call already in progress.
@@ -50,12 +50,12 @@ namespace PririTia.belveVia
                                 if (aeIds.Contains(aeItem.Id))
                                     aeItemsToRemove.Add(aeItem);
                             }
-                            // The list is reloaded only when something was removed, but Ae3bbq and
+                            // The list is reloaded only when something was removed, but CheckCompatibilityAsync and
                             // AexBq run either way.
                             if (aeItemsToRemove.Count > 0)
                             {
                                 await Ae5qVK.RemoveItemAsync(aeItemsToRemove);
-                                IEnumerable<AeqxJZ>? aeItems = await AeJ2x();
+                                IEnumerable<AeqxJZ>? aeItems = await GetReportDimensions();
                                 if (aeItems != null)
                                 {
                                     // Clearing and refilling keeps the same collection instance,
@@ -65,7 +65,7 @@ namespace PririTia.belveVia
                                         AeQGB.Add(aeItem);
                                 }
                             }
-                            await Ae3bbq(aeConnection.Ae5j2z8g8j);
+                            await CheckCompatibilityAsync(aeConnection.Ae5j2z8g8j);
                             await AexBq();
                         }
                         else if (tag.Equals(aeCore.g[1142]))
@@ -90,7 +90,7 @@ namespace PririTia.belveVia
                             if (aeItemsToRemove.Count > 0)
                             {
                                 await Ae5jXb.RemoveItemAsync(aeItemsToRemove);
-                                IEnumerable<AeqxJZ>? aeItems = await Aeyw();
+                                IEnumerable<AeqxJZ>? aeItems = await GetReportMetrics();
                                 if (aeItems != null)
                                 {
                                     AeX3zv.Clear();
@@ -98,7 +98,7 @@ namespace PririTia.belveVia
                                         AeX3zv.Add(aeItem);
                                 }
                             }
-                            await Ae3bbq(aeConnection.Ae5j2z8g8j);
+                            await CheckCompatibilityAsync(aeConnection.Ae5j2z8g8j);
                             await AexBq();
                         }
                         else if (tag.Equals(aeCore.g[1143]))
@@ -123,7 +123,7 @@ namespace PririTia.belveVia
             }
         }
 
-        async Task OnAccountPopupClosed(ClosedEventArgs args)
+        async Task OnMetricDropDownClosed(ClosedEventArgs args)
         {
             IsBusy = true;
             await InvokeAsync(StateHasChanged);
@@ -136,7 +136,7 @@ namespace PririTia.belveVia
                 {
                     Connector.LoadedProperty = aeCore.g[258];
                     string aeIdStr = await Connector.Current.LoadMetadata(AeQVZ9y, AegZ1x, aeConnection.Ae5j2z8g8j);
-                    AeQK3x();
+                    RebuildFieldChoices();
                 }
             }
             if (aeCore.IsOnUiContext == false)
@@ -150,7 +150,7 @@ namespace PririTia.belveVia
                     {
                         using (CancellationScope aeConnection = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
                         {
-                            List<AeqxJZ> aeCurrentItems = await Aeyw();
+                            List<AeqxJZ> aeCurrentItems = await GetReportMetrics();
                             bool aeExists = false;
                             // Compares by Id, so a selected account that is already listed is not
                             // added twice.
@@ -165,9 +165,9 @@ namespace PririTia.belveVia
                             if (!aeExists)
                             {
                                 await Ae5jXb.AddItemsAsync(new[] { aeSelected });
-                                // Reloads from Aeyw after adding rather than appending locally, so
+                                // Reloads from GetReportMetrics after adding rather than appending locally, so
                                 // AeX3zv matches the stored list.
-                                IEnumerable<AeqxJZ>? aeItems = await Aeyw();
+                                IEnumerable<AeqxJZ>? aeItems = await GetReportMetrics();
                                 if (aeItems != null)
                                 {
                                     AeX3zv.Clear();
@@ -175,7 +175,7 @@ namespace PririTia.belveVia
                                         AeX3zv.Add(aeItem);
                                 }
                             }
-                            await Ae3bbq(aeConnection.Ae5j2z8g8j);
+                            await CheckCompatibilityAsync(aeConnection.Ae5j2z8g8j);
                             await AexBq();
                             // Clears the picker after the account has been handled, so the next
                             // pick starts empty.

@@ -10,7 +10,7 @@ namespace PririTia.belveVia
 {
   public partial class GA4Reports : ComponentBase
   {
-    private async Task OnDialogButtonClick(object tag)
+    private async Task OnFooterButton(object tag)
     {
       // Cancel is handled before the busy check, so it still works while a job is running.
       if (tag.Equals("Cancel"))
@@ -54,7 +54,7 @@ namespace PririTia.belveVia
             }
             else if (tag.Equals("OK"))
             {
-              bool accepted = await this.OK();
+              bool accepted = await this.BuildScriptAsync();
               if (accepted)
               {
                 // The property value is handed to the connector only after OK reports acceptance,
@@ -84,7 +84,7 @@ namespace PririTia.belveVia
       }
     }
 
-    private async Task OnEditButtonClick(object tag)
+    private async Task OnLoginButton(object tag)
     {
       this.aeExecutingJob = GA4Reports.description;
       // This tag cancels the edit even while busy, because it is checked before the busy guard.
