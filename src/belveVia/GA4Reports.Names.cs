@@ -27,7 +27,7 @@ namespace PririTia.belveVia
         private ObservableCollection<string> AevZY => GA4_MetricName_Dimension;
         private SemaphoreSlim Connection { get => semaphore; set => semaphore = value; }
 
-        // Backing values of the .4 properties whose twins in .5 hold the starting values.
+        // Backing values of the form properties whose twins in the settings part hold the starting values.
         private string Ae6bG { get => RequestDimensionMetric; set => RequestDimensionMetric = value; }
         private string AeB8zz { get => RequestDimensionMetricTypeName; set => RequestDimensionMetricTypeName = value; }
         private DateTime? Ae0q0vb { get => RequestStartDate; set => RequestStartDate = value; }
@@ -55,10 +55,9 @@ namespace PririTia.belveVia
         private bool IsRootFile { get => AevQ; set => AevQ = value; }
         private Dictionary<string, string> parameters { get => Ae5jkZ; set => Ae5jkZ = value; }
 
-        // Methods called by another name than the one they were written under.
         #endregion
 
-        #region readable twins in the compatibility check (.6) and the footer and sign-in buttons (aeGA4Reports)
+        #region readable twins in the compatibility check and the footer and sign-in buttons
         private string ReportResult { get => AeKby; set => AeKby = value; }
         private string EndpointError { get => Ae5y6kz; set => Ae5y6kz = value; }
         private string ConnectorToken => AeQVZ9y;
@@ -78,7 +77,7 @@ namespace PririTia.belveVia
         private SfListBox<string[], AeqxJZ> aeGrid => Ae5jXb;
         #endregion
 
-        #region names of the render tree (.2)
+        #region names of the render tree
         private string statusStyle => AeQXK5j;
         private string statusText => Ae5y6kz;
         private bool isLoggingIn => Ae7xxJ;
