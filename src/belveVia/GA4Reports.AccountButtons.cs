@@ -146,7 +146,7 @@ namespace PririTia.belveVia {
                             // which goes into the list only once the rebuild took it. A key that
                             // is already there makes Add throw on that last entry, which ends in
                             // the catch with the list and the settings as they were.
-                            string added = Ae5j0qV + aeCore.AeQ6kyj + AeQx7v;
+                            string added = calculatedMetricName + aeCore.AeQ6kyj + calculatedMetricFormula;
                             Connector.Mappings.Clear();
                             foreach (string raw in Ae7jG8j.Append(added)) {
                                 string[] s = raw.Split(aeCore.AeQ6kyj, StringSplitOptions.None);
@@ -157,9 +157,9 @@ namespace PririTia.belveVia {
                         } else if ((string)tag == g[1145]) {
                             // Nothing is selected, so nothing is removed and the settings stay as
                             // they were.
-                            if (AeyX == null) return;
+                            if (highlightedCalculatedMetrics == null) return;
 
-                            foreach (string r in AeyX) {
+                            foreach (string r in highlightedCalculatedMetrics) {
                                 if (Ae7jG8j.Contains(r) == true) {
                                     Ae7jG8j.Remove(r);
                                 }

@@ -17,7 +17,7 @@ namespace PririTia.belveVia
       {
         // In edit mode, Cancel only ends the edit: it resets the override and cancels the edit
         // token, and the dialog stays open.
-        if (this.aeEditMode)
+        if (this.isLoggingIn)
         {
           // Indexer assignment would also insert a missing key; the branch keeps add and update
           // explicit.
@@ -112,7 +112,7 @@ namespace PririTia.belveVia
           // above one.
           if (this.aeEditLock != null && this.aeEditLock.CurrentCount == 0)
             this.aeEditLock.Release();
-          this.aeEditMode = false;
+          this.isLoggingIn = false;
         }
       }
       if (!aeCore.IsOnUiContext)

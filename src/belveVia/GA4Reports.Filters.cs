@@ -43,9 +43,9 @@ namespace PririTia.belveVia
                     // below.
                     using (CancellationScope session = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
                     {
-                        // Aey0y with every occurrence of Ae4qzvW removed. It stays null if Aey0y
+                        // selectedFilterField with every occurrence of Ae4qzvW removed. It stays null if selectedFilterField
                         // is null, which the check below treats like an empty key.
-                        string reportKey = Aey0y?.Replace(Ae4qzvW, string.Empty);
+                        string reportKey = selectedFilterField?.Replace(Ae4qzvW, string.Empty);
 
                         // Adds the chosen request to one of the two lists; aeCore.g[1187] below
                         // does the same with the OR2 prefix instead of "» " + AND.
@@ -247,11 +247,11 @@ namespace PririTia.belveVia
                         {
                             // With no selection the method returns and nothing is removed or
                             // refreshed.
-                            if (Ae2bJ == null) return;
+                            if (highlightedDimensionFilters == null) return;
 
                             // The selection is copied into a new list before removal, so the
                             // removal does not read from the live selection.
-                            List<string> targets = Ae2bJ.ToList();
+                            List<string> targets = highlightedDimensionFilters.ToList();
                             await AejZY.RemoveItemAsync(targets);
                             List<string> items = await GetDimensionFilters();
                             if (items != null)
@@ -267,11 +267,11 @@ namespace PririTia.belveVia
                         }
                         else if ((string)tag == aeCore.g[1189]) //remove inds
                         {
-                            if (Ae5b6x == null) return;
+                            if (highlightedMetricFilters == null) return;
 
                             // Same removal flow as for reports, applied to the indicator selection
                             // and list.
-                            List<string> targets = Ae5b6x.ToList();
+                            List<string> targets = highlightedMetricFilters.ToList();
                             await AeJZ8w.RemoveItemAsync(targets);
                             List<string> items = await GetMetricFilters();
                             if (items != null)

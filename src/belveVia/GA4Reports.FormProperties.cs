@@ -54,7 +54,7 @@ namespace PririTia.belveVia
         {
             if (cts.IsCancellationRequested) return null;
 
-            this.Aey9wk.Clear();
+            this.gaAccounts.Clear();
             this.AeY2zv.Clear();
             if (!String.IsNullOrEmpty(this.AeQVZ9y))
             {
@@ -66,14 +66,14 @@ namespace PririTia.belveVia
 
                         // Display text is name then id, e.g. "Shop 123" for id "123" and name
                         // "Shop".
-                        this.Aey9wk.Add(new(account.Id, account.Name + " " + account.Id));
+                        this.gaAccounts.Add(new(account.Id, account.Name + " " + account.Id));
                     }
                 }
                 else this.Ae5y6kz = err;
             }
             return null;
         }
-        public string Aexk8w
+        public string selectedGaAccount
         {
             get
             {
@@ -84,7 +84,7 @@ namespace PririTia.belveVia
                 if (Ae5jWx != value)
                 {
                     Ae5jWx = value;
-                    OnPropertyChanged("Aexk8w");
+                    OnPropertyChanged("selectedGaAccount");
                 }
             }
         }
@@ -111,7 +111,7 @@ namespace PririTia.belveVia
             }
         }
 
-        public string Ae0jgG
+        public string selectedGaProperty
         {
             get { return Ae9jXV; }
             set
@@ -119,7 +119,7 @@ namespace PririTia.belveVia
                 if (Ae9jXV != value)
                 {
                     Ae9jXV = value;
-                    this.OnPropertyChanged("Ae0jgG");
+                    this.OnPropertyChanged("selectedGaProperty");
                 }
             }
         }
@@ -151,13 +151,13 @@ namespace PririTia.belveVia
             }
         }
 
-        public string[] AeyX
+        public string[] highlightedCalculatedMetrics
         {
             get { return Ae0kv; }
             set
             {
                 Ae0kv = value;
-                this.OnPropertyChanged("AeyX");
+                this.OnPropertyChanged("highlightedCalculatedMetrics");
             }
         }
         /// <summary>
@@ -222,7 +222,7 @@ namespace PririTia.belveVia
             }
         }
 
-        public string Aeg9b
+        public string selectedDatePreset
         {
             get { return Ae6bG; }
             set
@@ -230,7 +230,7 @@ namespace PririTia.belveVia
                 if (Ae6bG != value)
                 {
                     Ae6bG = value;
-                    this.OnPropertyChanged("Aeg9b");
+                    this.OnPropertyChanged("selectedDatePreset");
                 }
             }
         }
@@ -258,7 +258,7 @@ namespace PririTia.belveVia
         /// Picking a date records the matching choice in Ae9y2jY. IsBusy suppresses this so loading
         /// saved values does not overwrite the stored choice.
         /// </summary>
-        public DateTime? AeQ2gG
+        public DateTime? startDate
         {
             get { return Ae0q0vb; }
             set
@@ -266,7 +266,7 @@ namespace PririTia.belveVia
                 if (Ae0q0vb != value)
                 {
                     Ae0q0vb = value;
-                    this.OnPropertyChanged("AeQ2gG");
+                    this.OnPropertyChanged("startDate");
                     if (!IsBusy) Ae9y2jY = aeCore.g[99];
                 }
             }
@@ -276,47 +276,47 @@ namespace PririTia.belveVia
         /// No equality check: every assignment raises the notification, and a non-empty value
         /// re-selects its choice even if unchanged.
         /// </summary>
-        public string Aeyv
+        public string startOf
         {
             get { return Aek1y; }
             set
             {
                 Aek1y = value;
-                this.OnPropertyChanged("Aeyv");
+                this.OnPropertyChanged("startOf");
                 if (!IsBusy && !String.IsNullOrEmpty(value)) Ae9y2jY = aeCore.g[100];
             }
         }
 
-        public string Aexwb
+        public string startValue
         {
             get { return AexJV; }
             set
             {
                 AexJV = value;
-                this.OnPropertyChanged("Aexwb");
+                this.OnPropertyChanged("startValue");
                 if (!IsBusy && !String.IsNullOrEmpty(value)) Ae9y2jY = aeCore.g[101];
             }
         }
 
-        public string Ae7qKK
+        public string durationCount
         {
             get { return Ae9qzY; }
             set
             {
                 Ae9qzY = value;
-                this.OnPropertyChanged("Ae7qKK");
+                this.OnPropertyChanged("durationCount");
                 // Editing this field turns AeQQ6q on, which may clear AeQW9b.
                 if (!IsBusy && !String.IsNullOrEmpty(value)) AeQQ6q = true;
             }
         }
 
-        public string AeVV
+        public string durationUnit
         {
             get { return Aexx; }
             set
             {
                 Aexx = value;
-                this.OnPropertyChanged("AeVV");
+                this.OnPropertyChanged("durationUnit");
                 if (!IsBusy && !String.IsNullOrEmpty(value)) AeQQ6q = true;
             }
         }
@@ -333,38 +333,38 @@ namespace PririTia.belveVia
             }
         }
 
-        public DateTime? AejY2q
+        public DateTime? endDate
         {
             get { return Ae7jZG; }
             set
             {
                 Ae7jZG = value;
-                this.OnPropertyChanged("AejY2q");
+                this.OnPropertyChanged("endDate");
                 if (!IsBusy) AeWwK = aeCore.g[117];
             }
         }
-        public string Ae8q6qx
+        public string endOf
         {
             get { return Aew4w; }
             set
             {
                 Aew4w = value;
-                this.OnPropertyChanged("Ae8q6qx");
+                this.OnPropertyChanged("endOf");
                 if (!IsBusy && !String.IsNullOrEmpty(value)) AeWwK = aeCore.g[118];
             }
         }
-        public string Ae2k1w6j
+        public string endValue
         {
             get { return Aek4qb; }
             set
             {
                 Aek4qb = value;
-                this.OnPropertyChanged("Ae2k1w6j");
+                this.OnPropertyChanged("endValue");
                 if (!IsBusy && !String.IsNullOrEmpty(value)) AeWwK = aeCore.g[119];
             }
         }
 
-        public bool Ae7xxJ
+        public bool isLoggingIn
         {
             get { return AeJwQ; }
             set
@@ -372,11 +372,11 @@ namespace PririTia.belveVia
                 if (value != AeJwQ)
                 {
                     AeJwQ = value;
-                    this.OnPropertyChanged("Ae7xxJ");
+                    this.OnPropertyChanged("isLoggingIn");
                 }
             }
         }
-        private string AeYJ
+        private string loginStepOneColor
         {
             get { return Aek9x; }
             set
@@ -384,11 +384,11 @@ namespace PririTia.belveVia
                 if (value != Aek9x)
                 {
                     Aek9x = value;
-                    this.OnPropertyChanged("AeYJ");
+                    this.OnPropertyChanged("loginStepOneColor");
                 }
             }
         }
-        private string Ae4y
+        private string loginUrl
         {
             get { return Ae3x; }
             set
@@ -396,11 +396,11 @@ namespace PririTia.belveVia
                 if (value != Ae3x)
                 {
                     Ae3x = value;
-                    this.OnPropertyChanged("Ae4y");
+                    this.OnPropertyChanged("loginUrl");
                 }
             }
         }
-        private string AeB
+        private string loginStepTwoColor
         {
             get { return Aej; }
             set
@@ -408,7 +408,7 @@ namespace PririTia.belveVia
                 if (value != Aej)
                 {
                     Aej = value;
-                    this.OnPropertyChanged("AeB");
+                    this.OnPropertyChanged("loginStepTwoColor");
                 }
             }
         }
@@ -424,7 +424,7 @@ namespace PririTia.belveVia
                 }
             }
         }
-        private bool AeVj
+        private bool loginUrlEnabled
         {
             get { return AeX2z; }
             set
@@ -432,12 +432,12 @@ namespace PririTia.belveVia
                 if (value != AeX2z)
                 {
                     AeX2z = value;
-                    this.OnPropertyChanged("AeVj");
+                    this.OnPropertyChanged("loginUrlEnabled");
                 }
             }
         }
 
-        private bool AevQ
+        private bool referenceNameEnabled
         {
             get { return Ae2jg; }
             set
@@ -445,14 +445,14 @@ namespace PririTia.belveVia
                 if (value != Ae2jg)
                 {
                     Ae2jg = value;
-                    this.OnPropertyChanged("AevQ");
+                    this.OnPropertyChanged("referenceNameEnabled");
                 }
             }
         }
 
         /// <summary>
         /// Builds a one-entry result keyed by g[392]. Ae5jkZ is shared and cleared on every call,
-        /// so a caller holding an earlier result sees it change. Ae7xxJ is true only while the
+        /// so a caller holding an earlier result sees it change. isLoggingIn is true only while the
         /// sign-in call runs and is reset on every exit path after the settings check.
         /// </summary>
         private async Task<Dictionary<string, string>> AeXXx(string accountName, string loginHint, CancellationTokenSource cts)
@@ -465,7 +465,7 @@ namespace PririTia.belveVia
             if (!settings.ContainsKey(aeCore.g[391]) || !settings.ContainsKey(aeCore.g[384]))
             {
                 Ae5jkZ.Add(aeCore.g[392], aeCore.g[980]);
-                this.Ae7xxJ = false;
+                this.isLoggingIn = false;
                 return Ae5jkZ;
             }
             // Strips the default-account marker so only the bare name is passed on.
@@ -479,7 +479,7 @@ namespace PririTia.belveVia
 
             try
             {
-                Ae7xxJ = true;
+                isLoggingIn = true;
                 await this.AuthorizeAsync(settings, accountName, loginHint, cts);
 
             }
@@ -494,7 +494,7 @@ namespace PririTia.belveVia
             {
                 Ae5jkZ.Add(aeCore.g[392], aeCore.g[0]);
             }
-            this.Ae7xxJ = false;
+            this.isLoggingIn = false;
             return Ae5jkZ;
         }
 
@@ -541,46 +541,46 @@ namespace PririTia.belveVia
         /// Like the other date setters, a change outside IsBusy records which kind of value was
         /// chosen in Ae6x6qx.
         /// </summary>
-        public DateTime Ae3k3q
+        public DateTime compareStartDate
         {
             get { return AeQ6w; }
             set
             {
                 AeQ6w = value;
-                this.OnPropertyChanged("Ae3k3q");
+                this.OnPropertyChanged("compareStartDate");
                 if (!IsBusy) Ae6x6qx = aeCore.g[272];
             }
         }
 
-        public string Ae2bW
+        public string compareStartValue
         {
             get { return AeXG; }
             set
             {
                 AeXG = value;
-                this.OnPropertyChanged("Ae2bW");
+                this.OnPropertyChanged("compareStartValue");
                 if (!IsBusy) Ae6x6qx = aeCore.g[83];
             }
         }
 
-        public DateTime AeW6k
+        public DateTime compareEndDate
         {
             get { return Aev7z; }
             set
             {
                 Aev7z = value;
-                this.OnPropertyChanged("AeW6k");
+                this.OnPropertyChanged("compareEndDate");
                 if (!IsBusy) AeKz1y = aeCore.g[272];
             }
         }
 
-        public string Ae1qzJ
+        public string compareEndValue
         {
             get { return AeYq; }
             set
             {
                 AeYq = value;
-                this.OnPropertyChanged("Ae1qzJ");
+                this.OnPropertyChanged("compareEndValue");
                 if (!IsBusy) AeKz1y = aeCore.g[83];
             }
         }
@@ -590,7 +590,7 @@ namespace PririTia.belveVia
         /// before looking up the field. The list offered next depends on the field's type; an
         /// unknown id or null leaves the list untouched.
         /// </summary>
-        public string Aey0y
+        public string selectedFilterField
         {
             get { return AekW; }
             set
@@ -598,7 +598,7 @@ namespace PririTia.belveVia
                 if (AekW != value)
                 {
                     AekW = value;
-                    this.OnPropertyChanged("Aey0y");
+                    this.OnPropertyChanged("selectedFilterField");
 
                     if (value != null)
                     {
@@ -608,13 +608,13 @@ namespace PririTia.belveVia
                             MetadataField selectedField = Connector.Metadata[fieldId];
                             if (selectedField.Type == aeCore.g[580])
                             {
-                                this.AeJQg.Clear();
-                                foreach (string key in this.Ae8b0qg.Keys) this.AeJQg.Add(key);
+                                this.filterCriteria.Clear();
+                                foreach (string key in this.Ae8b0qg.Keys) this.filterCriteria.Add(key);
                             }
                             else
                             {
-                                this.AeJQg.Clear();
-                                foreach (string key in this.AeWyy.Keys) this.AeJQg.Add(key);
+                                this.filterCriteria.Clear();
+                                foreach (string key in this.AeWyy.Keys) this.filterCriteria.Add(key);
                             }
                         }
                     }
@@ -640,7 +640,7 @@ namespace PririTia.belveVia
             AeK = args.ItemData;
         }
 
-        public string[] Ae4jv { get; set; }
+        public string[] highlightedDimensions { get; set; }
 
         private void OnMetricSelect(SelectEventArgs<AeqxJZ> args)
         {
@@ -652,7 +652,7 @@ namespace PririTia.belveVia
         /// Toggling rebuilds the field lists and forces a re-render so custom fields appear or
         /// disappear at once.
         /// </summary>
-        public bool AeVx
+        public bool includeCalculatedMetrics
         {
             get { return Ae0x5q; }
             set
@@ -660,14 +660,14 @@ namespace PririTia.belveVia
                 if (Ae0x5q != value)
                 {
                     Ae0x5q = value;
-                    this.OnPropertyChanged("AeVx");
+                    this.OnPropertyChanged("includeCalculatedMetrics");
                     this.RebuildFieldChoices();
                     this.StateHasChanged();
                 }
             }
         }
 
-        public string[] Ae4wz { get; set; }
+        public string[] highlightedMetrics { get; set; }
 
         /// <summary>
         /// The combined list holds the first set then the second, in that order; both are fetched
@@ -707,14 +707,14 @@ namespace PririTia.belveVia
 
         /// <summary>
         /// Rebuilds the three field lists from Connector.Metadata. The SortedDictionary gives
-        /// alphabetical order by key; AeJvq receives every field, the other two lists split it by
+        /// alphabetical order by key; filterFields receives every field, the other two lists split it by
         /// type.
         /// </summary>
         private void RebuildFieldChoices()
         {
-            this.AeG9y.Clear();
-            this.Aeqb0k.Clear();
-            this.AeJvq.Clear();
+            this.dimensionChoices.Clear();
+            this.metricChoices.Clear();
+            this.filterFields.Clear();
             SortedDictionary<string, MetadataField> sortedFields = new SortedDictionary<string, MetadataField>();
             foreach (MetadataField item in Connector.Metadata.Values)
             {
@@ -736,9 +736,9 @@ namespace PririTia.belveVia
                     sortedFields.Add(item.Category + item.DisplayName, item);
                 }
             }
-            // Custom calculated fields are added only when AeVx is on, and a key already present
+            // Custom calculated fields are added only when includeCalculatedMetrics is on, and a key already present
             // is kept rather than replaced.
-            if (AeVx)
+            if (includeCalculatedMetrics)
             {
                 foreach (string key in Connector.Mappings.Keys)
                 {
@@ -762,17 +762,17 @@ namespace PririTia.belveVia
                 string warning = this.Ae5q5zb9x(item.ApiName);
                 if (item.Type == aeCore.g[580])
                 {
-                    this.AeG9y.Add(new AeqxJZ(item.ApiName, item.DisplayName + warning, item.Category));
+                    this.dimensionChoices.Add(new AeqxJZ(item.ApiName, item.DisplayName + warning, item.Category));
                 }
                 else
                 {
-                    this.Aeqb0k.Add(new AeqxJZ(item.ApiName, item.DisplayName + warning, item.Category));
+                    this.metricChoices.Add(new AeqxJZ(item.ApiName, item.DisplayName + warning, item.Category));
                 }
-                this.AeJvq.Add(new AeqxJZ(item.ApiName, item.DisplayName + warning, item.Category));
+                this.filterFields.Add(new AeqxJZ(item.ApiName, item.DisplayName + warning, item.Category));
             }
         }
 
-        public string AeQx7v
+        public string calculatedMetricFormula
         {
             get { return Aeq1zK; }
             set
@@ -780,15 +780,15 @@ namespace PririTia.belveVia
                 if (Aeq1zK != value)
                 {
                     Aeq1zK = value;
-                    this.OnPropertyChanged("AeQx7v");
+                    this.OnPropertyChanged("calculatedMetricFormula");
                 }
             }
         }
         /// <summary>
-        /// Every change is appended to AeQx7v, so setting "a" then "b" makes AeQx7v end with "ab";
+        /// Every change is appended to calculatedMetricFormula, so setting "a" then "b" makes calculatedMetricFormula end with "ab";
         /// reassigning the same value adds nothing.
         /// </summary>
-        public string AeQq
+        public string lookupFieldName
         {
             get { return AeG; }
             set
@@ -796,13 +796,13 @@ namespace PririTia.belveVia
                 if (AeG != value)
                 {
                     AeG = value;
-                    this.OnPropertyChanged("AeQq");
-                    AeQx7v += value;
+                    this.OnPropertyChanged("lookupFieldName");
+                    calculatedMetricFormula += value;
                 }
             }
         }
 
-        public string Ae5j0qV
+        public string calculatedMetricName
         {
             get { return AeQ2wq; }
             set
@@ -810,28 +810,28 @@ namespace PririTia.belveVia
                 if (AeQ2wq != value)
                 {
                     AeQ2wq = value;
-                    this.OnPropertyChanged("Ae5j0qV");
+                    this.OnPropertyChanged("calculatedMetricName");
                 }
             }
         }
 
-        public string[] Ae5b6x
+        public string[] highlightedMetricFilters
         {
             get { return AeXy; }
             set
             {
                 AeXy = value;
-                this.OnPropertyChanged("Ae5b6x");
+                this.OnPropertyChanged("highlightedMetricFilters");
             }
         }
 
-        public string[] Ae2bJ
+        public string[] highlightedDimensionFilters
         {
             get { return Aexb; }
             set
             {
                 Aexb = value;
-                this.OnPropertyChanged("Ae2bJ");
+                this.OnPropertyChanged("highlightedDimensionFilters");
             }
         }
 
@@ -845,17 +845,17 @@ namespace PririTia.belveVia
             }
         }
 
-        public string[] Ae8q3yv
+        public string[] highlightedSortRules
         {
             get { return AeQxj; }
             set
             {
                 AeQxj = value;
-                this.OnPropertyChanged("Ae8q3yv");
+                this.OnPropertyChanged("highlightedSortRules");
             }
         }
 
-        public string AeKqx
+        public string maxRows
         {
             get { return AexxQ; }
             set
@@ -863,7 +863,7 @@ namespace PririTia.belveVia
                 if (AexxQ != value)
                 {
                     AexxQ = value;
-                    this.OnPropertyChanged("AeKqx");
+                    this.OnPropertyChanged("maxRows");
                 }
             }
         }
@@ -879,7 +879,7 @@ namespace PririTia.belveVia
                 }
             }
         }
-        public string Ae7bky
+        public string dateOutputFormat
         {
             get { return AevXy; }
             set
@@ -887,11 +887,11 @@ namespace PririTia.belveVia
                 if (AevXy != value)
                 {
                     AevXy = value;
-                    this.OnPropertyChanged("Ae7bky");
+                    this.OnPropertyChanged("dateOutputFormat");
                 }
             }
         }
-        public string Aeyjw
+        public string timeMetricUnit
         {
             get { return Aeb5zq; }
             set
@@ -899,11 +899,11 @@ namespace PririTia.belveVia
                 if (Aeb5zq != value)
                 {
                     Aeb5zq = value;
-                    this.OnPropertyChanged("Aeyjw");
+                    this.OnPropertyChanged("timeMetricUnit");
                 }
             }
         }
-        public string AexQK
+        public string annotationsMode
         {
             get { return AeJx1w; }
             set
@@ -911,7 +911,7 @@ namespace PririTia.belveVia
                 if (AeJx1w != value)
                 {
                     AeJx1w = value;
-                    this.OnPropertyChanged("AexQK");
+                    this.OnPropertyChanged("annotationsMode");
                 }
             }
         }

@@ -428,14 +428,14 @@ namespace PririTia.belveVia
                     // These display settings are reset for every report load. Only the view, value
                     // and order options come from the branches above, and the rest are fixed
                     // values.
-                    AekQ2q = 1;
+                    dateTabIndex = 1;
                     AeQW9b = false;
                     AeQQ6q = true;
-                    Ae7qKK = viewOption;
-                    AeVV = valueOption;
+                    durationCount = viewOption;
+                    durationUnit = valueOption;
                     AeJKB = true;
                     AeWwK = aeCore.g[118];
-                    Ae8q6qx = orderOption;
+                    endOf = orderOption;
 
                     // set facet filter selection
 
@@ -516,7 +516,7 @@ namespace PririTia.belveVia
                     await CheckCompatibilityAsync(reportScope.Ae5j2z8g8j);
 
                     // This setting is reached only when the summary finishes without throwing.
-                    AeY9x7v = [2];
+                    expandedIndices = [2];
                 }
                 catch (Exception ex)
                 {

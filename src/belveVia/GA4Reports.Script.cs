@@ -122,9 +122,9 @@ namespace PririTia.belveVia
                     if (AegZ1x == report.Id)
                     {
                         Aeqz8zX = group.Id;
-                        Aexk8w = Aeqz8zX;
+                        selectedGaAccount = Aeqz8zX;
                         Aej0yk();
-                        Ae0jgG = AegZ1x;
+                        selectedGaProperty = AegZ1x;
                         found = true;
                         break;
                     }
@@ -208,7 +208,7 @@ namespace PririTia.belveVia
                     AeQ5b2y.Add(item);
                     // The shared selection list gets each item at most once, even when the script
                     // repeats a field.
-                    if (!AeG9y.Contains(item)) AeG9y.Add(item);
+                    if (!dimensionChoices.Contains(item)) dimensionChoices.Add(item);
                 }
             }
             AeX3zv.Clear();
@@ -263,12 +263,12 @@ namespace PririTia.belveVia
                 {
                     AeX3zv.Add(item);
                     AeQ5b2y.Add(item);
-                    if (!Aeqb0k.Contains(item)) Aeqb0k.Add(item);
+                    if (!metricChoices.Contains(item)) metricChoices.Add(item);
                 }
                 // Any channel grouping among the dimensions turns on the channel grouping option
                 // for the whole report.
                 if (channelGroupingUsed) // channel grouping was used
-                { AeVx = true; }
+                { includeCalculatedMetrics = true; }
                 RebuildFieldChoices();
             }
             string activityMetric = GetConfigSetting(aeCore.g[464]); // Activity metric
@@ -276,32 +276,32 @@ namespace PririTia.belveVia
             {
                 // A value of 0 selects activity-metric mode and 1 selects date mode; the two are
                 // exclusive, so dates are read only when no activity metric is set.
-                AekQ2q = 0;
-                foreach (var s in Aej8g7k)
+                dateTabIndex = 0;
+                foreach (var s in datePresets)
 
                     if ((activityMetric == s.ToUpper().Replace(' ', '_') || activityMetric == s))
                     {
-                        Aeg9b = s;  // set the radio button for display purpose
+                        selectedDatePreset = s;  // set the radio button for display purpose
                         break;
                     }
             }
             else
             {
-                AekQ2q = 1;
+                dateTabIndex = 1;
                 if (!string.IsNullOrEmpty(GetConfigSetting(aeCore.g[99])))
                 {
                     AeQW9b = true;
                     Ae9y2jY = aeCore.g[99];
                     DateTime dateTime = GetConfigDate(aeCore.g[99]);
-                    AeQ2gG = dateTime;
+                    startDate = dateTime;
                 }
                 if (!string.IsNullOrEmpty(GetConfigSetting(aeCore.g[100])))
                 {
                     AeQW9b = true;
                     Ae9y2jY = aeCore.g[100];
                     var dateRange = GetConfigSetting(aeCore.g[100]);
-                    if (Aejvz.Contains(dateRange))
-                        Aeyv = dateRange;
+                    if (startOfOptions.Contains(dateRange))
+                        startOf = dateRange;
                 }
                 // The second date key is only a fallback, used when the first is empty.
                 string dateValue = GetConfigSetting(aeCore.g[101]);
@@ -310,31 +310,31 @@ namespace PririTia.belveVia
                 {
                     AeQW9b = true;
                     Ae9y2jY = aeCore.g[101];
-                    Aexwb = dateValue;
+                    startValue = dateValue;
                 }
                 // The comparison range is kept only when it is one of the allowed values.
                 if (!string.IsNullOrEmpty(GetConfigSetting(aeCore.g[124])))
                 {
                     AeQQ6q = true;
-                    Ae7qKK = GetConfigSetting(aeCore.g[124]);
+                    durationCount = GetConfigSetting(aeCore.g[124]);
                     var compareRange = GetConfigSetting(aeCore.g[125]);
-                    if (AejQW.Contains(compareRange))
-                        AeVV = compareRange;
+                    if (durationUnits.Contains(compareRange))
+                        durationUnit = compareRange;
                 }
                 if (!string.IsNullOrEmpty(GetConfigSetting(aeCore.g[117])))
                 {
                     AeJKB = true;
                     AeWwK = aeCore.g[117];
                     DateTime dateTime = GetConfigDate(aeCore.g[117]);
-                    AejY2q = dateTime;
+                    endDate = dateTime;
                 }
                 if (!string.IsNullOrEmpty(GetConfigSetting(aeCore.g[118])))
                 {
                     AeJKB = true;
                     AeWwK = aeCore.g[118];
                     var dateRange2 = GetConfigSetting(aeCore.g[118]);
-                    if (Ae1xK9q.Contains(dateRange2))
-                        Ae8q6qx = dateRange2;
+                    if (endOfOptions.Contains(dateRange2))
+                        endOf = dateRange2;
                 }
                 string dateValue2 = GetConfigSetting(aeCore.g[119]);
                 if (string.IsNullOrEmpty(dateValue2)) dateValue2 = GetConfigSetting(aeCore.g[120]);
@@ -342,7 +342,7 @@ namespace PririTia.belveVia
                 {
                     AeJKB = true;
                     AeWwK = aeCore.g[119];
-                    Ae2k1w6j = dateValue2;
+                    endValue = dateValue2;
                 }
             }
             // The sampling modes are checked in order, and only the first flag present applies;
@@ -385,22 +385,22 @@ namespace PririTia.belveVia
                 if (AebJg(aeCore.g[505]))
                 {
                     Ae6x6qx = aeCore.g[272];
-                    Ae3k3q = GetConfigDate(aeCore.g[505]);
+                    compareStartDate = GetConfigDate(aeCore.g[505]);
                 }
                 if (AebJg(aeCore.g[506]))
                 {
                     Ae6x6qx = aeCore.g[83];
-                    Ae2bW = GetConfigSetting(aeCore.g[506]);
+                    compareStartValue = GetConfigSetting(aeCore.g[506]);
                 }
                 if (AebJg(aeCore.g[507]))
                 {
                     AeKz1y = aeCore.g[272];
-                    AeW6k = GetConfigDate(aeCore.g[507]);
+                    compareEndDate = GetConfigDate(aeCore.g[507]);
                 }
                 if (AebJg(aeCore.g[508]))
                 {
                     AeKz1y = aeCore.g[83];
-                    Ae1qzJ = GetConfigSetting(aeCore.g[508]);
+                    compareEndValue = GetConfigSetting(aeCore.g[508]);
                 }
             }
 
@@ -485,10 +485,10 @@ namespace PririTia.belveVia
                 }
                 AevZY.Add(s);
             }
-            AeKqx = GetConfigSetting(aeCore.g[460]);
-            if (AeyGX(aeCore.g[461])) Ae7bky = aeCore.g[1003];
-            if (AeyGX(aeCore.g[462])) Aeyjw = aeCore.g[126];
-            if (AeyGX(aeCore.g[463])) AexQK = aeCore.g[1004];
+            maxRows = GetConfigSetting(aeCore.g[460]);
+            if (AeyGX(aeCore.g[461])) dateOutputFormat = aeCore.g[1003];
+            if (AeyGX(aeCore.g[462])) timeMetricUnit = aeCore.g[126];
+            if (AeyGX(aeCore.g[463])) annotationsMode = aeCore.g[1004];
             // The loaded script is cleared once the form is filled, so the next build starts from
             // the user's choices.
             Ae8qXVG.Clear();
@@ -510,10 +510,10 @@ namespace PririTia.belveVia
             else
                 Ae8qXVG.Add(aeCore.g[1006]);
             // Select Account or Accounts to Query:
-            if (!string.IsNullOrEmpty(Ae8gQx))
+            if (!string.IsNullOrEmpty(loginAccountValue))
             {
                 Ae8qXVG.Add(aeCore.g[967]);
-                Ae8qXVG.Add(aeCore.g[968] + Ae8gQx);
+                Ae8qXVG.Add(aeCore.g[968] + loginAccountValue);
             }
             else if (!string.IsNullOrEmpty(AeQVZ9y))
                 Ae8qXVG.Add(aeCore.g[968]+ AeQVZ9y);
@@ -635,50 +635,50 @@ namespace PririTia.belveVia
             // Activity mode counts as two dates at once; in date mode the start, comparison and
             // end choices each add one.
             int jCalendarCount = 0; // make sure at least 2 calendar dates are present
-            if (AekQ2q == 0)
+            if (dateTabIndex == 0)
             {
-                var activityMetric = Aeg9b;
+                var activityMetric = selectedDatePreset;
                 Ae8qXVG.Add(aeCore.g[1015] + activityMetric.ToUpper().Replace(' ', '_'));
                 jCalendarCount = 2;
             }
             else
             {
                 if (AeQW9b)
-                    if (Ae9y2jY == aeCore.g[99] && AeQ2gG is DateTime)
+                    if (Ae9y2jY == aeCore.g[99] && startDate is DateTime)
                     {
-                        Ae8qXVG.Add(aeCore.g[1016] + AeQ2gG.Value.ToString("yyyy-MM-dd"));
+                        Ae8qXVG.Add(aeCore.g[1016] + startDate.Value.ToString("yyyy-MM-dd"));
                         jCalendarCount++;
                     }
                     else if (Ae9y2jY == aeCore.g[100])
                     {
-                        Ae8qXVG.Add(aeCore.g[1017] + Aeyv);
+                        Ae8qXVG.Add(aeCore.g[1017] + startOf);
                         jCalendarCount++;
                     }
                     else if (Ae9y2jY == aeCore.g[101])
                     {
-                        Ae8qXVG.Add(aeCore.g[1018] + Aexwb);
+                        Ae8qXVG.Add(aeCore.g[1018] + startValue);
                         jCalendarCount++;
                     }
                 if (AeQQ6q)
                 {
-                    Ae8qXVG.Add(aeCore.g[1019] + Ae7qKK);
-                    Ae8qXVG.Add(aeCore.g[1020] + AeVV);
+                    Ae8qXVG.Add(aeCore.g[1019] + durationCount);
+                    Ae8qXVG.Add(aeCore.g[1020] + durationUnit);
                     jCalendarCount++;
                 }
                 if (AeJKB)
-                    if (AeWwK == aeCore.g[117] && AejY2q is DateTime)
+                    if (AeWwK == aeCore.g[117] && endDate is DateTime)
                     {
-                        Ae8qXVG.Add(aeCore.g[1021] + AejY2q.Value.ToString("yyyy-MM-dd"));
+                        Ae8qXVG.Add(aeCore.g[1021] + endDate.Value.ToString("yyyy-MM-dd"));
                         jCalendarCount++;
                     }
                     else if (AeWwK == aeCore.g[118])
                     {
-                        Ae8qXVG.Add(aeCore.g[1022] + Ae8q6qx);
+                        Ae8qXVG.Add(aeCore.g[1022] + endOf);
                         jCalendarCount++;
                     }
                     else if (AeWwK == aeCore.g[119])
                     {
-                        Ae8qXVG.Add(aeCore.g[1023] + Ae2k1w6j);
+                        Ae8qXVG.Add(aeCore.g[1023] + endValue);
                         jCalendarCount++;
                     }
             }
@@ -695,10 +695,10 @@ namespace PririTia.belveVia
                 else if (Aeb8kb == aeCore.g[1000])
                 {
                     Ae8qXVG.Add(aeCore.g[1028]);
-                    if (Ae6x6qx == aeCore.g[272]) Ae8qXVG.Add(aeCore.g[1029] + Ae3k3q.ToString("yyyy-MM-dd"));
-                    else if (Ae6x6qx == aeCore.g[83]) Ae8qXVG.Add(aeCore.g[1030] + Ae2bW);
-                    if (AeKz1y == aeCore.g[272]) Ae8qXVG.Add(aeCore.g[1031] + AeW6k.ToString("yyyy-MM-dd"));
-                    else if (AeKz1y == aeCore.g[83]) Ae8qXVG.Add(aeCore.g[1032] + Ae1qzJ);
+                    if (Ae6x6qx == aeCore.g[272]) Ae8qXVG.Add(aeCore.g[1029] + compareStartDate.ToString("yyyy-MM-dd"));
+                    else if (Ae6x6qx == aeCore.g[83]) Ae8qXVG.Add(aeCore.g[1030] + compareStartValue);
+                    if (AeKz1y == aeCore.g[272]) Ae8qXVG.Add(aeCore.g[1031] + compareEndDate.ToString("yyyy-MM-dd"));
+                    else if (AeKz1y == aeCore.g[83]) Ae8qXVG.Add(aeCore.g[1032] + compareEndValue);
                 }
                 if (AeQxB) Ae8qXVG.Add(aeCore.g[1033]);
                 if (AeV6k) Ae8qXVG.Add(aeCore.g[1034]);
@@ -726,19 +726,19 @@ namespace PririTia.belveVia
             foreach (var s in filterMetrics)
                 Ae8qXVG.Add(aeCore.g[1037] + s);
             // The limit is written only when it is set and not equal to its default.
-            if (!string.IsNullOrEmpty(AeKqx) && AeKqx != aeCore.g[258]) Ae8qXVG.Add(aeCore.g[1038] + AeKqx);
-            if (Ae7bky != aeCore.g[1039])
+            if (!string.IsNullOrEmpty(maxRows) && maxRows != aeCore.g[258]) Ae8qXVG.Add(aeCore.g[1038] + maxRows);
+            if (dateOutputFormat != aeCore.g[1039])
                 Ae8qXVG.Add(aeCore.g[1040]);
-            if (Aeyjw != aeCore.g[1041])
+            if (timeMetricUnit != aeCore.g[1041])
                 Ae8qXVG.Add(aeCore.g[1042]);
-            if (AexQK != aeCore.g[1043])
+            if (annotationsMode != aeCore.g[1043])
                 Ae8qXVG.Add(aeCore.g[1044]);
             // The closing line is always last, so it goes in only after every check has passed.
             Ae8qXVG.Add(aeCore.g[1045]);
             return true;
         }
 
-        public string AeQXK5j
+        public string statusStyle
         {
             get
             {
@@ -805,7 +805,7 @@ namespace PririTia.belveVia
             }
         }
 
-        public string Ae8gQx
+        public string loginAccountValue
         {
             get
             {
@@ -816,7 +816,7 @@ namespace PririTia.belveVia
                 if (AewjW != value)
                 {
                     AewjW = value;
-                    OnPropertyChanged("Ae8gQx");
+                    OnPropertyChanged("loginAccountValue");
                 }
             }
         }

@@ -115,14 +115,14 @@ namespace PririTia.belveVia
 
 		private static string description = "Get data for selected report";
 		public string Description { get; set; } = description;
-		int[] IDs { get; set; } = new int[1];
+		int[] expandedIndices { get; set; } = new int[1];
 
 		/// <summary>
 		/// Each entry pairs a value with a second one, and consecutive entries share that second
 		/// value, grouping the range units. RequestDataRangeUnit defaults to the first entry's
 		/// value.
 		/// </summary>
-		List<AeqxJZ> MonthNames
+		List<AeqxJZ> presetReports
 		{ get; set; } = new List<AeqxJZ>
 		{
 			new AeqxJZ(aeCore.g[1046], aeCore.g[1047]),
@@ -176,7 +176,7 @@ namespace PririTia.belveVia
         public ObservableCollection<AeqxJZ> LastMonths { get; set; } = new ObservableCollection<AeqxJZ>();
 		bool Version_1_Initialize = false;
         public ObservableCollection<AeqxJZ> Prior { get; set; } = new ObservableCollection<AeqxJZ>();
-		public ObservableCollection<Item> IsReady { get; set; } = new ObservableCollection<Item>()
+		public ObservableCollection<Item> splitByOptions { get; set; } = new ObservableCollection<Item>()
 		{
 			new Item(aeCore.g[787], aeCore.g[1136]),
 			new Item(aeCore.g[511], aeCore.g[512]),
@@ -199,7 +199,7 @@ namespace PririTia.belveVia
 		bool bIsNumeric = false;
 		bool bIsGeneratingSQLCommandText = false;
 
-		public ObservableCollection<string> RequestDimensionMetricType { get; set; } = new ObservableCollection<string>()
+		public ObservableCollection<string> datePresets { get; set; } = new ObservableCollection<string>()
 		{
 			aeCore.g[103],
 			aeCore.g[104],
@@ -224,12 +224,12 @@ namespace PririTia.belveVia
 		/// Read once from the current culture when the component is created. A later culture change
 		/// does not update it.
 		/// </summary>
-		string ShortDatePattern
+		string dateTimePickerFormat
 		{ get; } = CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern;
 
 		DateTime? RequestStartDate { get; set; } = DateTime.Today;
 
-		public ObservableCollection<string> RequestEndDate { get; set; } = new ObservableCollection<string>()
+		public ObservableCollection<string> endOfOptions { get; set; } = new ObservableCollection<string>()
 		{
 			aeCore.g[103],
 			aeCore.g[104],
@@ -249,7 +249,7 @@ namespace PririTia.belveVia
 		private string? RequestEndDateName = null;
 		private string? FunctionRefName = aeCore.g[942];
 
-		public ObservableCollection<string> RequestDateRange { get; set; } = new ObservableCollection<string>()
+		public ObservableCollection<string> durationUnits { get; set; } = new ObservableCollection<string>()
 		{
 			aeCore.g[126],
 			aeCore.g[127],
@@ -261,7 +261,7 @@ namespace PririTia.belveVia
 
 		DateTime? RequestDateReference { get; set; } = DateTime.Today;
 
-		public ObservableCollection<string> RequestFilterFieldType { get; set; } = new ObservableCollection<string>()
+		public ObservableCollection<string> startOfOptions { get; set; } = new ObservableCollection<string>()
 		{
 			aeCore.g[103],
 			aeCore.g[104],
@@ -344,7 +344,7 @@ namespace PririTia.belveVia
         /// <summary>
         /// DMtype defaults to the first of these entries.
         /// </summary>
-        private string?[] DIMENSIONSMETRICS { get; set; } = new string?[] { aeCore.g[1191], aeCore.g[797], aeCore.g[1192] };
+        private string?[] sortTypes { get; set; } = new string?[] { aeCore.g[1191], aeCore.g[797], aeCore.g[1192] };
 		private string DMtype { get; set; } = aeCore.g[1191];
 
 		public ObservableCollection<string> GA4_MetricName_Dimension { get; set; } = new ObservableCollection<string>();
@@ -391,9 +391,9 @@ namespace PririTia.belveVia
 					string selectedItem = args.ItemData;
 					FilterFieldName = selectedItem;
 					connectorFolderName = selectedItem;
-					// Ae8gQx is cleared before AeJ8zq runs, so no earlier value is carried into
+					// loginAccountValue is cleared before AeJ8zq runs, so no earlier value is carried into
 					// the new selection.
-					Ae8gQx = null;
+					loginAccountValue = null;
 					// Only one leading '*' is removed from the filter field name.
 					// connectorFolderName keeps the selected text exactly as chosen, including the
 					// star.

@@ -20,11 +20,11 @@ namespace PririTia.belveVia
             {
                 string htmlTemplate = settings[aeCore.g[391]];
 
-                LaunchPage = aeCore.g[979];
-                IsRunningLocally = true;
-                LocalFileName = htmlTemplate.ToString();
-                LaunchButtonText = aeCore.g[754];
-                IsRootFile = false;
+                loginStepOneColor = aeCore.g[979];
+                loginUrlEnabled = true;
+                loginUrl = htmlTemplate.ToString();
+                loginStepTwoColor = aeCore.g[754];
+                referenceNameEnabled = false;
                 if (!string.IsNullOrEmpty(propertyIdFromQuery))
                 {
                     SelectedPropertyId = propertyIdFromQuery;
@@ -47,11 +47,11 @@ namespace PririTia.belveVia
                 if (parameters.ContainsKey(aeCore.g[392]))
                     return;
 
-                LaunchPage = aeCore.g[754];
-                IsRunningLocally = false;
-                LocalFileName = aeCore.g[983];
-                LaunchButtonText = aeCore.g[979];
-                IsRootFile = true;
+                loginStepOneColor = aeCore.g[754];
+                loginUrlEnabled = false;
+                loginUrl = aeCore.g[983];
+                loginStepTwoColor = aeCore.g[979];
+                referenceNameEnabled = true;
 
                 // A property id from the query wins over everything else. It and any given service
                 // account path are written into parameters. The method then returns without
@@ -176,7 +176,7 @@ namespace PririTia.belveVia
             // below starts.
             await Task.Delay(50);
 
-            if (AeG9y.Count == 0)
+            if (dimensionChoices.Count == 0)
             {
                 using var scope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j);
                 Connector.LoadedProperty = aeCore.g[258];
@@ -234,8 +234,8 @@ namespace PririTia.belveVia
                         await CheckCompatibilityAsync(itemScope.Ae5j2z8g8j);
                         await AexBq();
 
-                        if (Ae7y9z != null)
-                            await Ae7y9z.ClearAsync();
+                        if (dimensionDropDown != null)
+                            await dimensionDropDown.ClearAsync();
                     }
                 }
                 catch (System.Exception e)

@@ -212,9 +212,9 @@ namespace PririTia.belveVia
                 }
                 else if ((string)tag == aeCore.g[1199])
                 {   // remove the selected items
-                    if(Ae8q3yv is not null)
+                    if(highlightedSortRules is not null)
                     {
-                        var dtbItemList = Ae8q3yv.ToList<string>();
+                        var dtbItemList = highlightedSortRules.ToList<string>();
 
                         // All selected items are removed in one call before the reload.
                         await Ae1k2qg.RemoveItemAsync(dtbItemList);

@@ -53,7 +53,7 @@ namespace PririTia.belveVia
             {
                 using (CancellationScope scope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
                 {
-                    AeY9x7v = new int[1];
+                    expandedIndices = new int[1];
                     await LoadAccountsAsync();
 
                     if (Connector.Mappings.Count == 0)
@@ -75,15 +75,15 @@ namespace PririTia.belveVia
                         if (AeQVZ9y.StartsWith('*')) AeQVZ9y = AeQVZ9y.Substring(1);
                         await AeJ8zq(scope.Ae5j2z8g8j);
 
-                        if (Aey9wk.Count > 0)
+                        if (gaAccounts.Count > 0)
                         {
-                            Aeqz8zX = Aey9wk[0]?.Key;
-                            Aexk8w = Aeqz8zX;
+                            Aeqz8zX = gaAccounts[0]?.Key;
+                            selectedGaAccount = Aeqz8zX;
                             Aej0yk();
                             if (AeY2zv.Count > 0)
                             {
                                 AegZ1x = AeY2zv[0]?.Key;
-                                Ae0jgG = AegZ1x;
+                                selectedGaProperty = AegZ1x;
                             }
                         }
 

@@ -24,7 +24,7 @@ namespace PririTia.belveVia
         private string AebB2b;
 
         private List<string> Aew2xB = new List<string>();
-        private ObservableCollection<Item> Aey9wk = new ObservableCollection<Item>();
+        private ObservableCollection<Item> gaAccounts = new ObservableCollection<Item>();
         private ObservableCollection<Item> AeY2zv = new ObservableCollection<Item>();
 
         // The sign-in that Add and Refresh run: its result and its cancellation source.
@@ -32,22 +32,22 @@ namespace PririTia.belveVia
         private CancellationTokenSource AeQ1jjX;
 
         // Field choices, the chosen fields, the filter, sort and calculated-metric lines.
-        private ObservableCollection<AeqxJZ> AeG9y = new ObservableCollection<AeqxJZ>();
-        private ObservableCollection<AeqxJZ> Aeqb0k = new ObservableCollection<AeqxJZ>();
-        private ObservableCollection<AeqxJZ> AeJvq = new ObservableCollection<AeqxJZ>();
+        private ObservableCollection<AeqxJZ> dimensionChoices = new ObservableCollection<AeqxJZ>();
+        private ObservableCollection<AeqxJZ> metricChoices = new ObservableCollection<AeqxJZ>();
+        private ObservableCollection<AeqxJZ> filterFields = new ObservableCollection<AeqxJZ>();
         private ObservableCollection<AeqxJZ> AeQGB = new ObservableCollection<AeqxJZ>();
         private ObservableCollection<AeqxJZ> AeX3zv = new ObservableCollection<AeqxJZ>();
         private ObservableCollection<AeqxJZ> AeQ5b2y = new ObservableCollection<AeqxJZ>();
         private ObservableCollection<string> AejbV = new ObservableCollection<string>();
         private ObservableCollection<string> Ae4jbb = new ObservableCollection<string>();
         private ObservableCollection<string> Ae7jG8j = new ObservableCollection<string>();
-        private ObservableCollection<string> AeJQg = new ObservableCollection<string>();
+        private ObservableCollection<string> filterCriteria = new ObservableCollection<string>();
         private AeqxJZ AeK;
         private AeqxJZ AeQ2z;
         private string AeQ7bX9k;
         private string AeKby;
         private string Ae4qzvW = " (not compatible)";
-        private int AekQ2q;
+        private int dateTabIndex;
 
         // The filter criteria offered for a dimension or a metric, and the match type or
         // operation each puts into the filter line (GA4 Data API names).
@@ -75,8 +75,8 @@ namespace PririTia.belveVia
         private SfListBox<string[], string> AejZY;
         private SfListBox<string[], string> AeJZ8w;
         private SfListBox<string[], string> Ae1k2qg;
-        private SfDropDownList<string, AeqxJZ> Ae7y9z;
-        private SfDropDownList<string, AeqxJZ> AeQX2q;
+        private SfDropDownList<string, AeqxJZ> dimensionDropDown;
+        private SfDropDownList<string, AeqxJZ> metricDropDown;
 
         // Backing values of the form's properties.
         private string[] Ae0kv;

@@ -33,9 +33,9 @@ namespace PririTia.belveVia
                         {
                             // Returns inside the try still pass through finally, so IsBusy is
                             // reset on these early exits.
-                            if (Ae4jv == null)
+                            if (highlightedDimensions == null)
                                 return;
-                            List<string> aeIds = Ae4jv.ToList();
+                            List<string> aeIds = highlightedDimensions.ToList();
                             if (aeIds.Count == 0)
                                 return;
                             var aeCurrentItems = Ae5qVK.GetDataList();
@@ -70,11 +70,11 @@ namespace PririTia.belveVia
                         }
                         else if (tag.Equals(aeCore.g[1142]))
                         {
-                            // Same flow as the branch above, applied to the Ae4wz selection,
+                            // Same flow as the branch above, applied to the highlightedMetrics selection,
                             // Ae5jXb and AeX3zv.
-                            if (Ae4wz == null)
+                            if (highlightedMetrics == null)
                                 return;
-                            List<string> aeIds = Ae4wz.ToList();
+                            List<string> aeIds = highlightedMetrics.ToList();
                             if (aeIds.Count == 0)
                                 return;
                             var aeCurrentItems = Ae5jXb.GetDataList();
@@ -104,7 +104,7 @@ namespace PririTia.belveVia
                         else if (tag.Equals(aeCore.g[1143]))
                         {
                             // This branch only sets AeY9x7v and touches no list.
-                            AeY9x7v = new[] { 8 };
+                            expandedIndices = new[] { 8 };
                         }
                     }
                 }
@@ -130,7 +130,7 @@ namespace PririTia.belveVia
             await Task.Delay(50);
             // This block sits before the try, so an exception here leaves the method without
             // reaching the finally that clears IsBusy.
-            if (Aeqb0k.Count == 0)
+            if (metricChoices.Count == 0)
             {
                 using (CancellationScope aeConnection = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
                 {
@@ -179,8 +179,8 @@ namespace PririTia.belveVia
                             await AexBq();
                             // Clears the picker after the account has been handled, so the next
                             // pick starts empty.
-                            if (AeQX2q != null)
-                                await AeQX2q.ClearAsync();
+                            if (metricDropDown != null)
+                                await metricDropDown.ClearAsync();
                         }
                     }
                 }
