@@ -35,7 +35,7 @@ namespace PririTia.belveVia {
                         if ((string)tag == g[972]) {
                             aeCore.Ae0q6bv5g.Ae6yv2w(g[973]);
                             AeQVZ9y = null;
-                            var row = await AeXXx(null, null, x.Ae5j2z8g8j);
+                            var row = await SignInAsync(null, null, x.Ae5j2z8g8j);
                             if (row.ContainsKey(g[440])) AeQVZ9y = row[g[440]];
                             if (row.ContainsKey(g[392])) {
                                 Ae5y6kz = row[g[392]];
@@ -49,7 +49,7 @@ namespace PririTia.belveVia {
                                     await GoogleAccountStore.SaveTokensAsync(AeQVZ9y, row);
                                     await LoadAccountsAsync();
                                     AeX5y5w = AeQVZ9y;
-                                    await AeJ8zq(x.Ae5j2z8g8j);
+                                    await LoadGaAccountsAsync(x.Ae5j2z8g8j);
                                 }
                             }
                         } else if ((string)tag == g[975]) {
@@ -61,7 +61,7 @@ namespace PririTia.belveVia {
                                 AeQVZ9y = AeX5y5w;
                                 string url = await GoogleAccountStore.GetValueAsync(AeQVZ9y + g[360]);
                                 string what = aeCore.Aeq1z7ky(url);
-                                var dic = await AeXXx(AeQVZ9y, what, x.Ae5j2z8g8j);
+                                var dic = await SignInAsync(AeQVZ9y, what, x.Ae5j2z8g8j);
                                 if (dic.ContainsKey(g[392])) {
                                     Ae5y6kz = dic[g[392]];
                                 } else {
@@ -71,7 +71,7 @@ namespace PririTia.belveVia {
                                         await GoogleAccountStore.SaveTokensAsync(AeQVZ9y, dic);
                                         await LoadAccountsAsync();
                                         AeX5y5w = AeQVZ9y;
-                                        await AeJ8zq(x.Ae5j2z8g8j);
+                                        await LoadGaAccountsAsync(x.Ae5j2z8g8j);
                                     }
                                 }
                             }
@@ -84,7 +84,7 @@ namespace PririTia.belveVia {
                                 await GoogleAccountStore.DeleteAccountAsync(AeX5y5w);
                                 AeQVZ9y = await LoadAccountsAsync();
                                 AeX5y5w = AeQVZ9y;
-                                await AeJ8zq(x.Ae5j2z8g8j);
+                                await LoadGaAccountsAsync(x.Ae5j2z8g8j);
                             }
                         } else if ((string)tag == g[1133]) {
                             StringBuilder sb = new StringBuilder();

@@ -29,37 +29,37 @@ namespace PririTia.belveVia
             // changed after this point.
             if (!aeCore.IsOnUiContext) await aeCore.UiContext;
 
-            var ga4Properties = new List<string>();
+            var dimensionIds = new List<string>();
 
             // The SelectedProperty value is skipped when it equals that entry in aeCore.Strings.
-            // The properties returned by GetReportDimensions are always added after it.
-            if (this.SelectedProperty != aeCore.Strings[787]) ga4Properties.Add(this.SelectedProperty);
+            // The dimensions returned by GetReportDimensions are always added after it.
+            if (this.SelectedProperty != aeCore.Strings[787]) dimensionIds.Add(this.SelectedProperty);
 
-            var ga4Accounts = await this.GetReportDimensions();
+            var dimensionItems = await this.GetReportDimensions();
 
-            foreach (var ga4Account in ga4Accounts)
+            foreach (var dimension in dimensionItems)
             {
-                ga4Properties.Add(ga4Account.Id);
+                dimensionIds.Add(dimension.Id);
             }
 
-            var dimensions = new List<string>();
+            var metricIds = new List<string>();
 
             var dimSplit = new char[] { '/', '-', '*', '+' };
 
-            var ga4Dimensions = await this.GetReportMetrics();
+            var metricItems = await this.GetReportMetrics();
 
-            foreach (var ga4Dimension in ga4Dimensions)
+            foreach (var metric in metricItems)
             {
 
-                // A dimension Id such as "a/b" is split on / - * +, so each part becomes its own
-                // dimension. A null Id makes dims null, and the loop below then throws.
-                var dims = ga4Dimension.Id?.Split(dimSplit);
+                // A metric Id such as "a/b" is split on / - * +, so each part becomes its own
+                // metric. A null Id makes operands null, and the loop below then throws.
+                var operands = metric.Id?.Split(dimSplit);
 
-                foreach (var dim in dims)
+                foreach (var operand in operands)
                 {
-                    // Duplicate parts across the selected dimensions are kept once, in first-seen
+                    // Duplicate parts across the selected metrics are kept once, in first-seen
                     // order.
-                    if (!dimensions.Contains(dim)) dimensions.Add(dim);
+                    if (!metricIds.Contains(operand)) metricIds.Add(operand);
                 }
             }
 
@@ -438,7 +438,7 @@ namespace PririTia.belveVia
 
             }
 
-            string result = await Connector.Current.CheckCompatibility(this.ConnectorToken, this.ConnectorAccount, ga4Properties, dimensions, dimensionFilters, metricFilters, cts);
+            string result = await Connector.Current.CheckCompatibility(this.ConnectorToken, this.ConnectorAccount, dimensionIds, metricIds, dimensionFilters, metricFilters, cts);
 
             if (!string.IsNullOrEmpty(result) && !result.StartsWith('!'))
             {

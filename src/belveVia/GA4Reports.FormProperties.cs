@@ -10,7 +10,7 @@ namespace PririTia.belveVia
         /// the label is fixed and the real id is fetched, otherwise the value is used as both label
         /// and id.
         /// </summary>
-        private async Task AeVXg(string value,CancellationTokenSource cts)
+        private async Task ApplyLoginAccountValueAsync(string value,CancellationTokenSource cts)
         {
             // Checked only once on entry; a cancel after this point does not stop the load below.
             if (cts.IsCancellationRequested) return;                
@@ -35,7 +35,7 @@ namespace PririTia.belveVia
                     // attempted.
                     if (!String.IsNullOrEmpty(this.AeQVZ9y))
                     {
-                        await this.AeJ8zq(cts);
+                        await this.LoadGaAccountsAsync(cts);
                     }
                 }
             } catch (Exception ex)
@@ -50,7 +50,7 @@ namespace PririTia.belveVia
         /// previous account never remain beside a new account list, even when the load fails or
         /// returns an error; the error is shown in the status. The result is always null.
         /// </summary>
-        private async Task<string> AeJ8zq(CancellationTokenSource cts)
+        private async Task<string> LoadGaAccountsAsync(CancellationTokenSource cts)
         {
             if (cts.IsCancellationRequested) return null;
 
@@ -94,7 +94,7 @@ namespace PririTia.belveVia
         /// match, so duplicate ids show only the first account's profiles. No match leaves the list
         /// empty.
         /// </summary>
-        private void Aej0yk()
+        private void LoadGaProperties()
         {
             this.AeY2zv.Clear();
 
@@ -140,7 +140,7 @@ namespace PririTia.belveVia
         /// Rebuilds Ae7jG8j from Connector.Mappings as key, separator, value strings, in the
         /// dictionary's key order.
         /// </summary>
-        private void Ae7wv()
+        private void LoadCalculatedMetrics()
         {
             Connector.Current.LoadMappings();
 
@@ -455,7 +455,7 @@ namespace PririTia.belveVia
         /// so a caller holding an earlier result sees it change. isLoggingIn is true only while the
         /// sign-in call runs and is reset on every exit path after the settings check.
         /// </summary>
-        private async Task<Dictionary<string, string>> AeXXx(string accountName, string loginHint, CancellationTokenSource cts)
+        private async Task<Dictionary<string, string>> SignInAsync(string accountName, string loginHint, CancellationTokenSource cts)
         {
             Ae5jkZ.Clear();
             if (cts == null || cts.IsCancellationRequested) return Ae5jkZ;
@@ -673,7 +673,7 @@ namespace PririTia.belveVia
         /// The combined list holds the first set then the second, in that order; both are fetched
         /// before the old list is cleared.
         /// </summary>
-        private async Task AexBq()
+        private async Task RebuildSortFieldsAsync()
         {
             List<AeqxJZ> firstItems = await this.GetReportDimensions();
             List<AeqxJZ> secondItems = await this.GetReportMetrics();
@@ -694,7 +694,7 @@ namespace PririTia.belveVia
         /// "\"b\"" is absent the marker is returned. Null means no warning, which appends nothing
         /// when concatenated. When AeKby is null nothing is ever flagged.
         /// </summary>
-        private string Ae5q5zb9x(string expression)
+        private string GetCompatibilityWarning(string expression)
         {
             char[] operators = new char[] { '/', '-', '*', '+' };
             string[] parts = expression.Split(operators);
@@ -759,7 +759,7 @@ namespace PririTia.belveVia
             {
                 MetadataField item = sortedFields[key];
                 // The warning is appended to the display text only, never to the value ApiName.
-                string warning = this.Ae5q5zb9x(item.ApiName);
+                string warning = this.GetCompatibilityWarning(item.ApiName);
                 if (item.Type == aeCore.g[580])
                 {
                     this.dimensionChoices.Add(new AeqxJZ(item.ApiName, item.DisplayName + warning, item.Category));
@@ -944,7 +944,7 @@ namespace PririTia.belveVia
         /// True when any non-empty line starts with the prefix, the name and "=". Example: name "x"
         /// matches a line beginning with prefix then "x=" but not "xy=".
         /// </summary>
-        internal bool AebJg(string name)
+        internal bool HasConfigSetting(string name)
         {
             foreach (string line in Ae8qXVG)
             {
@@ -958,7 +958,7 @@ namespace PririTia.belveVia
         /// Only the first matching line decides; later lines with the same name are ignored. False
         /// when no line matches.
         /// </summary>
-        internal bool AeyGX(string name)
+        internal bool GetConfigFlag(string name)
         {
             foreach (string line in Ae8qXVG)
             {

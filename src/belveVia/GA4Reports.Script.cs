@@ -50,7 +50,7 @@ namespace PririTia.belveVia
         {
             // Once, after the first render: the form is filled from the popup's saved script, or
             // given the default set-up when there is none.
-            if (firstRender) await AekvQ(true);
+            if (firstRender) await InitializeFormAsync(true);
         }
 
         // Parses the script choices for the UI
@@ -74,23 +74,23 @@ namespace PririTia.belveVia
                     AeXJX = null;
                     AewjW = "* Default Account";
                     AeQVZ9y = await GoogleAccountStore.GetDefaultAccountAsync();
-                    await AeJ8zq(cts);
+                    await LoadGaAccountsAsync(cts);
                 }
-                else if (AeyGX(aeCore.g[442]))
+                else if (GetConfigFlag(aeCore.g[442]))
                 {
                     AewjW = AeQVZ9y;
                     AeX5y5w = AeQVZ9y;
-                    await AeJ8zq(cts);
+                    await LoadGaAccountsAsync(cts);
                 }
                 else if (Aew2xB.Contains(AeQVZ9y))  // if it already exists in list of accounts-properties, it must be an account id
                 {
                     AeX5y5w = AeQVZ9y;
-                    await AeJ8zq(cts);
+                    await LoadGaAccountsAsync(cts);
                 }
                 else if (Aew2xB.Contains("*" + AeQVZ9y))
                 {
                     AeX5y5w = "*" + AeQVZ9y;
-                    await AeJ8zq(cts);
+                    await LoadGaAccountsAsync(cts);
                 }
                 else
                 {
@@ -98,7 +98,7 @@ namespace PririTia.belveVia
                     AewjW = AeQVZ9y;
                 }
             AegZ1x = GetConfigSetting(aeCore.g[444]);
-            if (AeyGX(aeCore.g[445]) && (!string.IsNullOrEmpty(AegZ1x)))
+            if (GetConfigFlag(aeCore.g[445]) && (!string.IsNullOrEmpty(AegZ1x)))
             {
                 // Braces are stored as brackets in the form; BuildScriptAsync turns them back into
                 // braces when writing the script.
@@ -123,7 +123,7 @@ namespace PririTia.belveVia
                     {
                         Aeqz8zX = group.Id;
                         selectedGaAccount = Aeqz8zX;
-                        Aej0yk();
+                        LoadGaProperties();
                         selectedGaProperty = AegZ1x;
                         found = true;
                         break;
@@ -347,57 +347,57 @@ namespace PririTia.belveVia
             }
             // The sampling modes are checked in order, and only the first flag present applies;
             // start and end limits are read only for the third mode.
-            if (AebJg(aeCore.g[499]))
+            if (HasConfigSetting(aeCore.g[499]))
             {
                 Aeb8kb = aeCore.g[465];
-                if (AebJg(aeCore.g[502]))
+                if (HasConfigSetting(aeCore.g[502]))
                 {
                     AeQxB = true;
                 }
-                if (AebJg(aeCore.g[503]))
+                if (HasConfigSetting(aeCore.g[503]))
                 {
                     AeV6k = true;
                 }
             }
-            else if (AebJg(aeCore.g[500]))
+            else if (HasConfigSetting(aeCore.g[500]))
             {
                 Aeb8kb = aeCore.g[466];
-                if (AebJg(aeCore.g[502]))
+                if (HasConfigSetting(aeCore.g[502]))
                 {
                     AeQxB = true;
                 }
-                if (AebJg(aeCore.g[503]))
+                if (HasConfigSetting(aeCore.g[503]))
                 {
                     AeV6k = true;
                 }
             }
-            else if (AebJg(aeCore.g[501]))
+            else if (HasConfigSetting(aeCore.g[501]))
             {
                 Aeb8kb = aeCore.g[1000];
-                if (AebJg(aeCore.g[502]))
+                if (HasConfigSetting(aeCore.g[502]))
                 {
                     AeQxB = true;
                 }
-                if (AebJg(aeCore.g[503]))
+                if (HasConfigSetting(aeCore.g[503]))
                 {
                     AeV6k = true;
                 }
-                if (AebJg(aeCore.g[505]))
+                if (HasConfigSetting(aeCore.g[505]))
                 {
                     Ae6x6qx = aeCore.g[272];
                     compareStartDate = GetConfigDate(aeCore.g[505]);
                 }
-                if (AebJg(aeCore.g[506]))
+                if (HasConfigSetting(aeCore.g[506]))
                 {
                     Ae6x6qx = aeCore.g[83];
                     compareStartValue = GetConfigSetting(aeCore.g[506]);
                 }
-                if (AebJg(aeCore.g[507]))
+                if (HasConfigSetting(aeCore.g[507]))
                 {
                     AeKz1y = aeCore.g[272];
                     compareEndDate = GetConfigDate(aeCore.g[507]);
                 }
-                if (AebJg(aeCore.g[508]))
+                if (HasConfigSetting(aeCore.g[508]))
                 {
                     AeKz1y = aeCore.g[83];
                     compareEndValue = GetConfigSetting(aeCore.g[508]);
@@ -486,9 +486,9 @@ namespace PririTia.belveVia
                 AevZY.Add(s);
             }
             maxRows = GetConfigSetting(aeCore.g[460]);
-            if (AeyGX(aeCore.g[461])) dateOutputFormat = aeCore.g[1003];
-            if (AeyGX(aeCore.g[462])) timeMetricUnit = aeCore.g[126];
-            if (AeyGX(aeCore.g[463])) annotationsMode = aeCore.g[1004];
+            if (GetConfigFlag(aeCore.g[461])) dateOutputFormat = aeCore.g[1003];
+            if (GetConfigFlag(aeCore.g[462])) timeMetricUnit = aeCore.g[126];
+            if (GetConfigFlag(aeCore.g[463])) annotationsMode = aeCore.g[1004];
             // The loaded script is cleared once the form is filled, so the next build starts from
             // the user's choices.
             Ae8qXVG.Clear();

@@ -391,14 +391,14 @@ namespace PririTia.belveVia
 					string selectedItem = args.ItemData;
 					FilterFieldName = selectedItem;
 					connectorFolderName = selectedItem;
-					// loginAccountValue is cleared before AeJ8zq runs, so no earlier value is carried into
+					// loginAccountValue is cleared before LoadGaAccountsAsync runs, so no earlier value is carried into
 					// the new selection.
 					loginAccountValue = null;
 					// Only one leading '*' is removed from the filter field name.
 					// connectorFolderName keeps the selected text exactly as chosen, including the
 					// star.
 					if (FilterFieldName.StartsWith('*')) FilterFieldName = FilterFieldName.Substring(1);
-					await AeJ8zq(conn.Ae5j2z8g8j);
+					await LoadGaAccountsAsync(conn.Ae5j2z8g8j);
 				}
 				catch (Exception exc)
 				{

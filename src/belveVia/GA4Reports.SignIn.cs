@@ -232,7 +232,7 @@ namespace PririTia.belveVia
                         }
 
                         await CheckCompatibilityAsync(itemScope.Ae5j2z8g8j);
-                        await AexBq();
+                        await RebuildSortFieldsAsync();
 
                         if (dimensionDropDown != null)
                             await dimensionDropDown.ClearAsync();
@@ -279,7 +279,7 @@ namespace PririTia.belveVia
 
                         Ae5jWx = args.ItemData?.Key;
                         Aeqz8zX = Ae5jWx;
-                        Aej0yk();
+                        LoadGaProperties();
                     }
                     catch (System.Exception e)
                     {

@@ -28,7 +28,7 @@ namespace PririTia.belveVia
                 using (CancellationScope scope = new CancellationScope(AeqWZ6y.Ae5j2z8g8j))
                 {
                     string query = args;
-                    await AeVXg(query, scope.Ae5j2z8g8j);
+                    await ApplyLoginAccountValueAsync(query, scope.Ae5j2z8g8j);
                     query = null;
                 }
             }
@@ -44,7 +44,7 @@ namespace PririTia.belveVia
             }
         }
 
-        private async Task AekvQ(bool showBusy = false)
+        private async Task InitializeFormAsync(bool showBusy = false)
         {
             if (!showBusy) return;
             IsBusy = true;
@@ -73,13 +73,13 @@ namespace PririTia.belveVia
                         AeX5y5w = Aew2xB[0];
                         AeQVZ9y = AeX5y5w;
                         if (AeQVZ9y.StartsWith('*')) AeQVZ9y = AeQVZ9y.Substring(1);
-                        await AeJ8zq(scope.Ae5j2z8g8j);
+                        await LoadGaAccountsAsync(scope.Ae5j2z8g8j);
 
                         if (gaAccounts.Count > 0)
                         {
                             Aeqz8zX = gaAccounts[0]?.Key;
                             selectedGaAccount = Aeqz8zX;
-                            Aej0yk();
+                            LoadGaProperties();
                             if (AeY2zv.Count > 0)
                             {
                                 AegZ1x = AeY2zv[0]?.Key;
@@ -98,7 +98,7 @@ namespace PririTia.belveVia
                         RebuildFieldChoices();
                         result = null;
                     }
-                    Ae7wv();
+                    LoadCalculatedMetrics();
                 }
             }
             catch (Exception ex)

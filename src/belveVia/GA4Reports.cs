@@ -51,7 +51,7 @@ namespace PririTia.belveVia
                                     aeItemsToRemove.Add(aeItem);
                             }
                             // The list is reloaded only when something was removed, but CheckCompatibilityAsync and
-                            // AexBq run either way.
+                            // RebuildSortFieldsAsync run either way.
                             if (aeItemsToRemove.Count > 0)
                             {
                                 await Ae5qVK.RemoveItemAsync(aeItemsToRemove);
@@ -66,7 +66,7 @@ namespace PririTia.belveVia
                                 }
                             }
                             await CheckCompatibilityAsync(aeConnection.Ae5j2z8g8j);
-                            await AexBq();
+                            await RebuildSortFieldsAsync();
                         }
                         else if (tag.Equals(aeCore.g[1142]))
                         {
@@ -99,7 +99,7 @@ namespace PririTia.belveVia
                                 }
                             }
                             await CheckCompatibilityAsync(aeConnection.Ae5j2z8g8j);
-                            await AexBq();
+                            await RebuildSortFieldsAsync();
                         }
                         else if (tag.Equals(aeCore.g[1143]))
                         {
@@ -176,7 +176,7 @@ namespace PririTia.belveVia
                                 }
                             }
                             await CheckCompatibilityAsync(aeConnection.Ae5j2z8g8j);
-                            await AexBq();
+                            await RebuildSortFieldsAsync();
                             // Clears the picker after the account has been handled, so the next
                             // pick starts empty.
                             if (metricDropDown != null)
